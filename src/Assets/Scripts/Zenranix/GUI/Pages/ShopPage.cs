@@ -1,0 +1,7 @@
+using UnityEngine;
+using CardSystem;
+
+[AddComponentMenu("PagesUI/Shop")]
+public class ShopPage : AbstractMenuPage
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DestroyInMaster : MonoBehaviour
+{
+	void Awake()
+	{
+		Destroy(gameObject);
+	}
+}

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class LoseCarControl : MonoBehaviour
+{
+	public static void ChangeTag(GameObject gameObject, int targetLayer)
+	{
+		Transform rootTransform = gameObject.transform;
+		var list = new Stack<Transform>();
+		list.Push(rootTransform);
+
+		while (list.Count > 0)
+		{
+			Transform current = list.Pop();
+			current.gameObject.layer = targetLayer;
+
+			foreach (Transform child in current)
+			{
+				list.Push(child);
+			}
+		}
+	}
+
+	void OnTriggerEnter(Collider other)
+	{
+		Transform parent = other.transform.root;
+		GameObject vehicle = parent.gameObject;
+		if (other.gameObject.layer == GameConstants.s_LayerPlayer)
+		{
+			MonoSingleton<TrafficManager>.Instance.PlayerLoseControl();
+			vehicle.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.None;
+		}
+		else if (other.gameObject.layer ==  GameConstants.s_LayerNPCAI)
+		{
+			ChangeTag(vehicle, GameConstants.s_LayerSuspectDead);
+			vehicle.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.None;
+			MonoSingleton<TrafficManager>.Instance.VehicleDefeated (vehicle.GetComponent<TrafficGameObject>().GetInfoId() , true);
+		}
+		else if (other.gameObject.layer == GameConstants.s_LayerNPC)
+		{
+			ChangeTag(vehicle, GameConstants.s_LayerSuspectDead);
+			vehicle.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.None;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GoalElement : MonoBehaviour
+{
+	public int m_goalElementId;
+}

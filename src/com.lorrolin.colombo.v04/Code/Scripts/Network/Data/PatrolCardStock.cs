@@ -1,0 +1,6 @@
+public class PatrolCardStock : CardInstanceStock<PatrolCardStock>
+{
+	protected override void FilterDeprecatedItems()
+	{
+	}
+}
