@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using DarkTonic.MasterAudio;
-using CardSystem = Sellaria.CardSystem;
 
 public class MainMenuManager : MonoSingleton<MainMenuManager>
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using DarkTonic.MasterAudio;
-using CoverLayer;
-using GameEnums;
 
 // TrafficManager
 

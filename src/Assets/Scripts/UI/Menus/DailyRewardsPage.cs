@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MenuTransitionerContainer;
+using static MenuTransitionerContainer;
 
 public class DailyRewardsPage : AbstractMenuPage
 {

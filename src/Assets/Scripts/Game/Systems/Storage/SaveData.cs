@@ -1,6 +1,6 @@
 using System;
 
-[AttributeUsage(AttributeTargets.Class)]
+[AttributeUsage(AttributeTargets.Class | AttributeTargets.Field)]
 public class SaveData : Attribute
 {
 }

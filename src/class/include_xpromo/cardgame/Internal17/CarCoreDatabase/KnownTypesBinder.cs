@@ -1,4 +1,4 @@
-using Reward;
+using static Reward;
 using System;
 using System.Collections;
 using System.Collections.Generic;

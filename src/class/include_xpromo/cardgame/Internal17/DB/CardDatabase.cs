@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Sellaria.ExcelGameDataToJson;
-using Reward;
+using static Reward;
 using UnityEngine;
 using TaskManagement;
 using System.Collections;

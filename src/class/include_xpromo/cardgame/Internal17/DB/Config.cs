@@ -1,12 +1,12 @@
 using Sellaria.ExcelGameDataToJson;
-using Reward;
+using static Reward;
 using System.Collections.Generic;
 
 namespace CardSystem
 {
     public class DataContainer : BaseDataContainer
     {
-        public Reward.Reward StarReward;
+        public Reward StarReward;
 		
         [ExportAsCsharpData(Key = "ID", Name = "Cars")]
         public VehicleDef[] Cars = new VehicleDef[] { };

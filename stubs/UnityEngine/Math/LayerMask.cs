@@ -1,0 +1,109 @@
+// Stand-in for UnityEngine.LayerMask (Unity engine): a 32-bit layer mask, and the project's layer names
+// from a static table the engine fills with SetLayerName (Unity's built-in layers preset).
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct LayerMask
+	{
+		private static readonly string[] s_layerNames = CreateDefaultNames();
+
+		private int m_Mask;
+
+		private static string[] CreateDefaultNames()
+		{
+			string[] names = new string[32];
+			for (int i = 0; i < names.Length; i++)
+			{
+				names[i] = "";
+			}
+			names[0] = "Default";
+			names[1] = "TransparentFX";
+			names[2] = "Ignore Raycast";
+			names[4] = "Water";
+			names[5] = "UI";
+			return names;
+		}
+
+		public int value
+		{
+			get { return m_Mask; }
+			set { m_Mask = value; }
+		}
+
+		public static implicit operator int(LayerMask mask)
+		{
+			return mask.m_Mask;
+		}
+
+		public static implicit operator LayerMask(int intVal)
+		{
+			LayerMask mask = new LayerMask();
+			mask.m_Mask = intVal;
+			return mask;
+		}
+
+		// Names layer (0..31); an empty or null name clears it.
+		public static void SetLayerName(int layer, string name)
+		{
+			if (layer < 0 || layer >= s_layerNames.Length)
+			{
+				throw new ArgumentOutOfRangeException("layer", "Layer numbers run from 0 to 31.");
+			}
+			lock (s_layerNames)
+			{
+				s_layerNames[layer] = name ?? "";
+			}
+		}
+
+		public static string LayerToName(int layer)
+		{
+			if (layer < 0 || layer >= s_layerNames.Length)
+			{
+				return "";
+			}
+			lock (s_layerNames)
+			{
+				return s_layerNames[layer];
+			}
+		}
+
+		public static int NameToLayer(string layerName)
+		{
+			if (string.IsNullOrEmpty(layerName))
+			{
+				return -1;
+			}
+			lock (s_layerNames)
+			{
+				for (int i = 0; i < s_layerNames.Length; i++)
+				{
+					if (s_layerNames[i] == layerName)
+					{
+						return i;
+					}
+				}
+			}
+			return -1;
+		}
+
+		public static int GetMask(params string[] layerNames)
+		{
+			if (layerNames == null)
+			{
+				throw new ArgumentNullException("layerNames");
+			}
+			int mask = 0;
+			foreach (string name in layerNames)
+			{
+				int layer = NameToLayer(name);
+				if (layer != -1)
+				{
+					mask |= 1 << layer;
+				}
+			}
+			return mask;
+		}
+	}
+}

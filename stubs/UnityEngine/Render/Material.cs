@@ -1,0 +1,171 @@
+// Stand-in for UnityEngine.Material (Unity engine): nothing is drawn; a material keeps its shader and a
+// dictionary of property values (colors, floats, textures) that can be set and read back.
+// HasProperty is true for a property its shader declares or that was set on it (or on the material it copies).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Material : Object
+	{
+		private Shader m_shader;
+
+		private readonly Dictionary<int, Color> m_colors = new Dictionary<int, Color>();
+
+		private readonly Dictionary<int, float> m_floats = new Dictionary<int, float>();
+
+		private readonly Dictionary<int, Texture> m_textures = new Dictionary<int, Texture>();
+
+		private int m_renderQueue = -1;
+
+		private static readonly int s_colorId = Shader.PropertyToID("_Color");
+
+		private static readonly int s_mainTexId = Shader.PropertyToID("_MainTex");
+
+		public Material()
+		{
+			m_shader = Shader.Find("Standard");
+		}
+
+		public Material(Shader shader)
+		{
+			m_shader = shader;
+		}
+
+		public Material(Material source)
+		{
+			CopyFrom(source);
+			if (source != null)
+			{
+				name = source.name;
+			}
+		}
+
+		private void CopyFrom(Material source)
+		{
+			if (ReferenceEquals(source, null))
+			{
+				return;
+			}
+			m_shader = source.m_shader;
+			m_renderQueue = source.m_renderQueue;
+			foreach (KeyValuePair<int, Color> kv in source.m_colors)
+			{
+				m_colors[kv.Key] = kv.Value;
+			}
+			foreach (KeyValuePair<int, float> kv in source.m_floats)
+			{
+				m_floats[kv.Key] = kv.Value;
+			}
+			foreach (KeyValuePair<int, Texture> kv in source.m_textures)
+			{
+				m_textures[kv.Key] = kv.Value;
+			}
+		}
+
+		public Shader shader
+		{
+			get { return m_shader; }
+			set { m_shader = value; }
+		}
+
+		public Color color
+		{
+			get { return GetColor(s_colorId); }
+			set { SetColor(s_colorId, value); }
+		}
+
+		public Texture mainTexture
+		{
+			get { return GetTexture(s_mainTexId); }
+			set { SetTexture(s_mainTexId, value); }
+		}
+
+		/// <summary>-1 means "from the shader" (2000, Geometry), as in Unity.</summary>
+		public int renderQueue
+		{
+			get { return m_renderQueue < 0 ? 2000 : m_renderQueue; }
+			set { m_renderQueue = value; }
+		}
+
+		public bool HasProperty(string propertyName)
+		{
+			return HasProperty(Shader.PropertyToID(propertyName));
+		}
+
+		public bool HasProperty(int nameID)
+		{
+			if (m_colors.ContainsKey(nameID) || m_floats.ContainsKey(nameID) || m_textures.ContainsKey(nameID))
+			{
+				return true;
+			}
+			return !ReferenceEquals(m_shader, null) && m_shader.Declares(nameID);
+		}
+
+		public void SetColor(string propertyName, Color value)
+		{
+			SetColor(Shader.PropertyToID(propertyName), value);
+		}
+
+		public void SetColor(int nameID, Color value)
+		{
+			m_colors[nameID] = value;
+		}
+
+		public Color GetColor(string propertyName)
+		{
+			return GetColor(Shader.PropertyToID(propertyName));
+		}
+
+		public Color GetColor(int nameID)
+		{
+			Color c;
+			if (m_colors.TryGetValue(nameID, out c))
+			{
+				return c;
+			}
+			return nameID == s_colorId ? Color.white : new Color(0f, 0f, 0f, 0f);
+		}
+
+		public void SetFloat(string propertyName, float value)
+		{
+			SetFloat(Shader.PropertyToID(propertyName), value);
+		}
+
+		public void SetFloat(int nameID, float value)
+		{
+			m_floats[nameID] = value;
+		}
+
+		public float GetFloat(string propertyName)
+		{
+			return GetFloat(Shader.PropertyToID(propertyName));
+		}
+
+		public float GetFloat(int nameID)
+		{
+			float f;
+			return m_floats.TryGetValue(nameID, out f) ? f : 0f;
+		}
+
+		public void SetTexture(string propertyName, Texture value)
+		{
+			SetTexture(Shader.PropertyToID(propertyName), value);
+		}
+
+		public void SetTexture(int nameID, Texture value)
+		{
+			m_textures[nameID] = value;
+		}
+
+		public Texture GetTexture(string propertyName)
+		{
+			return GetTexture(Shader.PropertyToID(propertyName));
+		}
+
+		public Texture GetTexture(int nameID)
+		{
+			Texture t;
+			return m_textures.TryGetValue(nameID, out t) ? t : null;
+		}
+	}
+}

@@ -1,0 +1,59 @@
+// Stand-in for UnityEngine.Font and the text layout enums TextAnchor, FontStyle, HorizontalWrapMode and
+// VerticalWrapMode (Unity engine): a font is a named blank asset; nothing is rasterised.
+namespace UnityEngine
+{
+	public enum TextAnchor
+	{
+		UpperLeft = 0,
+		UpperCenter = 1,
+		UpperRight = 2,
+		MiddleLeft = 3,
+		MiddleCenter = 4,
+		MiddleRight = 5,
+		LowerLeft = 6,
+		LowerCenter = 7,
+		LowerRight = 8
+	}
+
+	public enum FontStyle
+	{
+		Normal = 0,
+		Bold = 1,
+		Italic = 2,
+		BoldAndItalic = 3
+	}
+
+	public enum HorizontalWrapMode
+	{
+		Wrap = 0,
+		Overflow = 1
+	}
+
+	public enum VerticalWrapMode
+	{
+		Truncate = 0,
+		Overflow = 1
+	}
+
+	public class Font : Object
+	{
+		public Font()
+		{
+		}
+
+		public Font(string name)
+		{
+			this.name = name;
+		}
+
+		public int fontSize
+		{
+			get { return 0; }
+		}
+
+		public bool dynamic
+		{
+			get { return true; }
+		}
+	}
+}
