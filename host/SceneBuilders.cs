@@ -10,6 +10,10 @@ namespace Host
 		public static void Register()
 		{
 			Engine.RegisterScene("OBBLoader", BuildObbLoader);
+			Engine.RegisterScene("Boot", BootScene.Build);
+			Engine.RegisterScene("loading", BootScene.BuildLoading);
+			Engine.RegisterScene("MainMenu", MainMenuScene.Build);
+			DistrictScenes.Register();
 		}
 
 		// Scene 0: the expansion-file loader, which asks for the storage permission and loads scene 1.
