@@ -45,6 +45,12 @@ public class MissionHandler : MonoSingleton<MissionHandler>
     public Bounds[] m_blockTrafficAreaCorners;
     [HideInInspector] public Vector3 m_spawnTrafficAreaBLCorner = new Vector3(-100, 0, -100);
     [HideInInspector] public Vector3 m_spawnTrafficAreaURCorner = new Vector3(100, 0, 100);
+
+    public void GetTrafficSpawningBorders(out Vector2 blCorner, out Vector2 urCorner)
+    {
+        blCorner = new Vector2(m_spawnTrafficAreaBLCorner.x, m_spawnTrafficAreaBLCorner.z);
+        urCorner = new Vector2(m_spawnTrafficAreaURCorner.x, m_spawnTrafficAreaURCorner.z);
+    }
     #endregion
 
     #region Traffic
@@ -817,6 +823,7 @@ public class MissionHandler : MonoSingleton<MissionHandler>
     /// </summary>
     private void FinishMission(bool isCompleted )
     {
+        m_vehicleIns.SetMaxCurrentHealth(m_healthController.GetCurrentHealth(), m_vehicleIns.GetMaxHealth());
         if (isCompleted)
         {
             OnMissionCompleted();

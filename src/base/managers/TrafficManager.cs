@@ -1043,7 +1043,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             {
                 EscortAttackerVehicleInfo escortAttacker = vehicle as EscortAttackerVehicleInfo;
 
-                int attackToId = escortAttacker.escortToAttackId;
+                attackToId = escortAttacker.escortToAttackId;
                 if (attackToId >= 0)
                 {
                     TrafficVehicleInfo attackVehicle = m_trafficVehicleArray[attackToId];

@@ -55,6 +55,10 @@ public class SwrveEventsManager: MonoSingleton<SwrveEventsManager>
 		eFromMissionComplete,
 		eFromMainMenu,
 		eFromStar,
+		eFromDailyDeals,
+		eFromDailySpecial,
+		Store,
+		BedScreen,
 	}
 #endregion
 

@@ -482,9 +482,24 @@ public class PlayerStatsManager : MonoSingleton<PlayerStatsManager>
         }
     }
 
-    public float GetCurrencyAmount(int currencyIdx)
+    public float GetCurrencyAmount(int currencyIdx = 0)
     {
         return (currencyIdx >= this.m_currencyAmounts.Length) ? 0f : this.m_currencyAmounts[currencyIdx];
+    }
+
+    public float GetCurrencyAmount(EShopItemCost currency)
+    {
+        return this.GetCurrencyAmount((int)currency);
+    }
+
+    public void AddCurrencyAmount(EShopItemCost currency, float increment)
+    {
+        this.AddCurrencyAmount((int)currency, increment);
+    }
+
+    public void AddCurrencyAmount(EResourceType resource, float increment)
+    {
+        this.AddCurrencyAmount((int)resource, increment);
     }
 
     public void AddCurrencyAmount(int currencyIdx, float increment)

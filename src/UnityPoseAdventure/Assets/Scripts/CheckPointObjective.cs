@@ -123,7 +123,7 @@ public class CheckPointObjective : TrackableMissionObjective {
             bool isPseudoScenario = true;
 
             MonoSingleton<TrafficManager>.Instance.CreateSuspectVehicle(toSpawnPosition, suspect.m_suspectConfig[0].m_suspectCoordinates.GetRotation(), suspect.m_suspectConfig[0].m_useHandleRotation, VehicleType.Suspect,
-            new object[] { m_suspectConfig.m_maxSpeed, m_suspectConfig.m_startingHealth, m_suspectConfig.m_useUTurn, m_suspectConfig.m_cooldownUTurn, m_suspectConfig.m_useFakeTurn, m_suspectConfig.m_cooldownFakeTurn,
+            m_suspectConfig.m_maxSpeed, m_suspectConfig.m_startingHealth, m_suspectConfig.m_useUTurn, m_suspectConfig.m_cooldownUTurn, m_suspectConfig.m_useFakeTurn, m_suspectConfig.m_cooldownFakeTurn,
                          m_suspectConfig.m_usePlayerRamming, m_suspectConfig.m_cooldownPlayerRamming, m_suspectConfig.m_useReverseMove, m_suspectConfig.m_cooldownReverseMove, m_suspectConfig.m_useTurboBoost,
                          m_suspectConfig.m_cooldownTurboBoost, m_suspectConfig.m_turboBoostSpeed, m_suspectConfig.m_turboBoostTime, m_suspectConfig.m_useShotAtPlayer, m_suspectConfig.m_cooldownShotAtPlayer, m_suspectConfig.m_useBombAtPlayer,
                          m_suspectConfig.m_cooldownBombAtPlayer, m_suspectConfig.m_bombDamage, m_suspectConfig.m_useShotInTheAir, m_suspectConfig.m_cooldownShotInTheAir, m_suspectConfig.m_useRunAfterHit, m_suspectConfig.m_runAfterHitSpeed,
@@ -137,7 +137,7 @@ public class CheckPointObjective : TrackableMissionObjective {
                          isPseudoScenario, m_suspectConfig.m_damageToPlayer, m_suspectConfig.m_startingHealthPercentage,
 						 null,
 						 m_suspectConfig.m_rankHealthFactor, m_suspectConfig.m_rankSpeedFactor, m_suspectConfig.m_rankDamageFactor,
-						 m_suspectConfig.m_rankBombFactor});
+						 m_suspectConfig.m_rankBombFactor);
             int id = MonoSingleton<TrafficManager>.Instance.GetNumberOfVehicles() - 1;
             m_objectiveSpecialVehicles.Add(id);
         }

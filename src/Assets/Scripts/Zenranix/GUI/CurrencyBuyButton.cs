@@ -36,6 +36,7 @@ public class CurrencyBuyButton : MonoBehaviour
 		if(gatchaOffer.Currency != ECurrencyType.eHardCurrency)
 		{
 			m_priceText.text = gatchaOffer.CurrencyAmount.ToString();
+			GetComponent<Button>().onClick.AddListener(OnButtonClicked);
 		}
 		else
 		{

@@ -18,6 +18,7 @@ public class PowerupBuyButton : MonoBehaviour
 		m_priceText.color = price > MonoSingleton<PlayerStatsManager>.Instance.GetCurrencyAmount()? Color.red : Color.white;
 		m_quantity.text = "x 1";
 
+		GetComponent<Button> ().onClick.RemoveAllListeners ();
 		GetComponent<Button> ().onClick.AddListener (onButtonClicked);
 	}
 }

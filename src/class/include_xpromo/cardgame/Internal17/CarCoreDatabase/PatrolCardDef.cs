@@ -11,6 +11,9 @@ namespace CardSystem
         eFast                   = 1 << 1,
         eHeavy                  = 1 << 2,
         eTileAdaption           = 1 << 3,
+        eBulletproof            = 1 << 4,
+        eUndercover             = 1 << 5,
+        eSpecial                = 1 << 7,
         eFollowsMouse           = 1 << 6,
 
         eNormalTile             = eNormal|eTileAdaption,

@@ -6,7 +6,9 @@ namespace CardSystem
     {
         eW = 0,
         eSW = SaveDataConstants.SW_ID,
-        eT = 3
+        eT = 3,
+        eSoftCurrency = eW,
+        eHardCurrency = eW
     }
 
     public class PrizeDef : CardDefinition

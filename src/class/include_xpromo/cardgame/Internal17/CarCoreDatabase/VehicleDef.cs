@@ -12,6 +12,11 @@ namespace CardSystem
         eAcceleration,  // in m/s²
         eCurveRadius,   // in m
         eSlopeAngle,    // in deg
+        eAccel = eAcceleration,
+        eHandling = eCurveRadius,
+        eTorque = eSlopeAngle,
+        eDamage,
+        eSteerHelper,
     }
 
     /// <summary>

@@ -39,14 +39,14 @@ public class EnhancerItemStock : ItemStock<EnhancerItemStock>
 		Collect( enhancerItemId.ToString(), amount );
 	}
 
-	public void Buy ( EEnhancerItemId powerupID, string powerupKey, float newAmount, bool fromStore )
+	public void Buy ( EEnhancerItemId powerupID, string powerupKey, float amount, bool fromStore )
 	{
-		MonoSingleton<EnhancerItemStock>.Instance.Add( powerupID, newAmount );
+		MonoSingleton<EnhancerItemStock>.Instance.Add( powerupID, amount );
 
 		SwrveEventsManager.EPurchasePlace purchasePlace = fromStore ? 
 											SwrveEventsManager.EPurchasePlace.Store : 
 											SwrveEventsManager.EPurchasePlace.BedScreen;
-		MonoSingleton<SwrveEventsManager>.Instance.PowerupObtainedDirectlyEvent( powerupID, (int)newAmount, (int)StoreManager.GetPrice( powerupKey ), purchasePlace);
+		MonoSingleton<SwrveEventsManager>.Instance.PowerupObtainedDirectlyEvent( powerupID, (int)amount, (int)StoreManager.GetPrice( powerupKey ), purchasePlace);
 	}
 
 	public static void buyPowerups() 

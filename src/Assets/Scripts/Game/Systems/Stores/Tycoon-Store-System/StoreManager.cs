@@ -40,7 +40,7 @@ public class StoreManager : MonoSingleton<StoreManager>
         MonoSingleton<PurchaseManager>.Instance.SubscribeToPurchaseProductsReceivedEvent(MonoSingleton<StoreManager>.Instance.OnPurchaseProductsReceived);
     }
 
-    public static float GetPrice(string key, int currencyIdx)
+    public static float GetPrice(string key, int currencyIdx = 0)
     {
         int num = s_pricesKeys.IndexOf(key);
         if (num >= 0)

@@ -552,8 +552,8 @@ public class TrafficGameObject : UpdateManagerBehaviour
         if (suspect.intimidateTimeLeft > 0)
         {
             suspect.intimidateTimeLeft = suspect.intimidateTime;
-            if (MonoSingleton<MissionHandler>.Instance.IntimidateTrainingPopup != DialogPopupManager.EDialogPopup.eNone)
-                DialogPopupManager.Instance.AddPopup(MonoSingleton<MissionHandler>.Instance.IntimidateTrainingPopup);
+            if (MonoSingleton<MissionHandler>.Instance.IntimidateTrainingPopup != DialogPopupType.None)
+                DialogPopupManager.Instance.AddPopup((int)MonoSingleton<MissionHandler>.Instance.IntimidateTrainingPopup);
         }
         if (m_respectLoss > 0)
         {

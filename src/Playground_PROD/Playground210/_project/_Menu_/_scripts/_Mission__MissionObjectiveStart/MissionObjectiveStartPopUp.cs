@@ -100,7 +100,7 @@ public class MissionObjectiveStartPopUp : MonoSingleton <MissionObjectiveStartPo
         yield return new WaitForSeconds(0.25f);
         while (PauseManager.Instance.IsPaused) yield return null;
 
-        mtc.OnEnter();
+        mtc.OnEnter(0);
     }
 
     private void ActivateIcon(EMissionType missionType, EMissionSubType missionSubtype)

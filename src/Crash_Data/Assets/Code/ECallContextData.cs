@@ -1,0 +1,5 @@
+// Keys of CGManager's current call context (Hashtable).
+public enum ECallContextData
+{
+	eSelectedPatrols
+}

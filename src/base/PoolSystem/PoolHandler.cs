@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace PoolSystem
+{
+	// The instances of one prefab: a free (inactive) one is reused, else a new one is made.
+	public class PoolHandler
+	{
+		private GameObject m_prefab;
+		private Transform m_container;
+		private List<GameObject> m_instances = new List<GameObject>();
+
+		public PoolHandler(GameObject prefab, Transform container)
+		{
+			m_prefab = prefab;
+			m_container = container;
+		}
+
+		public GameObject GetInstance()
+		{
+			GameObject instance = null;
+			for (int i = m_instances.Count - 1; i >= 0; i--)
+			{
+				if (m_instances[i] == null)
+				{
+					m_instances.RemoveAt(i);
+				}
+				else if (!m_instances[i].activeSelf)
+				{
+					instance = m_instances[i];
+					break;
+				}
+			}
+			if (instance == null)
+			{
+				instance = Object.Instantiate(m_prefab, m_container);
+				instance.name = m_prefab.name;
+				if (instance.GetComponent<PoolInstanceListener>() == null)
+				{
+					instance.AddComponent<PoolInstanceListener>();
+				}
+				m_instances.Add(instance);
+			}
+			instance.transform.SetParent(m_container, false);
+			instance.SetActive(true);
+			return instance;
+		}
+	}
+}
