@@ -26,7 +26,7 @@ namespace Host
 			managers.AddComponent<EnhancerItemStock>();
 			managers.AddComponent<PatrolCardStock>();
 			managers.AddComponent<EnhancerItemStateManager>();
-			managers.AddComponent<PopupDisplayManager>();
+			MainMenuPopups.SetupPopupDisplayManager(managers.AddComponent<PopupDisplayManager>());
 			managers.AddComponent<AudioManager>();
 			managers.AddComponent<AchievementManager>();
 			managers.AddComponent<DailyRewardsManager>();
@@ -48,8 +48,8 @@ namespace Host
 			{
 				criminals[i].m_criminalsPrefabs = Resources.Load<TextAsset>("Boot/Criminals_" + s_districts[i]);
 			}
-			Object.Destroy(game.m_nearMissPrefab);
 			game.m_nearMissPrefab = Resources.Load<GameObject>("Prefabs/NearMiss");
+			game.m_powerUpConfig = Resources.Load<PowerUpConfig>("Boot/PowerUpConfig");
 		}
 
 		public static void BuildLoading()

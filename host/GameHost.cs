@@ -18,8 +18,9 @@ namespace Host
 		private static TextWriter s_out = Console.Out;
 
 		// Registers the scene builders, loads scene 0 and runs its first frame.
-		public static void Boot()
+		public static void Boot(TextWriter output = null)
 		{
+			s_out = output ?? Console.Out;
 			Engine.LogSink = (type, message) => s_out.WriteLine((type == LogType.Log ? "" : "[" + type + "] ") + message);
 			SceneBuilders.Register();
 			UnityEngine.SceneManagement.SceneManager.LoadScene(0);
@@ -28,7 +29,6 @@ namespace Host
 
 		public static void RunCommands(TextReader input, TextWriter output)
 		{
-			s_out = output;
 			string line;
 			while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
 			{

@@ -27,7 +27,7 @@ namespace Host
 				Child<Button>(popup, "YesButton");
 				Child<Button>(popup, "BackButton");
 				MenuTransitionerContainer mtc = popup.gameObject.AddComponent<MenuTransitionerContainer>();
-				Set(mtc, "m_menuTransitioners", new[] { Transitioner(new TransitionItem[0]), Transitioner(new[] { Item(0.05f, null, null) }) });
+				Set(mtc, "m_menuTransitioners", new[] { Transitioner(new TransitionItem[0]), Transitioner(new[] { Item(0f, null, popup.gameObject) }) });
 				Swap(display, "m_popupContainerPrefab", popup.parent.gameObject);
 			}
 		}
@@ -36,6 +36,12 @@ namespace Host
 		// once the first tutorial call is won, the calls tutorial, which forces the next tutorial call.
 		public static void Build(MainMenuManager menu, DistrictsMenuPage home)
 		{
+			// The tutorial popup view belongs to the main menu: the one of a previous visit (and its buttons' listeners) goes.
+			Transform view = PopupDisplayManager.Instance.transform.Find("TutorialPopup(Clone)");
+			if (view != null)
+			{
+				Object.Destroy(view.gameObject);
+			}
 			MainMenuPopupManager popups = new GameObject("MainMenuPopupManager").AddComponent<MainMenuPopupManager>();
 			Set(popups, "m_mainMenuPopupList", new[]
 			{

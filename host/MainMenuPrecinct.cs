@@ -28,8 +28,8 @@ namespace Host
 				Child<Text>(Child<Transform>(icons[i].transform, "Counter"), "Label");
 			}
 			Set(details, "m_activeIcons", icons);
-			Child<Button>(details.transform, "Repair").onClick.AddListener(details.TryToRepair);
-			Child<Button>(details.transform, "Back").onClick.AddListener(details.DeactivatePage);
+			MainMenuScene.Button(details.transform, "Repair", details.TryToRepair);
+			MainMenuScene.Button(details.transform, "Back", details.DeactivatePage);
 
 			PrecintMenuPage precinct = Page<PrecintMenuPage>(pages, "Precinct", 3);
 			Named(precinct, "m_officersGrid", "Grid");
@@ -43,7 +43,7 @@ namespace Host
 					((GameObject)Get(banner, field)).SetActive(false);
 				}
 			}
-			Set(precinct, "m_patrolBannerPrefab", banner.gameObject);
+			MainMenuScene.Swap(precinct, "m_patrolBannerPrefab", banner.gameObject);
 		}
 	}
 }

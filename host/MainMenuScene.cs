@@ -22,10 +22,6 @@ namespace Host
 			MainMenuStore.Build(pages);
 			MainMenuPrecinct.Build(pages);
 			MainMenuMissions.Build(pages);
-			if (GameObject.Find("PinsContainer") == null)
-			{
-				new GameObject("PinsContainer");
-			}
 			if (Object.FindObjectOfType<EventSystem>() == null)
 			{
 				new GameObject("EventSystem").AddComponent<EventSystem>();
@@ -40,6 +36,10 @@ namespace Host
 			}
 
 			MainMenuPages.Build(menu, pages);
+			// The criminals page is active at load (its Start runs first, as its Refresh expects); the home page's entry hides it.
+			GameObject criminals = pages.Find("Criminals").gameObject;
+			criminals.SetActive(true);
+			Set(home.GetWakeUpTransitioner(), "m_transitionItems", new[] { Item(0.2f, null, criminals) });
 			BottomBar(menu, home, pages);
 			MainMenuPopups.Build(menu, home);
 			Engine.RegisterPrefab("TooltipMessage", go => Child<Text>(Child<Image>(go.transform, "Background").transform, "Message"));
@@ -50,7 +50,7 @@ namespace Host
 		{
 			DistrictsMenuPage page = Child<DistrictsMenuPage>(pages, "Districts");
 			MenuTransitionerContainer mtc = page.gameObject.AddComponent<MenuTransitionerContainer>();
-			Set(mtc, "m_menuTransitioners", new[] { Transitioner(new[] { Item(0.2f, null, null) }), Transitioner(new TransitionItem[0]) });
+			Set(mtc, "m_menuTransitioners", new[] { Transitioner(new TransitionItem[0]), Transitioner(new TransitionItem[0]) });
 			Set(page, "m_wakeUpTransitioner", mtc);
 			Transform t = page.transform;
 			Part(menu, "m_currentDistrictName", "DistrictName", t);

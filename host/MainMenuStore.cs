@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 
@@ -21,6 +19,8 @@ namespace Host
 			new GameObject("BoostsManager").AddComponent<BoostsManager>();
 
 			GenericPopupHandler popup = Page<GenericPopupHandler>(pages, "StorePopup", 0);
+			Named(popup, "m_titleText", "Title");
+			Named(popup, "m_descriptionText", "Description");
 			Named(popup, "m_okButton", "OK");
 			Named(popup, "m_cancelButton", "Cancel");
 			Set(store, "m_purchaseGenericPopupHandler", popup);
@@ -37,7 +37,7 @@ namespace Host
 			Child<Transform>(Child<Transform>(storePage.transform, "SpecialOffers"), "Items");
 			PatrolBuyPageContributor deals = Child<PatrolBuyPageContributor>(storePage.transform, "DailyDeals");
 			Child<Transform>(deals.transform, "Items");
-			Set(deals, "m_buyItemPrefab", PatrolOfferPrefab());
+			MainMenuScene.Swap(deals, "m_buyItemPrefab", PatrolOfferPrefab());
 			PowerUpBuyPageContributor powerUps = Child<PowerUpBuyPageContributor>(storePage.transform, "PowerUps");
 			foreach (string field in new[] { "m_helicopter", "m_traffic", "m_cleanUpCrew", "m_pitManeuver", "m_spikes", "m_honorArmor", "m_goldWatch" })
 			{
@@ -45,11 +45,11 @@ namespace Host
 			}
 			CurrencyBuyPageContributor packs = Child<CurrencyBuyPageContributor>(storePage.transform, "Packs");
 			Child<Transform>(packs.transform, "Items");
-			Set(packs, "m_buyItemPrefab", Prefab<CurrencyBuyButton>("PackOffer"));
+			MainMenuScene.Swap(packs, "m_buyItemPrefab", Prefab<CurrencyBuyButton>("PackOffer"));
 			Set(storePage, "m_contributors", new AbstractBuyPageContributor[] { deals, powerUps, packs });
 			RedeemCodeHandler redeem = Child<RedeemCodeHandler>(storePage.transform, "Redeem");
-			Child<Button>(redeem.transform, "EnterCode").onClick.AddListener(redeem.OpenKeyboard);
-			Child<Button>(redeem.transform, "RedeemCode").onClick.AddListener(redeem.RedeemCode);
+			MainMenuScene.Button(redeem.transform, "EnterCode", redeem.OpenKeyboard);
+			MainMenuScene.Button(redeem.transform, "RedeemCode", redeem.RedeemCode);
 
 			BoostsPurchasePage boosts = Page<BoostsPurchasePage>(pages, "Boosts");
 			Boost(boosts, "m_expBoost", "XP", EEnhancerItemId.BstBadgeOfHonor);
@@ -67,8 +67,8 @@ namespace Host
 			}
 			Set(inventory, "m_powerUps", counts);
 
-			Child<Button>(storePage.transform, "BoostsButton").onClick.AddListener(() => MainMenuManager.Instance.EnterPage(boosts));
-			Child<Button>(storePage.transform, "InventoryButton").onClick.AddListener(() => MainMenuManager.Instance.EnterPage(inventory));
+			MainMenuScene.Button(storePage.transform, "BoostsButton", () => MainMenuManager.Instance.EnterPage(boosts));
+			MainMenuScene.Button(storePage.transform, "InventoryButton", () => MainMenuManager.Instance.EnterPage(inventory));
 		}
 
 		// A purchase confirmation page: "Confirm" and "Back" buttons, the price label inside the box its page hides.
@@ -77,7 +77,7 @@ namespace Host
 			T page = Page<T>(pages, name);
 			Named(page, "m_confirmButton", "Confirm");
 			Named(page, "m_priceLabel", "Price", "PriceBox");
-			Child<Button>(page.transform, "Back").onClick.AddListener(page.OnBackButtonClicked);
+			MainMenuScene.Button(page.transform, "Back", page.OnBackButtonClicked);
 			return page;
 		}
 
@@ -130,7 +130,7 @@ namespace Host
 				MenuTransitionerContainer.MenuTransitioner[] list = new MenuTransitionerContainer.MenuTransitioner[transitioners];
 				for (int i = 0; i < transitioners; i++)
 				{
-					list[i] = Transitioner(i == 0 ? new GameObject[0] : new[] { page.gameObject });
+					list[i] = MainMenuScene.Transitioner(i == 0 ? new TransitionItem[0] : new[] { MainMenuScene.Item(0f, null, page.gameObject) });
 				}
 				Set(mtc, "m_menuTransitioners", list);
 				if (page is AbstractMenuPage)
@@ -140,18 +140,6 @@ namespace Host
 			}
 			page.gameObject.SetActive(false);
 			return page;
-		}
-
-		// A MenuTransitioner that deactivates the given objects, then enters its destination pages.
-		internal static MenuTransitionerContainer.MenuTransitioner Transitioner(GameObject[] deactivate, params AbstractMenuPage[] destPages)
-		{
-			MenuTransitionerContainer.MenuTransitioner mt = new MenuTransitionerContainer.MenuTransitioner();
-			Set(mt, "m_destPages", new List<AbstractMenuPage>(destPages));
-			TransitionItem item = new TransitionItem();
-			Set(item, "m_GameObjectsToActivate", new GameObject[0]);
-			Set(item, "m_GameObjectsToDeactivate", deactivate);
-			Set(mt, "m_transitionItems", deactivate.Length == 0 ? new TransitionItem[0] : new[] { item });
-			return mt;
 		}
 
 		internal static T Child<T>(Transform parent, string name) where T : Component

@@ -5,11 +5,15 @@ using UnityEngine.UI;
 
 namespace Host
 {
-	// The player's patrol car scene, loaded additively by SceneLayerLoadManager by VehicleDef.VehiclePrefabPath:
-	// the car, the follow camera and the in-mission HUD (power-up buttons, pause menu).
+	// The player's patrol car scene, loaded additively by SceneLayerLoadManager by VehicleDef.VehiclePrefabPath: the car,
+	// the follow camera and the in-mission HUD (CarUserControl calls HUDManager every step from the first). The power-up
+	// buttons (SoftPauseManager, whose Start reads the car and the TrafficManager) come in the layer scene c_hudScene,
+	// listed after the city.
 	public static class PlayerCar
 	{
 		public const string c_carScene = "PlayerCar";
+
+		public const string c_hudScene = "PlayerHUD";
 
 		// GameManager.m_nearMissPrefab: Resources.Load<GameObject>(c_nearMissPrefab).
 		public const string c_nearMissPrefab = "Prefabs/NearMiss";
@@ -17,6 +21,7 @@ namespace Host
 		public static void Register()
 		{
 			Engine.RegisterScene(c_carScene, BuildScene);
+			Engine.RegisterScene(c_hudScene, BuildPowerUps);
 			Engine.RegisterPrefab(c_nearMissPrefab, BuildNearMiss);
 		}
 
@@ -30,8 +35,6 @@ namespace Host
 			box.size = new Vector3(6f, 1.5f, 7f);
 		}
 
-		// The car with the follow camera and the HUD: HUDManager must live before the car's first FixedUpdate and
-		// SoftPauseManager finds the car at its Start.
 		private static void BuildScene()
 		{
 			BuildCar(new GameObject("PlayerCar"));
@@ -63,7 +66,7 @@ namespace Host
 			new GameObject("SkidmarksManager").AddComponent<SkidmarksManager>();
 		}
 
-		// The follow camera (MainCamera) and the HUD with its timer, power-up buttons, pause menu and quit confirmation.
+		// The follow camera (MainCamera) and the HUD with its timer, respect popups, pause menu and quit confirmation.
 		private static void BuildHud()
 		{
 			GameObject camera = new GameObject("Main Camera");
@@ -96,7 +99,24 @@ namespace Host
 			Get<Component>(hud, "m_respectPoints").gameObject.AddComponent<Animation>();
 			Set(hud, "m_invinsibleFXPrefab", Prefab("InvincibleFX"));
 
-			GameObject powerUps = Child(hudObject, "SoftPause");
+			GameObject pauseMenu = Get<GameObject>(hud, "m_pauseMenu");
+			pauseMenu.name = "PauseMenu";
+			Button(pauseMenu, "ResumeButton").onClick.AddListener(hud.ResumeGame);
+			Button(pauseMenu, "QuitButton").onClick.AddListener(hud.OpenConfirmation);
+			pauseMenu.SetActive(false);
+			GameObject quitMenu = Get<GameObject>(hud, "m_quitConfirmationMenu");
+			quitMenu.name = "QuitConfirmation";
+			DismissablePopupHandler quitHandler = quitMenu.AddComponent<DismissablePopupHandler>();
+			Button(quitMenu, "YesButton").onClick.AddListener(hud.QuitConfirmation);
+			Button(quitMenu, "NoButton").onClick.AddListener(quitHandler.OnCancelButtonClicked);
+			quitMenu.SetActive(false);
+		}
+
+		// The power-up buttons and the pause button (SoftPauseManager), wired to the HUD of the car scene.
+		private static void BuildPowerUps()
+		{
+			HUDManager hud = HUDManager.Instance;
+			GameObject powerUps = new GameObject("SoftPause");
 			SoftPauseManager softPause = powerUps.AddComponent<SoftPauseManager>();
 			Set(hud, "m_softPause", softPause);
 			Button(powerUps, "ButtonPAUSE").onClick.AddListener(hud.PauseGame);
@@ -106,17 +126,10 @@ namespace Host
 			Label(Get<Component>(softPause, "m_superPitButton"), "PitManeuverButton");
 			Label(Get<Component>(softPause, "m_spikesCanvasGroup"), "SpikesProgress");
 			Label(Get<Component>(softPause, "m_superPitManeuverCanvasGroup"), "PitManeuverProgress");
-
-			GameObject pauseMenu = Get<GameObject>(hud, "m_pauseMenu");
-			pauseMenu.name = "PauseMenu";
-			Button(pauseMenu, "ResumeButton").onClick.AddListener(hud.ResumeGame);
-			Button(pauseMenu, "QuitButton").onClick.AddListener(hud.OpenConfirmation);
-			pauseMenu.SetActive(false);
-			GameObject quitMenu = Get<GameObject>(hud, "m_quitConfirmationMenu");
-			quitMenu.name = "QuitConfirmation";
-			quitMenu.AddComponent<GenericPopupHandler>();
-			Button(quitMenu, "YesButton").onClick.AddListener(hud.QuitConfirmation);
-			quitMenu.SetActive(false);
+			foreach (string hidden in new[] { "m_goldWatchButton", "m_spikesButton", "m_armorButton", "m_superPitButton", "m_spikesCanvasGroup", "m_superPitManeuverCanvasGroup" })
+			{
+				Get<Component>(softPause, hidden).gameObject.SetActive(false);
+			}
 		}
 
 		private static GameObject Child(GameObject parent, string name)
@@ -153,12 +166,7 @@ namespace Host
 		// Wires a serialized field as the scene file would.
 		private static void Set(object target, string field, object value)
 		{
-			FieldInfo info = Field(target, field);
-			if (info.GetValue(target) is GameObject placeholder && placeholder.name == field)
-			{
-				Object.Destroy(placeholder);
-			}
-			info.SetValue(target, value);
+			Field(target, field).SetValue(target, value);
 		}
 
 		// The blank placeholder the engine left in a serialized field.

@@ -7,7 +7,7 @@ namespace Host
 		// dotnet run --project host: boots the game and reads the player's commands from standard input.
 		public static void Main(string[] args)
 		{
-			GameHost.Boot();
+			GameHost.Boot(Console.Out);
 			GameHost.RunCommands(Console.In, Console.Out);
 		}
 	}

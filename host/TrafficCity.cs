@@ -16,6 +16,7 @@ namespace Host
 		public const string c_suspect = "Traffic/Suspect";
 		public const string c_escort = "Traffic/Escort";
 		public const string c_attacker = "Traffic/Attacker";
+		public const string c_spikeStrip = "Traffic/SpikeStrip";
 		private const string c_npc = "Traffic/NpcCar";
 		private const string c_vfx = "Traffic/Vfx";
 		private const string c_healthBar = "Traffic/HealthBar";
@@ -33,12 +34,14 @@ namespace Host
 			Engine.RegisterPrefab(c_attacker, car => BuildCar(car, typeof(TrafficGameObject)));
 			Engine.RegisterPrefab(c_vfx, vfx => { });
 			Engine.RegisterPrefab(c_healthBar, BuildHealthBar);
+			Engine.RegisterPrefab(c_spikeStrip, BuildSpikeStrip);
 			Engine.RegisterPrefab(c_intimidateDecal, decal => new GameObject("RingSmall").transform.SetParent(decal.transform, false));
 		}
 
 		// The district's roads (Resources Traffic/<district>, else Traffic/City), with the TrafficManager and
 		// PathFindManager of this mission and a PoolManager if the scene has none. Call it from a scene builder:
-		// each tile's TrafficInfo registers on its first frame, before the mission handler starts the traffic.
+		// each tile's TrafficInfo registers on its first frame, before the mission handler starts the traffic. The tiles'
+		// root is "Roads" (the layer name the district bootstrap reattaches).
 		public static void BuildCity(string district)
 		{
 			TextAsset data = Resources.Load<TextAsset>("Traffic/" + district) ?? Resources.Load<TextAsset>("Traffic/City");
@@ -115,6 +118,18 @@ namespace Host
 			GameObject fill = new GameObject("Fill");
 			fill.transform.SetParent(bar.transform, false);
 			fill.AddComponent<Image>().type = Image.Type.Filled;
+		}
+
+		// The spike strip LaunchSpike lays before the suspect: its trigger child slows the suspect down and releases the strip.
+		private static void BuildSpikeStrip(GameObject strip)
+		{
+			GameObject spikes = new GameObject("Spikes");
+			spikes.transform.SetParent(strip.transform, false);
+			BoxCollider box = spikes.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.center = new Vector3(0f, 0.5f, 0f);
+			box.size = new Vector3(8f, 1f, 1f);
+			spikes.AddComponent<TriggerSpike>();
 		}
 
 		// A traffic car: a body turned only by MoveRotation, its box collider (the model size), a renderer and its

@@ -201,6 +201,7 @@ public class MainMenuManager : MonoSingleton<MainMenuManager>
             m_menuNotificationsDefined = true;
 			SetPrecintNotification(true);
 			SetCriminalNotification(true);
+			SetDistrictNotification(MonoSingleton<PlayerStatsManager>.Instance.IsAnyUnlockFlagSet(CurrentDistrictID));
 		}
 		else
 		{

@@ -718,7 +718,7 @@ namespace UnityEngine.StandIn
 			else if (obj is Component c)
 			{
 				DestroyComponent(c, true);
-				c.gameObject?.m_components.Remove(c);
+				c.gameObject?.m_components.RemoveAll(x => ReferenceEquals(x, c));
 			}
 			else
 			{
@@ -751,7 +751,10 @@ namespace UnityEngine.StandIn
 			{
 				foreach (Component c in t.m_gameObject.m_components.ToArray())
 				{
-					DestroyComponent(c, false);
+					if (c.m_awoken && !c.m_destroyed)
+					{
+						EndComponent(c);
+					}
 				}
 			}
 			if (go.transform.m_parent != null)
@@ -764,9 +767,32 @@ namespace UnityEngine.StandIn
 			}
 			foreach (Transform t in subtree)
 			{
-				t.m_gameObject.m_destroyed = true;
+				foreach (Component c in t.m_gameObject.m_components)
+				{
+					MarkDestroyed(c);
+				}
 				s_gameObjects.Remove(t.m_gameObject);
+				t.m_gameObject.m_destroyed = true;
 			}
+		}
+
+		private static void EndComponent(Component c)
+		{
+			if (c is MonoBehaviour mb)
+			{
+				StopAllCoroutines(mb);
+				CancelInvoke(mb, null);
+			}
+			Call(c, "OnDestroy");
+		}
+
+		private static void MarkDestroyed(Component c)
+		{
+			if (c is Behaviour behaviour)
+			{
+				s_behaviours.Remove(behaviour);
+			}
+			c.m_destroyed = true;
 		}
 
 		private static void DestroyComponent(Component c, bool sendDisable)
@@ -777,23 +803,13 @@ namespace UnityEngine.StandIn
 			}
 			if (c.m_awoken)
 			{
-				Behaviour b = c as Behaviour;
-				if (sendDisable && b != null && b.enabled && c.gameObject.activeInHierarchy)
+				if (sendDisable && c is Behaviour b && b.enabled && c.gameObject.activeInHierarchy)
 				{
 					Call(b, "OnDisable");
 				}
-				if (c is MonoBehaviour mb)
-				{
-					StopAllCoroutines(mb);
-					CancelInvoke(mb, null);
-				}
-				Call(c, "OnDestroy");
+				EndComponent(c);
 			}
-			c.m_destroyed = true;
-			if (c is Behaviour behaviour)
-			{
-				s_behaviours.Remove(behaviour);
-			}
+			MarkDestroyed(c);
 		}
 
 		// ---- messages -------------------------------------------------------------------------------------

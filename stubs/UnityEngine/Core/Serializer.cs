@@ -226,6 +226,15 @@ namespace UnityEngine.StandIn
 			{
 				return context.m_map.TryGetValue(obj, out object mapped) ? mapped : obj;
 			}
+			// A game struct (boxed afresh by GetValue): its references are remapped like a class's.
+			if (type.IsValueType && !type.IsPrimitive && !type.IsEnum && type.IsSerializable && !IsEngineType(type) && depth <= 8)
+			{
+				foreach (FieldInfo f in AllSerializableFields(type))
+				{
+					f.SetValue(value, CopyValue(f.GetValue(value), context, false, depth + 1));
+				}
+				return value;
+			}
 			if (type.IsPrimitive || type.IsEnum || type == typeof(string) || type.IsValueType || depth > 8)
 			{
 				return value;

@@ -545,6 +545,7 @@ public class PlayerStatsManager : MonoSingleton<PlayerStatsManager>
             {
                 this.m_currency *= 2f;
             }
+            this.AddCurrencyAmount(0, this.m_currency);
         }
         this.m_totalRespectEarned = Mathf.Clamp(this.m_rankExperience - this.m_penaltyRespectLocal, this.m_rankExperience, float.PositiveInfinity);
         this.m_penaltyRespectGlobal = Mathf.Clamp(-this.m_penaltyRespectLocal, 0f, float.PositiveInfinity);

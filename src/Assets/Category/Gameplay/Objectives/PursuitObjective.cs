@@ -269,6 +269,7 @@ public class PursuitObjective : TrackableMissionObjective
 
             int arrowIndex = MonoSingleton<TrafficManager>.Instance.GetNumberOfVehicles() - 1;
             m_objectiveSpecialVehicles.Add(arrowIndex);
+            m_suspectCount++;
         }
         if (m_showArrowsToSuspects)
         {

@@ -70,7 +70,7 @@ public class CriminalListPage : AbstractMenuPage
         int sectionCounter = 0;
         int minSection = GameManager.Instance.LastUncompleteSectionIndex(CurrentDistrictID);
 
-        for (int suspectCounter = 0; minSection >= sectionCounter && suspectCounter < suspects.Count; suspectCounter += 5)
+        for (int suspectCounter = 0; minSection >= suspectCounter && suspectCounter < suspects.Count; suspectCounter += 5)
         {
             List<string> portraits = new List<string>(suspects.GetRange(suspectCounter, 5));
             CriminalContainer container = GameObject.Instantiate(m_criminalContainerPrefab);

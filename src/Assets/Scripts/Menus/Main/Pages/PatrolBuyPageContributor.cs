@@ -172,6 +172,7 @@ public class PatrolBuyPageContributor : AbstractBuyPageContributor
             pcd,
             () =>
             {
+                quantity = pcd.IsInRoster() ? StoreManager.GetQuantity(storeOffer.PatrolAmount, pcd) : 1;
                 bool tutoSelectionMade = pcd.FirstPurchasePrice == productPrice && quantity == 1;
                 int standardOfferIndex = m_dailyStoreOffers.FindIndex(o => o == storeOffer);
                 SwrveEventsManager.EPurchasePlace purchasePlace = standardOfferIndex < NB_STANDARD_OFFERS ? SwrveEventsManager.EPurchasePlace.eFromDailyDeals : SwrveEventsManager.EPurchasePlace.eFromDailySpecial;

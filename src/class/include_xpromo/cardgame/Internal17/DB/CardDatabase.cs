@@ -130,6 +130,7 @@ namespace CardSystem
 
         private void CalculateNbObtainablePatrols(ArrayList m_patrolDefs)
         {
+            m_nbObtainablePatrols = 0;
             for (int i = 0; i < m_patrolDefs.Count; i++)
             {
                 //Add to nbObtainable only if patrol def doesn't have a upgrade result patrol.
