@@ -36,6 +36,12 @@ namespace Host
 			new GameObject("PoolManager").AddComponent<PoolManager>();
 			new GameObject("ActivatorManager").AddComponent<ActivatorManager>();
 			MainMenuPopups.BuildDialogPopupManager(world.transform);
+			RandomDecalsManager decals = Child<RandomDecalsManager>(world.transform, "RandomDecals");
+			decals.transform.position = new Vector3(-10f, 0f, -10f);
+			using (Engine.PrefabScope())
+			{
+				Set(decals, "m_decalPrefabs", new[] { new GameObject("Decal") });
+			}
 			SceneLayerLoadManager loader = new GameObject("SceneLayerLoadManager").AddComponent<SceneLayerLoadManager>();
 			loader.SetLayerLoadInfos(new[]
 			{

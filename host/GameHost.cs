@@ -224,6 +224,7 @@ namespace Host
 			return sb.ToString();
 		}
 
+		// One line per active object that shows something or holds such objects (blank placeholders are left out).
 		private static void Describe(Transform t, int depth, StringBuilder sb)
 		{
 			GameObject go = t.gameObject;
@@ -231,39 +232,43 @@ namespace Host
 			{
 				return;
 			}
-			sb.Append(' ', depth * 2).Append(go.name);
+			StringBuilder line = new StringBuilder();
 			foreach (Component c in go.GetComponents<Component>())
 			{
 				switch (c)
 				{
 					case Text text:
-						sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
+						line.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
 						break;
 					case Button button:
-						sb.Append(button.interactable ? " [button]" : " [button, disabled]");
+						line.Append(button.interactable ? " [button]" : " [button, disabled]");
 						break;
 					case Toggle toggle:
-						sb.Append(toggle.isOn ? " [toggle on]" : " [toggle off]");
+						line.Append(toggle.isOn ? " [toggle on]" : " [toggle off]");
 						break;
 					case Image image:
 						if (image.fillAmount < 1f)
 						{
-							sb.Append(" [fill ").Append(image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture)).Append(']');
+							line.Append(" [fill ").Append(image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture)).Append(']');
 						}
 						break;
 					case Rigidbody body:
-						sb.Append(" [at ").Append(body.position.ToString()).Append(", ")
+						line.Append(" [at ").Append(body.position.ToString()).Append(", ")
 							.Append((body.velocity.magnitude * 3.6f).ToString("0", CultureInfo.InvariantCulture)).Append(" km/h]");
 						break;
 					case MonoBehaviour behaviour when behaviour.GetType().Assembly == typeof(MonoSingleton<>).Assembly:
-						sb.Append(" <").Append(behaviour.GetType().Name).Append(behaviour.enabled ? "" : " disabled").Append('>');
+						line.Append(" <").Append(behaviour.GetType().Name).Append(behaviour.enabled ? "" : " disabled").Append('>');
 						break;
 				}
 			}
-			sb.Append('\n');
+			StringBuilder children = new StringBuilder();
 			foreach (Transform child in t)
 			{
-				Describe(child, depth + 1, sb);
+				Describe(child, depth + 1, children);
+			}
+			if (line.Length > 0 || children.Length > 0 || depth == 0)
+			{
+				sb.Append(' ', depth * 2).Append(go.name).Append(line).Append('\n').Append(children);
 			}
 		}
 	}

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.StandIn;
@@ -85,13 +84,7 @@ namespace Host
 
 		private static MenuTransitionerContainer.MenuTransitioner Transitioner(GameObject activate, GameObject deactivate)
 		{
-			MenuTransitionerContainer.MenuTransitioner mt = new MenuTransitionerContainer.MenuTransitioner();
-			Set(mt, "m_destPages", new List<AbstractMenuPage>());
-			TransitionItem item = new TransitionItem();
-			Set(item, "m_GameObjectsToActivate", activate == null ? new GameObject[0] : new[] { activate });
-			Set(item, "m_GameObjectsToDeactivate", deactivate == null ? new GameObject[0] : new[] { deactivate });
-			Set(mt, "m_transitionItems", new[] { item });
-			return mt;
+			return MainMenuScene.Transitioner(new[] { MainMenuScene.Item(0f, activate, deactivate) });
 		}
 
 		private static GameObject[] Frames(Transform parent, params string[] names)

@@ -41,7 +41,7 @@ namespace Host
 			PowerUpBuyPageContributor powerUps = Child<PowerUpBuyPageContributor>(storePage.transform, "PowerUps");
 			foreach (string field in new[] { "m_helicopter", "m_traffic", "m_cleanUpCrew", "m_pitManeuver", "m_spikes", "m_honorArmor", "m_goldWatch" })
 			{
-				Set(powerUps, field, Child<Button>(powerUps.transform, field.Substring(2)).gameObject.AddComponent<PowerupBuyButton>());
+				Set(powerUps, field, Child<Button>(powerUps.transform, char.ToUpper(field[2]) + field.Substring(3)).gameObject.AddComponent<PowerupBuyButton>());
 			}
 			CurrencyBuyPageContributor packs = Child<CurrencyBuyPageContributor>(storePage.transform, "Packs");
 			Child<Transform>(packs.transform, "Items");

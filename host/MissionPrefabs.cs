@@ -101,7 +101,7 @@ namespace Host
 			return training;
 		}
 
-		// One suspect to stop; random road blocks and a parked prop.
+		// One suspect to stop; random road blocks and a prop off the road (inside a block).
 		private static MissionObjective Pursuit(GameObject root, Vector3 suspectAt)
 		{
 			PursuitObjective pursuit = Objective<PursuitObjective>(root, 120f);
@@ -120,8 +120,8 @@ namespace Host
 			blocks.m_maxSoftBlocks = 2;
 			Set(root.GetComponent<MissionHandler>(), "m_crimeRateBlockConfig", blocks);
 			MissionObject prop = new MissionObject();
-			Set(prop, "m_objectPrefab", Prop("Cones", "BlockTraffic"));
-			prop.m_objectCoordinates = At(0f, 60f, 0f);
+			Set(prop, "m_objectPrefab", Prop("Cones", "Untagged"));
+			prop.m_objectCoordinates = At(20f, 60f, 0f);
 			Child<RandomizedObjectsManager>(root.transform, "RandomProps").m_objectsList = new[] { prop };
 			return pursuit;
 		}

@@ -111,7 +111,7 @@ public class DriveMissionSelectedVehicleButton : MonoBehaviour
                     m_activeIcons[2].transform.FindChild("Counter").FindChild("Label").GetComponent<Text>().text = MonoSingleton<EnhancerItemStock>.Instance.GetAmount(puId).ToString();
                     break;
 
-                case EEnhancerItemId.Undefined:
+                case EEnhancerItemId.PuInCallSpikeSticks:
                     m_activeIcons[3].SetActive(true);
                     m_activeIcons[3].transform.FindChild("Counter").FindChild("Label").GetComponent<Text>().text = MonoSingleton<EnhancerItemStock>.Instance.GetAmount(puId).ToString();
                     break;

@@ -221,16 +221,15 @@ namespace UnityEngine.StandIn
 		{
 			if (load.m_mode == LoadSceneMode.Single)
 			{
-				foreach (SceneData scene in new List<SceneData>(s_scenes))
+				List<SceneData> unloading = s_scenes.FindAll(scene => scene != s_ddolScene);
+				List<GameObject> roots = new List<GameObject>();
+				foreach (SceneData scene in unloading)
 				{
-					if (scene == s_ddolScene)
-					{
-						continue;
-					}
-					foreach (GameObject root in new List<GameObject>(scene.m_roots))
-					{
-						DestroyNow(root);
-					}
+					roots.AddRange(scene.m_roots);
+				}
+				DestroyGameObjects(roots);
+				foreach (SceneData scene in unloading)
+				{
 					scene.m_isLoaded = false;
 					s_scenes.Remove(scene);
 				}
@@ -274,10 +273,7 @@ namespace UnityEngine.StandIn
 
 		internal static void UnloadScene(SceneData scene)
 		{
-			foreach (GameObject root in new List<GameObject>(scene.m_roots))
-			{
-				DestroyNow(root);
-			}
+			DestroyGameObjects(new List<GameObject>(scene.m_roots));
 			scene.m_isLoaded = false;
 			s_scenes.Remove(scene);
 			if (s_activeScene == scene)
@@ -728,26 +724,36 @@ namespace UnityEngine.StandIn
 
 		private static void DestroyGameObject(GameObject go)
 		{
-			if (go.m_destroyed)
+			DestroyGameObjects(new List<GameObject> { go });
+		}
+
+		// Destroys the objects together: OnDisable, then OnDestroy on every component, and only then are they
+		// marked destroyed, so that OnDestroy still sees the objects going with it (a scene unloading).
+		private static void DestroyGameObjects(List<GameObject> roots)
+		{
+			roots = roots.FindAll(go => !go.m_destroyed);
+			foreach (GameObject go in roots)
 			{
-				return;
-			}
-			List<Transform> subtree = new List<Transform>(Subtree(go.transform));
-			bool wasActive = go.activeInHierarchy;
-			if (wasActive && !go.m_isPrefab)
-			{
-				foreach (Transform t in ActiveSubtree(go.transform))
+				if (go.activeInHierarchy && !go.m_isPrefab)
 				{
-					foreach (Component c in t.m_gameObject.m_components.ToArray())
+					foreach (Transform t in ActiveSubtree(go.transform))
 					{
-						if (c.m_awoken && !c.m_destroyed && c is Behaviour b && b.enabled)
+						foreach (Component c in t.m_gameObject.m_components.ToArray())
 						{
-							Call(b, "OnDisable");
+							if (c.m_awoken && !c.m_destroyed && c is Behaviour b && b.enabled)
+							{
+								Call(b, "OnDisable");
+							}
 						}
 					}
 				}
 			}
-			foreach (Transform t in subtree)
+			List<Transform> all = new List<Transform>();
+			foreach (GameObject go in roots)
+			{
+				all.AddRange(Subtree(go.transform));
+			}
+			foreach (Transform t in all)
 			{
 				foreach (Component c in t.m_gameObject.m_components.ToArray())
 				{
@@ -757,15 +763,18 @@ namespace UnityEngine.StandIn
 					}
 				}
 			}
-			if (go.transform.m_parent != null)
+			foreach (GameObject go in roots)
 			{
-				go.transform.m_parent.m_children.Remove(go.transform);
+				if (go.transform.m_parent != null)
+				{
+					go.transform.m_parent.m_children.Remove(go.transform);
+				}
+				else
+				{
+					go.m_scene?.m_roots.Remove(go);
+				}
 			}
-			else
-			{
-				go.m_scene?.m_roots.Remove(go);
-			}
-			foreach (Transform t in subtree)
+			foreach (Transform t in all)
 			{
 				foreach (Component c in t.m_gameObject.m_components)
 				{

@@ -111,6 +111,7 @@ public abstract class MissionObjective : MonoBehaviour
         if (this.m_missionUseTime)
         {
             this.m_missionTime += time;
+            this.m_missionFailed = false;
             if (this.m_missionTime < 0f)
             {
                 this.m_missionTime = 0f;

@@ -25,6 +25,7 @@ public class DriveMissionFailTallyPage : AbstractMenuPage
 
     retryPriceText.text = m_retryPrice.ToString();
 
+    m_retryButton.onClick.RemoveAllListeners();
     if (MonoSingleton<PlayerStatsManager>.Instance.GetCurrencyAmount(EShopItemCost.eCurrency) >= m_retryPrice)
     {
       m_retryButton.onClick.AddListener(() => Retry());
