@@ -98,13 +98,20 @@ namespace Host
 			return !Engine.QuitRequested;
 		}
 
-		// Presses the active, interactable Button named NAME (or ending in the path NAME): its onClick.
+		// Presses the active, interactable Button named NAME (or ending in the path NAME; NAME#N: the N-th such).
 		private static void Tap(string name)
 		{
-			Button button = Object.FindObjectsOfType<Button>().FirstOrDefault(b => Matches(b.transform, name) && b.IsActive() && b.IsInteractable());
+			int index = 1;
+			int hash = name.LastIndexOf('#');
+			if (hash > 0)
+			{
+				index = int.Parse(name.Substring(hash + 1), CultureInfo.InvariantCulture);
+				name = name.Substring(0, hash);
+			}
+			Button button = Object.FindObjectsOfType<Button>().Where(b => Matches(b.transform, name) && b.IsActive() && b.IsInteractable()).Skip(index - 1).FirstOrDefault();
 			if (button == null)
 			{
-				s_out.WriteLine("no active button " + name);
+				s_out.WriteLine("no active button " + name + (hash > 0 ? " #" + index : ""));
 				return;
 			}
 			button.onClick.Invoke();
