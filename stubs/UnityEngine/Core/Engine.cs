@@ -43,6 +43,8 @@ namespace UnityEngine.StandIn
 			public LoadSceneMode m_mode;
 
 			public AsyncOperation m_operation;
+
+			public float m_readyAt;
 		}
 
 		private sealed class InvokeEntry
@@ -182,7 +184,10 @@ namespace UnityEngine.StandIn
 			return s_prefabBuilders.Keys;
 		}
 
-		internal static AsyncOperation QueueLoad(string name, int buildIndex, LoadSceneMode mode)
+		/// <summary>Real seconds an asynchronous scene load takes (a plain LoadScene happens on the next frame).</summary>
+		public static float AsyncLoadDuration = 0.2f;
+
+		internal static AsyncOperation QueueLoad(string name, int buildIndex, LoadSceneMode mode, bool async = false)
 		{
 			SceneEntry entry = name != null
 				? s_sceneEntries.Find(e => e.m_name == name || e.m_name.EndsWith("/" + name))
@@ -193,7 +198,7 @@ namespace UnityEngine.StandIn
 				return null;
 			}
 			AsyncOperation op = new AsyncOperation();
-			s_pendingLoads.Add(new PendingLoad { m_entry = entry, m_mode = mode, m_operation = op });
+			s_pendingLoads.Add(new PendingLoad { m_entry = entry, m_mode = mode, m_operation = op, m_readyAt = async ? Time.realtimeSinceStartup + AsyncLoadDuration : 0f });
 			return op;
 		}
 
@@ -207,12 +212,11 @@ namespace UnityEngine.StandIn
 			while (s_pendingLoads.Count > 0)
 			{
 				PendingLoad load = s_pendingLoads[0];
-				s_pendingLoads.RemoveAt(0);
-				if (!load.m_operation.allowSceneActivation)
+				if (!load.m_operation.allowSceneActivation || Time.realtimeSinceStartup < load.m_readyAt)
 				{
-					s_pendingLoads.Add(load);
 					return;
 				}
+				s_pendingLoads.RemoveAt(0);
 				LoadNow(load);
 			}
 		}

@@ -157,22 +157,22 @@ namespace UnityEngine.SceneManagement
 
 		public static AsyncOperation LoadSceneAsync(string sceneName)
 		{
-			return Engine.QueueLoad(sceneName, -1, LoadSceneMode.Single);
+			return Engine.QueueLoad(sceneName, -1, LoadSceneMode.Single, true);
 		}
 
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
-			return Engine.QueueLoad(sceneName, -1, mode);
+			return Engine.QueueLoad(sceneName, -1, mode, true);
 		}
 
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
 		{
-			return Engine.QueueLoad(null, sceneBuildIndex, LoadSceneMode.Single);
+			return Engine.QueueLoad(null, sceneBuildIndex, LoadSceneMode.Single, true);
 		}
 
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
 		{
-			return Engine.QueueLoad(null, sceneBuildIndex, mode);
+			return Engine.QueueLoad(null, sceneBuildIndex, mode, true);
 		}
 
 		public static AsyncOperation UnloadSceneAsync(string sceneName)
