@@ -50,7 +50,12 @@ namespace CardSystem
 			{
 				foreach (CardDefinition card in entry.Bucket.GetCards(entry.Amount))
 				{
-					card.Grant(result, place, gatcha);
+					CardInstance instance = card.Grant(result, place, gatcha);
+					// Vehicles send their own event in PatrolCardDef.Grant; a power-up's is sent here, where the pack and the card meet.
+					if (gatcha != null && card is SkillCard)
+					{
+						MonoSingleton<SwrveEventsManager>.Instance.SkillObteinedByGachaEvent(gatcha, (SkillCard)card, instance);
+					}
 				}
 			}
 			return result.ToArray();
