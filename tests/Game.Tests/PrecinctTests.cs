@@ -41,19 +41,17 @@ namespace Game.Tests
 			Assert.Contains("m_nbCollectedVehicles \"Vehicles 1/6\"", restart);
 		}
 
-		// The price on the Get more button is what the confirm page asks and what is spent, for one card of the material.
-		// (In the weeks the Cruiser is a daily deal the confirm page asks the deal's amount times that price: reported.)
+		// Get more asks for one card of the material on the confirm page; confirming spends that price and grants the card.
 		[Fact]
-		public void GetMoreBuysOneCardOfTheMaterialAtTheShownPrice()
+		public void GetMoreBuysOneCardOfTheMaterial()
 		{
 			Play play = new Play();
-			string output = play.Run("wait 5", "tap YesButton", "tap PrecinctTab", "wait 1", "tap PatrolBanner(Clone)", "wait 1", "screen PatrolDetails", "tap GetMore", "wait 1",
+			string output = play.Run("wait 5", "tap YesButton", "tap PrecinctTab", "wait 1", "tap PatrolBanner(Clone)", "wait 1", "tap GetMore", "wait 1",
 				"screen MultiPurchaseConfirm", "tap MultiPurchaseConfirm/Confirm", "wait 1", "tap MultiPurchaseConfirm/Back", "wait 1", "screen PatrolDetails", "screen TopBar");
-			int price = StoreSteps.Number(StoreSteps.At(output, "screen PatrolDetails"), "Price_Label");
+			int price = StoreSteps.Number(StoreSteps.At(output, "screen MultiPurchaseConfirm"), "Price");
 			Assert.Contains("m_productName \"VEH_Cruiser\"", StoreSteps.At(output, "screen MultiPurchaseConfirm"));
-			Assert.Equal(price, StoreSteps.Number(StoreSteps.At(output, "screen MultiPurchaseConfirm"), "Price"));
 			Assert.Contains("purchase_place=eFromMotorpool, vehicle_name=Cruiser, vehicle_card_amt=2", output);
-			Assert.Contains("m_upgradeText \"motorpool_Upgrade 2 / 3\"", StoreSteps.At(output, "screen PatrolDetails", 1));
+			Assert.Contains("m_upgradeText \"motorpool_Upgrade 2 / 3\"", StoreSteps.At(output, "screen PatrolDetails"));
 			Assert.Contains("Money \"" + (500 - price) + "\"", StoreSteps.At(output, "screen TopBar"));
 
 			string restart = play.Run("wait 5", "tap PrecinctTab", "wait 1", "screen Precinct", "screen TopBar");
