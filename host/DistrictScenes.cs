@@ -71,18 +71,20 @@ namespace Host
 				Set(popup, "m_helicopterDecalPrefab", heli.AddComponent<HelicopterDecalHandler>());
 			}
 
+			HUDManager hud = HUDManager.Instance;
 			DriveMissionTallyPage win = Child<DriveMissionTallyPage>(ui, "WinTally");
 			win.gameObject.AddComponent<Animation>();
+			// Continue shows with the tally's out animation (transitioner 1), once the reward offer is known.
+			GameObject next = MainMenuScene.Button(win.transform, "Continue", hud.GoToMainMenuFromWin).gameObject;
+			next.SetActive(false);
 			MenuTransitionerContainer winMtc = win.gameObject.AddComponent<MenuTransitionerContainer>();
-			Set(winMtc, "m_menuTransitioners", new[] { Timed(0.5f), Timed(0f), Timed(0.5f) });
+			Set(winMtc, "m_menuTransitioners", new[] { Timed(0.5f), MainMenuScene.Transitioner(new[] { MainMenuScene.Item(0f, next, null) }), Timed(0.5f) });
 			Set(win, "m_wakeUpTransitioner", winMtc);
 			MenuTransitionerContainer captured = Child<MenuTransitionerContainer>(ui, "CriminalCaptured");
 			Set(captured, "m_menuTransitioners", new[] { Timed(1f) });
 			Set(win, "m_criminalCapturedMTC", captured);
 			captured.gameObject.SetActive(false);
 			((GameObject)Get(win, "m_rankUpBox")).SetActive(false);
-			HUDManager hud = HUDManager.Instance;
-			MainMenuScene.Button(win.transform, "Continue", hud.GoToMainMenuFromWin);
 			win.gameObject.SetActive(false);
 
 			DriveMissionFailTallyPage fail = Child<DriveMissionFailTallyPage>(ui, "FailTally");

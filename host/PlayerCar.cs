@@ -98,6 +98,8 @@ namespace Host
 			}
 			Get<Component>(hud, "m_respectPoints").gameObject.AddComponent<Animation>();
 			Set(hud, "m_invinsibleFXPrefab", Prefab("InvincibleFX"));
+			Object.DestroyImmediate(hud.m_triggerSpikePrefab);
+			hud.m_triggerSpikePrefab = Resources.Load<GameObject>(TrafficCity.c_spikeStrip);
 
 			GameObject pauseMenu = Get<GameObject>(hud, "m_pauseMenu");
 			pauseMenu.name = "PauseMenu";

@@ -83,6 +83,7 @@ namespace Host
 				info.m_roadType = Enum.Parse<TrafficRoadType>(type);
 				info.m_trafficPaths = paths.ToArray();
 			}
+			CityProps.Build(district);
 		}
 
 		private static void BuildManagers()
