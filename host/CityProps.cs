@@ -64,7 +64,9 @@ namespace Host
 				pieces.SetActive(false);
 				if (go.layer == GameConstants.s_LayerParkedNPC)
 				{
-					pieces.AddComponent<Rigidbody>().mass = 1000f;
+					Rigidbody wreck = pieces.AddComponent<Rigidbody>();
+					wreck.mass = 1000f;
+					wreck.drag = 2f;
 					pieces.AddComponent<BoxCollider>().size = box.size;
 				}
 				Replace(prop, "m_VFXPosition", null);

@@ -24,6 +24,7 @@ namespace Game.Tests
 		public InProcessPlay()
 		{
 			Engine.Reset();
+			UnityEngine.Random.InitState(11);
 			Directory.CreateDirectory(DataDir);
 			Application.persistentDataPath = DataDir;
 			GameHost.Boot(m_output);

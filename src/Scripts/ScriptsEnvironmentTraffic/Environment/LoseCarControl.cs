@@ -23,7 +23,7 @@ public class LoseCarControl : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
-		Transform parent = other.transform.root;
+		Transform parent = other.attachedRigidbody.transform;
 		GameObject vehicle = parent.gameObject;
 		if (other.gameObject.layer == GameConstants.s_LayerPlayer)
 		{
