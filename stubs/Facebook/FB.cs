@@ -15,8 +15,7 @@ namespace Facebook.Unity
 	public enum HttpMethod
 	{
 		GET,
-		POST,
-		DELETE
+		POST
 	}
 
 	public static class FB
@@ -94,11 +93,11 @@ namespace Facebook.Unity
 			{
 				s_isLoggedIn = true;
 				AccessToken.CurrentAccessToken = new AccessToken(FacebookStandIn.UserId, FacebookStandIn.Permissions);
-				result = new LoginResult(AccessToken.CurrentAccessToken, null, false);
+				result = new LoginResult(AccessToken.CurrentAccessToken, null);
 			}
 			else
 			{
-				result = new LoginResult(null, "login refused: Facebook is not available in this port", true);
+				result = new LoginResult(null, "login refused: Facebook is not available in this port");
 			}
 			if (callback != null)
 			{

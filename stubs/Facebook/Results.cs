@@ -10,10 +10,6 @@ namespace Facebook.Unity
 		string Error { get; }
 
 		IDictionary<string, object> ResultDictionary { get; }
-
-		string RawResult { get; }
-
-		bool Cancelled { get; }
 	}
 
 	public interface IGraphResult : IResult
@@ -71,29 +67,17 @@ namespace Facebook.Unity
 		{
 			get { return m_result; }
 		}
-
-		public string RawResult
-		{
-			get { return System.Text.Json.JsonSerializer.Serialize(m_result); }
-		}
-
-		public bool Cancelled
-		{
-			get { return false; }
-		}
 	}
 
 	internal class LoginResult : ILoginResult
 	{
 		private readonly AccessToken m_accessToken;
 		private readonly string m_error;
-		private readonly bool m_cancelled;
 
-		public LoginResult(AccessToken accessToken, string error, bool cancelled)
+		public LoginResult(AccessToken accessToken, string error)
 		{
 			m_accessToken = accessToken;
 			m_error = error;
-			m_cancelled = cancelled;
 		}
 
 		public AccessToken AccessToken
@@ -117,16 +101,6 @@ namespace Facebook.Unity
 				}
 				return result;
 			}
-		}
-
-		public string RawResult
-		{
-			get { return System.Text.Json.JsonSerializer.Serialize(ResultDictionary); }
-		}
-
-		public bool Cancelled
-		{
-			get { return m_cancelled; }
 		}
 	}
 }

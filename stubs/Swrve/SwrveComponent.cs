@@ -1,5 +1,5 @@
-// Stand-in for SwrveComponent (Swrve analytics SDK for Unity): no network. Its SDK records every event in
-// SwrveSDK.RecordedEvents and logs it with UnityEngine.Debug.Log as "[Swrve] name {key=value, ...}".
+// Stand-in for SwrveComponent (Swrve analytics SDK for Unity): no network. Its SDK logs every event with
+// UnityEngine.Debug.Log as "[Swrve] name {key=value, ...}".
 // Instance is the component of the scene, or one made (kept across scene loads) when there is none.
 using UnityEngine;
 

@@ -1,8 +1,6 @@
-// Stand-in for the Swrve SDK object (SwrveComponent.SDK, Swrve analytics SDK for Unity): records each event
-// (a public static list, for tests) and logs it through UnityEngine.Debug.Log, which the host echoes.
-// Nothing is sent anywhere.
+// Stand-in for the Swrve SDK object (SwrveComponent.SDK, Swrve analytics SDK for Unity): logs each event
+// through UnityEngine.Debug.Log, which the host echoes. Nothing is sent anywhere.
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 
@@ -18,21 +16,6 @@ public class SwrveSDK
 		{
 			return Name + " {" + string.Join(", ", Payload.Select(p => p.Key + "=" + p.Value)) + "}";
 		}
-	}
-
-	public const int MaxRecordedEvents = 1024;
-
-	private static readonly List<RecordedEvent> s_events = new List<RecordedEvent>();
-
-	// The events sent, oldest first (the oldest are dropped past MaxRecordedEvents).
-	public static ReadOnlyCollection<RecordedEvent> RecordedEvents
-	{
-		get { return s_events.AsReadOnly(); }
-	}
-
-	public static void ClearRecordedEvents()
-	{
-		s_events.Clear();
 	}
 
 	// A custom event (for the game's SwrveIntegration wrapper).
@@ -60,11 +43,6 @@ public class SwrveSDK
 			Name = name,
 			Payload = (payload != null) ? new Dictionary<string, string>(payload) : new Dictionary<string, string>()
 		};
-		s_events.Add(recorded);
-		if (s_events.Count > MaxRecordedEvents)
-		{
-			s_events.RemoveRange(0, s_events.Count - MaxRecordedEvents);
-		}
 		UnityEngine.Debug.Log("[Swrve] " + recorded);
 	}
 }

@@ -40,7 +40,6 @@ public class iTween : MonoBehaviour
 		easeInCirc,
 		easeOutCirc,
 		easeInOutCirc,
-		linear,
 		spring,
 		easeInBounce,
 		easeOutBounce,
@@ -50,8 +49,7 @@ public class iTween : MonoBehaviour
 		easeInOutBack,
 		easeInElastic,
 		easeOutElastic,
-		easeInOutElastic,
-		punch
+		easeInOutElastic
 	}
 
 	public enum LoopType

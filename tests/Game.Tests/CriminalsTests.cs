@@ -14,7 +14,7 @@ namespace Game.Tests
 		{
 			string output = new Play().Run("wait 5", "tap YesButton", "tap DistrictRight", "tap CriminalsTab", "wait 1", "screen Criminals", "screen Boss", "screen Captured", "screen SuburbsA5(Clone)",
 				"tap NextDistrict", "screen Criminals", "screen IndustrialA1(Clone)", "screen SuburbsA1(Clone)");
-			string suburbs = Menu.At(output, "screen Criminals");
+			string suburbs = Play.At(output, "screen Criminals");
 			Assert.Contains("DistrictName \"keySuburbs\"", suburbs);
 			Assert.Contains("GangsCounter \"PROFILE_GANGSCAPTURED 0/12\"", suburbs);
 			Assert.Single(Regex.Matches(suburbs, "Gang\\(Clone\\)"));
@@ -22,24 +22,24 @@ namespace Game.Tests
 			Assert.Equal(5, Regex.Matches(suburbs, "Suspect\\(Clone\\) <CriminalConfig>").Count);
 			Assert.Contains("Counter \"0/5\"", suburbs);
 			Assert.Contains("Claim [button, disabled]", suburbs);
-			Assert.Equal("Boss\n", Menu.At(output, "screen Boss"));
-			Assert.Equal("", Menu.At(output, "screen Captured"));
-			Assert.Equal("SuburbsA5(Clone)\n", Menu.At(output, "screen SuburbsA5(Clone)"));
-			Assert.Contains("DistrictName \"keyIndustrial\"", Menu.At(output, "screen Criminals", 1));
-			Assert.Equal("IndustrialA1(Clone)\n", Menu.At(output, "screen IndustrialA1(Clone)"));
-			Assert.Equal("", Menu.At(output, "screen SuburbsA1(Clone)"));
+			Assert.Equal("Boss\n", Play.At(output, "screen Boss"));
+			Assert.Equal("", Play.At(output, "screen Captured"));
+			Assert.Equal("SuburbsA5(Clone)\n", Play.At(output, "screen SuburbsA5(Clone)"));
+			Assert.Contains("DistrictName \"keyIndustrial\"", Play.At(output, "screen Criminals", 1));
+			Assert.Equal("IndustrialA1(Clone)\n", Play.At(output, "screen IndustrialA1(Clone)"));
+			Assert.Equal("", Play.At(output, "screen SuburbsA1(Clone)"));
 		}
 
 		[Fact]
 		public void ACaptureInAMissionMarksTheCriminalCountsItAndSetsTheBadge()
 		{
-			string output = new Play().Run(Menu.Then(Menu.LaunchCall, "call GameManager.CaptureCriminal Criminals/DowntownA1", Menu.BackToMenu, "screen CriminalBadge", "tap Close",
+			string output = new Play().Run(Play.Then(Menu.LaunchCall, "call GameManager.CaptureCriminal Criminals/DowntownA1", Menu.BackToMenu, "screen CriminalBadge", "tap Close",
 				"tap CriminalsTab", "wait 1", "screen Criminals", "screen Captured", "tap ProfileButton", "screen Profile"));
-			Assert.Contains("[Swrve] Gameplay.Mission_Criminal_captured.Criminal.Overall", Menu.At(output, "call GameManager.CaptureCriminal Criminals/DowntownA1"));
-			Assert.Equal("CriminalBadge\n", Menu.At(output, "screen CriminalBadge"));
-			Assert.Contains("Counter \"1/5\"", Menu.At(output, "screen Criminals"));
-			Assert.Equal("Captured\n", Menu.At(output, "screen Captured"));
-			string profile = Menu.At(output, "screen Profile");
+			Assert.Contains("[Swrve] Gameplay.Mission_Criminal_captured.Criminal.Overall", Play.At(output, "call GameManager.CaptureCriminal Criminals/DowntownA1"));
+			Assert.Equal("CriminalBadge\n", Play.At(output, "screen CriminalBadge"));
+			Assert.Contains("Counter \"1/5\"", Play.At(output, "screen Criminals"));
+			Assert.Equal("Captured\n", Play.At(output, "screen Captured"));
+			string profile = Play.At(output, "screen Profile");
 			Assert.Contains("Criminals \"1\"", profile);
 			Assert.Contains("Title \"TITLE_Patrolman\"", profile);
 		}
@@ -48,12 +48,12 @@ namespace Game.Tests
 		public void LoggedOutTheLeaderboardShowsTheOfflineNoticeAndItsLoginIsRefused()
 		{
 			string output = new Play().Run("wait 5", "tap YesButton", "tap SocialTab", "wait 1", "screen Leaderboard", "tap OfflineNotice/FacebookLogin", "wait 1", "screen Leaderboard", "screen StorePopup");
-			string notice = Menu.At(output, "screen Leaderboard");
+			string notice = Play.At(output, "screen Leaderboard");
 			Assert.Contains("Message \"LeaderboardOfflineKey\"", notice);
 			Assert.Contains("FacebookLogin [button]", notice);
 			Assert.DoesNotContain("Top1", notice);
-			Assert.Contains("OfflineNotice", Menu.At(output, "screen Leaderboard", 1));
-			Assert.Equal("", Menu.At(output, "screen StorePopup"));
+			Assert.Contains("OfflineNotice", Play.At(output, "screen Leaderboard", 1));
+			Assert.Equal("", Play.At(output, "screen StorePopup"));
 		}
 
 		// Rules.
@@ -63,26 +63,26 @@ namespace Game.Tests
 		{
 			Play play = new Play();
 			string[] captures = new[] { "A1", "A2", "A3", "A4", "A5", "B1" }.Select(c => "call GameManager.CaptureCriminal Criminals/Downtown" + c).ToArray();
-			string output = play.Run(Menu.Then(Menu.LaunchCall, captures, Menu.BackToMenu, "tap Close", "tap CriminalsTab", "wait 1", "screen Gangs", "screen Reward/Claimable", "screen Reward/Locked",
+			string output = play.Run(Play.Then(Menu.LaunchCall, captures, Menu.BackToMenu, "tap Close", "tap CriminalsTab", "wait 1", "screen Gangs", "screen Reward/Claimable", "screen Reward/Locked",
 				"tap Claim", "screen GatchaAnimationManager", "tap GatchaOK", "screen Gangs", "screen Reward/Collected", "tap Claim", "screen TopBar"));
-			string[] gangs = Regex.Split(Menu.At(output, "screen Gangs"), "Gang\\(Clone\\)").Skip(1).ToArray();
+			string[] gangs = Regex.Split(Play.At(output, "screen Gangs"), "Gang\\(Clone\\)").Skip(1).ToArray();
 			Assert.Equal(2, gangs.Length);
 			Assert.Contains("Counter \"5/5\"", gangs[0]);
 			Assert.Contains("Claim [button]", gangs[0]);
 			Assert.Contains("Counter \"1/5\"", gangs[1]);
 			Assert.Contains("Claim [button, disabled]", gangs[1]);
-			Assert.Equal("Claimable\n", Menu.At(output, "screen Reward/Claimable"));
-			Assert.Equal("Locked\n", Menu.At(output, "screen Reward/Locked"));
-			Assert.Contains("[Swrve] Economy.gacha.ganglist_complete_gacha", Menu.At(output, "tap Claim"));
-			Assert.Contains("eCriminalBox", Menu.At(output, "screen GatchaAnimationManager"));
-			Assert.DoesNotContain("Claim [button]", Menu.At(output, "screen Gangs", 1));
-			Assert.Equal("Collected\n", Menu.At(output, "screen Reward/Collected"));
-			Assert.Contains("no active button Claim", Menu.At(output, "tap Claim", 1));
-			Assert.Contains("Money \"1000\"", Menu.At(output, "screen TopBar"));
+			Assert.Equal("Claimable\n", Play.At(output, "screen Reward/Claimable"));
+			Assert.Equal("Locked\n", Play.At(output, "screen Reward/Locked"));
+			Assert.Contains("[Swrve] Economy.gacha.ganglist_complete_gacha", Play.At(output, "tap Claim"));
+			Assert.Contains("eCriminalBox", Play.At(output, "screen GatchaAnimationManager"));
+			Assert.DoesNotContain("Claim [button]", Play.At(output, "screen Gangs", 1));
+			Assert.Equal("Collected\n", Play.At(output, "screen Reward/Collected"));
+			Assert.Contains("no active button Claim", Play.At(output, "tap Claim", 1));
+			Assert.Contains("Money \"1000\"", Play.At(output, "screen TopBar"));
 			string restart = play.Run("wait 5", "tap CriminalsTab", "wait 1", "screen Reward/Collected", "tap Claim", "screen TopBar");
-			Assert.Equal("Collected\n", Menu.At(restart, "screen Reward/Collected"));
+			Assert.Equal("Collected\n", Play.At(restart, "screen Reward/Collected"));
 			Assert.Contains("no active button Claim", restart);
-			Assert.Contains("Money \"1000\"", Menu.At(restart, "screen TopBar"));
+			Assert.Contains("Money \"1000\"", Play.At(restart, "screen TopBar"));
 		}
 
 		[Fact]
@@ -93,7 +93,7 @@ namespace Game.Tests
 			string output = new Play().Run(new[] { "wait 5" }.Concat(counts.Select(c => "call GameManager.GetRankByCapturedCriminals " + c)).ToArray());
 			for (int i = 0; i < counts.Length; i++)
 			{
-				Assert.Equal("= TITLE_" + titles[i] + "\n", Menu.At(output, "call GameManager.GetRankByCapturedCriminals " + counts[i]));
+				Assert.Equal("= TITLE_" + titles[i] + "\n", Play.At(output, "call GameManager.GetRankByCapturedCriminals " + counts[i]));
 			}
 		}
 	}
@@ -112,8 +112,8 @@ namespace Game.Tests
 				FacebookStandIn.AllowLogin("7", "Me", "public_profile", "user_friends", "publish_actions");
 				FacebookStandIn.SetGraphResult("/" + FacebookStandIn.AppId + "/scores", new Dictionary<string, object> { ["data"] = new List<object> { Row("1", "Ann", 12L), Row("2", "Bob", 3L) } });
 				string output = play.Run("wait 5", "tap YesButton", "tap SocialTab", "wait 1", "tap OfflineNotice/FacebookLogin", "wait 1", "screen Leaders", "screen PlayerFrame");
-				string rows = Menu.At(output, "screen Leaders");
-				Assert.Equal("PlayerFrame\n", Menu.At(output, "screen PlayerFrame"));
+				string rows = Play.At(output, "screen Leaders");
+				Assert.Equal("PlayerFrame\n", Play.At(output, "screen PlayerFrame"));
 				Assert.Matches("Top1 <LeaderboardRowHandler>\\n *Position \"1\"\\n *Name \"Ann\"\\n *Score \"12\"\\n *RankTitle \"TITLE_Sergeant\"", rows);
 				Assert.Matches("Top2 <LeaderboardRowHandler>\\n *Position \"2\"\\n *Name \"Bob\"\\n *Score \"3\"\\n *RankTitle \"TITLE_Officer\"", rows);
 				Assert.Matches("Top3 <LeaderboardRowHandler>\\n *Position \"3\"\\n *Name \"Me\"\\n *Score \"0\"\\n *RankTitle \"TITLE_Rookie\"", rows);
@@ -138,12 +138,12 @@ namespace Game.Tests
 				FacebookStandIn.AllowLogin("7", "Me");
 				string output = play.Run("tap YesButton", "tap ProfileButton", "tap FacebookLogin", "wait 1", "screen StorePopup", "tap OK", "screen Profile", "tap Panel/Back",
 					"tap SettingsButton", "tap FacebookButton", "wait 1", "screen StorePopup", "tap OK", "tap Panel/Back", "tap ProfileButton", "screen Profile");
-				Assert.Contains("Title \"FacebookLoggedInTitleKey\"", Menu.At(output, "screen StorePopup"));
-				string profile = Menu.At(output, "screen Profile");
+				Assert.Contains("Title \"FacebookLoggedInTitleKey\"", Play.At(output, "screen StorePopup"));
+				string profile = Play.At(output, "screen Profile");
 				Assert.Contains("FacebookName \"Me\"", profile);
 				Assert.DoesNotContain("FacebookLoginBox", profile);
-				Assert.Contains("Title \"FacebookLoggedOutTitleKey\"", Menu.At(output, "screen StorePopup", 1));
-				string loggedOut = Menu.At(output, "screen Profile", 1);
+				Assert.Contains("Title \"FacebookLoggedOutTitleKey\"", Play.At(output, "screen StorePopup", 1));
+				string loggedOut = Play.At(output, "screen Profile", 1);
 				Assert.Contains("FacebookName \"-\"", loggedOut);
 				Assert.Contains("FacebookLogin [button]", loggedOut);
 			}

@@ -16,12 +16,12 @@ namespace Game.Tests
 		{
 			string output = new Play().Run(InMission.Launch("D1C01", "touch 960 200", "wait 2", "screen PlayerCar", "screen m_speedometer",
 				"touch 400 300", "wait 1", "screen PlayerCar", "release", "wait 3", "screen PlayerCar"));
-			InMission.Car ahead = InMission.Cars(InMission.At(output, "screen PlayerCar")).Single();
+			InMission.Car ahead = InMission.Cars(Play.At(output, "screen PlayerCar")).Single();
 			Assert.True(ahead.At.z > 25f && Mathf.Abs(ahead.At.x - 44f) < 1f && ahead.Kmh > 50, "not driven ahead: " + ahead.At + " " + ahead.Kmh);
-			Assert.DoesNotContain("\"0\"", InMission.At(output, "screen m_speedometer"));
-			InMission.Car turned = InMission.Cars(InMission.At(output, "screen PlayerCar", 1)).Single();
+			Assert.DoesNotContain("\"0\"", Play.At(output, "screen m_speedometer"));
+			InMission.Car turned = InMission.Cars(Play.At(output, "screen PlayerCar", 1)).Single();
 			Assert.True(Mathf.Abs(turned.At.x - ahead.At.x) > 3f, "not turned: " + turned.At);
-			Assert.Equal(0, InMission.Cars(InMission.At(output, "screen PlayerCar", 2)).Single().Kmh);
+			Assert.Equal(0, InMission.Cars(Play.At(output, "screen PlayerCar", 2)).Single().Kmh);
 		}
 
 		[Fact]
@@ -29,18 +29,18 @@ namespace Game.Tests
 		{
 			string output = new Play().Run(InMission.Launch("D1C01", "call TrafficManager.PlayerHitObstacle 0.5 30", "screen m_healthBarBlue",
 				"call TrafficManager.PlayerHitKillTrigger", "wait 4", "screen FailTally", "touch 960 200", "wait 1", "screen PlayerCar"));
-			Assert.Equal("m_healthBarBlue [fill 0.63]\n", InMission.At(output, "screen m_healthBarBlue"));
-			string fail = InMission.At(output, "screen FailTally");
+			Assert.Equal("m_healthBarBlue [fill 0.63]\n", Play.At(output, "screen m_healthBarBlue"));
+			string fail = Play.At(output, "screen FailTally");
 			Assert.Contains("Retry [button]", fail);
 			Assert.Contains("Menu [button]", fail);
-			Assert.Equal(0, InMission.Cars(InMission.At(output, "screen PlayerCar")).Single().Kmh);
+			Assert.Equal(0, InMission.Cars(Play.At(output, "screen PlayerCar")).Single().Kmh);
 		}
 
 		[Fact]
 		public void DrivingFastEarnsARespectBonus()
 		{
 			string output = new Play().Run(InMission.Launch("D1C01", "touch 960 200", "wait 7", "screen HUD"));
-			string hud = InMission.At(output, "screen HUD");
+			string hud = Play.At(output, "screen HUD");
 			Assert.Contains("m_respectPoints \"5\"", hud);
 			Assert.Contains("Text \"+ 5\"", hud);
 			Assert.Contains("Label \"BONUS_HighSpeed\"", hud);
@@ -52,20 +52,20 @@ namespace Game.Tests
 			string output = new Play().Run(InMission.Launch("D1C01", "screen HUD", "touch 960 200", "wait 1", "tap ButtonPAUSE", "screen PauseMenu", "screen PlayerCar", "wait 1",
 				"screen PlayerCar", "tap ResumeButton", "wait 1", "screen PlayerCar", "tap ButtonPAUSE", "tap QuitButton", "screen QuitConfirmation", "tap NoButton",
 				"screen QuitConfirmation", "tap QuitButton", "tap QuitConfirmation/YesButton", "wait 5", "screen HUD", "screen DriveMissionManager"));
-			string hud = InMission.At(output, "screen HUD");
+			string hud = Play.At(output, "screen HUD");
 			Assert.Contains("m_speedometer \"0\"", hud);
 			Assert.Contains("m_timeLeftText \"1:2", hud);
 			Assert.Contains("ObjectiveCounter \"0/3\"", hud);
 			Assert.Contains("ButtonPAUSE [button]", hud);
-			Assert.Contains("ResumeButton [button]", InMission.At(output, "screen PauseMenu"));
-			Vector3 paused = InMission.Cars(InMission.At(output, "screen PlayerCar")).Single().At;
-			Assert.Equal(paused, InMission.Cars(InMission.At(output, "screen PlayerCar", 1)).Single().At);
-			Assert.True(InMission.Cars(InMission.At(output, "screen PlayerCar", 2)).Single().At.z > paused.z + 5f);
-			Assert.Contains("NoButton [button]", InMission.At(output, "screen QuitConfirmation"));
-			Assert.Equal("", InMission.At(output, "screen QuitConfirmation", 1));
-			Assert.Contains("finish_status=ePauseQuit", InMission.At(output, "tap QuitConfirmation/YesButton") + InMission.At(output, "wait 5"));
-			Assert.Equal("", InMission.At(output, "screen HUD", 1));
-			Assert.StartsWith("DriveMissionManager", InMission.At(output, "screen DriveMissionManager"));
+			Assert.Contains("ResumeButton [button]", Play.At(output, "screen PauseMenu"));
+			Vector3 paused = InMission.Cars(Play.At(output, "screen PlayerCar")).Single().At;
+			Assert.Equal(paused, InMission.Cars(Play.At(output, "screen PlayerCar", 1)).Single().At);
+			Assert.True(InMission.Cars(Play.At(output, "screen PlayerCar", 2)).Single().At.z > paused.z + 5f);
+			Assert.Contains("NoButton [button]", Play.At(output, "screen QuitConfirmation"));
+			Assert.Equal("", Play.At(output, "screen QuitConfirmation", 1));
+			Assert.Contains("finish_status=ePauseQuit", Play.At(output, "tap QuitConfirmation/YesButton") + Play.At(output, "wait 5"));
+			Assert.Equal("", Play.At(output, "screen HUD", 1));
+			Assert.StartsWith("DriveMissionManager", Play.At(output, "screen DriveMissionManager"));
 		}
 
 		[Fact]
@@ -73,10 +73,10 @@ namespace Game.Tests
 		{
 			string output = new Play().Run(InMission.LaunchFromMenu(new[] { "call EnhancerItemStock.Add 6 1" }, "D1C01", "tap OK", "screen Timer", "tap GoldWatchButton", "wait 1",
 				"screen Timer", "screen SoftPause", "call EnhancerItemStock.GetAmount PuPreCallGoldWatch", "tap GoldWatchButton"));
-			Assert.InRange(Seconds(InMission.At(output, "screen Timer", 1)) - Seconds(InMission.At(output, "screen Timer")), 58, 60);
-			Assert.DoesNotContain("GoldWatchButton", InMission.At(output, "screen SoftPause"));
-			Assert.Equal("= 0\n", InMission.At(output, "call EnhancerItemStock.GetAmount PuPreCallGoldWatch"));
-			Assert.Contains("no active button GoldWatchButton", InMission.At(output, "tap GoldWatchButton", 1));
+			Assert.InRange(Seconds(Play.At(output, "screen Timer", 1)) - Seconds(Play.At(output, "screen Timer")), 58, 60);
+			Assert.DoesNotContain("GoldWatchButton", Play.At(output, "screen SoftPause"));
+			Assert.Equal("= 0\n", Play.At(output, "call EnhancerItemStock.GetAmount PuPreCallGoldWatch"));
+			Assert.Contains("no active button GoldWatchButton", Play.At(output, "tap GoldWatchButton", 1));
 		}
 
 		// Rules.
@@ -91,7 +91,7 @@ namespace Game.Tests
 			string[] expected = { "0", "5", "10", "10", "15" };
 			for (int i = 0; i < expected.Length; i++)
 			{
-				Assert.Equal("m_respectPoints \"" + expected[i] + "\"\n", InMission.At(output, "screen m_respectPoints", i));
+				Assert.Equal("m_respectPoints \"" + expected[i] + "\"\n", Play.At(output, "screen m_respectPoints", i));
 			}
 		}
 

@@ -12,11 +12,11 @@ namespace Game.Tests
 		public void ATabButtonPlaysItsTransitionsAndOpensItsPage()
 		{
 			string output = new Play().Run("wait 5", "tap YesButton", "tap PrecinctTab", "wait 1", "screen Pages", "screen BottomBar", "tap DistrictsTab", "wait 1", "screen Pages");
-			string precinct = Menu.At(output, "screen Pages");
+			string precinct = Play.At(output, "screen Pages");
 			Assert.Contains("Precinct <PrecintMenuPage>", precinct);
 			Assert.DoesNotContain("DistrictLeft", precinct);
-			Assert.Contains("PrecinctTab [button, disabled]", Menu.At(output, "screen BottomBar"));
-			string home = Menu.At(output, "screen Pages", 1);
+			Assert.Contains("PrecinctTab [button, disabled]", Play.At(output, "screen BottomBar"));
+			string home = Play.At(output, "screen Pages", 1);
 			Assert.Contains("DistrictLeft [button]", home);
 			Assert.DoesNotContain("PrecintMenuPage", home);
 		}
@@ -25,26 +25,26 @@ namespace Game.Tests
 		public void BackClosesTheOverlayThenAsksToQuitAndOkQuits()
 		{
 			string output = new Play().Run("wait 5", "tap YesButton", "tap SettingsButton", "key Escape", "screen Settings", "key Escape", "screen StorePopup", "tap OK");
-			Assert.DoesNotContain("Panel", Menu.At(output, "screen Settings"));
-			Assert.Contains("Description \"AppQuitConfirmationDescriptionKey\"", Menu.At(output, "screen StorePopup"));
-			Assert.Contains("Application.Quit", Menu.At(output, "tap OK"));
+			Assert.DoesNotContain("Panel", Play.At(output, "screen Settings"));
+			Assert.Contains("Description \"AppQuitConfirmationDescriptionKey\"", Play.At(output, "screen StorePopup"));
+			Assert.Contains("Application.Quit", Play.At(output, "tap OK"));
 		}
 
 		[Fact]
 		public void TheArrowsBrowseTheDistrictsAndALockedOneShowsItsRankAndPrice()
 		{
 			string output = new Play().Run("wait 5", "tap YesButton", "screen Districts", "tap DistrictRight", "screen Districts", "tap DistrictLeft", "tap DistrictLeft", "screen Districts");
-			string downtown = Menu.At(output, "screen Districts");
+			string downtown = Play.At(output, "screen Districts");
 			Assert.Contains("DistrictName \"keyDowntown\"", downtown);
 			Assert.Contains("CrimeRate \"15%\"", downtown);
 			Assert.Matches("DistrictLeft \\[button\\]\\n *Label \"Port\"\\n *DistrictRight \\[button\\]\\n *Label \"Suburbs\"", downtown);
 			Assert.DoesNotContain("LockScreen", downtown);
-			string suburbs = Menu.At(output, "screen Districts", 1);
+			string suburbs = Play.At(output, "screen Districts", 1);
 			Assert.Contains("DistrictName \"keySuburbs\"", suburbs);
 			Assert.Contains("RankRequired \"5\"", suburbs);
 			Assert.Contains("UnlockPrice \"1000\"", suburbs);
 			Assert.DoesNotContain("CrimeRate", suburbs);
-			string port = Menu.At(output, "screen Districts", 2);
+			string port = Play.At(output, "screen Districts", 2);
 			Assert.Contains("LockedName \"keyPort\"", port);
 			Assert.Contains("RankRequired \"15\"", port);
 			Assert.Contains("UnlockPrice \"5000\"", port);
@@ -53,13 +53,13 @@ namespace Game.Tests
 		[Fact]
 		public void TenStarsShowThePrizeButtonWhichGrantsTheStarBoxAndTakesThem()
 		{
-			string output = new Play().Run(Menu.Then(Menu.LaunchCall, Menu.BackToMenu, "call PlayerStatsManager.AddCurrencyAmount 2 10", "screen TopBar", "tap ClaimStars", "screen GatchaAnimationManager", "tap GatchaOK", "screen TopBar"));
-			string full = Menu.At(output, "screen TopBar");
+			string output = new Play().Run(Play.Then(Menu.LaunchCall, Menu.BackToMenu, "call PlayerStatsManager.AddCurrencyAmount 2 10", "screen TopBar", "tap ClaimStars", "screen GatchaAnimationManager", "tap GatchaOK", "screen TopBar"));
+			string full = Play.At(output, "screen TopBar");
 			Assert.Contains("Money \"500\"", full);
 			Assert.Contains("StarsText \"10/10\"", full);
 			Assert.Contains("ClaimStars [button]", full);
-			Assert.Contains("Content \"eStarRewardBox", Menu.At(output, "screen GatchaAnimationManager"));
-			string after = Menu.At(output, "screen TopBar", 1);
+			Assert.Contains("Content \"eStarRewardBox", Play.At(output, "screen GatchaAnimationManager"));
+			string after = Play.At(output, "screen TopBar", 1);
 			Assert.Contains("StarsText \"0/10\"", after);
 			Assert.Contains("StarsProgress [fill 0.00]", after);
 			Assert.DoesNotContain("ClaimStars", after);
@@ -68,15 +68,15 @@ namespace Game.Tests
 		[Fact]
 		public void BadgesFollowTheNewPatrolAndTheDistrictUnlockedByRankAndTheTickerScrolls()
 		{
-			string output = new Play().Run(Menu.Then(Menu.LaunchCall, Menu.BackToMenu, "screen PrecintBadge", "screen DistrictBadge", "call PlayerStatsManager.AddExperience 700",
+			string output = new Play().Run(Play.Then(Menu.LaunchCall, Menu.BackToMenu, "screen PrecintBadge", "screen DistrictBadge", "call PlayerStatsManager.AddExperience 700",
 				"screen DistrictBadge", "tap DistrictRight", "screen DistrictBadge", "screen Ticker", "wait 12", "screen Ticker"));
-			Assert.Equal("PrecintBadge\n", Menu.At(output, "screen PrecintBadge"));
-			Assert.Equal("", Menu.At(output, "screen DistrictBadge"));
-			Assert.Equal("DistrictBadge\n", Menu.At(output, "screen DistrictBadge", 1));
-			Assert.Equal("", Menu.At(output, "screen DistrictBadge", 2));
+			Assert.Equal("PrecintBadge\n", Play.At(output, "screen PrecintBadge"));
+			Assert.Equal("", Play.At(output, "screen DistrictBadge"));
+			Assert.Equal("DistrictBadge\n", Play.At(output, "screen DistrictBadge", 1));
+			Assert.Equal("", Play.At(output, "screen DistrictBadge", 2));
 			// The two ticker lines take turns to leave the screen and take a new message: one of them does within 12 s.
-			string before = string.Join(",", Regex.Matches(Menu.At(output, "screen Ticker"), "Line[12] \"(TCKR_\\w+)\"").Select(m => m.Groups[1].Value));
-			string after = string.Join(",", Regex.Matches(Menu.At(output, "screen Ticker", 1), "Line[12] \"(TCKR_\\w+)\"").Select(m => m.Groups[1].Value));
+			string before = string.Join(",", Regex.Matches(Play.At(output, "screen Ticker"), "Line[12] \"(TCKR_\\w+)\"").Select(m => m.Groups[1].Value));
+			string after = string.Join(",", Regex.Matches(Play.At(output, "screen Ticker", 1), "Line[12] \"(TCKR_\\w+)\"").Select(m => m.Groups[1].Value));
 			Assert.Matches("^TCKR_\\w+,TCKR_\\w+$", before);
 			Assert.Matches("^TCKR_\\w+,TCKR_\\w+$", after);
 			Assert.NotEqual(before, after);
@@ -86,12 +86,12 @@ namespace Game.Tests
 		public void ANewTitleShowsItsPopupOnceBackInTheMenu()
 		{
 			Play play = new Play();
-			string output = play.Run(Menu.Then(Menu.LaunchCall, "call GameManager.CaptureCriminal Criminals/DowntownA1", Menu.BackToMenu, "screen Pages/NewTitle", "tap Close", "wait 1", "screen Pages/NewTitle"));
-			string popup = Menu.At(output, "screen Pages/NewTitle");
+			string output = play.Run(Play.Then(Menu.LaunchCall, "call GameManager.CaptureCriminal Criminals/DowntownA1", Menu.BackToMenu, "screen Pages/NewTitle", "tap Close", "wait 1", "screen Pages/NewTitle"));
+			string popup = Play.At(output, "screen Pages/NewTitle");
 			Assert.Contains("OldTitle \"TITLE_Rookie\"", popup);
 			Assert.Contains("NewTitle \"TITLE_Patrolman\"", popup);
-			Assert.Equal("", Menu.At(output, "screen Pages/NewTitle", 1));
-			Assert.Equal("", Menu.At(play.Run("wait 5", "screen Pages/NewTitle"), "screen Pages/NewTitle"));
+			Assert.Equal("", Play.At(output, "screen Pages/NewTitle", 1));
+			Assert.Equal("", Play.At(play.Run("wait 5", "screen Pages/NewTitle"), "screen Pages/NewTitle"));
 		}
 
 		[Fact]
@@ -100,10 +100,10 @@ namespace Game.Tests
 			Play play = new Play();
 			string output = play.Run("wait 5", "tap YesButton", "tap SettingsButton", "tap MusicToggle", "tap Terms", "tap Android_PlayStoreLoginButton", "screen Settings", "tap Panel/Back");
 			Assert.Contains("Application.OpenURL http://www.studio-terms.example/tou/", output);
-			string settings = Menu.At(output, "screen Settings");
+			string settings = Play.At(output, "screen Settings");
 			Assert.Contains("Label \"socialPlatformConnectKey\"", settings);
 			Assert.Contains("MusicToggle [toggle on]", settings);
-			string restart = Menu.At(play.Run("wait 5", "tap SettingsButton", "screen Settings"), "screen Settings");
+			string restart = Play.At(play.Run("wait 5", "tap SettingsButton", "screen Settings"), "screen Settings");
 			Assert.Contains("MusicToggle [toggle on]", restart);
 			Assert.Contains("SFXToggle [toggle off]", restart);
 		}
@@ -112,30 +112,30 @@ namespace Game.Tests
 		public void TheCreditsScrollTheShippedTextAndCloseThemselves()
 		{
 			string output = new Play().Run("wait 5", "tap YesButton", "tap SettingsButton", "tap Panel/Credits", "wait 3", "screen Pages/Credits", "wait 10", "screen Pages/Credits", "screen Settings");
-			Assert.Contains("POLICE PATROL", Menu.At(output, "screen Pages/Credits"));
-			Assert.DoesNotContain("Panel", Menu.At(output, "screen Pages/Credits", 1));
-			Assert.Contains("MusicToggle", Menu.At(output, "screen Settings"));
+			Assert.Contains("POLICE PATROL", Play.At(output, "screen Pages/Credits"));
+			Assert.DoesNotContain("Panel", Play.At(output, "screen Pages/Credits", 1));
+			Assert.Contains("MusicToggle", Play.At(output, "screen Settings"));
 		}
 
 		[Fact]
 		public void TheProfileShowsThePlayersStats()
 		{
-			string output = new Play().Run(Menu.Then(Menu.LaunchCall, Menu.BackToMenu, "tap ProfileButton", "screen Profile", "tap Achievements", "tap Panel/Back", "screen Profile"));
-			string profile = Menu.At(output, "screen Profile");
+			string output = new Play().Run(Play.Then(Menu.LaunchCall, Menu.BackToMenu, "tap ProfileButton", "screen Profile", "tap Achievements", "tap Panel/Back", "screen Profile"));
+			string profile = Play.At(output, "screen Profile");
 			foreach (string line in new[] { "Rank \"1\"", "Title \"TITLE_Rookie\"", "Gangs \"0/12\"", "Stars \"0\"", "FavoriteVehicle \"VEH_Cruiser\"", "Vehicles \"1/6\"", "Criminals \"0\"", "Damage \"0\"", "Wrecks \"0\"", "SuccessRatio \"0%\"", "FacebookName \"-\"", "Achievements [button]" })
 			{
 				Assert.Contains(line, profile);
 			}
-			Assert.DoesNotContain("error", Menu.At(output, "tap Achievements"));
-			Assert.DoesNotContain("Panel", Menu.At(output, "screen Profile", 1));
+			Assert.DoesNotContain("error", Play.At(output, "tap Achievements"));
+			Assert.DoesNotContain("Panel", Play.At(output, "screen Profile", 1));
 		}
 
 		[Fact]
 		public void ALongPressShowsTheTooltipUntilTheNextTouch()
 		{
 			string output = new Play().Run("wait 5", "tap YesButton", "touch 960 860", "wait 1", "release", "wait 1", "screen TooltipMessage(Clone)", "touch 100 100", "release", "wait 1", "screen TooltipMessage(Clone)");
-			Assert.Contains("Message \"Tooltip_CrimeRate\"", Menu.At(output, "screen TooltipMessage(Clone)"));
-			Assert.Equal("", Menu.At(output, "screen TooltipMessage(Clone)", 1));
+			Assert.Contains("Message \"Tooltip_CrimeRate\"", Play.At(output, "screen TooltipMessage(Clone)"));
+			Assert.Equal("", Play.At(output, "screen TooltipMessage(Clone)", 1));
 		}
 
 		[Fact]
@@ -143,8 +143,8 @@ namespace Game.Tests
 		{
 			Play play = new Play();
 			string output = play.Run("wait 5", "tap YesButton", "tap StoreTab", "wait 1", "tap DistrictsTab", "wait 1", "call MenuPageCountTracker.GetVisitCount DistrictsMenuPage");
-			Assert.Contains("= 2", Menu.At(output, "call MenuPageCountTracker.GetVisitCount DistrictsMenuPage"));
-			Assert.Contains("= 3", Menu.At(play.Run("wait 5", "call MenuPageCountTracker.GetVisitCount DistrictsMenuPage"), "call MenuPageCountTracker.GetVisitCount DistrictsMenuPage"));
+			Assert.Contains("= 2", Play.At(output, "call MenuPageCountTracker.GetVisitCount DistrictsMenuPage"));
+			Assert.Contains("= 3", Play.At(play.Run("wait 5", "call MenuPageCountTracker.GetVisitCount DistrictsMenuPage"), "call MenuPageCountTracker.GetVisitCount DistrictsMenuPage"));
 		}
 
 		// Rules.
@@ -153,31 +153,31 @@ namespace Game.Tests
 		public void ALockedDistrictUnlocksEarlyOnlyWithItsPriceAndStaysUnlocked()
 		{
 			Play play = new Play();
-			string output = play.Run(Menu.Then(Menu.LaunchCall, Menu.BackToMenu, "tap DistrictRight", "tap Unlock", "screen StorePopup", "tap OK", "screen Districts",
+			string output = play.Run(Play.Then(Menu.LaunchCall, Menu.BackToMenu, "tap DistrictRight", "tap Unlock", "screen StorePopup", "tap OK", "screen Districts",
 				"call PlayerStatsManager.AddCurrencyAmount 0 600", "tap Unlock", "screen PurchaseConfirm", "tap PurchaseConfirm/Confirm", "screen Districts", "screen TopBar"));
-			Assert.Contains("Title \"NotEnoughMoneyTitleKey\"", Menu.At(output, "screen StorePopup"));
-			Assert.Contains("LockScreen", Menu.At(output, "screen Districts"));
-			Assert.Contains("Price \"1000\"", Menu.At(output, "screen PurchaseConfirm"));
-			string unlocked = Menu.At(output, "screen Districts", 1);
+			Assert.Contains("Title \"NotEnoughMoneyTitleKey\"", Play.At(output, "screen StorePopup"));
+			Assert.Contains("LockScreen", Play.At(output, "screen Districts"));
+			Assert.Contains("Price \"1000\"", Play.At(output, "screen PurchaseConfirm"));
+			string unlocked = Play.At(output, "screen Districts", 1);
 			Assert.Contains("DistrictName \"keySuburbs\"", unlocked);
 			Assert.Contains("CrimeRate", unlocked);
 			Assert.DoesNotContain("LockScreen", unlocked);
-			Assert.Contains("Money \"100\"", Menu.At(output, "screen TopBar"));
+			Assert.Contains("Money \"100\"", Play.At(output, "screen TopBar"));
 			string restart = play.Run("wait 5", "tap DistrictRight", "screen Districts", "screen TopBar");
-			Assert.DoesNotContain("LockScreen", Menu.At(restart, "screen Districts"));
-			Assert.Contains("Money \"100\"", Menu.At(restart, "screen TopBar"));
+			Assert.DoesNotContain("LockScreen", Play.At(restart, "screen Districts"));
+			Assert.Contains("Money \"100\"", Play.At(restart, "screen TopBar"));
 		}
 
 		[Fact]
 		public void ThePrizeNeedsTenStarsAndTakesExactlyTen()
 		{
-			string output = new Play().Run(Menu.Then(Menu.LaunchCall, Menu.BackToMenu, "call PlayerStatsManager.AddCurrencyAmount 2 9", "screen Stars", "tap ClaimStars",
+			string output = new Play().Run(Play.Then(Menu.LaunchCall, Menu.BackToMenu, "call PlayerStatsManager.AddCurrencyAmount 2 9", "screen Stars", "tap ClaimStars",
 				"call PlayerStatsManager.AddCurrencyAmount 2 3", "tap ClaimStars", "screen Stars"));
-			string nine = Menu.At(output, "screen Stars");
+			string nine = Play.At(output, "screen Stars");
 			Assert.Contains("StarsProgress [fill 0.90]", nine);
 			Assert.DoesNotContain("ClaimStars", nine);
-			Assert.Contains("no active button ClaimStars", Menu.At(output, "tap ClaimStars"));
-			Assert.Contains("StarsText \"2/10\"", Menu.At(output, "screen Stars", 1));
+			Assert.Contains("no active button ClaimStars", Play.At(output, "tap ClaimStars"));
+			Assert.Contains("StarsText \"2/10\"", Play.At(output, "screen Stars", 1));
 		}
 
 		[Fact]
@@ -186,16 +186,16 @@ namespace Game.Tests
 			string output = new Play().Run("wait 5", "tap YesButton", "tap DistrictRight", "tap Unlock", "key Escape", "screen StorePopup",
 				"tap StoreTab", "wait 1", "tap PowerUps/GoldWatch", "screen MultiPurchaseConfirm", "key Escape", "screen Pages", "key Escape", "wait 1", "screen Pages",
 				"key Escape", "screen StorePopup", "key Escape", "screen StorePopup");
-			Assert.Equal("", Menu.At(output, "screen StorePopup"));
-			Assert.Contains("Confirm [button]", Menu.At(output, "screen MultiPurchaseConfirm"));
-			string store = Menu.At(output, "screen Pages");
+			Assert.Equal("", Play.At(output, "screen StorePopup"));
+			Assert.Contains("Confirm [button]", Play.At(output, "screen MultiPurchaseConfirm"));
+			string store = Play.At(output, "screen Pages");
 			Assert.DoesNotContain("MultiPurchaseConfirm", store);
 			Assert.Contains("Store <StorePage>", store);
-			string home = Menu.At(output, "screen Pages", 1);
+			string home = Play.At(output, "screen Pages", 1);
 			Assert.DoesNotContain("Store <StorePage>", home);
 			Assert.Contains("DistrictName \"keySuburbs\"", home);
-			Assert.Contains("AppQuitConfirmationDescriptionKey", Menu.At(output, "screen StorePopup", 1));
-			Assert.Equal("", Menu.At(output, "screen StorePopup", 2));
+			Assert.Contains("AppQuitConfirmationDescriptionKey", Play.At(output, "screen StorePopup", 1));
+			Assert.Equal("", Play.At(output, "screen StorePopup", 2));
 			Assert.DoesNotContain("Application.Quit", output);
 		}
 	}
@@ -213,24 +213,5 @@ namespace Game.Tests
 
 		public static readonly string[] BackToMenu = { "tap ButtonPAUSE", "tap QuitButton", "wait 1", "tap QuitConfirmation/YesButton", "wait 5" };
 
-		public static string[] Then(string[] first, params object[] rest)
-		{
-			return first.Concat(rest.SelectMany(r => r as string[] ?? new[] { (string)r })).ToArray();
-		}
-
-		// What the INDEX-th typed COMMAND printed (up to the next command).
-		public static string At(string output, string command, int index = 0)
-		{
-			string marker = "> " + command + "\n";
-			int start = -1;
-			for (int i = 0; i <= index; i++)
-			{
-				start = output.IndexOf(marker, start + 1, StringComparison.Ordinal);
-				Assert.True(start >= 0, "no command \"" + command + "\" #" + index + " in:\n" + output);
-			}
-			start += marker.Length;
-			int end = output.IndexOf("\n> ", start - 1, StringComparison.Ordinal);
-			return end < 0 ? output.Substring(start) : output.Substring(start, end + 1 - start);
-		}
 	}
 }

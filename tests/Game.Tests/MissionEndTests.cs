@@ -18,31 +18,31 @@ namespace Game.Tests
 		public void AWonCallShowsTheTallyAndItsRewardsAreKeptAfterARestart()
 		{
 			Play play = new Play();
-			string output = play.Run(Menu.Then(new[] { "wait 5", "tap YesButton", "screen TopBar", "screen Districts/DistrictInfo" }, s_win, "screen WinTally", s_backFromWin,
+			string output = play.Run(Play.Then(new[] { "wait 5", "tap YesButton", "screen TopBar", "screen Districts/DistrictInfo" }, s_win, "screen WinTally", s_backFromWin,
 				"screen TopBar", "screen Districts/DistrictInfo", "screen PinsContainer"));
-			Assert.Matches("Money \"500\"[\\s\\S]*RankText \"1\"", Menu.At(output, "screen TopBar"));
-			Assert.Contains("CrimeRate \"15%\"", Menu.At(output, "screen Districts/DistrictInfo"));
-			string tally = Menu.At(output, "screen WinTally");
+			Assert.Matches("Money \"500\"[\\s\\S]*RankText \"1\"", Play.At(output, "screen TopBar"));
+			Assert.Contains("CrimeRate \"15%\"", Play.At(output, "screen Districts/DistrictInfo"));
+			string tally = Play.At(output, "screen WinTally");
 			foreach (string line in new[] { "m_currentRank \"1\"", "m_nextRankLabel \"2\"", "m_missionRespect \"80\"", "m_earnedCurrency \"100\"", "m_crimeRateAtStakeText \"5%\"", "m_rewardNameObteined \"MissionReward", "Continue [button]" })
 			{
 				Assert.Contains(line, tally);
 			}
-			Assert.Contains("Content \"eRegularBox", Menu.At(output, "screen GatchaAnimationManager"));
-			Assert.Contains("Content \"eDailyRankUpBox", Menu.At(output, "screen GatchaAnimationManager", 1));
+			Assert.Contains("Content \"eRegularBox", Play.At(output, "screen GatchaAnimationManager"));
+			Assert.Contains("Content \"eDailyRankUpBox", Play.At(output, "screen GatchaAnimationManager", 1));
 			// The call's 100 are credited before the gatchas; their coins come on top.
-			MatchCollection coins = Regex.Matches(Menu.At(output, "screen GatchaAnimationManager") + Menu.At(output, "screen GatchaAnimationManager", 1), "eW: \\d+ (\\d+) > (\\d+)");
+			MatchCollection coins = Regex.Matches(Play.At(output, "screen GatchaAnimationManager") + Play.At(output, "screen GatchaAnimationManager", 1), "eW: \\d+ (\\d+) > (\\d+)");
 			Assert.Equal("600", coins[0].Groups[1].Value);
 			string money = coins[coins.Count - 1].Groups[2].Value;
-			string menu = Menu.At(output, "screen TopBar", 1);
+			string menu = Play.At(output, "screen TopBar", 1);
 			Assert.Contains("RankText \"2\"", menu);
 			Assert.Contains("Money \"" + money + "\"", menu);
-			Assert.Contains("CrimeRate \"10%\"", Menu.At(output, "screen Districts/DistrictInfo", 1));
-			Assert.DoesNotContain("Waypoint(Clone)", Menu.At(output, "screen PinsContainer"));
+			Assert.Contains("CrimeRate \"10%\"", Play.At(output, "screen Districts/DistrictInfo", 1));
+			Assert.DoesNotContain("Waypoint(Clone)", Play.At(output, "screen PinsContainer"));
 			string restart = play.Run("wait 5", "screen TopBar", "screen Districts/DistrictInfo", "screen PinsContainer");
-			Assert.Matches("Money \"" + money + "\"[\\s\\S]*RankText \"2\"", Menu.At(restart, "screen TopBar"));
-			Assert.Contains("CrimeRate \"10%\"", Menu.At(restart, "screen Districts/DistrictInfo"));
-			Assert.Contains("(Clone)", Menu.At(restart, "screen PinsContainer"));
-			Assert.DoesNotContain("Waypoint(Clone)", Menu.At(restart, "screen PinsContainer"));
+			Assert.Matches("Money \"" + money + "\"[\\s\\S]*RankText \"2\"", Play.At(restart, "screen TopBar"));
+			Assert.Contains("CrimeRate \"10%\"", Play.At(restart, "screen Districts/DistrictInfo"));
+			Assert.Contains("(Clone)", Play.At(restart, "screen PinsContainer"));
+			Assert.DoesNotContain("Waypoint(Clone)", Play.At(restart, "screen PinsContainer"));
 		}
 
 		// Time runs out: Retry (10) restarts the call; the second failure asks 20; going back raises the crime rate by 5.
@@ -51,16 +51,16 @@ namespace Game.Tests
 		{
 			string output = new Play().Run("wait 5", "tap YesButton", "call DriveMissionManager.ForceDriveMission D1C27 true", "wait 65", "screen FailTally", "tap Retry", "wait 4",
 				"screen HUD", "call PlayerStatsManager.GetCurrencyAmount 0", "wait 65", "screen FailTally", "tap Menu", "wait 5", "screen TopBar", "screen Districts/DistrictInfo");
-			string fail = Menu.At(output, "screen FailTally");
+			string fail = Play.At(output, "screen FailTally");
 			Assert.Matches("Retry \\[button\\]\\n *Price \"10\"", fail);
 			Assert.Contains("m_crimeRateAtStakeText \"5%\"", fail);
-			string restarted = Menu.At(output, "screen HUD");
+			string restarted = Play.At(output, "screen HUD");
 			Assert.Matches("ObjectiveCounter \"0/3\"[\\s\\S]*m_timeLeftText \"0:5\\d\"", restarted);
 			Assert.DoesNotContain("FailTally", restarted);
-			Assert.Contains("= 490", Menu.At(output, "call PlayerStatsManager.GetCurrencyAmount 0"));
-			Assert.Matches("Price \"20\"", Menu.At(output, "screen FailTally", 1));
-			Assert.Contains("Money \"490\"", Menu.At(output, "screen TopBar"));
-			Assert.Contains("CrimeRate \"20%\"", Menu.At(output, "screen Districts/DistrictInfo"));
+			Assert.Contains("= 490", Play.At(output, "call PlayerStatsManager.GetCurrencyAmount 0"));
+			Assert.Matches("Price \"20\"", Play.At(output, "screen FailTally", 1));
+			Assert.Contains("Money \"490\"", Play.At(output, "screen TopBar"));
+			Assert.Contains("CrimeRate \"20%\"", Play.At(output, "screen Districts/DistrictInfo"));
 		}
 
 		// Rules.
@@ -72,15 +72,15 @@ namespace Game.Tests
 			string[] commands = { "wait 5", "tap YesButton", "call DriveMissionManager.ForceDriveMission D1C27 true", "wait 4" };
 			for (int i = 0; i < 5; i++)
 			{
-				commands = Menu.Then(commands, "call HealthController.KillPlayer", "wait 4", "screen FailTally", "tap Retry", "wait 4");
+				commands = Play.Then(commands, "call HealthController.KillPlayer", "wait 4", "screen FailTally", "tap Retry", "wait 4");
 			}
-			string output = new Play().Run(Menu.Then(commands, "call PlayerStatsManager.AddCurrencyAmount 0 -200", "call HealthController.KillPlayer", "wait 4", "screen FailTally"));
+			string output = new Play().Run(Play.Then(commands, "call PlayerStatsManager.AddCurrencyAmount 0 -200", "call HealthController.KillPlayer", "wait 4", "screen FailTally"));
 			string[] prices = { "10", "20", "40", "80", "100" };
 			for (int i = 0; i < prices.Length; i++)
 			{
-				Assert.Matches("Retry \\[button\\]\\n *Price \"" + prices[i] + "\"", Menu.At(output, "screen FailTally", i));
+				Assert.Matches("Retry \\[button\\]\\n *Price \"" + prices[i] + "\"", Play.At(output, "screen FailTally", i));
 			}
-			Assert.Matches("Retry \\[button, disabled\\]\\n *Price \"100\"", Menu.At(output, "screen FailTally", 5));
+			Assert.Matches("Retry \\[button, disabled\\]\\n *Price \"100\"", Play.At(output, "screen FailTally", 5));
 		}
 
 		// A call pays the experience of its tier (T1 to rank 25, T2 to 50, T3 to 75, T4 beyond; past the list, its last
@@ -93,15 +93,15 @@ namespace Game.Tests
 			int[] ranks = { 25, 26, 50, 51, 75, 76 };
 			foreach (int rank in ranks)
 			{
-				commands = Menu.Then(commands, "call PlayerStatsManager.SetRank " + rank, "call PlayerStatsManager.GetMissionExperience 0 27");
+				commands = Play.Then(commands, "call PlayerStatsManager.SetRank " + rank, "call PlayerStatsManager.GetMissionExperience 0 27");
 			}
 			string output = new Play().Run(commands);
-			Assert.Equal(new[] { "2", "149", "3", "0" }, new[] { 0, 1 }.SelectMany(i => new[] { Menu.At(output, "call PlayerStatsManager.GetPlayerRank", i), Menu.At(output, "call PlayerStatsManager.GetPlayerExp", i) }).Select(Value).ToArray());
-			Assert.Equal("40", Value(Menu.At(output, "call PlayerStatsManager.GetMissionExperience 0 1")));
+			Assert.Equal(new[] { "2", "149", "3", "0" }, new[] { 0, 1 }.SelectMany(i => new[] { Play.At(output, "call PlayerStatsManager.GetPlayerRank", i), Play.At(output, "call PlayerStatsManager.GetPlayerExp", i) }).Select(Value).ToArray());
+			Assert.Equal("40", Value(Play.At(output, "call PlayerStatsManager.GetMissionExperience 0 1")));
 			string[] expected = { "80", "100", "100", "120", "120", "140" };
 			for (int i = 0; i < ranks.Length; i++)
 			{
-				Assert.Equal(expected[i], Value(Menu.At(output, "call PlayerStatsManager.GetMissionExperience 0 27", i)));
+				Assert.Equal(expected[i], Value(Play.At(output, "call PlayerStatsManager.GetMissionExperience 0 27", i)));
 			}
 		}
 
@@ -109,13 +109,13 @@ namespace Game.Tests
 		[Fact]
 		public void TheCrimeRateStaysBetweenZeroAndAHundred()
 		{
-			string output = new Play().Run(Menu.Then(new[] { "wait 5", "tap YesButton", "call PlayerStatsManager.AddCrimerate 0 -13", "screen Districts/DistrictInfo" }, s_win, s_backFromWin,
+			string output = new Play().Run(Play.Then(new[] { "wait 5", "tap YesButton", "call PlayerStatsManager.AddCrimerate 0 -13", "screen Districts/DistrictInfo" }, s_win, s_backFromWin,
 				"screen Districts/DistrictInfo", "call PlayerStatsManager.AddCrimerate 0 98", "call DriveMissionManager.ForceDriveMission D1C27 true", "wait 4", Menu.BackToMenu,
 				"screen Districts/DistrictInfo"));
-			Assert.Contains("CrimeRate \"2%\"", Menu.At(output, "screen Districts/DistrictInfo"));
-			Assert.Contains("CrimeRate \"0%\"", Menu.At(output, "screen Districts/DistrictInfo", 1));
+			Assert.Contains("CrimeRate \"2%\"", Play.At(output, "screen Districts/DistrictInfo"));
+			Assert.Contains("CrimeRate \"0%\"", Play.At(output, "screen Districts/DistrictInfo", 1));
 			Assert.Contains("finish_status=ePauseQuit", output);
-			Assert.Contains("CrimeRate \"100%\"", Menu.At(output, "screen Districts/DistrictInfo", 2));
+			Assert.Contains("CrimeRate \"100%\"", Play.At(output, "screen Districts/DistrictInfo", 2));
 		}
 
 		private static string Value(string printed)
@@ -144,13 +144,13 @@ namespace Game.Tests
 			}
 			play.Run("call DriveMissionManager.ShowDriveMissions", "call DriveMissionManager.ForceDriveMission D1C03 true", "wait 4");
 			Assert.True(Drive.Chase(play, 110f), "the criminal is still running");
-			string output = play.Run(Menu.Then(new[] { "wait 1", "screen MissionUI", "wait 6", "screen MissionUI" }, "tap OK", "tap Continue", "wait 2", "tap GatchaOK", "wait 2", "tap GatchaOK", "wait 5",
+			string output = play.Run(Play.Then(new[] { "wait 1", "screen MissionUI", "wait 6", "screen MissionUI" }, "tap OK", "tap Continue", "wait 2", "tap GatchaOK", "wait 2", "tap GatchaOK", "wait 5",
 				"screen Pages/NewTitle"));
 			Assert.Contains("Gameplay.Mission_Criminal_captured.Criminal.Overall", output);
-			Assert.Contains("CriminalCaptured <MenuTransitionerContainer>", Menu.At(output, "screen MissionUI"));
-			Assert.DoesNotContain("WinTally", Menu.At(output, "screen MissionUI"));
-			Assert.Contains("WinTally <DriveMissionTallyPage>", Menu.At(output, "screen MissionUI", 1));
-			string title = Menu.At(output, "screen Pages/NewTitle");
+			Assert.Contains("CriminalCaptured <MenuTransitionerContainer>", Play.At(output, "screen MissionUI"));
+			Assert.DoesNotContain("WinTally", Play.At(output, "screen MissionUI"));
+			Assert.Contains("WinTally <DriveMissionTallyPage>", Play.At(output, "screen MissionUI", 1));
+			string title = Play.At(output, "screen Pages/NewTitle");
 			Assert.Contains("OldTitle \"TITLE_Rookie\"", title);
 			Assert.Contains("NewTitle \"TITLE_Patrolman\"", title);
 		}

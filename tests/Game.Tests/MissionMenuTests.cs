@@ -20,7 +20,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheMapShowsAPinForThreeOfTheTutorialCallsAtRankOne()
 		{
-			string[] pins = Pins(Menu.At(new Play().Run("wait 5", "tap YesButton", "wait 1", "screen PinsContainer"), "screen PinsContainer"));
+			string[] pins = Pins(Play.At(new Play().Run("wait 5", "tap YesButton", "wait 1", "screen PinsContainer"), "screen PinsContainer"));
 			Assert.Equal(3, pins.Distinct().Count());
 			Assert.All(pins, p => Assert.Contains(p, s_pins));
 		}
@@ -29,8 +29,8 @@ namespace Game.Tests
 		public void APinOpensTheBriefingOfItsCall()
 		{
 			string output = new Play().Run(s_openBriefing.Concat(new[] { "screen MissionBriefing" }).ToArray());
-			string id = "D1C" + (25 + System.Array.IndexOf(s_pins, Pins(Menu.At(output, "screen PinsContainer")).OrderBy(p => System.Array.IndexOf(s_pins, p)).Last()));
-			string briefing = Menu.At(output, "screen MissionBriefing");
+			string id = "D1C" + (25 + System.Array.IndexOf(s_pins, Pins(Play.At(output, "screen PinsContainer")).OrderBy(p => System.Array.IndexOf(s_pins, p)).Last()));
+			string briefing = Play.At(output, "screen MissionBriefing");
 			Assert.Contains("m_titleLabel \"" + id + "_Titl\"", briefing);
 			Assert.Contains("m_missionDetail \"" + id + "_Desc\"", briefing);
 			Assert.Contains("m_crimeRateAtStakeText \"5%\"", briefing);
@@ -44,13 +44,13 @@ namespace Game.Tests
 		[Fact]
 		public void ThePatrolListOffersTheOwnedPatrolsAndThePickedOneShowsOnTheBriefing()
 		{
-			string output = new Play().Run(Menu.Then(new[] { "wait 5", "tap YesButton", "call CardDatabase.GrantAllVehicles" }, s_openBriefing.Skip(2).ToArray(), "screen MissionBriefing/SelectedPatrol",
+			string output = new Play().Run(Play.Then(new[] { "wait 5", "tap YesButton", "call CardDatabase.GrantAllVehicles" }, s_openBriefing.Skip(2).ToArray(), "screen MissionBriefing/SelectedPatrol",
 				"tap SelectedPatrol", "wait 1", "screen PatrolSelection", "tap PatrolBanner(Clone)#5", "wait 1", "screen MissionBriefing/SelectedPatrol", "screen PatrolSelection"));
-			Assert.Contains("m_name \"VEH_Cruiser\"", Menu.At(output, "screen MissionBriefing/SelectedPatrol"));
-			string[] listed = Regex.Matches(Menu.At(output, "screen PatrolSelection"), "m_vehicleName \"(\\w+)\"").Select(m => m.Groups[1].Value).ToArray();
+			Assert.Contains("m_name \"VEH_Cruiser\"", Play.At(output, "screen MissionBriefing/SelectedPatrol"));
+			string[] listed = Regex.Matches(Play.At(output, "screen PatrolSelection"), "m_vehicleName \"(\\w+)\"").Select(m => m.Groups[1].Value).ToArray();
 			Assert.Equal(new[] { "VEH_Cruiser", "VEH_Sedan", "VEH_Interceptor", "VEH_Undercover", "VEH_SWAT", "VEH_Special" }, listed);
-			Assert.Contains("m_name \"VEH_SWAT\"", Menu.At(output, "screen MissionBriefing/SelectedPatrol", 1));
-			Assert.Equal("", Menu.At(output, "screen PatrolSelection", 1));
+			Assert.Contains("m_name \"VEH_SWAT\"", Play.At(output, "screen MissionBriefing/SelectedPatrol", 1));
+			Assert.Equal("", Play.At(output, "screen PatrolSelection", 1));
 		}
 
 		// Out of stock the traffic hack is bought (80 spent, stock 1, saved); in stock a tap arms it instead of buying.
@@ -58,23 +58,23 @@ namespace Game.Tests
 		public void APowerUpOutOfStockIsBoughtAndKeptThenArmedWithoutBuying()
 		{
 			Play play = new Play();
-			string output = play.Run(Menu.Then(s_openBriefing, "tap TrafficHack", "screen MultiPurchaseConfirm", "tap MultiPurchaseConfirm/Confirm", "tap MultiPurchaseConfirm/Back", "wait 1",
+			string output = play.Run(Play.Then(s_openBriefing, "tap TrafficHack", "screen MultiPurchaseConfirm", "tap MultiPurchaseConfirm/Confirm", "tap MultiPurchaseConfirm/Back", "wait 1",
 				"screen MissionBriefing/TrafficHack", "tap TrafficHack", "screen MultiPurchaseConfirm", "screen TopBar/Money"));
-			Assert.Matches("m_productName \"PPU_TrafficLight\"[\\s\\S]*Price \"80\"", Menu.At(output, "screen MultiPurchaseConfirm"));
-			Assert.Contains("Counter \"1\"", Menu.At(output, "screen MissionBriefing/TrafficHack"));
-			Assert.Equal("", Menu.At(output, "screen MultiPurchaseConfirm", 1));
-			Assert.Contains("Money \"420\"", Menu.At(output, "screen TopBar/Money"));
-			string restart = play.Run(Menu.Then(new[] { "wait 5" }, s_openBriefing.Skip(3).ToArray(), "screen MissionBriefing/TrafficHack", "screen TopBar/Money"));
-			Assert.Contains("Counter \"1\"", Menu.At(restart, "screen MissionBriefing/TrafficHack"));
-			Assert.Contains("Money \"420\"", Menu.At(restart, "screen TopBar/Money"));
+			Assert.Matches("m_productName \"PPU_TrafficLight\"[\\s\\S]*Price \"80\"", Play.At(output, "screen MultiPurchaseConfirm"));
+			Assert.Contains("Counter \"1\"", Play.At(output, "screen MissionBriefing/TrafficHack"));
+			Assert.Equal("", Play.At(output, "screen MultiPurchaseConfirm", 1));
+			Assert.Contains("Money \"420\"", Play.At(output, "screen TopBar/Money"));
+			string restart = play.Run(Play.Then(new[] { "wait 5" }, s_openBriefing.Skip(3).ToArray(), "screen MissionBriefing/TrafficHack", "screen TopBar/Money"));
+			Assert.Contains("Counter \"1\"", Play.At(restart, "screen MissionBriefing/TrafficHack"));
+			Assert.Contains("Money \"420\"", Play.At(restart, "screen TopBar/Money"));
 		}
 
 		[Fact]
 		public void ConfirmLaunchesTheCallIntoTheDistrictWithTheArmedPowerUp()
 		{
-			string output = new Play().Run(Menu.Then(s_openBriefing, "tap Helicopter", "tap MultiPurchaseConfirm/Confirm", "tap MultiPurchaseConfirm/Back", "tap Helicopter",
+			string output = new Play().Run(Play.Then(s_openBriefing, "tap Helicopter", "tap MultiPurchaseConfirm/Confirm", "tap MultiPurchaseConfirm/Back", "tap Helicopter",
 				"tap MissionBriefing/Confirm", "wait 8", "screen", "call EnhancerItemStateManager.IsActive PuInCallHelicopter", "call EnhancerItemStock.GetAmount PuInCallHelicopter"));
-			string world = Menu.At(output, "screen");
+			string world = Play.At(output, "screen");
 			foreach (string part in new[] { "World\n  PathDisplayer <PathDisplayer>", "SceneLayerLoadManager <SceneLayerLoadManager>", "TrafficManager <TrafficManager>", "HUD <HUDManager>",
 				"ObjectiveStartPopup <MissionObjectiveStartPopUp>", "HelicopterDecal(Clone) <HelicopterDecalHandler>", "PlayerCar [at (44.0" })
 			{
@@ -83,8 +83,8 @@ namespace Game.Tests
 			Assert.Matches("D1C2[5-9]\\(Clone\\) <MissionHandler>", world);
 			Assert.DoesNotContain("MainMenu <MainMenuManager>", world);
 			Assert.Contains("Gameplay.PassivePowerUp_selected.PuInCallHelicopter", output);
-			Assert.Contains("= True", Menu.At(output, "call EnhancerItemStateManager.IsActive PuInCallHelicopter"));
-			Assert.Contains("= 0", Menu.At(output, "call EnhancerItemStock.GetAmount PuInCallHelicopter"));
+			Assert.Contains("= True", Play.At(output, "call EnhancerItemStateManager.IsActive PuInCallHelicopter"));
+			Assert.Contains("= 0", Play.At(output, "call EnhancerItemStock.GetAmount PuInCallHelicopter"));
 		}
 
 		// Rules.
@@ -95,7 +95,7 @@ namespace Game.Tests
 		public void AForcedCallTakesAPatrolOfTheRequiredTypeWhenOneIsOwned()
 		{
 			string[] launch = { "call DriveMissionManager.ForceDriveMission D1C02 true", "wait 4" };
-			string output = new Play().Run(Menu.Then(new[] { "wait 5", "tap YesButton" }, launch, Menu.BackToMenu, "call CardDatabase.GrantAllVehicles", launch));
+			string output = new Play().Run(Play.Then(new[] { "wait 5", "tap YesButton" }, launch, Menu.BackToMenu, "call CardDatabase.GrantAllVehicles", launch));
 			string[] used = Regex.Matches(output, "Gameplay.Mission_start.D1C02 \\{rank=1, vehicle_name=(\\w+)").Select(m => m.Groups[1].Value).ToArray();
 			Assert.Equal(new[] { "Cruiser", "SWAT" }, used);
 		}

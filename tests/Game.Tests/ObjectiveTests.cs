@@ -14,7 +14,7 @@ namespace Game.Tests
 	{
 		private static string[] Launch(string mission, params string[] then)
 		{
-			return Menu.Then(new[] { "wait 5", "tap YesButton", "call DriveMissionManager.ForceDriveMission " + mission + " true", "wait 4", "screen HUD" }, then);
+			return Play.Then(new[] { "wait 5", "tap YesButton", "call DriveMissionManager.ForceDriveMission " + mission + " true", "wait 4", "screen HUD" }, then);
 		}
 
 		// The three checkpoints lie ahead on the avenue: straight on passes them in turn.
@@ -22,10 +22,10 @@ namespace Game.Tests
 		public void DrivingThroughTheCheckpointsInTurnWinsTheWaypointCall()
 		{
 			string output = new Play().Run(Launch("D1C27", "touch 960 100", "wait 2.5", "screen HUD/ObjectiveCounter", "wait 2", "release", "wait 6", "screen HUD/ObjectiveCounter", "screen MissionUI"));
-			Assert.Matches("ObjectiveCounter \"0/3\"[\\s\\S]*m_objectivePopupTitleText \"OBJ4_Titl\"", Menu.At(output, "screen HUD"));
-			Assert.Contains("\"1/3\"", Menu.At(output, "screen HUD/ObjectiveCounter"));
-			Assert.Contains("\"3/3\"", Menu.At(output, "screen HUD/ObjectiveCounter", 1));
-			Assert.Contains("WinTally <DriveMissionTallyPage>", Menu.At(output, "screen MissionUI"));
+			Assert.Matches("ObjectiveCounter \"0/3\"[\\s\\S]*m_objectivePopupTitleText \"OBJ4_Titl\"", Play.At(output, "screen HUD"));
+			Assert.Contains("\"1/3\"", Play.At(output, "screen HUD/ObjectiveCounter"));
+			Assert.Contains("\"3/3\"", Play.At(output, "screen HUD/ObjectiveCounter", 1));
+			Assert.Contains("WinTally <DriveMissionTallyPage>", Play.At(output, "screen MissionUI"));
 		}
 
 		// The first two pickups add 10 s each (40 s in all would leave under 35 s at the end); the whole seconds left when the
@@ -34,12 +34,12 @@ namespace Game.Tests
 		public void CollectingThePickupsAddsTheirTimeWinsAndPaysTheTimeLeftAsRespect()
 		{
 			string output = new Play().Run(Launch("D1C28", "touch 960 100", "wait 4", "release", "screen HUD", "wait 6", "screen MissionUI"));
-			Assert.Contains("ObjectiveCounter \"0/3\"", Menu.At(output, "screen HUD"));
-			string end = Menu.At(output, "screen HUD", 1);
+			Assert.Contains("ObjectiveCounter \"0/3\"", Play.At(output, "screen HUD"));
+			string end = Play.At(output, "screen HUD", 1);
 			Assert.Contains("ObjectiveCounter \"3/3\"", end);
 			int seconds = int.Parse(Regex.Match(end, "m_timeLeftText \"0:(\\d\\d)\"").Groups[1].Value);
 			Assert.InRange(seconds, 41, 60);
-			string tally = Menu.At(output, "screen MissionUI");
+			string tally = Play.At(output, "screen MissionUI");
 			int bonus = int.Parse(Regex.Match(tally, "m_earnedRespect \"(\\d+)\"").Groups[1].Value);
 			Assert.InRange(bonus, seconds, seconds + 1);
 			Assert.Contains("m_missionRespect \"80\"", tally);
@@ -51,11 +51,11 @@ namespace Game.Tests
 		public void TrainingIsWonByTheTasksThenTheFinishLine()
 		{
 			string output = new Play().Run(Launch("D1C25", "tap OK", "touch 960 100", "wait 4", "release", "wait 5", "screen HUD/ObjectiveCounter", "screen MissionUI"));
-			string start = Menu.At(output, "screen HUD");
+			string start = Play.At(output, "screen HUD");
 			Assert.Contains("ObjectiveCounter \"0/1\"", start);
 			Assert.Contains("Title \"TRAINING_START_001_TITLE\"", start);
-			Assert.Contains("\"1/1\"", Menu.At(output, "screen HUD/ObjectiveCounter"));
-			Assert.Contains("WinTally <DriveMissionTallyPage>", Menu.At(output, "screen MissionUI"));
+			Assert.Contains("\"1/1\"", Play.At(output, "screen HUD/ObjectiveCounter"));
+			Assert.Contains("WinTally <DriveMissionTallyPage>", Play.At(output, "screen MissionUI"));
 		}
 
 		// The crate lies ahead of the car, the dumpster beyond it: straight on pushes it in.
@@ -63,17 +63,17 @@ namespace Game.Tests
 		public void PushingTheCrateIntoTheDumpsterWinsTheDisposalCall()
 		{
 			string output = new Play().Run(Launch("D1C02", "touch 960 100", "wait 3", "release", "wait 6", "screen HUD/ObjectiveCounter", "screen MissionUI"));
-			Assert.Contains("m_objectivePopupTitleText \"OBJ7_Titl\"", Menu.At(output, "screen HUD"));
-			Assert.Contains("\"1/1\"", Menu.At(output, "screen HUD/ObjectiveCounter"));
-			Assert.Contains("WinTally <DriveMissionTallyPage>", Menu.At(output, "screen MissionUI"));
+			Assert.Contains("m_objectivePopupTitleText \"OBJ7_Titl\"", Play.At(output, "screen HUD"));
+			Assert.Contains("\"1/1\"", Play.At(output, "screen HUD/ObjectiveCounter"));
+			Assert.Contains("WinTally <DriveMissionTallyPage>", Play.At(output, "screen MissionUI"));
 		}
 
 		[Fact]
 		public void WhenTheTimeRunsOutTheCallFails()
 		{
 			string output = new Play().Run(Launch("D1C27", "wait 50", "screen MissionUI", "wait 15", "screen HUD"));
-			Assert.DoesNotContain("FailTally", Menu.At(output, "screen MissionUI"));
-			string end = Menu.At(output, "screen HUD", 1);
+			Assert.DoesNotContain("FailTally", Play.At(output, "screen MissionUI"));
+			string end = Play.At(output, "screen HUD", 1);
 			Assert.Contains("ObjectiveCounter \"0/3\"", end);
 			Assert.Contains("m_timeLeftText \"0:00\"", end);
 			Assert.Contains("FailTally <DriveMissionFailTallyPage>", end);
@@ -181,8 +181,8 @@ namespace Game.Tests
 			Assert.Contains("Title \"TRAINING_RESTART_001_TITLE\"", restart);
 			Assert.Contains("PlayerCar [at (44.0, 0.0, 10.0)", restart.Replace("-0.0", "0.0"));
 			string drive = play.Run("tap OK", "touch 960 100", "wait 4", "release", "wait 5", "screen HUD/ObjectiveCounter", "screen MissionUI");
-			Assert.Contains("\"1/1\"", Menu.At(drive, "screen HUD/ObjectiveCounter"));
-			Assert.Contains("WinTally", Menu.At(drive, "screen MissionUI"));
+			Assert.Contains("\"1/1\"", Play.At(drive, "screen HUD/ObjectiveCounter"));
+			Assert.Contains("WinTally", Play.At(drive, "screen MissionUI"));
 		}
 	}
 
@@ -208,7 +208,7 @@ namespace Game.Tests
 		public static InProcessPlay Launch(string mission, params string[] then)
 		{
 			InProcessPlay play = Boot();
-			play.Run(Menu.Then(new[] { "wait 5", "tap YesButton", "call DriveMissionManager.ForceDriveMission " + mission + " true", "wait 4" }, then));
+			play.Run(Play.Then(new[] { "wait 5", "tap YesButton", "call DriveMissionManager.ForceDriveMission " + mission + " true", "wait 4" }, then));
 			return play;
 		}
 

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -30,6 +32,27 @@ namespace Game.Tests
 				process.WaitForExit();
 				return output;
 			}
+		}
+
+		// The commands of FIRST followed by REST (commands or arrays of commands).
+		public static string[] Then(string[] first, params object[] rest)
+		{
+			return first.Concat(rest.SelectMany(r => r as string[] ?? new[] { (string)r })).ToArray();
+		}
+
+		// What the INDEX-th typed COMMAND printed (up to the next command).
+		public static string At(string output, string command, int index = 0)
+		{
+			string marker = "> " + command + "\n";
+			int start = -1;
+			for (int i = 0; i <= index; i++)
+			{
+				start = output.IndexOf(marker, start + 1, StringComparison.Ordinal);
+				Assert.True(start >= 0, "no command \"" + command + "\" #" + index + " in:\n" + output);
+			}
+			start += marker.Length;
+			int end = output.IndexOf("\n> ", start - 1, StringComparison.Ordinal);
+			return end < 0 ? output.Substring(start) : output.Substring(start, end + 1 - start);
 		}
 	}
 }

@@ -11,11 +11,11 @@ namespace Game.Tests
 		{
 			Play play = new Play();
 			string output = play.Run("wait 5", "screen TutorialPopup(Clone)", "tap YesButton", "wait 1", "screen TutorialPopup(Clone)");
-			string welcome = Menu.At(output, "screen TutorialPopup(Clone)");
+			string welcome = Play.At(output, "screen TutorialPopup(Clone)");
 			Assert.Contains("TitleText \"FTUE_WELCOME_001_TITLE\"", welcome);
 			Assert.Contains("YesButton [button]", welcome);
-			Assert.Contains("[Swrve] FTUE.welcome_tally.step_001", Menu.At(output, "tap YesButton"));
-			Assert.DoesNotContain("TitleText", Menu.At(output, "screen TutorialPopup(Clone)", 1));
+			Assert.Contains("[Swrve] FTUE.welcome_tally.step_001", Play.At(output, "tap YesButton"));
+			Assert.DoesNotContain("TitleText", Play.At(output, "screen TutorialPopup(Clone)", 1));
 			Assert.DoesNotContain("FTUE_WELCOME_001_TITLE", play.Run("wait 5", "screen"));
 		}
 
@@ -24,15 +24,15 @@ namespace Game.Tests
 		{
 			string output = new Play().Run("wait 5", "tap YesButton", "tap DistrictRight", "tap Unlock", "screen StorePopup", "tap OK", "screen StorePopup",
 				"key Escape", "screen StorePopup", "tap Cancel", "screen StorePopup");
-			string money = Menu.At(output, "screen StorePopup");
+			string money = Play.At(output, "screen StorePopup");
 			Assert.Contains("Title \"NotEnoughMoneyTitleKey\"", money);
 			Assert.Contains("Description \"NotEnoughMoneyDescriptionKey\"", money);
 			Assert.DoesNotContain("Cancel", money);
-			Assert.Equal("", Menu.At(output, "screen StorePopup", 1));
-			string quit = Menu.At(output, "screen StorePopup", 2);
+			Assert.Equal("", Play.At(output, "screen StorePopup", 1));
+			string quit = Play.At(output, "screen StorePopup", 2);
 			Assert.Contains("Description \"AppQuitConfirmationDescriptionKey\"", quit);
 			Assert.Contains("Cancel [button]", quit);
-			Assert.Equal("", Menu.At(output, "screen StorePopup", 3));
+			Assert.Equal("", Play.At(output, "screen StorePopup", 3));
 			Assert.DoesNotContain("Application.Quit", output);
 		}
 
@@ -41,13 +41,13 @@ namespace Game.Tests
 		{
 			string output = new Play().Run("wait 5", "call MainMenuPopupManager.AddPopup 2", "screen TutorialPopup(Clone)", "tap YesButton", "wait 1", "screen TutorialPopup(Clone)",
 				"tap BackButton", "wait 1", "screen TutorialPopup(Clone)", "call MainMenuPopupManager.GetPopupGroupState 1");
-			Assert.Contains("= True", Menu.At(output, "call MainMenuPopupManager.AddPopup 2"));
-			Assert.Contains("FTUE_WELCOME_001_TITLE", Menu.At(output, "screen TutorialPopup(Clone)"));
-			string calls1 = Menu.At(output, "screen TutorialPopup(Clone)", 1);
+			Assert.Contains("= True", Play.At(output, "call MainMenuPopupManager.AddPopup 2"));
+			Assert.Contains("FTUE_WELCOME_001_TITLE", Play.At(output, "screen TutorialPopup(Clone)"));
+			string calls1 = Play.At(output, "screen TutorialPopup(Clone)", 1);
 			Assert.Contains("TitleText \"FTUE_CALLS_001_TITLE\"", calls1);
 			Assert.Contains("BackButton [button]", calls1);
-			Assert.Contains("TitleText \"FTUE_CALLS_002_TITLE\"", Menu.At(output, "screen TutorialPopup(Clone)", 2));
-			Assert.Contains("= False", Menu.At(output, "call MainMenuPopupManager.GetPopupGroupState 1"));
+			Assert.Contains("TitleText \"FTUE_CALLS_002_TITLE\"", Play.At(output, "screen TutorialPopup(Clone)", 2));
+			Assert.Contains("= False", Play.At(output, "call MainMenuPopupManager.GetPopupGroupState 1"));
 		}
 
 		[Fact]
@@ -55,12 +55,12 @@ namespace Game.Tests
 		{
 			Play play = new Play();
 			string output = play.Run("wait 5", "key Escape", "wait 1", "screen TutorialPopup(Clone)", "call MainMenuPopupManager.GetPopupGroupState 0", "call MainMenuPopupManager.AddPopup 1", "screen StorePopup");
-			Assert.DoesNotContain("TitleText", Menu.At(output, "screen TutorialPopup(Clone)"));
-			Assert.Contains("= True", Menu.At(output, "call MainMenuPopupManager.GetPopupGroupState 0"));
-			Assert.Contains("= False", Menu.At(output, "call MainMenuPopupManager.AddPopup 1"));
-			Assert.Equal("", Menu.At(output, "screen StorePopup"));
+			Assert.DoesNotContain("TitleText", Play.At(output, "screen TutorialPopup(Clone)"));
+			Assert.Contains("= True", Play.At(output, "call MainMenuPopupManager.GetPopupGroupState 0"));
+			Assert.Contains("= False", Play.At(output, "call MainMenuPopupManager.AddPopup 1"));
+			Assert.Equal("", Play.At(output, "screen StorePopup"));
 			string restart = play.Run("wait 5", "call MainMenuPopupManager.GetPopupGroupState 0", "screen");
-			Assert.Contains("= True", Menu.At(restart, "call MainMenuPopupManager.GetPopupGroupState 0"));
+			Assert.Contains("= True", Play.At(restart, "call MainMenuPopupManager.GetPopupGroupState 0"));
 			Assert.DoesNotContain("FTUE_WELCOME_001_TITLE", restart);
 		}
 	}
@@ -89,8 +89,8 @@ namespace Game.Tests
 			object[] infos = (object[])typeof(MainMenuPopupManager).GetField("m_mainMenuPopupList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MainMenuPopupManager.Instance);
 			((MainMenuPopupManager.MainMenuPopupInfo)infos[1]).abortPreviousPopups = true;
 			string output = play.Run("call MainMenuPopupManager.AddPopup 3", "call MainMenuPopupManager.AddPopup 2", "wait 1", "screen TutorialPopup(Clone)", "tap BackButton", "wait 1", "screen TutorialPopup(Clone)");
-			Assert.Contains("TitleText \"FTUE_CALLS_001_TITLE\"", Menu.At(output, "screen TutorialPopup(Clone)"));
-			Assert.Contains("TitleText \"FTUE_CALLS_002_TITLE\"", Menu.At(output, "screen TutorialPopup(Clone)", 1));
+			Assert.Contains("TitleText \"FTUE_CALLS_001_TITLE\"", Play.At(output, "screen TutorialPopup(Clone)"));
+			Assert.Contains("TitleText \"FTUE_CALLS_002_TITLE\"", Play.At(output, "screen TutorialPopup(Clone)", 1));
 		}
 
 		[Fact]

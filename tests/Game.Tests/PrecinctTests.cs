@@ -25,19 +25,19 @@ namespace Game.Tests
 			Play play = new Play();
 			string output = play.Run("wait 5", "tap YesButton", "tap PrecinctTab", "wait 1", "screen Precinct", "screen Frame_Blocked", "screen m_newLabel",
 				"tap DistrictsTab", "wait 1", "tap PrecinctTab", "wait 1", "screen m_newLabel");
-			string precinct = StoreSteps.At(output, "screen Precinct");
+			string precinct = Play.At(output, "screen Precinct");
 			Assert.Matches("Grid\\s+PatrolBanner\\(Clone\\) \\[button\\] <PatrolBannerButton>\\s+m_vehicleName \"VEH_Cruiser\"\\s+m_vehicleLevel \"1\"\\s+m_updBar \\[fill 0.33\\]\\s+m_updText \"1 / 3\"", precinct);
 			foreach (string locked in new[] { "Sedan", "Interceptor", "Undercover", "SWAT", "Special" })
 			{
 				Assert.Matches("m_vehicleName \"VEH_" + locked + "\"\\s+m_vehicleLevel \"1\"\\s+m_textType", precinct);
 			}
 			Assert.Contains("m_nbCollectedVehicles \"Vehicles 1/6\"", precinct);
-			Assert.Equal(string.Concat(Enumerable.Repeat("Frame_Blocked\n", 5)), StoreSteps.At(output, "screen Frame_Blocked"));
-			Assert.Equal("m_newLabel\n", StoreSteps.At(output, "screen m_newLabel"));
-			Assert.Equal("", StoreSteps.At(output, "screen m_newLabel", 1));
+			Assert.Equal(string.Concat(Enumerable.Repeat("Frame_Blocked\n", 5)), Play.At(output, "screen Frame_Blocked"));
+			Assert.Equal("m_newLabel\n", Play.At(output, "screen m_newLabel"));
+			Assert.Equal("", Play.At(output, "screen m_newLabel", 1));
 
 			string restart = play.Run("wait 5", "tap PrecinctTab", "wait 1", "screen m_newLabel", "screen Precinct");
-			Assert.Equal("", StoreSteps.At(restart, "screen m_newLabel"));
+			Assert.Equal("", Play.At(restart, "screen m_newLabel"));
 			Assert.Contains("m_nbCollectedVehicles \"Vehicles 1/6\"", restart);
 		}
 
@@ -48,11 +48,11 @@ namespace Game.Tests
 			Play play = new Play();
 			string output = play.Run("wait 5", "tap YesButton", "tap PrecinctTab", "wait 1", "tap PatrolBanner(Clone)", "wait 1", "tap GetMore", "wait 1",
 				"screen MultiPurchaseConfirm", "tap MultiPurchaseConfirm/Confirm", "wait 1", "tap MultiPurchaseConfirm/Back", "wait 1", "screen PatrolDetails", "screen TopBar");
-			int price = StoreSteps.Number(StoreSteps.At(output, "screen MultiPurchaseConfirm"), "Price");
-			Assert.Contains("m_productName \"VEH_Cruiser\"", StoreSteps.At(output, "screen MultiPurchaseConfirm"));
+			int price = StoreSteps.Number(Play.At(output, "screen MultiPurchaseConfirm"), "Price");
+			Assert.Contains("m_productName \"VEH_Cruiser\"", Play.At(output, "screen MultiPurchaseConfirm"));
 			Assert.Contains("purchase_place=eFromMotorpool, vehicle_name=Cruiser, vehicle_card_amt=2", output);
-			Assert.Contains("m_upgradeText \"motorpool_Upgrade 2 / 3\"", StoreSteps.At(output, "screen PatrolDetails"));
-			Assert.Contains("Money \"" + (500 - price) + "\"", StoreSteps.At(output, "screen TopBar"));
+			Assert.Contains("m_upgradeText \"motorpool_Upgrade 2 / 3\"", Play.At(output, "screen PatrolDetails"));
+			Assert.Contains("Money \"" + (500 - price) + "\"", Play.At(output, "screen TopBar"));
 
 			string restart = play.Run("wait 5", "tap PrecinctTab", "wait 1", "screen Precinct", "screen TopBar");
 			Assert.Contains("m_updText \"2 / 3\"", restart);
@@ -63,10 +63,10 @@ namespace Game.Tests
 		[Fact]
 		public void ADamagedPatrolHealsAsGameTimePasses()
 		{
-			string output = new Play().Run(StoreSteps.Then(new[] { "wait 5", "tap YesButton", "call DriveMissionManager.ForceDriveMission D1C27 true", "wait 8",
+			string output = new Play().Run(Play.Then(new[] { "wait 5", "tap YesButton", "call DriveMissionManager.ForceDriveMission D1C27 true", "wait 8",
 				"call HealthController.ApplyDamage 30", "screen HUD/m_healthBarBlue", "call MissionHandler.MissionFailed", "wait 2", "tap Menu", "wait 8", "wait 365" }, Health));
-			Assert.Equal("m_healthBarBlue [fill 0.63]\n", StoreSteps.At(output, "screen HUD/m_healthBarBlue"));
-			Assert.Equal("m_healthBarBlue [fill 0.64]\n", StoreSteps.At(output, "screen HUD/m_healthBarBlue", 1));
+			Assert.Equal("m_healthBarBlue [fill 0.63]\n", Play.At(output, "screen HUD/m_healthBarBlue"));
+			Assert.Equal("m_healthBarBlue [fill 0.64]\n", Play.At(output, "screen HUD/m_healthBarBlue", 1));
 		}
 
 		// Closed with a damaged patrol, started again an hour of game time later: the saved healing task completes offline.
@@ -74,9 +74,9 @@ namespace Game.Tests
 		public void HealingIsKeptAcrossARestart()
 		{
 			Play play = new Play();
-			play.Run(StoreSteps.Then(new[] { "wait 5", "tap YesButton" }, Damage));
-			string restart = play.Run(StoreSteps.Then(new[] { "wait 1", "call TimeMgr._SkipHour", "wait 6" }, Health));
-			Assert.Equal("m_healthBarBlue [fill 0.75]\n", StoreSteps.At(restart, "screen HUD/m_healthBarBlue"));
+			play.Run(Play.Then(new[] { "wait 5", "tap YesButton" }, Damage));
+			string restart = play.Run(Play.Then(new[] { "wait 1", "call TimeMgr._SkipHour", "wait 6" }, Health));
+			Assert.Equal("m_healthBarBlue [fill 0.75]\n", Play.At(restart, "screen HUD/m_healthBarBlue"));
 		}
 	}
 
@@ -98,7 +98,7 @@ namespace Game.Tests
 			string[] commands = { "wait 5", "tap PrecinctTab", "wait 1" };
 			for (int i = 1; i <= 4; i++)
 			{
-				commands = StoreSteps.Then(commands, "tap PatrolBanner(Clone)#" + i, "wait 1", "screen PatrolDetails", "screen m_framesContainer/Bronze", "screen m_framesContainer/Silver",
+				commands = Play.Then(commands, "tap PatrolBanner(Clone)#" + i, "wait 1", "screen PatrolDetails", "screen m_framesContainer/Bronze", "screen m_framesContainer/Silver",
 					"screen m_framesContainer/Gold", "screen PatrolDetails/m_undercoverVehicleType",
 					"screen PatrolDetails/m_bulletproofVehicleType", "screen PatrolDetails/m_specialVehicleType", "tap PatrolDetails/Back", "wait 1");
 			}
@@ -112,18 +112,18 @@ namespace Game.Tests
 			};
 			for (int i = 0; i < patrols.Length; i++)
 			{
-				string details = StoreSteps.At(output, "screen PatrolDetails", i);
+				string details = Play.At(output, "screen PatrolDetails", i);
 				Assert.Contains("m_vehicleNameText \"VEH_" + patrols[i].name + "\"\n  m_evolutionLevelText \"1\"", details);
 				string[] fills = patrols[i].stats.Split(' ');
 				Assert.Matches("m_speedBarImage \\[fill " + fills[0] + "\\]\\s+m_weightBarImage \\[fill " + fills[1] + "\\]\\s+m_healthBarImage \\[fill " + fills[2] + "\\]", details);
 				Assert.Equal(patrols[i].icons, string.Join(" ", Regex.Matches(details, "\\n  (Watch|Pit|Shield|Spike)\\n    Counter\\n      Label \"(\\d)\"").Select(m => m.Groups[1].Value + " " + m.Groups[2].Value)));
 				foreach (string frame in new[] { "Bronze", "Silver", "Gold" })
 				{
-					Assert.Equal(frame == patrols[i].frame ? frame + "\n" : "", StoreSteps.At(output, "screen m_framesContainer/" + frame, i));
+					Assert.Equal(frame == patrols[i].frame ? frame + "\n" : "", Play.At(output, "screen m_framesContainer/" + frame, i));
 				}
 				foreach (string type in new[] { "undercover", "bulletproof", "special" })
 				{
-					Assert.Equal(type == patrols[i].type ? "m_" + type + "VehicleType\n" : "", StoreSteps.At(output, "screen PatrolDetails/m_" + type + "VehicleType", i));
+					Assert.Equal(type == patrols[i].type ? "m_" + type + "VehicleType\n" : "", Play.At(output, "screen PatrolDetails/m_" + type + "VehicleType", i));
 				}
 			}
 		}
@@ -134,13 +134,13 @@ namespace Game.Tests
 			Play play = StoreSteps.Prepared(() => StoreSteps.Grant("Cruiser", 2));
 			string output = play.Run("wait 5", "tap PrecinctTab", "wait 1", "tap PatrolBanner(Clone)", "wait 1", "screen PatrolDetails", "tap Upgrade", "wait 1",
 				"screen PatrolDetails", "screen TopBar");
-			string before = StoreSteps.At(output, "screen PatrolDetails");
+			string before = Play.At(output, "screen PatrolDetails");
 			Assert.Contains("m_upgradeText \"motorpool_Upgrade 3 / 3\"", before);
 			Assert.Matches("Upgrade \\[button\\]\\s+Price_Label\\s+Price_Label \"100\"", before);
-			string after = StoreSteps.At(output, "screen PatrolDetails", 1);
+			string after = Play.At(output, "screen PatrolDetails", 1);
 			Assert.Contains("m_vehicleNameText \"VEH_Cruiser\"\n  m_evolutionLevelText \"2\"\n  m_upgradeText \"motorpool_Upgrade 0 / 6\"", after);
 			Assert.Contains("m_speedBarImage [fill 0.26]", after);
-			Assert.Contains("Money \"400\"", StoreSteps.At(output, "screen TopBar"));
+			Assert.Contains("Money \"400\"", Play.At(output, "screen TopBar"));
 
 			string restart = play.Run("wait 5", "screen TopBar", "tap PrecinctTab", "wait 1", "screen Precinct");
 			Assert.Contains("Money \"400\"", restart);
@@ -153,10 +153,10 @@ namespace Game.Tests
 		public void RepairSpendsOneTicketPerMissingPoint()
 		{
 			Play play = StoreSteps.Prepared(() => StoreSteps.Grant("Tickets_10", 4));
-			string output = play.Run(StoreSteps.Then(StoreSteps.Then(new[] { "wait 5" }, PrecinctTests.Damage), StoreSteps.Then(new[] { "tap PrecinctTab", "wait 1", "tap PatrolBanner(Clone)",
+			string output = play.Run(Play.Then(Play.Then(new[] { "wait 5" }, PrecinctTests.Damage), Play.Then(new[] { "tap PrecinctTab", "wait 1", "tap PatrolBanner(Clone)",
 				"wait 1", "tap Repair", "call PlayerStatsManager.GetCurrencyAmount 3", "tap PatrolDetails/Back", "wait 1", "tap DistrictsTab", "wait 1" }, PrecinctTests.Health)));
-			Assert.Contains("= 10", StoreSteps.At(output, "call PlayerStatsManager.GetCurrencyAmount 3"));
-			Assert.Equal("m_healthBarBlue\n", StoreSteps.At(output, "screen HUD/m_healthBarBlue"));
+			Assert.Contains("= 10", Play.At(output, "call PlayerStatsManager.GetCurrencyAmount 3"));
+			Assert.Equal("m_healthBarBlue\n", Play.At(output, "screen HUD/m_healthBarBlue"));
 			Assert.Contains("= 10", play.Run("wait 5", "call PlayerStatsManager.GetCurrencyAmount 3"));
 		}
 
@@ -166,19 +166,19 @@ namespace Game.Tests
 		{
 			string fresh = new Play().Run("wait 5", "tap YesButton", "tap PrecinctTab", "wait 1", "tap PatrolBanner(Clone)", "wait 1", "screen PatrolDetails", "tap Upgrade");
 			Assert.Contains("GetMore [button]", fresh);
-			Assert.Contains("no active button Upgrade", StoreSteps.At(fresh, "tap Upgrade"));
+			Assert.Contains("no active button Upgrade", Play.At(fresh, "tap Upgrade"));
 
 			Play play = StoreSteps.Prepared(() => StoreSteps.Grant("Cruiser", 2));
 			string[] commands = { "wait 5", "tap StoreTab", "wait 1", "tap Helicopter", "wait 1" };
 			for (int i = 0; i < 6; i++)
 			{
-				commands = StoreSteps.Then(commands, "tap MultiPurchaseConfirm/Confirm");
+				commands = Play.Then(commands, "tap MultiPurchaseConfirm/Confirm");
 			}
-			string poor = play.Run(StoreSteps.Then(commands, "tap MultiPurchaseConfirm/Back", "wait 1", "tap PrecinctTab", "wait 1", "tap PatrolBanner(Clone)", "wait 1", "tap Upgrade",
+			string poor = play.Run(Play.Then(commands, "tap MultiPurchaseConfirm/Back", "wait 1", "tap PrecinctTab", "wait 1", "tap PatrolBanner(Clone)", "wait 1", "tap Upgrade",
 				"wait 1", "screen StorePopup", "tap OK", "screen PatrolDetails", "screen TopBar"));
-			Assert.Contains("Title \"NotEnoughMoneyTitleKey\"", StoreSteps.At(poor, "screen StorePopup"));
-			Assert.Contains("m_evolutionLevelText \"1\"\n  m_upgradeText \"motorpool_Upgrade 3 / 3\"", StoreSteps.At(poor, "screen PatrolDetails"));
-			Assert.Contains("Money \"20\"", StoreSteps.At(poor, "screen TopBar"));
+			Assert.Contains("Title \"NotEnoughMoneyTitleKey\"", Play.At(poor, "screen StorePopup"));
+			Assert.Contains("m_evolutionLevelText \"1\"\n  m_upgradeText \"motorpool_Upgrade 3 / 3\"", Play.At(poor, "screen PatrolDetails"));
+			Assert.Contains("Money \"20\"", Play.At(poor, "screen TopBar"));
 		}
 
 		// 10 tickets for 30 missing points: all 10 spent for 10 points; with none left a repair does nothing.
@@ -186,10 +186,10 @@ namespace Game.Tests
 		public void RepairWithTooFewTicketsRepairsWhatTheyPayFor()
 		{
 			Play play = StoreSteps.Prepared(() => StoreSteps.Grant("Tickets_10"));
-			string output = play.Run(StoreSteps.Then(StoreSteps.Then(new[] { "wait 5" }, PrecinctTests.Damage), StoreSteps.Then(new[] { "tap PrecinctTab", "wait 1", "tap PatrolBanner(Clone)",
+			string output = play.Run(Play.Then(Play.Then(new[] { "wait 5" }, PrecinctTests.Damage), Play.Then(new[] { "tap PrecinctTab", "wait 1", "tap PatrolBanner(Clone)",
 				"wait 1", "tap Repair", "call PlayerStatsManager.GetCurrencyAmount 3", "tap Repair", "tap PatrolDetails/Back", "wait 1", "tap DistrictsTab", "wait 1" }, PrecinctTests.Health)));
-			Assert.Contains("= 0", StoreSteps.At(output, "call PlayerStatsManager.GetCurrencyAmount 3"));
-			Assert.Equal("m_healthBarBlue [fill 0.75]\n", StoreSteps.At(output, "screen HUD/m_healthBarBlue"));
+			Assert.Contains("= 0", Play.At(output, "call PlayerStatsManager.GetCurrencyAmount 3"));
+			Assert.Equal("m_healthBarBlue [fill 0.75]\n", Play.At(output, "screen HUD/m_healthBarBlue"));
 		}
 
 		// One point per 6 minutes of game time (RepairTimeFactor 1), counted when the healing task completes; two per
@@ -199,7 +199,7 @@ namespace Game.Tests
 		{
 			DriveMissionManager.s_missionsBeaten.Clear();
 			InProcessPlay game = new InProcessPlay();
-			game.Run(StoreSteps.Then(new[] { "wait 5", "tap YesButton" }, PrecinctTests.Damage));
+			game.Run(Play.Then(new[] { "wait 5", "tap YesButton" }, PrecinctTests.Damage));
 			VehicleInstance car = PersistentSingletonComponent<RosterManager>.InstanceDirect.GetAllPatrols()[0].PatrolVehicleInstance;
 			double left = (TaskManager.InstanceDirect.GetTasksOfType<CarHealing>()[0].EndTime - TimeMgr.InstanceDirect.CurrentTime).Time;
 			Assert.InRange(left, 340.0, 360.0);

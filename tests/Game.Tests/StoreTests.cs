@@ -17,69 +17,69 @@ namespace Game.Tests
 		public void ADailyDealIsBoughtAtItsPriceAgainAtTheRepeatPriceUntilMaxedAndKept()
 		{
 			Play play = new Play();
-			string output = play.Run(StoreSteps.Then(Store, "screen DailyDeals", "tap DailyDeals/Items/PatrolOffer(Clone)", "wait 1", "screen MultiPurchaseConfirm",
+			string output = play.Run(Play.Then(Store, "screen DailyDeals", "tap DailyDeals/Items/PatrolOffer(Clone)", "wait 1", "screen MultiPurchaseConfirm",
 				"tap MultiPurchaseConfirm/Confirm", "wait 1", "screen MultiPurchaseConfirm", "screen PrecintBadge", "tap MultiPurchaseConfirm/Confirm", "wait 1",
 				"screen MultiPurchaseConfirm", "tap MultiPurchaseConfirm/Back", "wait 1", "screen DailyDeals", "screen Maxed", "screen TopBar"));
-			string deals = StoreSteps.At(output, "screen DailyDeals");
+			string deals = Play.At(output, "screen DailyDeals");
 			Assert.Equal(3, Regex.Matches(deals, "PatrolOffer\\(Clone\\) \\[button\\]").Count);
 			Assert.Matches("m_countdownText \"(\\d+:)?\\d\\d:\\d\\d:\\d\\d\"", deals);
 			string name = Regex.Match(deals, "m_vehicleNameText \"(VEH_\\w+)\"").Groups[1].Value;
 			int shown = int.Parse(Regex.Match(deals, "m_priceText \"(\\d+)\"").Groups[1].Value);
-			int first = StoreSteps.Number(StoreSteps.At(output, "screen MultiPurchaseConfirm"), "Price");
-			string again = StoreSteps.At(output, "screen MultiPurchaseConfirm", 1);
+			int first = StoreSteps.Number(Play.At(output, "screen MultiPurchaseConfirm"), "Price");
+			string again = Play.At(output, "screen MultiPurchaseConfirm", 1);
 			int repeat = StoreSteps.Number(again, "Price");
 			Assert.Equal(shown, first);
 			Assert.Contains("m_productName \"" + name + "\"", again);
 			Assert.True(repeat < first);
-			Assert.Equal("PrecintBadge\n", StoreSteps.At(output, "screen PrecintBadge"));
-			Assert.Contains("Confirm [button, disabled]", StoreSteps.At(output, "screen MultiPurchaseConfirm", 2));
-			Assert.Equal("Maxed\n", StoreSteps.At(output, "screen Maxed"));
-			Assert.DoesNotContain("AmountBox", StoreSteps.FirstOffer(StoreSteps.At(output, "screen DailyDeals", 1)));
-			Assert.Contains("Money \"" + (500 - first - repeat) + "\"", StoreSteps.At(output, "screen TopBar"));
+			Assert.Equal("PrecintBadge\n", Play.At(output, "screen PrecintBadge"));
+			Assert.Contains("Confirm [button, disabled]", Play.At(output, "screen MultiPurchaseConfirm", 2));
+			Assert.Equal("Maxed\n", Play.At(output, "screen Maxed"));
+			Assert.DoesNotContain("AmountBox", StoreSteps.FirstOffer(Play.At(output, "screen DailyDeals", 1)));
+			Assert.Contains("Money \"" + (500 - first - repeat) + "\"", Play.At(output, "screen TopBar"));
 
 			string restart = play.Run("wait 5", "tap StoreTab", "wait 1", "screen DailyDeals", "screen Maxed", "screen TopBar", "tap PrecinctTab", "wait 1", "screen Precinct");
-			Assert.Contains("m_vehicleNameText \"" + name + "\"", StoreSteps.FirstOffer(StoreSteps.At(restart, "screen DailyDeals")));
-			Assert.DoesNotContain("AmountBox", StoreSteps.FirstOffer(StoreSteps.At(restart, "screen DailyDeals")));
-			Assert.Equal("Maxed\n", StoreSteps.At(restart, "screen Maxed"));
-			Assert.Contains("Money \"" + (500 - first - repeat) + "\"", StoreSteps.At(restart, "screen TopBar"));
-			Assert.Matches("m_vehicleName \"" + name + "\"\\s+m_vehicleLevel \"\\d\"[^>]+m_updText \"\\d+ / 3\"", StoreSteps.At(restart, "screen Precinct"));
+			Assert.Contains("m_vehicleNameText \"" + name + "\"", StoreSteps.FirstOffer(Play.At(restart, "screen DailyDeals")));
+			Assert.DoesNotContain("AmountBox", StoreSteps.FirstOffer(Play.At(restart, "screen DailyDeals")));
+			Assert.Equal("Maxed\n", Play.At(restart, "screen Maxed"));
+			Assert.Contains("Money \"" + (500 - first - repeat) + "\"", Play.At(restart, "screen TopBar"));
+			Assert.Matches("m_vehicleName \"" + name + "\"\\s+m_vehicleLevel \"\\d\"[^>]+m_updText \"\\d+ / 3\"", Play.At(restart, "screen Precinct"));
 		}
 
 		[Fact]
 		public void APowerUpIsBoughtThroughTheConfirmPageAndKept()
 		{
 			Play play = new Play();
-			string output = play.Run(StoreSteps.Then(Store, "tap Helicopter", "wait 1", "screen MultiPurchaseConfirm", "tap MultiPurchaseConfirm/Confirm", "wait 1",
+			string output = play.Run(Play.Then(Store, "tap Helicopter", "wait 1", "screen MultiPurchaseConfirm", "tap MultiPurchaseConfirm/Confirm", "wait 1",
 				"screen MultiPurchaseConfirm", "tap MultiPurchaseConfirm/Back", "wait 1", "screen TopBar"));
-			string confirm = StoreSteps.At(output, "screen MultiPurchaseConfirm");
+			string confirm = Play.At(output, "screen MultiPurchaseConfirm");
 			Assert.Contains("m_productName \"PPU_Helicopter\"", confirm);
 			Assert.Contains("Price \"80\"", confirm);
 			Assert.Contains("m_countLabel \"0\"", confirm);
 			Assert.Contains("powerup_id=PuInCallHelicopter, powerup_amount=1, purchase_place=Store", output);
-			Assert.Contains("m_countLabel \"1\"", StoreSteps.At(output, "screen MultiPurchaseConfirm", 1));
-			Assert.Contains("Money \"420\"", StoreSteps.At(output, "screen TopBar"));
+			Assert.Contains("m_countLabel \"1\"", Play.At(output, "screen MultiPurchaseConfirm", 1));
+			Assert.Contains("Money \"420\"", Play.At(output, "screen TopBar"));
 
 			string restart = play.Run("wait 5", "screen TopBar", "tap StoreTab", "wait 1", "tap Helicopter", "wait 1", "screen MultiPurchaseConfirm");
-			Assert.Contains("Money \"420\"", StoreSteps.At(restart, "screen TopBar"));
-			Assert.Contains("m_countLabel \"1\"", StoreSteps.At(restart, "screen MultiPurchaseConfirm"));
+			Assert.Contains("Money \"420\"", Play.At(restart, "screen TopBar"));
+			Assert.Contains("m_countLabel \"1\"", Play.At(restart, "screen MultiPurchaseConfirm"));
 		}
 
 		[Fact]
 		public void ARedeemCodeTypedOnTheKeyboardGrantsItsOffer()
 		{
-			string output = new Play().Run(StoreSteps.Then(Store, "tap EnterCode", "type POLICEPATROL", "screen Redeem", "tap RedeemCode", "wait 1",
+			string output = new Play().Run(Play.Then(Store, "tap EnterCode", "type POLICEPATROL", "screen Redeem", "tap RedeemCode", "wait 1",
 				"screen GatchaAnimationManager", "tap GatchaOK", "wait 1", "screen TopBar"));
 			Assert.Contains("typed on the keyboard", output);
-			Assert.Contains("m_codeLabel \"POLICEPATROL\"", StoreSteps.At(output, "screen Redeem"));
-			Assert.Matches("Content \"eRegularBox(\\\\nPu\\w+: [12] [01] > [12]){2}\\\\neW: 100 500 > 600\"", StoreSteps.At(output, "screen GatchaAnimationManager"));
-			Assert.Contains("Money \"600\"", StoreSteps.At(output, "screen TopBar"));
+			Assert.Contains("m_codeLabel \"POLICEPATROL\"", Play.At(output, "screen Redeem"));
+			Assert.Matches("Content \"eRegularBox(\\\\nPu\\w+: [12] [01] > [12]){2}\\\\neW: 100 500 > 600\"", Play.At(output, "screen GatchaAnimationManager"));
+			Assert.Contains("Money \"600\"", Play.At(output, "screen TopBar"));
 		}
 
 		[Fact]
 		public void TheInventoryShowsThePowerUpCountsAfterARestart()
 		{
 			Play play = new Play();
-			play.Run(StoreSteps.Then(Store, "tap Spikes", "wait 1", "tap MultiPurchaseConfirm/Confirm", "tap MultiPurchaseConfirm/Confirm", "tap MultiPurchaseConfirm/Back", "wait 1"));
+			play.Run(Play.Then(Store, "tap Spikes", "wait 1", "tap MultiPurchaseConfirm/Confirm", "tap MultiPurchaseConfirm/Confirm", "tap MultiPurchaseConfirm/Back", "wait 1"));
 			string output = play.Run("wait 5", "tap StoreTab", "wait 1", "tap InventoryButton", "wait 1", "screen Inventory");
 			Assert.Matches("Spikes\\s+On\\s+Amount \"2\"", output);
 			Assert.Matches("Helicopter\\s+Off\\s+Amount \"0\"", output);
@@ -90,15 +90,15 @@ namespace Game.Tests
 		[Fact]
 		public void NotEnoughMoneyShowsThePopupAndSpendsNothing()
 		{
-			string output = new Play().Run(StoreSteps.Then(Store, "tap DailyDeals/Items/PatrolOffer(Clone)#2", "wait 1", "screen StorePopup", "screen MultiPurchaseConfirm", "tap OK",
+			string output = new Play().Run(Play.Then(Store, "tap DailyDeals/Items/PatrolOffer(Clone)#2", "wait 1", "screen StorePopup", "screen MultiPurchaseConfirm", "tap OK",
 				"tap PackOffer(Clone)", "wait 1", "screen StorePopup", "screen PurchaseConfirm", "tap OK", "screen TopBar"));
 			foreach (int i in new[] { 0, 1 })
 			{
-				Assert.Contains("Title \"NotEnoughMoneyTitleKey\"", StoreSteps.At(output, "screen StorePopup", i));
+				Assert.Contains("Title \"NotEnoughMoneyTitleKey\"", Play.At(output, "screen StorePopup", i));
 			}
-			Assert.Equal("", StoreSteps.At(output, "screen MultiPurchaseConfirm"));
-			Assert.Equal("", StoreSteps.At(output, "screen PurchaseConfirm"));
-			Assert.Contains("Money \"500\"\n  Premium \"0\"", StoreSteps.At(output, "screen TopBar"));
+			Assert.Equal("", Play.At(output, "screen MultiPurchaseConfirm"));
+			Assert.Equal("", Play.At(output, "screen PurchaseConfirm"));
+			Assert.Contains("Money \"500\"\n  Premium \"0\"", Play.At(output, "screen TopBar"));
 		}
 
 		// The billing stand-in answers unpaid: the purchase-failed popup, no money, also after a restart.
@@ -106,12 +106,12 @@ namespace Game.Tests
 		public void UnpaidBillingGrantsNothing()
 		{
 			Play play = new Play();
-			string output = play.Run(StoreSteps.Then(Store, "screen Packs", "tap PackOffer(Clone)#2", "wait 1", "screen StorePopup", "tap OK", "tap PackOffer(Clone)#3", "wait 1",
+			string output = play.Run(Play.Then(Store, "screen Packs", "tap PackOffer(Clone)#2", "wait 1", "screen StorePopup", "tap OK", "tap PackOffer(Clone)#3", "wait 1",
 				"screen StorePopup", "tap OK", "screen TopBar", "tap DistrictsTab", "wait 1"));
-			Assert.Matches("m_nameText \"GATCHA_TicketsPack\"(?s).+m_nameText \"GATCHA_ShieldsSmall\".+m_nameText \"GATCHA_ShieldsBig\"", StoreSteps.At(output, "screen Packs"));
-			Assert.Contains("Title \"PurchaseFailedTitleKey\"", StoreSteps.At(output, "screen StorePopup"));
-			Assert.Contains("Title \"PurchaseFailedTitleKey\"", StoreSteps.At(output, "screen StorePopup", 1));
-			Assert.Contains("Money \"500\"", StoreSteps.At(output, "screen TopBar"));
+			Assert.Matches("m_nameText \"GATCHA_TicketsPack\"(?s).+m_nameText \"GATCHA_ShieldsSmall\".+m_nameText \"GATCHA_ShieldsBig\"", Play.At(output, "screen Packs"));
+			Assert.Contains("Title \"PurchaseFailedTitleKey\"", Play.At(output, "screen StorePopup"));
+			Assert.Contains("Title \"PurchaseFailedTitleKey\"", Play.At(output, "screen StorePopup", 1));
+			Assert.Contains("Money \"500\"", Play.At(output, "screen TopBar"));
 			Assert.Contains("Money \"500\"", play.Run("wait 5", "screen TopBar"));
 		}
 
@@ -120,18 +120,18 @@ namespace Game.Tests
 		public void ACodeUsedTwiceOrUnknownShowsRedeemFail()
 		{
 			Play play = new Play();
-			string output = play.Run(StoreSteps.Then(Store, "tap EnterCode", "type POLICEPATROL", "tap RedeemCode", "wait 1", "tap GatchaOK", "wait 1", "tap EnterCode",
+			string output = play.Run(Play.Then(Store, "tap EnterCode", "type POLICEPATROL", "tap RedeemCode", "wait 1", "tap GatchaOK", "wait 1", "tap EnterCode",
 				"type policepatrol", "tap RedeemCode", "wait 1", "screen StorePopup", "tap OK", "tap EnterCode", "type NOSUCHCODE", "tap RedeemCode", "wait 1",
 				"screen StorePopup", "tap OK", "screen TopBar", "tap DistrictsTab", "wait 1"));
-			Assert.Contains("Title \"store_RedeemFail_title\"", StoreSteps.At(output, "screen StorePopup"));
-			Assert.Contains("Title \"store_RedeemFail_title\"", StoreSteps.At(output, "screen StorePopup", 1));
-			Assert.Contains("Money \"600\"", StoreSteps.At(output, "screen TopBar"));
+			Assert.Contains("Title \"store_RedeemFail_title\"", Play.At(output, "screen StorePopup"));
+			Assert.Contains("Title \"store_RedeemFail_title\"", Play.At(output, "screen StorePopup", 1));
+			Assert.Contains("Money \"600\"", Play.At(output, "screen TopBar"));
 
 			string restart = play.Run("wait 5", "tap StoreTab", "wait 1", "tap EnterCode", "type POLICEPATROL", "tap RedeemCode", "wait 1", "screen StorePopup",
 				"screen GatchaAnimationManager", "screen TopBar");
-			Assert.Contains("Title \"store_RedeemFail_title\"", StoreSteps.At(restart, "screen StorePopup"));
-			Assert.DoesNotContain("Content", StoreSteps.At(restart, "screen GatchaAnimationManager"));
-			Assert.Contains("Money \"600\"", StoreSteps.At(restart, "screen TopBar"));
+			Assert.Contains("Title \"store_RedeemFail_title\"", Play.At(restart, "screen StorePopup"));
+			Assert.DoesNotContain("Content", Play.At(restart, "screen GatchaAnimationManager"));
+			Assert.Contains("Money \"600\"", Play.At(restart, "screen TopBar"));
 		}
 	}
 
@@ -147,13 +147,13 @@ namespace Game.Tests
 			Play play = StoreSteps.Prepared(() => PlayerStatsManager.Instance.AddCurrencyAmount((int)ECurrencyType.eSW, 5f));
 			string output = play.Run("wait 5", "tap StoreTab", "wait 1", "screen TopBar", "tap PackOffer(Clone)", "wait 1", "screen PurchaseConfirm",
 				"tap PurchaseConfirm/Confirm", "wait 1", "screen PurchaseConfirm", "screen TopBar", "call PlayerStatsManager.GetCurrencyAmount 3", "tap DistrictsTab", "wait 1");
-			Assert.Contains("Premium \"5\"", StoreSteps.At(output, "screen TopBar"));
-			string confirm = StoreSteps.At(output, "screen PurchaseConfirm");
+			Assert.Contains("Premium \"5\"", Play.At(output, "screen TopBar"));
+			string confirm = Play.At(output, "screen PurchaseConfirm");
 			Assert.Contains("m_productName \"GATCHA_TicketsPack\"", confirm);
 			Assert.Contains("Price \"5\"", confirm);
-			Assert.Equal("", StoreSteps.At(output, "screen PurchaseConfirm", 1));
-			Assert.Contains("Money \"500\"\n  Premium \"0\"", StoreSteps.At(output, "screen TopBar", 1));
-			Assert.Contains("= 10", StoreSteps.At(output, "call PlayerStatsManager.GetCurrencyAmount 3"));
+			Assert.Equal("", Play.At(output, "screen PurchaseConfirm", 1));
+			Assert.Contains("Money \"500\"\n  Premium \"0\"", Play.At(output, "screen TopBar", 1));
+			Assert.Contains("= 10", Play.At(output, "call PlayerStatsManager.GetCurrencyAmount 3"));
 			Assert.Contains("= 10", play.Run("wait 5", "call PlayerStatsManager.GetCurrencyAmount 3"));
 		}
 
@@ -164,19 +164,19 @@ namespace Game.Tests
 			Play play = StoreSteps.Prepared(() => StoreSteps.Grant("Boost_GoodHealth"));
 			string output = play.Run("wait 5", "tap StoreTab", "wait 1", "tap BoostsButton", "wait 1", "screen Repair", "tap Repair/ActivateButton", "wait 1",
 				"screen Repair", "screen InUseBanner", "call EnhancerItemStateManager.IsActive BstGoodHealth", "call EnhancerItemStateManager.IsActive BstBankroll");
-			Assert.Contains("TimeLeft \"--:--:--\"\n  Stock \"1\"", StoreSteps.At(output, "screen Repair"));
-			Assert.Matches("TimeLeft \"00:59:5\\d\"\\n  Stock \"0\"", StoreSteps.At(output, "screen Repair", 1));
-			Assert.Equal("InUseBanner\n", StoreSteps.At(output, "screen InUseBanner"));
-			Assert.Contains("= True", StoreSteps.At(output, "call EnhancerItemStateManager.IsActive BstGoodHealth"));
-			Assert.Contains("= False", StoreSteps.At(output, "call EnhancerItemStateManager.IsActive BstBankroll"));
+			Assert.Contains("TimeLeft \"--:--:--\"\n  Stock \"1\"", Play.At(output, "screen Repair"));
+			Assert.Matches("TimeLeft \"00:59:5\\d\"\\n  Stock \"0\"", Play.At(output, "screen Repair", 1));
+			Assert.Equal("InUseBanner\n", Play.At(output, "screen InUseBanner"));
+			Assert.Contains("= True", Play.At(output, "call EnhancerItemStateManager.IsActive BstGoodHealth"));
+			Assert.Contains("= False", Play.At(output, "call EnhancerItemStateManager.IsActive BstBankroll"));
 
 			string restart = play.Run("wait 5", "call EnhancerItemStateManager.IsActive BstGoodHealth", "tap StoreTab", "wait 1", "tap BoostsButton", "wait 1",
 				"screen Repair", "call TimeMgr._SkipHour", "wait 1", "screen Repair", "screen InUseBanner", "call EnhancerItemStateManager.IsActive BstGoodHealth");
-			Assert.Contains("= True", StoreSteps.At(restart, "call EnhancerItemStateManager.IsActive BstGoodHealth"));
-			Assert.Matches("TimeLeft \"00:59:\\d\\d\"", StoreSteps.At(restart, "screen Repair"));
-			Assert.Contains("TimeLeft \"--:--:--\"", StoreSteps.At(restart, "screen Repair", 1));
-			Assert.Equal("", StoreSteps.At(restart, "screen InUseBanner"));
-			Assert.Contains("= False", StoreSteps.At(restart, "call EnhancerItemStateManager.IsActive BstGoodHealth", 1));
+			Assert.Contains("= True", Play.At(restart, "call EnhancerItemStateManager.IsActive BstGoodHealth"));
+			Assert.Matches("TimeLeft \"00:59:\\d\\d\"", Play.At(restart, "screen Repair"));
+			Assert.Contains("TimeLeft \"--:--:--\"", Play.At(restart, "screen Repair", 1));
+			Assert.Equal("", Play.At(restart, "screen InUseBanner"));
+			Assert.Contains("= False", Play.At(restart, "call EnhancerItemStateManager.IsActive BstGoodHealth", 1));
 		}
 
 		// A deal's button for given offers: the first purchase price until owned, then the offer's amount (capped by the
@@ -185,7 +185,7 @@ namespace Game.Tests
 		public void ADealsPriceFollowsOwnershipQuantityDiscountAndStock()
 		{
 			InProcessPlay game = new InProcessPlay();
-			game.Run(StoreSteps.Then(new[] { "wait 5", "tap YesButton", "tap StoreTab", "wait 1" }));
+			game.Run(Play.Then(new[] { "wait 5", "tap YesButton", "tap StoreTab", "wait 1" }));
 			PatrolBuyPageContributor deals = UnityEngine.Object.FindObjectOfType<PatrolBuyPageContributor>();
 			PatrolBuyButton button = deals.transform.Find("Items").GetChild(0).GetComponent<PatrolBuyButton>();
 			(string patrol, int amount, float discount, int grants, string price, string quantity, string off)[] cases =
@@ -221,10 +221,10 @@ namespace Game.Tests
 				string paid = game.Run("tap PackOffer(Clone)#2", "wait 1", "screen StorePopup", "screen TopBar");
 				GoogleIABStandIn.AnswerPaid(false);
 				string unpaid = game.Run("tap PackOffer(Clone)#2", "wait 1", "screen StorePopup", "tap OK", "screen TopBar");
-				Assert.Equal("", StoreSteps.At(paid, "screen StorePopup"));
-				Assert.Contains("Money \"1000\"", StoreSteps.At(paid, "screen TopBar"));
-				Assert.Contains("Title \"PurchaseFailedTitleKey\"", StoreSteps.At(unpaid, "screen StorePopup"));
-				Assert.Contains("Money \"1000\"", StoreSteps.At(unpaid, "screen TopBar"));
+				Assert.Equal("", Play.At(paid, "screen StorePopup"));
+				Assert.Contains("Money \"1000\"", Play.At(paid, "screen TopBar"));
+				Assert.Contains("Title \"PurchaseFailedTitleKey\"", Play.At(unpaid, "screen StorePopup"));
+				Assert.Contains("Money \"1000\"", Play.At(unpaid, "screen TopBar"));
 			}
 			finally
 			{
@@ -235,28 +235,6 @@ namespace Game.Tests
 
 	internal static class StoreSteps
 	{
-		public static string[] Then(string[] first, params string[] rest)
-		{
-			List<string> all = new List<string>(first);
-			all.AddRange(rest);
-			return all.ToArray();
-		}
-
-		// What the INDEX-th typed COMMAND printed (up to the next command).
-		public static string At(string output, string command, int index = 0)
-		{
-			string marker = "> " + command + "\n";
-			int start = -1;
-			for (int i = 0; i <= index; i++)
-			{
-				start = output.IndexOf(marker, start + 1, StringComparison.Ordinal);
-				Assert.True(start >= 0, "no command \"" + command + "\" #" + index + " in:\n" + output);
-			}
-			start += marker.Length;
-			int end = output.IndexOf("\n> ", start - 1, StringComparison.Ordinal);
-			return end < 0 ? output.Substring(start) : output.Substring(start, end + 1 - start);
-		}
-
 		// The first deal in a screen of the daily deals.
 		public static string FirstOffer(string screen)
 		{
@@ -288,7 +266,7 @@ namespace Game.Tests
 			DriveMissionManager.s_missionsBeaten.Clear();
 			Play play = new Play();
 			InProcessPlay game = new InProcessPlay();
-			game.Run(Then(new[] { "wait 5", "tap YesButton" }, commands));
+			game.Run(Play.Then(new[] { "wait 5", "tap YesButton" }, commands));
 			change();
 			PersistentSingletonComponent<SaveDataManager>.InstanceDirect.Save();
 			game.Run("wait 0.1");

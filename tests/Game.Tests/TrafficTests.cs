@@ -17,15 +17,15 @@ namespace Game.Tests
 		public void TheDistrictRoadsAreBuiltWithARoadblockAndTrafficOnThem()
 		{
 			string output = new Play().Run(InMission.Launch("D1C26", "screen RoadBlock(Clone)", "call TrafficManager.GetNumberOfVehicles"));
-			Assert.Equal("RoadBlock(Clone)\n", InMission.At(output, "screen RoadBlock(Clone)"));
-			Assert.Equal("= 5\n", InMission.At(output, "call TrafficManager.GetNumberOfVehicles"));
+			Assert.Equal("RoadBlock(Clone)\n", Play.At(output, "screen RoadBlock(Clone)"));
+			Assert.Equal("= 5\n", Play.At(output, "call TrafficManager.GetNumberOfVehicles"));
 		}
 
 		[Fact]
 		public void CiviliansDriveOnTheRoadsAndSomeStop()
 		{
 			string output = new Play().Run(InMission.Launch("D1C26", InMission.Samples(16, "screen PoolManager", 0.5f)));
-			List<InMission.Car> cars = Enumerable.Range(0, 16).SelectMany(i => InMission.Cars(InMission.At(output, "screen PoolManager", i))).Where(c => c.Name.StartsWith("NpcCar")).ToList();
+			List<InMission.Car> cars = Enumerable.Range(0, 16).SelectMany(i => InMission.Cars(Play.At(output, "screen PoolManager", i))).Where(c => c.Name.StartsWith("NpcCar")).ToList();
 			Assert.All(cars, c => Assert.True(OnRoad(c.At), c.Name + " off the roads at " + c.At));
 			Assert.Contains(cars, c => c.Kmh == 0);
 			Assert.Contains(cars, c => c.Kmh >= 20);
@@ -36,7 +36,7 @@ namespace Game.Tests
 		public void CarModelsAreTakenFromThePoolNearThePlayerAndReleasedFarAway()
 		{
 			string output = new Play().Run(InMission.Launch("D1C26", InMission.Samples(15, "screen PoolManager")));
-			List<List<InMission.Car>> samples = Enumerable.Range(0, 15).Select(i => InMission.Cars(InMission.At(output, "screen PoolManager", i))).ToList();
+			List<List<InMission.Car>> samples = Enumerable.Range(0, 15).Select(i => InMission.Cars(Play.At(output, "screen PoolManager", i))).ToList();
 			Vector3 player = new Vector3(44f, 0f, 10f);
 			Assert.All(samples.SelectMany(s => s), c => Assert.True(Vector3.Distance(c.At, player) <= 70f, c.Name + " shown far away at " + c.At));
 			Assert.Contains(samples, s => s.Count < 5);
@@ -47,8 +47,8 @@ namespace Game.Tests
 		public void ThePursuitSuspectIsCreatedAndDrives()
 		{
 			string output = new Play().Run(InMission.Launch("D1C26", "screen ObjectiveCounter", InMission.Samples(8, "screen Suspect")));
-			Assert.Contains("\"0/1\"", InMission.At(output, "screen ObjectiveCounter"));
-			List<InMission.Car> seen = Enumerable.Range(0, 8).SelectMany(i => InMission.Cars(InMission.At(output, "screen Suspect", i))).ToList();
+			Assert.Contains("\"0/1\"", Play.At(output, "screen ObjectiveCounter"));
+			List<InMission.Car> seen = Enumerable.Range(0, 8).SelectMany(i => InMission.Cars(Play.At(output, "screen Suspect", i))).ToList();
 			Assert.True(seen.Count >= 2, "the suspect is not shown:\n" + output);
 			Assert.All(seen, s => Assert.True(s.Kmh > 0, "the suspect stands at " + s.At));
 			Assert.True(seen.Select(s => s.At).Distinct().Count() >= 2);
@@ -246,8 +246,8 @@ namespace Game.Tests
 			Assert.True(Traffic.IsVehicleCrashed(civilian) && Traffic.GetVehicleInfo(civilian).currentSpeed == 0f);
 			Assert.True(info.wasCrashed);
 			Assert.Empty(Traffic.GetSuspectsIndex());
-			Assert.Contains("\"1/1\"", InMission.At(output, "screen ObjectiveCounter"));
-			Assert.Contains("WinTally", InMission.At(output, "screen WinTally"));
+			Assert.Contains("\"1/1\"", Play.At(output, "screen ObjectiveCounter"));
+			Assert.Contains("WinTally", Play.At(output, "screen WinTally"));
 
 			// District 0's mission 26 (the first pursuit) keeps its suspect alive at 1.
 			InMission.InProcess("D1C26");
@@ -255,7 +255,7 @@ namespace Game.Tests
 			Traffic.CrashVehicle(suspect, 1000, Vector3.zero);
 			Assert.Equal(1, Traffic.GetVehicleInfo(suspect).vehicleHealth);
 			Assert.False(Traffic.IsVehicleCrashed(suspect));
-			Assert.Contains("\"0/1\"", InMission.At(InMission.Wait("wait 1", "screen ObjectiveCounter"), "screen ObjectiveCounter"));
+			Assert.Contains("\"0/1\"", Play.At(InMission.Wait("wait 1", "screen ObjectiveCounter"), "screen ObjectiveCounter"));
 		}
 
 		private static bool IsJunction(TrafficRoadType type)
@@ -342,21 +342,6 @@ namespace Game.Tests
 		public static string Wait(params string[] commands)
 		{
 			return s_play.Run(commands);
-		}
-
-		// What the INDEX-th typed COMMAND printed (up to the next command).
-		public static string At(string output, string command, int index = 0)
-		{
-			string marker = "> " + command + "\n";
-			int start = -1;
-			for (int i = 0; i <= index; i++)
-			{
-				start = output.IndexOf(marker, start + 1, StringComparison.Ordinal);
-				Assert.True(start >= 0, "no command \"" + command + "\" #" + index + " in:\n" + output);
-			}
-			start += marker.Length;
-			int end = output.IndexOf("\n> ", start - 1, StringComparison.Ordinal);
-			return end < 0 ? output.Substring(start) : output.Substring(start, end + 1 - start);
 		}
 
 		// The objects with a Rigidbody in a screen listing: name, position and speed.

@@ -43,16 +43,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length
-		{
-			get { return Keys.Count; }
-		}
-
-		public Keyframe this[int index]
-		{
-			get { return Keys[index]; }
-		}
-
 		private void SortKeys()
 		{
 			// Stable sort by time.
@@ -67,26 +57,6 @@ namespace UnityEngine
 				sorted.Insert(i, k);
 			}
 			m_keys = sorted;
-		}
-
-		// Returns the key's index, or -1 when a key already sits at that time.
-		public int AddKey(Keyframe key)
-		{
-			for (int i = 0; i < Keys.Count; i++)
-			{
-				if (Keys[i].time == key.time)
-				{
-					return -1;
-				}
-			}
-			Keys.Add(key);
-			SortKeys();
-			return Keys.IndexOf(key);
-		}
-
-		public int AddKey(float time, float value)
-		{
-			return AddKey(new Keyframe(time, value));
 		}
 
 		public float Evaluate(float time)
@@ -142,17 +112,6 @@ namespace UnityEngine
 			return new AnimationCurve(
 				new Keyframe(timeStart, valueStart, 0f, slope),
 				new Keyframe(timeEnd, valueEnd, slope, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			if (timeStart == timeEnd)
-			{
-				return new AnimationCurve(new Keyframe(timeStart, valueStart));
-			}
-			return new AnimationCurve(
-				new Keyframe(timeStart, valueStart, 0f, 0f),
-				new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 
 		public static AnimationCurve Constant(float timeStart, float timeEnd, float value)

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Bounds (Unity engine): axis-aligned box as center and extents, with Unity's
-// Encapsulate, Contains, Intersects, ClosestPoint, Expand, SetMinMax and IntersectRay.
+// Encapsulate, Contains and SetMinMax.
 using System;
 using System.Runtime.Serialization;
 
@@ -68,17 +68,6 @@ namespace UnityEngine
 			Encapsulate(bounds.center + bounds.extents);
 		}
 
-		public void Expand(float amount)
-		{
-			amount *= 0.5f;
-			m_Extents += new Vector3(amount, amount, amount);
-		}
-
-		public void Expand(Vector3 amount)
-		{
-			m_Extents += amount * 0.5f;
-		}
-
 		public bool Contains(Vector3 point)
 		{
 			Vector3 lo = min;
@@ -86,84 +75,6 @@ namespace UnityEngine
 			return point.x >= lo.x && point.x <= hi.x
 				&& point.y >= lo.y && point.y <= hi.y
 				&& point.z >= lo.z && point.z <= hi.z;
-		}
-
-		public bool Intersects(Bounds bounds)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			Vector3 olo = bounds.min;
-			Vector3 ohi = bounds.max;
-			return lo.x <= ohi.x && hi.x >= olo.x
-				&& lo.y <= ohi.y && hi.y >= olo.y
-				&& lo.z <= ohi.z && hi.z >= olo.z;
-		}
-
-		public Vector3 ClosestPoint(Vector3 point)
-		{
-			return Vector3.Min(Vector3.Max(point, min), max);
-		}
-
-		public float SqrDistance(Vector3 point)
-		{
-			return (ClosestPoint(point) - point).sqrMagnitude;
-		}
-
-		public bool IntersectRay(Ray ray)
-		{
-			float distance;
-			return IntersectRay(ray, out distance);
-		}
-
-		// Slab test; distance is where the ray enters the box (0 if it starts inside; negative never).
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			Vector3 o = ray.origin;
-			Vector3 d = ray.direction;
-			float tMin = 0f;
-			float tMax = float.PositiveInfinity;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Math.Abs(d[i]) < 1e-8f)
-				{
-					if (o[i] < lo[i] || o[i] > hi[i])
-					{
-						distance = 0f;
-						return false;
-					}
-					continue;
-				}
-				float inv = 1f / d[i];
-				float t1 = (lo[i] - o[i]) * inv;
-				float t2 = (hi[i] - o[i]) * inv;
-				if (t1 > t2)
-				{
-					float tmp = t1;
-					t1 = t2;
-					t2 = tmp;
-				}
-				tMin = Math.Max(tMin, t1);
-				tMax = Math.Min(tMax, t2);
-				if (tMin > tMax)
-				{
-					distance = 0f;
-					return false;
-				}
-			}
-			distance = tMin;
-			return true;
-		}
-
-		public static bool operator ==(Bounds lhs, Bounds rhs)
-		{
-			return lhs.m_Center == rhs.m_Center && lhs.m_Extents == rhs.m_Extents;
-		}
-
-		public static bool operator !=(Bounds lhs, Bounds rhs)
-		{
-			return !(lhs == rhs);
 		}
 
 		public bool Equals(Bounds other)

@@ -1,8 +1,7 @@
 // Stand-in for UnityEngine.Color (Unity engine): RGBA float colour value type with Unity's constants,
-// operators and conversions (Vector4, Color32); ToString "RGBA(r, g, b, a)" with three decimals.
+// Lerp and the conversion to Vector4; ToString "RGBA(r, g, b, a)" with three decimals.
 using System;
 using System.Globalization;
-using System.Runtime.Serialization;
 
 namespace UnityEngine
 {
@@ -33,32 +32,6 @@ namespace UnityEngine
 			a = 1f;
 		}
 
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return r;
-					case 1: return g;
-					case 2: return b;
-					case 3: return a;
-					default: throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: r = value; break;
-					case 1: g = value; break;
-					case 2: b = value; break;
-					case 3: a = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
-				}
-			}
-		}
-
 		public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
 
 		public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
@@ -79,20 +52,6 @@ namespace UnityEngine
 
 		public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
 
-		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
-
-		[IgnoreDataMember]
-		public float grayscale
-		{
-			get { return 0.299f * r + 0.587f * g + 0.114f * b; }
-		}
-
-		[IgnoreDataMember]
-		public float maxColorComponent
-		{
-			get { return Math.Max(Math.Max(r, g), b); }
-		}
-
 		public static Color Lerp(Color a, Color b, float t)
 		{
 			return LerpUnclamped(a, b, Mathf.Clamp01(t));
@@ -103,54 +62,9 @@ namespace UnityEngine
 			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 		}
 
-		public static Color operator +(Color a, Color b)
-		{
-			return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
-		}
-
-		public static Color operator -(Color a, Color b)
-		{
-			return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
-		}
-
-		public static Color operator *(Color a, Color b)
-		{
-			return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
-		}
-
-		public static Color operator *(Color a, float b)
-		{
-			return new Color(a.r * b, a.g * b, a.b * b, a.a * b);
-		}
-
-		public static Color operator *(float b, Color a)
-		{
-			return new Color(a.r * b, a.g * b, a.b * b, a.a * b);
-		}
-
-		public static Color operator /(Color a, float b)
-		{
-			return new Color(a.r / b, a.g / b, a.b / b, a.a / b);
-		}
-
-		public static bool operator ==(Color lhs, Color rhs)
-		{
-			return (Vector4)lhs == (Vector4)rhs;
-		}
-
-		public static bool operator !=(Color lhs, Color rhs)
-		{
-			return !(lhs == rhs);
-		}
-
 		public static implicit operator Vector4(Color c)
 		{
 			return new Vector4(c.r, c.g, c.b, c.a);
-		}
-
-		public static implicit operator Color(Vector4 v)
-		{
-			return new Color(v.x, v.y, v.z, v.w);
 		}
 
 		public bool Equals(Color other)

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.LayerMask (Unity engine): a 32-bit layer mask, and the project's layer names
-// from a static table the engine fills with SetLayerName (Unity's built-in layers preset).
+// Stand-in for UnityEngine.LayerMask (Unity engine): the project's layer names, from a static table the engine
+// fills with SetLayerName (Unity's built-in layers preset), looked up by NameToLayer.
 using System;
 
 namespace UnityEngine
@@ -8,8 +8,6 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		private static readonly string[] s_layerNames = CreateDefaultNames();
-
-		private int m_Mask;
 
 		private static string[] CreateDefaultNames()
 		{
@@ -26,24 +24,6 @@ namespace UnityEngine
 			return names;
 		}
 
-		public int value
-		{
-			get { return m_Mask; }
-			set { m_Mask = value; }
-		}
-
-		public static implicit operator int(LayerMask mask)
-		{
-			return mask.m_Mask;
-		}
-
-		public static implicit operator LayerMask(int intVal)
-		{
-			LayerMask mask = new LayerMask();
-			mask.m_Mask = intVal;
-			return mask;
-		}
-
 		// Names layer (0..31); an empty or null name clears it.
 		public static void SetLayerName(int layer, string name)
 		{
@@ -54,18 +34,6 @@ namespace UnityEngine
 			lock (s_layerNames)
 			{
 				s_layerNames[layer] = name ?? "";
-			}
-		}
-
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= s_layerNames.Length)
-			{
-				return "";
-			}
-			lock (s_layerNames)
-			{
-				return s_layerNames[layer];
 			}
 		}
 
@@ -86,24 +54,6 @@ namespace UnityEngine
 				}
 			}
 			return -1;
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			if (layerNames == null)
-			{
-				throw new ArgumentNullException("layerNames");
-			}
-			int mask = 0;
-			foreach (string name in layerNames)
-			{
-				int layer = NameToLayer(name);
-				if (layer != -1)
-				{
-					mask |= 1 << layer;
-				}
-			}
-			return mask;
 		}
 	}
 }

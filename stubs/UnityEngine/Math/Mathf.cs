@@ -10,8 +10,6 @@ namespace UnityEngine
 
 		public const float Infinity = float.PositiveInfinity;
 
-		public const float NegativeInfinity = float.NegativeInfinity;
-
 		public const float Deg2Rad = (float)(Math.PI / 180.0);
 
 		public const float Rad2Deg = (float)(180.0 / Math.PI);
@@ -36,16 +34,6 @@ namespace UnityEngine
 		public static float Asin(float f)
 		{
 			return (float)Math.Asin(f);
-		}
-
-		public static float Acos(float f)
-		{
-			return (float)Math.Acos(f);
-		}
-
-		public static float Atan(float f)
-		{
-			return (float)Math.Atan(f);
 		}
 
 		public static float Atan2(float y, float x)
@@ -73,43 +61,9 @@ namespace UnityEngine
 			return a < b ? a : b;
 		}
 
-		public static float Min(params float[] values)
-		{
-			if (values == null || values.Length == 0)
-			{
-				return 0f;
-			}
-			float m = values[0];
-			for (int i = 1; i < values.Length; i++)
-			{
-				if (values[i] < m)
-				{
-					m = values[i];
-				}
-			}
-			return m;
-		}
-
 		public static int Min(int a, int b)
 		{
 			return a < b ? a : b;
-		}
-
-		public static int Min(params int[] values)
-		{
-			if (values == null || values.Length == 0)
-			{
-				return 0;
-			}
-			int m = values[0];
-			for (int i = 1; i < values.Length; i++)
-			{
-				if (values[i] < m)
-				{
-					m = values[i];
-				}
-			}
-			return m;
 		}
 
 		public static float Max(float a, float b)
@@ -117,73 +71,14 @@ namespace UnityEngine
 			return a > b ? a : b;
 		}
 
-		public static float Max(params float[] values)
-		{
-			if (values == null || values.Length == 0)
-			{
-				return 0f;
-			}
-			float m = values[0];
-			for (int i = 1; i < values.Length; i++)
-			{
-				if (values[i] > m)
-				{
-					m = values[i];
-				}
-			}
-			return m;
-		}
-
 		public static int Max(int a, int b)
 		{
 			return a > b ? a : b;
 		}
 
-		public static int Max(params int[] values)
-		{
-			if (values == null || values.Length == 0)
-			{
-				return 0;
-			}
-			int m = values[0];
-			for (int i = 1; i < values.Length; i++)
-			{
-				if (values[i] > m)
-				{
-					m = values[i];
-				}
-			}
-			return m;
-		}
-
 		public static float Pow(float f, float p)
 		{
 			return (float)Math.Pow(f, p);
-		}
-
-		public static float Exp(float power)
-		{
-			return (float)Math.Exp(power);
-		}
-
-		public static float Log(float f, float p)
-		{
-			return (float)Math.Log(f, p);
-		}
-
-		public static float Log(float f)
-		{
-			return (float)Math.Log(f);
-		}
-
-		public static float Log10(float f)
-		{
-			return (float)Math.Log10(f);
-		}
-
-		public static float Ceil(float f)
-		{
-			return (float)Math.Ceiling(f);
 		}
 
 		public static float Floor(float f)
@@ -194,16 +89,6 @@ namespace UnityEngine
 		public static float Round(float f)
 		{
 			return (float)Math.Round(f);
-		}
-
-		public static int CeilToInt(float f)
-		{
-			return (int)Math.Ceiling(f);
-		}
-
-		public static int FloorToInt(float f)
-		{
-			return (int)Math.Floor(f);
 		}
 
 		public static int RoundToInt(float f)
@@ -260,21 +145,6 @@ namespace UnityEngine
 			return a + (b - a) * Clamp01(t);
 		}
 
-		public static float LerpUnclamped(float a, float b, float t)
-		{
-			return a + (b - a) * t;
-		}
-
-		public static float LerpAngle(float a, float b, float t)
-		{
-			float delta = Repeat(b - a, 360f);
-			if (delta > 180f)
-			{
-				delta -= 360f;
-			}
-			return a + delta * Clamp01(t);
-		}
-
 		public static float MoveTowards(float current, float target, float maxDelta)
 		{
 			if (Math.Abs(target - current) <= maxDelta)
@@ -294,13 +164,6 @@ namespace UnityEngine
 			return MoveTowards(current, current + delta, maxDelta);
 		}
 
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
-		}
-
 		public static bool Approximately(float a, float b)
 		{
 			return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
@@ -309,11 +172,6 @@ namespace UnityEngine
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
 		{
 			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-		}
-
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
-		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
 		}
 
 		// Critically damped spring approximation, stable for any step.
@@ -348,11 +206,6 @@ namespace UnityEngine
 			return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
 		}
 
-		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
-		{
-			return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-		}
-
 		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
 		{
 			target = current + DeltaAngle(current, target);
@@ -362,21 +215,6 @@ namespace UnityEngine
 		public static float Repeat(float t, float length)
 		{
 			return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
-		}
-
-		public static float PingPong(float t, float length)
-		{
-			t = Repeat(t, length * 2f);
-			return length - Math.Abs(t - length);
-		}
-
-		public static float InverseLerp(float a, float b, float value)
-		{
-			if (a != b)
-			{
-				return Clamp01((value - a) / (b - a));
-			}
-			return 0f;
 		}
 
 		public static float DeltaAngle(float current, float target)

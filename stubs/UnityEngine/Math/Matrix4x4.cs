@@ -26,14 +26,6 @@ namespace UnityEngine
 		public float m23;
 		public float m33;
 
-		public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-		{
-			m00 = column0.x; m01 = column1.x; m02 = column2.x; m03 = column3.x;
-			m10 = column0.y; m11 = column1.y; m12 = column2.y; m13 = column3.y;
-			m20 = column0.z; m21 = column1.z; m22 = column2.z; m23 = column3.z;
-			m30 = column0.w; m31 = column1.w; m32 = column2.w; m33 = column3.w;
-		}
-
 		public float this[int row, int column]
 		{
 			get { return this[row + column * 4]; }
@@ -106,124 +98,14 @@ namespace UnityEngine
 		}
 
 		[IgnoreDataMember]
-		public bool isIdentity
-		{
-			get { return this == identity; }
-		}
-
-		[IgnoreDataMember]
-		public Matrix4x4 transpose
-		{
-			get { return Transpose(this); }
-		}
-
-		[IgnoreDataMember]
 		public Matrix4x4 inverse
 		{
 			get { return Inverse(this); }
 		}
 
-		[IgnoreDataMember]
-		public float determinant
-		{
-			get { return Determinant(this); }
-		}
-
-		// The rotation of the upper 3x3 part once its scale is taken out.
-		[IgnoreDataMember]
-		public Quaternion rotation
-		{
-			get
-			{
-				Vector3 c0 = new Vector3(m00, m10, m20);
-				Vector3 c1 = new Vector3(m01, m11, m21);
-				Vector3 c2 = new Vector3(m02, m12, m22);
-				if (Determinant3x3() < 0f)
-				{
-					c0 = -c0;
-				}
-				c0 = c0.normalized;
-				c1 = (c1 - c0 * Vector3.Dot(c0, c1)).normalized;
-				c2 = Vector3.Cross(c0, c1);
-				if (c0.sqrMagnitude < 0.5f || c1.sqrMagnitude < 0.5f)
-				{
-					return Quaternion.identity;
-				}
-				return Quaternion.FromMatrixColumns(c0, c1, c2);
-			}
-		}
-
-		[IgnoreDataMember]
-		public Vector3 lossyScale
-		{
-			get
-			{
-				float sx = new Vector3(m00, m10, m20).magnitude;
-				float sy = new Vector3(m01, m11, m21).magnitude;
-				float sz = new Vector3(m02, m12, m22).magnitude;
-				if (Determinant3x3() < 0f)
-				{
-					sx = -sx;
-				}
-				return new Vector3(sx, sy, sz);
-			}
-		}
-
-		private float Determinant3x3()
-		{
-			return m00 * (m11 * m22 - m12 * m21) - m01 * (m10 * m22 - m12 * m20) + m02 * (m10 * m21 - m11 * m20);
-		}
-
-		public Vector3 GetPosition()
-		{
-			return new Vector3(m03, m13, m23);
-		}
-
 		public Vector4 GetColumn(int index)
 		{
 			return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-		}
-
-		public Vector4 GetRow(int index)
-		{
-			return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-		}
-
-		public void SetColumn(int index, Vector4 column)
-		{
-			this[0, index] = column.x;
-			this[1, index] = column.y;
-			this[2, index] = column.z;
-			this[3, index] = column.w;
-		}
-
-		public void SetRow(int index, Vector4 row)
-		{
-			this[index, 0] = row.x;
-			this[index, 1] = row.y;
-			this[index, 2] = row.z;
-			this[index, 3] = row.w;
-		}
-
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-		{
-			this = TRS(pos, q, s);
-		}
-
-		public Vector3 MultiplyPoint(Vector3 point)
-		{
-			float x = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-			float y = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-			float z = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-			float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-			if (w != 0f && w != 1f)
-			{
-				float inv = 1f / w;
-				x *= inv;
-				y *= inv;
-				z *= inv;
-			}
-			return new Vector3(x, y, z);
 		}
 
 		public Vector3 MultiplyPoint3x4(Vector3 point)
@@ -240,30 +122,6 @@ namespace UnityEngine
 				m00 * vector.x + m01 * vector.y + m02 * vector.z,
 				m10 * vector.x + m11 * vector.y + m12 * vector.z,
 				m20 * vector.x + m21 * vector.y + m22 * vector.z);
-		}
-
-		public static Matrix4x4 Translate(Vector3 vector)
-		{
-			Matrix4x4 m = identity;
-			m.m03 = vector.x;
-			m.m13 = vector.y;
-			m.m23 = vector.z;
-			return m;
-		}
-
-		public static Matrix4x4 Scale(Vector3 vector)
-		{
-			Matrix4x4 m = new Matrix4x4();
-			m.m00 = vector.x;
-			m.m11 = vector.y;
-			m.m22 = vector.z;
-			m.m33 = 1f;
-			return m;
-		}
-
-		public static Matrix4x4 Rotate(Quaternion q)
-		{
-			return TRS(Vector3.zero, q, Vector3.one);
 		}
 
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
@@ -298,26 +156,6 @@ namespace UnityEngine
 			m.m23 = pos.z;
 			m.m33 = 1f;
 			return m;
-		}
-
-		public static Matrix4x4 Transpose(Matrix4x4 m)
-		{
-			Matrix4x4 r = new Matrix4x4();
-			for (int row = 0; row < 4; row++)
-			{
-				for (int col = 0; col < 4; col++)
-				{
-					r[row, col] = m[col, row];
-				}
-			}
-			return r;
-		}
-
-		public static float Determinant(Matrix4x4 m)
-		{
-			double[] a = ToArray(m);
-			double[] inv = new double[16];
-			return (float)Cofactors(a, inv);
 		}
 
 		// General inverse by cofactors (double precision); a singular matrix gives the zero matrix.
@@ -373,31 +211,6 @@ namespace UnityEngine
 			return a[0] * inv[0] + a[1] * inv[4] + a[2] * inv[8] + a[3] * inv[12];
 		}
 
-		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-		{
-			float cot = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5f);
-			float depth = zNear - zFar;
-			Matrix4x4 m = new Matrix4x4();
-			m.m00 = cot / aspect;
-			m.m11 = cot;
-			m.m22 = (zFar + zNear) / depth;
-			m.m23 = 2f * zFar * zNear / depth;
-			m.m32 = -1f;
-			return m;
-		}
-
-		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-		{
-			Matrix4x4 m = identity;
-			m.m00 = 2f / (right - left);
-			m.m11 = 2f / (top - bottom);
-			m.m22 = -2f / (zFar - zNear);
-			m.m03 = -(right + left) / (right - left);
-			m.m13 = -(top + bottom) / (top - bottom);
-			m.m23 = -(zFar + zNear) / (zFar - zNear);
-			return m;
-		}
-
 		public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
 		{
 			Matrix4x4 r = new Matrix4x4();
@@ -418,16 +231,6 @@ namespace UnityEngine
 				lhs.m10 * vector.x + lhs.m11 * vector.y + lhs.m12 * vector.z + lhs.m13 * vector.w,
 				lhs.m20 * vector.x + lhs.m21 * vector.y + lhs.m22 * vector.z + lhs.m23 * vector.w,
 				lhs.m30 * vector.x + lhs.m31 * vector.y + lhs.m32 * vector.z + lhs.m33 * vector.w);
-		}
-
-		public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs)
-		{
-			return lhs.Equals(rhs);
-		}
-
-		public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs)
-		{
-			return !lhs.Equals(rhs);
 		}
 
 		public bool Equals(Matrix4x4 other)

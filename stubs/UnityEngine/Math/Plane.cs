@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Plane (Unity engine): plane as unit normal and distance (dot(n, p) + d == 0),
-// Raycast, GetDistanceToPoint, GetSide, ClosestPointOnPlane.
+// and Raycast.
 using System;
-using System.Runtime.Serialization;
 
 namespace UnityEngine
 {
@@ -16,76 +15,6 @@ namespace UnityEngine
 		{
 			m_Normal = inNormal.normalized;
 			m_Distance = -Vector3.Dot(m_Normal, inPoint);
-		}
-
-		public Plane(Vector3 inNormal, float d)
-		{
-			m_Normal = inNormal.normalized;
-			m_Distance = d;
-		}
-
-		public Plane(Vector3 a, Vector3 b, Vector3 c)
-		{
-			m_Normal = Vector3.Cross(b - a, c - a).normalized;
-			m_Distance = -Vector3.Dot(m_Normal, a);
-		}
-
-		public Vector3 normal
-		{
-			get { return m_Normal; }
-			set { m_Normal = value; }
-		}
-
-		public float distance
-		{
-			get { return m_Distance; }
-			set { m_Distance = value; }
-		}
-
-		[IgnoreDataMember]
-		public Plane flipped
-		{
-			get { return new Plane(-m_Normal, -m_Distance); }
-		}
-
-		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
-		{
-			m_Normal = inNormal.normalized;
-			m_Distance = -Vector3.Dot(m_Normal, inPoint);
-		}
-
-		public void Set3Points(Vector3 a, Vector3 b, Vector3 c)
-		{
-			this = new Plane(a, b, c);
-		}
-
-		public void Flip()
-		{
-			m_Normal = -m_Normal;
-			m_Distance = -m_Distance;
-		}
-
-		public Vector3 ClosestPointOnPlane(Vector3 point)
-		{
-			float d = Vector3.Dot(m_Normal, point) + m_Distance;
-			return point - m_Normal * d;
-		}
-
-		public float GetDistanceToPoint(Vector3 point)
-		{
-			return Vector3.Dot(m_Normal, point) + m_Distance;
-		}
-
-		public bool GetSide(Vector3 point)
-		{
-			return Vector3.Dot(m_Normal, point) + m_Distance > 0f;
-		}
-
-		public bool SameSide(Vector3 inPt0, Vector3 inPt1)
-		{
-			float d0 = GetDistanceToPoint(inPt0);
-			float d1 = GetDistanceToPoint(inPt1);
-			return (d0 > 0f && d1 > 0f) || (d0 <= 0f && d1 <= 0f);
 		}
 
 		// enter is the distance along the ray to the plane; false when the ray is parallel or points away

@@ -9,8 +9,6 @@ namespace UnityEngine
 	[Serializable]
 	public struct Quaternion : IEquatable<Quaternion>
 	{
-		public const float kEpsilon = 1e-6f;
-
 		public float x;
 
 		public float y;
@@ -27,32 +25,6 @@ namespace UnityEngine
 			this.w = w;
 		}
 
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return x;
-					case 1: return y;
-					case 2: return z;
-					case 3: return w;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					case 2: z = value; break;
-					case 3: w = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-		}
-
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
 		[IgnoreDataMember]
@@ -62,58 +34,9 @@ namespace UnityEngine
 			set { this = Euler(value); }
 		}
 
-		[IgnoreDataMember]
-		public Quaternion normalized
-		{
-			get { return Normalize(this); }
-		}
-
-		public void Set(float newX, float newY, float newZ, float newW)
-		{
-			x = newX;
-			y = newY;
-			z = newZ;
-			w = newW;
-		}
-
-		public void Normalize()
-		{
-			this = Normalize(this);
-		}
-
-		public void SetLookRotation(Vector3 view)
-		{
-			this = LookRotation(view);
-		}
-
 		public void SetLookRotation(Vector3 view, Vector3 up)
 		{
 			this = LookRotation(view, up);
-		}
-
-		public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection)
-		{
-			this = FromToRotation(fromDirection, toDirection);
-		}
-
-		public void ToAngleAxis(out float angle, out Vector3 axis)
-		{
-			Quaternion q = Normalize(this);
-			if (q.w < 0f)
-			{
-				q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-			}
-			double w = Math.Min(1.0, (double)q.w);
-			angle = (float)(2.0 * Math.Acos(w) * (180.0 / Math.PI));
-			double s = Math.Sqrt(1.0 - w * w);
-			if (s < 1e-6)
-			{
-				axis = Vector3.right;
-			}
-			else
-			{
-				axis = new Vector3((float)(q.x / s), (float)(q.y / s), (float)(q.z / s));
-			}
 		}
 
 		public static Quaternion Normalize(Quaternion q)
@@ -278,11 +201,6 @@ namespace UnityEngine
 			return Normalize(new Quaternion((float)qx, (float)qy, (float)qz, (float)qw));
 		}
 
-		internal static Quaternion FromMatrixColumns(Vector3 right, Vector3 up, Vector3 forward)
-		{
-			return FromBasis(right, up, forward);
-		}
-
 		public static Quaternion LookRotation(Vector3 forward)
 		{
 			return LookRotation(forward, Vector3.up);
@@ -333,76 +251,6 @@ namespace UnityEngine
 			return Normalize(new Quaternion(c.x, c.y, c.z, 1f + d));
 		}
 
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return IsEqualUsingDot(dot) ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
-		}
-
-		private static bool IsEqualUsingDot(float dot)
-		{
-			return dot > 1f - kEpsilon;
-		}
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			return LerpUnclamped(a, b, Mathf.Clamp01(t));
-		}
-
-		public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			if (Dot(a, b) < 0f)
-			{
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			}
-			Quaternion r = new Quaternion(
-				a.x + (b.x - a.x) * t,
-				a.y + (b.y - a.y) * t,
-				a.z + (b.z - a.z) * t,
-				a.w + (b.w - a.w) * t);
-			return Normalize(r);
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-		}
-
-		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			a = Normalize(a);
-			b = Normalize(b);
-			double cos = Dot(a, b);
-			if (cos < 0.0)
-			{
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-				cos = -cos;
-			}
-			if (cos > 0.9995)
-			{
-				return LerpUnclamped(a, b, t);
-			}
-			double theta = Math.Acos(Math.Min(cos, 1.0));
-			double sin = Math.Sin(theta);
-			double wa = Math.Sin((1.0 - t) * theta) / sin;
-			double wb = Math.Sin(t * theta) / sin;
-			return Normalize(new Quaternion(
-				(float)(a.x * wa + b.x * wb),
-				(float)(a.y * wa + b.y * wb),
-				(float)(a.z * wa + b.z * wb),
-				(float)(a.w * wa + b.w * wb)));
-		}
-
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			if (angle == 0f)
-			{
-				return to;
-			}
-			return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
-		}
-
 		public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
 		{
 			return new Quaternion(
@@ -430,16 +278,6 @@ namespace UnityEngine
 				(1f - (yy + zz)) * point.x + (xy - wz) * point.y + (xz + wy) * point.z,
 				(xy + wz) * point.x + (1f - (xx + zz)) * point.y + (yz - wx) * point.z,
 				(xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z);
-		}
-
-		public static bool operator ==(Quaternion lhs, Quaternion rhs)
-		{
-			return IsEqualUsingDot(Dot(lhs, rhs));
-		}
-
-		public static bool operator !=(Quaternion lhs, Quaternion rhs)
-		{
-			return !(lhs == rhs);
 		}
 
 		public bool Equals(Quaternion other)

@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine.Random (Unity engine): one seeded pseudo-random stream. Range(int, int) has an
 // exclusive max, Range(float, float) and value are inclusive of both ends.
-using System;
-
 namespace UnityEngine
 {
 	public static class Random

@@ -11,8 +11,6 @@ namespace UnityEngine
 	{
 		public const float kEpsilon = 1e-5f;
 
-		public const float kEpsilonNormalSqrt = 1e-15f;
-
 		public float x;
 
 		public float y;
@@ -23,39 +21,9 @@ namespace UnityEngine
 			this.y = y;
 		}
 
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return x;
-					case 1: return y;
-					default: throw new IndexOutOfRangeException("Invalid Vector2 index!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Vector2 index!");
-				}
-			}
-		}
-
 		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
 
 		public static Vector2 one { get { return new Vector2(1f, 1f); } }
-
-		public static Vector2 up { get { return new Vector2(0f, 1f); } }
-
-		public static Vector2 down { get { return new Vector2(0f, -1f); } }
-
-		public static Vector2 left { get { return new Vector2(-1f, 0f); } }
-
-		public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
 		[IgnoreDataMember]
 		public Vector2 normalized
@@ -74,18 +42,6 @@ namespace UnityEngine
 			get { return (float)Math.Sqrt((double)x * x + (double)y * y); }
 		}
 
-		[IgnoreDataMember]
-		public float sqrMagnitude
-		{
-			get { return x * x + y * y; }
-		}
-
-		public void Set(float newX, float newY)
-		{
-			x = newX;
-			y = newY;
-		}
-
 		public void Normalize()
 		{
 			float mag = magnitude;
@@ -99,99 +55,9 @@ namespace UnityEngine
 			}
 		}
 
-		public void Scale(Vector2 scale)
-		{
-			x *= scale.x;
-			y *= scale.y;
-		}
-
 		public static Vector2 Scale(Vector2 a, Vector2 b)
 		{
 			return new Vector2(a.x * b.x, a.y * b.y);
-		}
-
-		public static float Dot(Vector2 lhs, Vector2 rhs)
-		{
-			return lhs.x * rhs.x + lhs.y * rhs.y;
-		}
-
-		public static float Distance(Vector2 a, Vector2 b)
-		{
-			return (a - b).magnitude;
-		}
-
-		public static float SqrMagnitude(Vector2 a)
-		{
-			return a.x * a.x + a.y * a.y;
-		}
-
-		public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
-		{
-			return LerpUnclamped(a, b, Mathf.Clamp01(t));
-		}
-
-		public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t)
-		{
-			return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-		}
-
-		public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-		{
-			Vector2 toVector = target - current;
-			float sqDist = toVector.sqrMagnitude;
-			if (sqDist == 0f || (maxDistanceDelta >= 0f && sqDist <= maxDistanceDelta * maxDistanceDelta))
-			{
-				return target;
-			}
-			float dist = (float)Math.Sqrt(sqDist);
-			return current + toVector / dist * maxDistanceDelta;
-		}
-
-		public static Vector2 ClampMagnitude(Vector2 vector, float maxLength)
-		{
-			float sqr = vector.sqrMagnitude;
-			if (sqr > maxLength * maxLength)
-			{
-				return vector * (maxLength / (float)Math.Sqrt(sqr));
-			}
-			return vector;
-		}
-
-		public static float Angle(Vector2 from, Vector2 to)
-		{
-			float denominator = (float)Math.Sqrt((double)from.sqrMagnitude * to.sqrMagnitude);
-			if (denominator < kEpsilonNormalSqrt)
-			{
-				return 0f;
-			}
-			float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
-			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-		}
-
-		public static float SignedAngle(Vector2 from, Vector2 to)
-		{
-			float unsigned = Angle(from, to);
-			return unsigned * Mathf.Sign(from.x * to.y - from.y * to.x);
-		}
-
-		public static Vector2 Perpendicular(Vector2 inDirection)
-		{
-			return new Vector2(-inDirection.y, inDirection.x);
-		}
-
-		public static Vector2 Reflect(Vector2 inDirection, Vector2 inNormal)
-		{
-			return inDirection - inNormal * (2f * Dot(inNormal, inDirection));
-		}
-
-		public static Vector2 Min(Vector2 lhs, Vector2 rhs)
-		{
-			return new Vector2(Math.Min(lhs.x, rhs.x), Math.Min(lhs.y, rhs.y));
-		}
-
-		public static Vector2 Max(Vector2 lhs, Vector2 rhs)
-		{
-			return new Vector2(Math.Max(lhs.x, rhs.x), Math.Max(lhs.y, rhs.y));
 		}
 
 		public static Vector2 operator +(Vector2 a, Vector2 b)
@@ -202,31 +68,6 @@ namespace UnityEngine
 		public static Vector2 operator -(Vector2 a, Vector2 b)
 		{
 			return new Vector2(a.x - b.x, a.y - b.y);
-		}
-
-		public static Vector2 operator -(Vector2 a)
-		{
-			return new Vector2(-a.x, -a.y);
-		}
-
-		public static Vector2 operator *(Vector2 a, Vector2 b)
-		{
-			return new Vector2(a.x * b.x, a.y * b.y);
-		}
-
-		public static Vector2 operator /(Vector2 a, Vector2 b)
-		{
-			return new Vector2(a.x / b.x, a.y / b.y);
-		}
-
-		public static Vector2 operator *(Vector2 a, float d)
-		{
-			return new Vector2(a.x * d, a.y * d);
-		}
-
-		public static Vector2 operator *(float d, Vector2 a)
-		{
-			return new Vector2(a.x * d, a.y * d);
 		}
 
 		public static Vector2 operator /(Vector2 a, float d)

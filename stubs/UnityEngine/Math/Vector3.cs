@@ -33,30 +33,6 @@ namespace UnityEngine
 			z = 0f;
 		}
 
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return x;
-					case 1: return y;
-					case 2: return z;
-					default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					case 2: z = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
-				}
-			}
-		}
-
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
 
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
@@ -69,13 +45,7 @@ namespace UnityEngine
 
 		public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
 
-		public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
-
 		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
-
-		public static Vector3 positiveInfinity { get { return new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity); } }
-
-		public static Vector3 negativeInfinity { get { return new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity); } }
 
 		[IgnoreDataMember]
 		public Vector3 normalized
@@ -95,23 +65,9 @@ namespace UnityEngine
 			get { return x * x + y * y + z * z; }
 		}
 
-		public void Set(float newX, float newY, float newZ)
-		{
-			x = newX;
-			y = newY;
-			z = newZ;
-		}
-
 		public void Normalize()
 		{
 			this = Normalize(this);
-		}
-
-		public void Scale(Vector3 scale)
-		{
-			x *= scale.x;
-			y *= scale.y;
-			z *= scale.z;
 		}
 
 		public static Vector3 Normalize(Vector3 value)
@@ -167,17 +123,6 @@ namespace UnityEngine
 			return new Vector3(Math.Max(lhs.x, rhs.x), Math.Max(lhs.y, rhs.y), Math.Max(lhs.z, rhs.z));
 		}
 
-		public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
-		{
-			float sqr = vector.sqrMagnitude;
-			if (sqr > maxLength * maxLength)
-			{
-				float mag = (float)Math.Sqrt(sqr);
-				return vector * (maxLength / mag);
-			}
-			return vector;
-		}
-
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
 		{
 			return LerpUnclamped(a, b, Mathf.Clamp01(t));
@@ -186,27 +131,6 @@ namespace UnityEngine
 		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
 		{
 			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-		}
-
-		public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-		{
-			return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-		}
-
-		// Spherical interpolation of the direction, linear interpolation of the length.
-		public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
-		{
-			float magA = a.magnitude;
-			float magB = b.magnitude;
-			if (magA < kEpsilon || magB < kEpsilon)
-			{
-				return LerpUnclamped(a, b, t);
-			}
-			Vector3 dirA = a / magA;
-			Vector3 dirB = b / magB;
-			float angle = (float)Math.Acos(Mathf.Clamp(Dot(dirA, dirB), -1f, 1f));
-			float length = magA + (magB - magA) * t;
-			return RotateDirection(dirA, dirB, angle * t) * length;
 		}
 
 		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
@@ -259,42 +183,6 @@ namespace UnityEngine
 			return from * (float)Math.Cos(angle) + perp * (float)Math.Sin(angle);
 		}
 
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
-		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
-		}
-
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed)
-		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-		}
-
-		// Critically damped spring approximation on the vector (length of the change clamped by maxSpeed).
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			if (deltaTime <= 0f)
-			{
-				return current;
-			}
-			smoothTime = Math.Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime;
-			float x = omega * deltaTime;
-			float decay = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-			Vector3 change = current - target;
-			Vector3 originalTarget = target;
-			change = ClampMagnitude(change, maxSpeed * smoothTime);
-			target = current - change;
-			Vector3 temp = (currentVelocity + change * omega) * deltaTime;
-			currentVelocity = (currentVelocity - temp * omega) * decay;
-			Vector3 output = target + (change + temp) * decay;
-			if (Dot(originalTarget - current, output - originalTarget) > 0f)
-			{
-				output = originalTarget;
-				currentVelocity = (output - originalTarget) / deltaTime;
-			}
-			return output;
-		}
-
 		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
 		{
 			float sqrMag = Dot(onNormal, onNormal);
@@ -303,16 +191,6 @@ namespace UnityEngine
 				return zero;
 			}
 			return onNormal * (Dot(vector, onNormal) / sqrMag);
-		}
-
-		public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-		{
-			return vector - Project(vector, planeNormal);
-		}
-
-		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-		{
-			return inDirection - inNormal * (2f * Dot(inNormal, inDirection));
 		}
 
 		public static float Angle(Vector3 from, Vector3 to)
@@ -324,12 +202,6 @@ namespace UnityEngine
 			}
 			float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
 			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-		}
-
-		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-		{
-			float unsigned = Angle(from, to);
-			return unsigned * Mathf.Sign(Dot(axis, Cross(from, to)));
 		}
 
 		public static Vector3 operator +(Vector3 a, Vector3 b)

@@ -1,8 +1,6 @@
 // Stand-in helper for the Unity physics engine (internal to the stand-in): a collider's world-space shape, an
 // oriented box or a sphere, with the plain geometry the stand-in physics needs (bounds, closest point,
-// overlap with its separation axis, ray and swept-sphere tests).
-using System;
-
+// overlap with its separation axis).
 namespace UnityEngine
 {
 	internal struct ColliderShape
@@ -215,81 +213,6 @@ namespace UnityEngine
 					normal = dist < 0f ? -axis : axis;
 				}
 			}
-			return true;
-		}
-
-		/// <summary>Ray (unit direction) against the shape grown by inflate; a ray starting inside does not hit.</summary>
-		public bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, float inflate, out float distance, out Vector3 normal)
-		{
-			distance = 0f;
-			normal = Vector3.zero;
-			if (m_isSphere)
-			{
-				float r = m_radius + inflate;
-				Vector3 oc = origin - m_center;
-				float b = Vector3.Dot(oc, direction);
-				float c = Vector3.Dot(oc, oc) - r * r;
-				if (c <= 0f)
-				{
-					return false;
-				}
-				float disc = b * b - c;
-				if (disc < 0f)
-				{
-					return false;
-				}
-				float t = -b - Mathf.Sqrt(disc);
-				if (t < 0f || t > maxDistance)
-				{
-					return false;
-				}
-				distance = t;
-				normal = (origin + direction * t - m_center).normalized;
-				return true;
-			}
-			Vector3 o = origin - m_center;
-			float tMin = float.NegativeInfinity;
-			float tMax = float.PositiveInfinity;
-			Vector3 hitNormal = Vector3.zero;
-			for (int i = 0; i < 3; i++)
-			{
-				Vector3 axis = Axis(ref this, i);
-				float h = m_half[i] + inflate;
-				float oi = Vector3.Dot(o, axis);
-				float di = Vector3.Dot(direction, axis);
-				if (Mathf.Abs(di) < 1e-9f)
-				{
-					if (Mathf.Abs(oi) > h)
-					{
-						return false;
-					}
-					continue;
-				}
-				float t1 = (-h - oi) / di;
-				float t2 = (h - oi) / di;
-				if (t1 > t2)
-				{
-					float swap = t1;
-					t1 = t2;
-					t2 = swap;
-				}
-				if (t1 > tMin)
-				{
-					tMin = t1;
-					hitNormal = di > 0f ? -axis : axis;
-				}
-				tMax = Mathf.Min(tMax, t2);
-				if (tMin > tMax)
-				{
-					return false;
-				}
-			}
-			if (tMin < 0f || tMin > maxDistance)
-			{
-				return false;
-			}
-			distance = tMin;
-			normal = hitNormal;
 			return true;
 		}
 

@@ -1,7 +1,6 @@
-// Stand-in for UnityEngine.Collider, BoxCollider, SphereCollider and CapsuleCollider (Unity engine): plain
-// shapes for the stand-in physics. A box is oriented by the transform's rotation and scaled by its lossy
-// scale; a sphere takes the largest scale axis; a capsule is treated as the box around it; a bare Collider
-// (no shape information) is a unit box at the transform.
+// Stand-in for UnityEngine.Collider, BoxCollider and SphereCollider (Unity engine): plain shapes for the
+// stand-in physics. A box is oriented by the transform's rotation and scaled by its lossy scale; a sphere
+// takes the largest scale axis; a bare Collider (no shape information) is a unit box at the transform.
 namespace UnityEngine
 {
 	public class Collider : Component
@@ -50,12 +49,6 @@ namespace UnityEngine
 			get { return ColliderShape.Of(this).ToBounds(); }
 		}
 
-		/// <summary>The point on the collider nearest to position (position itself when inside).</summary>
-		public Vector3 ClosestPoint(Vector3 position)
-		{
-			return ColliderShape.Of(this).ClosestPoint(position);
-		}
-
 		/// <summary>Local shape: a box (center, size) or, when sphere is true, a sphere (center, size.x = radius).</summary>
 		internal virtual void GetLocalShape(out bool sphere, out Vector3 center, out Vector3 size)
 		{
@@ -98,15 +91,7 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		private Vector3 m_center;
-
 		private float m_radius = 0.5f;
-
-		public Vector3 center
-		{
-			get { return m_center; }
-			set { m_center = value; }
-		}
 
 		public float radius
 		{
@@ -117,54 +102,8 @@ namespace UnityEngine
 		internal override void GetLocalShape(out bool sphere, out Vector3 center, out Vector3 size)
 		{
 			sphere = true;
-			center = m_center;
+			center = Vector3.zero;
 			size = new Vector3(m_radius, m_radius, m_radius);
-		}
-	}
-
-	public class CapsuleCollider : Collider
-	{
-		private Vector3 m_center;
-
-		private float m_radius = 0.5f;
-
-		private float m_height = 2f;
-
-		private int m_direction = 1;
-
-		public Vector3 center
-		{
-			get { return m_center; }
-			set { m_center = value; }
-		}
-
-		public float radius
-		{
-			get { return m_radius; }
-			set { m_radius = value; }
-		}
-
-		public float height
-		{
-			get { return m_height; }
-			set { m_height = value; }
-		}
-
-		/// <summary>0 = X, 1 = Y, 2 = Z.</summary>
-		public int direction
-		{
-			get { return m_direction; }
-			set { m_direction = value; }
-		}
-
-		internal override void GetLocalShape(out bool sphere, out Vector3 center, out Vector3 size)
-		{
-			sphere = false;
-			center = m_center;
-			float width = 2f * m_radius;
-			float length = Mathf.Max(m_height, width);
-			size = new Vector3(width, width, width);
-			size[Mathf.Clamp(m_direction, 0, 2)] = length;
 		}
 	}
 }

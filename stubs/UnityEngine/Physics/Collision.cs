@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Collision, ContactPoint, RaycastHit and QueryTriggerInteraction (Unity engine):
+// Stand-in for UnityEngine.Collision, ContactPoint and QueryTriggerInteraction (Unity engine):
 // plain data filled by the stand-in physics (PhysicsWorld.cs, Physics.cs).
 using System;
 
@@ -7,7 +7,6 @@ namespace UnityEngine
 	public enum QueryTriggerInteraction
 	{
 		UseGlobal = 0,
-		Ignore = 1,
 		Collide = 2
 	}
 
@@ -15,47 +14,14 @@ namespace UnityEngine
 	{
 		private Vector3 m_point;
 
-		private Vector3 m_normal;
-
-		private Collider m_thisCollider;
-
-		private Collider m_otherCollider;
-
-		private float m_separation;
-
-		internal ContactPoint(Vector3 point, Vector3 normal, Collider thisCollider, Collider otherCollider, float separation)
+		internal ContactPoint(Vector3 point)
 		{
 			m_point = point;
-			m_normal = normal;
-			m_thisCollider = thisCollider;
-			m_otherCollider = otherCollider;
-			m_separation = separation;
 		}
 
 		public Vector3 point
 		{
 			get { return m_point; }
-		}
-
-		/// <summary>Points from the other collider towards this one.</summary>
-		public Vector3 normal
-		{
-			get { return m_normal; }
-		}
-
-		public Collider thisCollider
-		{
-			get { return m_thisCollider; }
-		}
-
-		public Collider otherCollider
-		{
-			get { return m_otherCollider; }
-		}
-
-		public float separation
-		{
-			get { return m_separation; }
 		}
 	}
 
@@ -78,18 +44,6 @@ namespace UnityEngine
 			m_relativeVelocity = relativeVelocity;
 		}
 
-		/// <summary>The other collider.</summary>
-		public Collider collider
-		{
-			get { return m_collider; }
-		}
-
-		/// <summary>The other collider's Rigidbody, null for a static collider.</summary>
-		public Rigidbody rigidbody
-		{
-			get { return m_rigidbody; }
-		}
-
 		/// <summary>The other object: its Rigidbody's object when it has one, else the collider's.</summary>
 		public GameObject gameObject
 		{
@@ -103,15 +57,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Transform transform
-		{
-			get
-			{
-				GameObject go = gameObject;
-				return go != null ? go.transform : null;
-			}
-		}
-
 		public ContactPoint[] contacts
 		{
 			get { return m_contacts; }
@@ -121,67 +66,6 @@ namespace UnityEngine
 		public Vector3 relativeVelocity
 		{
 			get { return m_relativeVelocity; }
-		}
-	}
-
-	public struct RaycastHit
-	{
-		private Vector3 m_point;
-
-		private Vector3 m_normal;
-
-		private float m_distance;
-
-		private Collider m_collider;
-
-		internal RaycastHit(Collider collider, Vector3 point, Vector3 normal, float distance)
-		{
-			m_collider = collider;
-			m_point = point;
-			m_normal = normal;
-			m_distance = distance;
-		}
-
-		public Vector3 point
-		{
-			get { return m_point; }
-			set { m_point = value; }
-		}
-
-		public Vector3 normal
-		{
-			get { return m_normal; }
-			set { m_normal = value; }
-		}
-
-		public float distance
-		{
-			get { return m_distance; }
-			set { m_distance = value; }
-		}
-
-		public Collider collider
-		{
-			get { return m_collider; }
-		}
-
-		public Rigidbody rigidbody
-		{
-			get { return m_collider != null ? m_collider.attachedRigidbody : null; }
-		}
-
-		/// <summary>The hit Rigidbody's transform, else the collider's.</summary>
-		public Transform transform
-		{
-			get
-			{
-				Rigidbody rb = rigidbody;
-				if (rb != null)
-				{
-					return rb.transform;
-				}
-				return m_collider != null ? m_collider.transform : null;
-			}
 		}
 	}
 }

@@ -2,12 +2,12 @@
 // Physics.Simulate once per fixed step after FixedUpdate. Plain, not PhysX:
 // - every active, awake, non-kinematic Rigidbody gets gravity, its accumulated forces and impulses, drag and
 //   its constraints, then moves and turns (about its centre of mass) and writes its transform; a pending
-//   MovePosition/MoveRotation is applied first (kinematic bodies only take those);
+//   MoveRotation is applied first (kinematic bodies only take that);
 // - the world has a ground plane at y = 0 (this port has no ground meshes): a dynamic body whose lowest
 //   non-trigger collider point is below 0 is lifted to 0 and loses its downward velocity; the ground sends
-//   no messages and raycasts do not hit it;
+//   no messages and queries do not hit it;
 // - live colliders (enabled, on active objects) are tested pairwise (boxes, spheres) with a 0.01 contact
-//   margin, skipping pairs on the same Rigidbody, pairs with no Rigidbody, ignored pairs and ignored layers;
+//   margin, skipping pairs on the same Rigidbody and pairs with no Rigidbody;
 //   a pair with a trigger sends OnTriggerEnter/Stay/Exit(Collider), otherwise (at least one non-kinematic
 //   body) the bodies are pushed apart along the separation axis, the approaching velocity is removed (no
 //   bounce, no friction) and OnCollisionEnter/Stay/Exit(Collision) are sent. Messages go to the collider's
@@ -60,11 +60,6 @@ namespace UnityEngine
 
 			public Vector3 m_point;
 
-			// From a towards b.
-			public Vector3 m_normal;
-
-			public float m_separation;
-
 			// Velocity of b minus velocity of a, before resolution.
 			public Vector3 m_relative;
 		}
@@ -93,10 +88,6 @@ namespace UnityEngine
 		private static readonly List<long> s_ended = new List<long>();
 
 		private static readonly List<ContactEvent> s_events = new List<ContactEvent>();
-
-		private static readonly HashSet<long> s_ignoredPairs = new HashSet<long>();
-
-		private static readonly uint[] s_ignoredLayers = new uint[32];
 
 		private static readonly Dictionary<(Type, string), bool> s_declares = new Dictionary<(Type, string), bool>();
 
@@ -163,57 +154,6 @@ namespace UnityEngine
 			get { return s_allColliders; }
 		}
 
-		// ---- ignore settings ----------------------------------------------------------------------------------
-
-		public static void IgnoreCollision(Collider a, Collider b, bool ignore)
-		{
-			if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
-			{
-				return;
-			}
-			long key = PairKey(a, b);
-			if (ignore)
-			{
-				s_ignoredPairs.Add(key);
-			}
-			else
-			{
-				s_ignoredPairs.Remove(key);
-			}
-		}
-
-		public static bool GetIgnoreCollision(Collider a, Collider b)
-		{
-			return !ReferenceEquals(a, null) && !ReferenceEquals(b, null) && s_ignoredPairs.Contains(PairKey(a, b));
-		}
-
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
-		{
-			if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31)
-			{
-				return;
-			}
-			if (ignore)
-			{
-				s_ignoredLayers[layer1] |= 1u << layer2;
-				s_ignoredLayers[layer2] |= 1u << layer1;
-			}
-			else
-			{
-				s_ignoredLayers[layer1] &= ~(1u << layer2);
-				s_ignoredLayers[layer2] &= ~(1u << layer1);
-			}
-		}
-
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-		{
-			if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31)
-			{
-				return false;
-			}
-			return (s_ignoredLayers[layer1] & (1u << layer2)) != 0;
-		}
-
 		// ---- the step -----------------------------------------------------------------------------------------
 
 		public static void Step(float dt)
@@ -248,11 +188,6 @@ namespace UnityEngine
 		private static void Integrate(Rigidbody rb, float dt)
 		{
 			Transform t = rb.transform;
-			if (rb.m_hasMovePosition)
-			{
-				rb.m_hasMovePosition = false;
-				t.position = rb.m_movePosition;
-			}
 			if (rb.m_hasMoveRotation)
 			{
 				rb.m_hasMoveRotation = false;
@@ -482,7 +417,6 @@ namespace UnityEngine
 			{
 				Collider ci = s_colliders[i];
 				Rigidbody oi = s_owners[i];
-				int layerI = ci.gameObject.layer & 31;
 				Vector3 ei = s_extents[i];
 				for (int j = 0; j < n; j++)
 				{
@@ -508,14 +442,6 @@ namespace UnityEngine
 					if (Mathf.Abs(pi.x - pj.x) > ei.x + ej.x + c_contactMargin
 						|| Mathf.Abs(pi.y - pj.y) > ei.y + ej.y + c_contactMargin
 						|| Mathf.Abs(pi.z - pj.z) > ei.z + ej.z + c_contactMargin)
-					{
-						continue;
-					}
-					if ((s_ignoredLayers[layerI] & (1u << (cj.gameObject.layer & 31))) != 0)
-					{
-						continue;
-					}
-					if (s_ignoredPairs.Count > 0 && s_ignoredPairs.Contains(PairKey(ci, cj)))
 					{
 						continue;
 					}
@@ -566,8 +492,6 @@ namespace UnityEngine
 				Vector3 va = ReferenceEquals(ra, null) ? Vector3.zero : ra.velocity;
 				Vector3 vb = ReferenceEquals(rb, null) ? Vector3.zero : rb.velocity;
 				e.m_point = (sa.ClosestPoint(sb.m_center) + sb.ClosestPoint(sa.m_center)) * 0.5f;
-				e.m_normal = normal;
-				e.m_separation = -depth;
 				e.m_relative = vb - va;
 				Resolve(ra, rb, normal, depth, va, vb);
 			}
@@ -662,12 +586,12 @@ namespace UnityEngine
 			foreach (ContactEvent e in events)
 			{
 				string message = e.m_trigger ? s_triggerMessages[e.m_phase] : s_collisionMessages[e.m_phase];
-				Send(e.m_a, e.m_bodyA, e.m_b, e.m_bodyB, message, e, -e.m_normal, e.m_relative);
-				Send(e.m_b, e.m_bodyB, e.m_a, e.m_bodyA, message, e, e.m_normal, -e.m_relative);
+				Send(e.m_a, e.m_bodyA, e.m_b, e.m_bodyB, message, e, e.m_relative);
+				Send(e.m_b, e.m_bodyB, e.m_a, e.m_bodyA, message, e, -e.m_relative);
 			}
 		}
 
-		private static void Send(Collider self, Rigidbody selfBody, Collider other, Rigidbody otherBody, string message, ContactEvent e, Vector3 normalToSelf, Vector3 relative)
+		private static void Send(Collider self, Rigidbody selfBody, Collider other, Rigidbody otherBody, string message, ContactEvent e, Vector3 relative)
 		{
 			if (self == null)
 			{
@@ -690,7 +614,7 @@ namespace UnityEngine
 			{
 				ContactPoint[] contacts = e.m_phase == c_exit
 					? Array.Empty<ContactPoint>()
-					: new[] { new ContactPoint(e.m_point, normalToSelf, self, other, e.m_separation) };
+					: new[] { new ContactPoint(e.m_point) };
 				arg = new Collision(other, otherBody, contacts, relative);
 			}
 			if (toFirst)

@@ -1,7 +1,6 @@
-// Stand-in for UnityEngine.Rigidbody, ForceMode, RigidbodyConstraints, RigidbodyInterpolation and
-// CollisionDetectionMode (Unity engine): a plain rigid body. Forces and impulses accumulate until the next
-// Physics.Simulate step, which integrates velocity, angular velocity (rad/s), drag and constraints and writes
-// the result to the transform (see PhysicsWorld.cs). Interpolation and detection mode are state only.
+// Stand-in for UnityEngine.Rigidbody, ForceMode and RigidbodyConstraints (Unity engine): a plain rigid body.
+// Forces and impulses accumulate until the next Physics.Simulate step, which integrates velocity, angular
+// velocity (rad/s), drag and constraints and writes the result to the transform (see PhysicsWorld.cs).
 using System;
 
 namespace UnityEngine
@@ -24,24 +23,7 @@ namespace UnityEngine
 		FreezeRotationX = 16,
 		FreezeRotationY = 32,
 		FreezeRotationZ = 64,
-		FreezePosition = 14,
-		FreezeRotation = 112,
-		FreezeAll = 126
-	}
-
-	public enum RigidbodyInterpolation
-	{
-		None = 0,
-		Interpolate = 1,
-		Extrapolate = 2
-	}
-
-	public enum CollisionDetectionMode
-	{
-		Discrete = 0,
-		Continuous = 1,
-		ContinuousDynamic = 2,
-		ContinuousSpeculative = 3
+		FreezeRotation = 112
 	}
 
 	public class Rigidbody : Component
@@ -96,10 +78,6 @@ namespace UnityEngine
 		internal Vector3 m_angularVelocityChange;
 
 		internal bool m_hasForces;
-
-		internal bool m_hasMovePosition;
-
-		internal Vector3 m_movePosition;
 
 		internal bool m_hasMoveRotation;
 
@@ -180,10 +158,6 @@ namespace UnityEngine
 			set { m_constraints = value; }
 		}
 
-		public RigidbodyInterpolation interpolation { get; set; }
-
-		public CollisionDetectionMode collisionDetectionMode { get; set; }
-
 		public float maxAngularVelocity
 		{
 			get { return m_maxAngularVelocity; }
@@ -216,17 +190,6 @@ namespace UnityEngine
 			set { transform.position = value; }
 		}
 
-		public Quaternion rotation
-		{
-			get { return transform.rotation; }
-			set { transform.rotation = value; }
-		}
-
-		public void AddForce(Vector3 force)
-		{
-			AddForce(force, ForceMode.Force);
-		}
-
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			switch (mode)
@@ -246,97 +209,6 @@ namespace UnityEngine
 			}
 			m_hasForces = true;
 			m_sleeping = false;
-		}
-
-		public void AddForce(float x, float y, float z)
-		{
-			AddForce(new Vector3(x, y, z), ForceMode.Force);
-		}
-
-		public void AddForce(float x, float y, float z, ForceMode mode)
-		{
-			AddForce(new Vector3(x, y, z), mode);
-		}
-
-		public void AddRelativeForce(Vector3 force)
-		{
-			AddForce(transform.rotation * force, ForceMode.Force);
-		}
-
-		public void AddRelativeForce(Vector3 force, ForceMode mode)
-		{
-			AddForce(transform.rotation * force, mode);
-		}
-
-		public void AddRelativeForce(float x, float y, float z)
-		{
-			AddRelativeForce(new Vector3(x, y, z), ForceMode.Force);
-		}
-
-		public void AddRelativeForce(float x, float y, float z, ForceMode mode)
-		{
-			AddRelativeForce(new Vector3(x, y, z), mode);
-		}
-
-		public void AddTorque(Vector3 torque)
-		{
-			AddTorque(torque, ForceMode.Force);
-		}
-
-		public void AddTorque(Vector3 torque, ForceMode mode)
-		{
-			switch (mode)
-			{
-				case ForceMode.Force:
-					m_torque += torque;
-					break;
-				case ForceMode.Acceleration:
-					m_angularAcceleration += torque;
-					break;
-				case ForceMode.Impulse:
-					m_angularImpulse += torque;
-					break;
-				default:
-					m_angularVelocityChange += torque;
-					break;
-			}
-			m_hasForces = true;
-			m_sleeping = false;
-		}
-
-		public void AddTorque(float x, float y, float z)
-		{
-			AddTorque(new Vector3(x, y, z), ForceMode.Force);
-		}
-
-		public void AddTorque(float x, float y, float z, ForceMode mode)
-		{
-			AddTorque(new Vector3(x, y, z), mode);
-		}
-
-		public void AddRelativeTorque(Vector3 torque)
-		{
-			AddTorque(transform.rotation * torque, ForceMode.Force);
-		}
-
-		public void AddRelativeTorque(Vector3 torque, ForceMode mode)
-		{
-			AddTorque(transform.rotation * torque, mode);
-		}
-
-		public void AddRelativeTorque(float x, float y, float z)
-		{
-			AddRelativeTorque(new Vector3(x, y, z), ForceMode.Force);
-		}
-
-		public void AddRelativeTorque(float x, float y, float z, ForceMode mode)
-		{
-			AddRelativeTorque(new Vector3(x, y, z), mode);
-		}
-
-		public void AddForceAtPosition(Vector3 force, Vector3 position)
-		{
-			AddForceAtPosition(force, position, ForceMode.Force);
 		}
 
 		/// <summary>The force acts on the centre of mass plus the torque (position - centre of mass) x force.</summary>
@@ -361,16 +233,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius)
-		{
-			AddExplosionForce(explosionForce, explosionPosition, explosionRadius, 0f, ForceMode.Force);
-		}
-
-		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier)
-		{
-			AddExplosionForce(explosionForce, explosionPosition, explosionRadius, upwardsModifier, ForceMode.Force);
-		}
-
 		/// <summary>Pushes the centre of mass away from the explosion (moved down by upwardsModifier); the force
 		/// falls off linearly to zero at explosionRadius, and a radius of 0 means no falloff.</summary>
 		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier, ForceMode mode)
@@ -392,14 +254,6 @@ namespace UnityEngine
 			AddForce(direction * (explosionForce * scale), mode);
 		}
 
-		/// <summary>Moves the body to the position at the next physics step.</summary>
-		public void MovePosition(Vector3 position)
-		{
-			m_movePosition = position;
-			m_hasMovePosition = true;
-			m_sleeping = false;
-		}
-
 		/// <summary>Turns the body to the rotation at the next physics step.</summary>
 		public void MoveRotation(Quaternion rot)
 		{
@@ -408,26 +262,9 @@ namespace UnityEngine
 			m_sleeping = false;
 		}
 
-		public Vector3 GetPointVelocity(Vector3 worldPoint)
-		{
-			return m_velocity + Vector3.Cross(m_angularVelocity, worldPoint - worldCenterOfMass);
-		}
-
-		public void Sleep()
-		{
-			m_sleeping = true;
-			m_velocity = Vector3.zero;
-			m_angularVelocity = Vector3.zero;
-		}
-
 		public void WakeUp()
 		{
 			m_sleeping = false;
-		}
-
-		public bool IsSleeping()
-		{
-			return m_sleeping;
 		}
 
 		internal bool sleeping

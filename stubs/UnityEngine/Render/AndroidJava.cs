@@ -17,8 +17,6 @@ namespace UnityEngine
 
 		private readonly string m_className;
 
-		private readonly Dictionary<string, object> m_fields = new Dictionary<string, object>();
-
 		public AndroidJavaObject(string className, params object[] args)
 			: this(className)
 		{
@@ -39,35 +37,6 @@ namespace UnityEngine
 		public void Call(string methodName, params object[] args)
 		{
 			AndroidDevice.Call(this, methodName, args ?? new object[0]);
-		}
-
-		public ReturnType Call<ReturnType>(string methodName, params object[] args)
-		{
-			return As<ReturnType>(AndroidDevice.Call(this, methodName, args ?? new object[0]));
-		}
-
-		public void CallStatic(string methodName, params object[] args)
-		{
-			AndroidDevice.CallStatic(m_className, methodName, args ?? new object[0]);
-		}
-
-		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
-		{
-			return As<ReturnType>(AndroidDevice.CallStatic(m_className, methodName, args ?? new object[0]));
-		}
-
-		public FieldType Get<FieldType>(string fieldName)
-		{
-			object value;
-			return fieldName != null && m_fields.TryGetValue(fieldName, out value) ? As<FieldType>(value) : default(FieldType);
-		}
-
-		public void Set<FieldType>(string fieldName, FieldType val)
-		{
-			if (fieldName != null)
-			{
-				m_fields[fieldName] = val;
-			}
 		}
 
 		public FieldType GetStatic<FieldType>(string fieldName)
@@ -272,11 +241,6 @@ namespace UnityEngine
 				Debug.Log("HockeyApp forceAppCrash: crash reporting is not part of this port; nothing happens.");
 				return null;
 			}
-			return null;
-		}
-
-		internal static object CallStatic(string className, string methodName, object[] args)
-		{
 			return null;
 		}
 

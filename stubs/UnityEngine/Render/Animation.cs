@@ -12,7 +12,6 @@ namespace UnityEngine
 	{
 		Default = 0,
 		Once = 1,
-		Clamp = 1,
 		Loop = 2,
 		PingPong = 4,
 		ClampForever = 8
@@ -34,10 +33,6 @@ namespace UnityEngine
 	{
 		private float m_length;
 
-		private WrapMode m_wrapMode = WrapMode.Default;
-
-		private bool m_legacy = true;
-
 		public AnimationClip()
 		{
 		}
@@ -48,18 +43,6 @@ namespace UnityEngine
 			get { return m_length; }
 			set { m_length = Mathf.Max(0f, value); }
 		}
-
-		public WrapMode wrapMode
-		{
-			get { return m_wrapMode; }
-			set { m_wrapMode = value; }
-		}
-
-		public bool legacy
-		{
-			get { return m_legacy; }
-			set { m_legacy = value; }
-		}
 	}
 
 	public sealed class AnimationState
@@ -68,13 +51,9 @@ namespace UnityEngine
 
 		private string m_name = "";
 
-		private AnimationClip m_clip;
-
 		private float m_time;
 
 		private float m_speed = 1f;
-
-		private float m_weight;
 
 		private bool m_enabled;
 
@@ -91,15 +70,10 @@ namespace UnityEngine
 		{
 		}
 
-		internal AnimationState(Animation animation, string name, AnimationClip clip)
+		internal AnimationState(Animation animation, string name)
 		{
 			m_animation = animation;
 			m_name = name ?? "";
-			m_clip = clip;
-			if (clip != null)
-			{
-				m_wrapMode = clip.wrapMode;
-			}
 		}
 
 		public string name
@@ -108,15 +82,10 @@ namespace UnityEngine
 			set { m_name = value ?? ""; }
 		}
 
-		public AnimationClip clip
-		{
-			get { return m_clip; }
-		}
-
-		/// <summary>The clip's length; 0 when the clip is missing (blank).</summary>
+		/// <summary>The clip's length: 0, as the clip is missing (blank).</summary>
 		public float length
 		{
-			get { return m_clip != null ? m_clip.length : 0f; }
+			get { return 0f; }
 		}
 
 		public float time
@@ -125,26 +94,10 @@ namespace UnityEngine
 			set { m_time = value; }
 		}
 
-		public float normalizedTime
-		{
-			get
-			{
-				float len = length;
-				return len > 0f ? m_time / len : 0f;
-			}
-			set { m_time = value * length; }
-		}
-
 		public float speed
 		{
 			get { return m_speed; }
 			set { m_speed = value; }
-		}
-
-		public float weight
-		{
-			get { return m_weight; }
-			set { m_weight = value; }
 		}
 
 		public bool enabled
@@ -195,14 +148,12 @@ namespace UnityEngine
 				m_time = 0f;
 			}
 			m_enabled = true;
-			m_weight = 1f;
 			m_startFrame = Time.frameCount;
 		}
 
 		internal void StopState()
 		{
 			m_enabled = false;
-			m_weight = 0f;
 			m_time = 0f;
 		}
 	}
@@ -211,36 +162,12 @@ namespace UnityEngine
 	{
 		private List<AnimationState> m_states = new List<AnimationState>();
 
-		private AnimationClip m_clip;
-
 		private WrapMode m_wrapMode = WrapMode.Default;
-
-		private bool m_playAutomatically = true;
-
-		/// <summary>The default clip, played by Play() and on Start when playAutomatically.</summary>
-		public AnimationClip clip
-		{
-			get { return m_clip; }
-			set
-			{
-				m_clip = value;
-				if (value != null && FindState(value.name) == null)
-				{
-					m_states.Add(new AnimationState(this, value.name, value));
-				}
-			}
-		}
 
 		public WrapMode wrapMode
 		{
 			get { return m_wrapMode; }
 			set { m_wrapMode = value; }
-		}
-
-		public bool playAutomatically
-		{
-			get { return m_playAutomatically; }
-			set { m_playAutomatically = value; }
 		}
 
 		public bool isPlaying
@@ -283,29 +210,10 @@ namespace UnityEngine
 			AnimationState state = FindState(name);
 			if (state == null)
 			{
-				state = new AnimationState(this, name, null);
+				state = new AnimationState(this, name);
 				m_states.Add(state);
 			}
 			return state;
-		}
-
-		public void AddClip(AnimationClip clip, string newName)
-		{
-			if (clip == null)
-			{
-				return;
-			}
-			AnimationState state = FindState(newName);
-			if (state != null)
-			{
-				m_states.Remove(state);
-			}
-			m_states.Add(new AnimationState(this, newName, clip));
-		}
-
-		public int GetClipCount()
-		{
-			return m_states.Count;
 		}
 
 		public bool Play()
@@ -315,11 +223,7 @@ namespace UnityEngine
 
 		public bool Play(PlayMode mode)
 		{
-			if (m_clip == null)
-			{
-				return false;
-			}
-			return Play(m_clip.name, mode);
+			return false;
 		}
 
 		public bool Play(string animation)
@@ -341,11 +245,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public void CrossFade(string animation)
-		{
-			CrossFade(animation, 0.3f, PlayMode.StopSameLayer);
-		}
-
 		public void CrossFade(string animation, float fadeLength)
 		{
 			CrossFade(animation, fadeLength, PlayMode.StopSameLayer);
@@ -357,50 +256,12 @@ namespace UnityEngine
 			Play(animation, mode);
 		}
 
-		public void Blend(string animation)
-		{
-			Blend(animation, 1f, 0.3f);
-		}
-
-		public void Blend(string animation, float targetWeight)
-		{
-			Blend(animation, targetWeight, 0.3f);
-		}
-
-		// State only: the blend reaches its target weight at once; other states keep playing.
-		public void Blend(string animation, float targetWeight, float fadeLength)
-		{
-			AnimationState state = GetOrCreateState(animation);
-			state.Start();
-			state.weight = targetWeight;
-		}
-
 		public void Stop()
 		{
 			foreach (AnimationState s in m_states)
 			{
 				s.StopState();
 			}
-		}
-
-		public void Stop(string name)
-		{
-			AnimationState state = FindState(name);
-			if (state != null)
-			{
-				state.StopState();
-			}
-		}
-
-		public bool IsPlaying(string name)
-		{
-			AnimationState state = FindState(name);
-			return state != null && state.enabled;
-		}
-
-		// State only: nothing to sample.
-		public void Sample()
-		{
 		}
 
 		public IEnumerator GetEnumerator()
@@ -410,14 +271,6 @@ namespace UnityEngine
 				s.m_animation = this;
 			}
 			return new List<AnimationState>(m_states).GetEnumerator();
-		}
-
-		private void Start()
-		{
-			if (m_playAutomatically && m_clip != null)
-			{
-				Play(m_clip.name);
-			}
 		}
 
 		private void OnDisable()

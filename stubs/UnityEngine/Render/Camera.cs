@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Camera (Unity engine): nothing is drawn; the projection maths (perspective from the
-// vertical fieldOfView, or orthographic) is real, taken from the camera's transform and the stand-in Screen size.
+// vertical fieldOfView) is real, taken from the camera's transform and the stand-in Screen size.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,19 +8,7 @@ namespace UnityEngine
 	{
 		private float m_fieldOfView = 60f;
 
-		private bool m_orthographic;
-
-		private float m_orthographicSize = 5f;
-
 		private float m_nearClipPlane = 0.3f;
-
-		private float m_farClipPlane = 1000f;
-
-		private float m_depth;
-
-		private int m_cullingMask = -1;
-
-		private Color m_backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
 
 		private float m_aspect = -1f;
 
@@ -44,21 +32,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Camera current
-		{
-			get { return main; }
-		}
-
-		public static Camera[] allCameras
-		{
-			get { return EnabledCameras().ToArray(); }
-		}
-
-		public static int allCamerasCount
-		{
-			get { return EnabledCameras().Count; }
-		}
-
 		private static List<Camera> EnabledCameras()
 		{
 			List<Camera> list = new List<Camera>();
@@ -78,49 +51,7 @@ namespace UnityEngine
 			set { m_fieldOfView = Mathf.Clamp(value, 0.00001f, 179f); }
 		}
 
-		public bool orthographic
-		{
-			get { return m_orthographic; }
-			set { m_orthographic = value; }
-		}
-
-		public float orthographicSize
-		{
-			get { return m_orthographicSize; }
-			set { m_orthographicSize = value; }
-		}
-
-		public float nearClipPlane
-		{
-			get { return m_nearClipPlane; }
-			set { m_nearClipPlane = value; }
-		}
-
-		public float farClipPlane
-		{
-			get { return m_farClipPlane; }
-			set { m_farClipPlane = value; }
-		}
-
-		public float depth
-		{
-			get { return m_depth; }
-			set { m_depth = value; }
-		}
-
-		public int cullingMask
-		{
-			get { return m_cullingMask; }
-			set { m_cullingMask = value; }
-		}
-
-		public Color backgroundColor
-		{
-			get { return m_backgroundColor; }
-			set { m_backgroundColor = value; }
-		}
-
-		/// <summary>Screen.width / Screen.height unless set (ResetAspect returns to that).</summary>
+		/// <summary>Screen.width / Screen.height unless set.</summary>
 		public float aspect
 		{
 			get
@@ -134,11 +65,6 @@ namespace UnityEngine
 			set { m_aspect = value; }
 		}
 
-		public void ResetAspect()
-		{
-			m_aspect = -1f;
-		}
-
 		public int pixelWidth
 		{
 			get { return Screen.width; }
@@ -147,11 +73,6 @@ namespace UnityEngine
 		public int pixelHeight
 		{
 			get { return Screen.height; }
-		}
-
-		public Rect pixelRect
-		{
-			get { return new Rect(0f, 0f, pixelWidth, pixelHeight); }
 		}
 
 		// Camera space is right handed: x right, y up, looking down -z (as Unity's).
@@ -172,58 +93,9 @@ namespace UnityEngine
 			}
 		}
 
-		public Matrix4x4 cameraToWorldMatrix
-		{
-			get
-			{
-				Vector3 r = transform.right;
-				Vector3 u = transform.up;
-				Vector3 f = transform.forward;
-				Vector3 p = transform.position;
-				Matrix4x4 m = Matrix4x4.identity;
-				m.m00 = r.x; m.m01 = u.x; m.m02 = -f.x; m.m03 = p.x;
-				m.m10 = r.y; m.m11 = u.y; m.m12 = -f.y; m.m13 = p.y;
-				m.m20 = r.z; m.m21 = u.z; m.m22 = -f.z; m.m23 = p.z;
-				m.m30 = 0f; m.m31 = 0f; m.m32 = 0f; m.m33 = 1f;
-				return m;
-			}
-		}
-
-		// OpenGL-style clip space, as Unity reports it.
-		public Matrix4x4 projectionMatrix
-		{
-			get
-			{
-				float n = m_nearClipPlane;
-				float fa = m_farClipPlane;
-				Matrix4x4 m = Matrix4x4.identity;
-				if (m_orthographic)
-				{
-					float h = m_orthographicSize;
-					float w = h * aspect;
-					m.m00 = 1f / w;
-					m.m11 = 1f / h;
-					m.m22 = -2f / (fa - n);
-					m.m23 = -(fa + n) / (fa - n);
-					m.m33 = 1f;
-				}
-				else
-				{
-					float t = 1f / Mathf.Tan(m_fieldOfView * 0.5f * Mathf.Deg2Rad);
-					m.m00 = t / aspect;
-					m.m11 = t;
-					m.m22 = -(fa + n) / (fa - n);
-					m.m23 = -2f * fa * n / (fa - n);
-					m.m32 = -1f;
-					m.m33 = 0f;
-				}
-				return m;
-			}
-		}
-
 		private float HalfHeightAt(float distance)
 		{
-			return m_orthographic ? m_orthographicSize : Mathf.Tan(m_fieldOfView * 0.5f * Mathf.Deg2Rad) * distance;
+			return Mathf.Tan(m_fieldOfView * 0.5f * Mathf.Deg2Rad) * distance;
 		}
 
 		public Vector3 WorldToViewportPoint(Vector3 position)
@@ -247,21 +119,6 @@ namespace UnityEngine
 			return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
 		}
 
-		public Vector3 ViewportToWorldPoint(Vector3 position)
-		{
-			float halfH = HalfHeightAt(position.z);
-			float halfW = halfH * aspect;
-			return transform.position
-				+ transform.forward * position.z
-				+ transform.right * ((position.x * 2f - 1f) * halfW)
-				+ transform.up * ((position.y * 2f - 1f) * halfH);
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			return ViewportToWorldPoint(ScreenToViewportPoint(position));
-		}
-
 		public Vector3 ScreenToViewportPoint(Vector3 position)
 		{
 			float w = Mathf.Max(1, pixelWidth);
@@ -269,18 +126,9 @@ namespace UnityEngine
 			return new Vector3(position.x / w, position.y / h, position.z);
 		}
 
-		public Vector3 ViewportToScreenPoint(Vector3 position)
-		{
-			return new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
-		}
-
 		/// <summary>A ray from the near clip plane through the viewport point.</summary>
 		public Ray ViewportPointToRay(Vector3 position)
 		{
-			if (m_orthographic)
-			{
-				return new Ray(ViewportToWorldPoint(new Vector3(position.x, position.y, m_nearClipPlane)), transform.forward);
-			}
 			float tanHalf = Mathf.Tan(m_fieldOfView * 0.5f * Mathf.Deg2Rad);
 			Vector3 forward = transform.forward;
 			Vector3 direction = (forward

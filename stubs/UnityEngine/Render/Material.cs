@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Material (Unity engine): nothing is drawn; a material keeps its shader and a
-// dictionary of property values (colors, floats, textures) that can be set and read back.
+// dictionary of colour property values that can be set and read back.
 // HasProperty is true for a property its shader declares or that was set on it (or on the material it copies).
 using System.Collections.Generic;
 
@@ -19,16 +19,9 @@ namespace UnityEngine
 
 		private static readonly int s_colorId = Shader.PropertyToID("_Color");
 
-		private static readonly int s_mainTexId = Shader.PropertyToID("_MainTex");
-
 		public Material()
 		{
 			m_shader = Shader.Find("Standard");
-		}
-
-		public Material(Shader shader)
-		{
-			m_shader = shader;
 		}
 
 		public Material(Material source)
@@ -68,25 +61,6 @@ namespace UnityEngine
 			set { m_shader = value; }
 		}
 
-		public Color color
-		{
-			get { return GetColor(s_colorId); }
-			set { SetColor(s_colorId, value); }
-		}
-
-		public Texture mainTexture
-		{
-			get { return GetTexture(s_mainTexId); }
-			set { SetTexture(s_mainTexId, value); }
-		}
-
-		/// <summary>-1 means "from the shader" (2000, Geometry), as in Unity.</summary>
-		public int renderQueue
-		{
-			get { return m_renderQueue < 0 ? 2000 : m_renderQueue; }
-			set { m_renderQueue = value; }
-		}
-
 		public bool HasProperty(string propertyName)
 		{
 			return HasProperty(Shader.PropertyToID(propertyName));
@@ -124,48 +98,6 @@ namespace UnityEngine
 				return c;
 			}
 			return nameID == s_colorId ? Color.white : new Color(0f, 0f, 0f, 0f);
-		}
-
-		public void SetFloat(string propertyName, float value)
-		{
-			SetFloat(Shader.PropertyToID(propertyName), value);
-		}
-
-		public void SetFloat(int nameID, float value)
-		{
-			m_floats[nameID] = value;
-		}
-
-		public float GetFloat(string propertyName)
-		{
-			return GetFloat(Shader.PropertyToID(propertyName));
-		}
-
-		public float GetFloat(int nameID)
-		{
-			float f;
-			return m_floats.TryGetValue(nameID, out f) ? f : 0f;
-		}
-
-		public void SetTexture(string propertyName, Texture value)
-		{
-			SetTexture(Shader.PropertyToID(propertyName), value);
-		}
-
-		public void SetTexture(int nameID, Texture value)
-		{
-			m_textures[nameID] = value;
-		}
-
-		public Texture GetTexture(string propertyName)
-		{
-			return GetTexture(Shader.PropertyToID(propertyName));
-		}
-
-		public Texture GetTexture(int nameID)
-		{
-			Texture t;
-			return m_textures.TryGetValue(nameID, out t) ? t : null;
 		}
 	}
 }

@@ -34,11 +34,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int vertexCount
-		{
-			get { return m_vertices.Length; }
-		}
-
 		public int[] triangles
 		{
 			get { return (int[])m_triangles.Clone(); }

@@ -1,48 +1,19 @@
-// Stand-in for UnityEngine.Renderer, MeshRenderer and SkinnedMeshRenderer (Unity engine): nothing is drawn.
-// A renderer keeps its materials (material/materials hand out a per-renderer instance of the shared ones, as
-// Unity does), its property block and flags; bounds come from the mesh (if any) or the transform's position
-// and lossyScale; isVisible is true while it is enabled on an active object.
-using UnityEngine.Rendering;
-
+// Stand-in for UnityEngine.Renderer and MeshRenderer (Unity engine): nothing is drawn. A renderer keeps its
+// materials (material hands out a per-renderer instance of the shared ones, as Unity does); bounds come from the
+// mesh (if any) or the transform's position and lossyScale; isVisible is true while it is on an active object.
 namespace UnityEngine
 {
 	public class Renderer : Component
 	{
-		private bool m_enabled = true;
-
 		private Material[] m_sharedMaterials = new Material[0];
 
 		// Instance id of the renderer whose material instances m_sharedMaterials holds (0: none). A clone made by
 		// Instantiate has another id, so it instantiates its own materials on first access, as in Unity.
 		private int m_instancedFor;
 
-		private MaterialPropertyBlock m_propertyBlock;
-
-		private int m_sortingOrder;
-
-		private ShadowCastingMode m_shadowCastingMode = ShadowCastingMode.On;
-
-		public bool enabled
-		{
-			get { return m_enabled; }
-			set { m_enabled = value; }
-		}
-
 		public bool isVisible
 		{
-			get { return m_enabled && gameObject != null && gameObject.activeInHierarchy; }
-		}
-
-		public int sortingOrder
-		{
-			get { return m_sortingOrder; }
-			set { m_sortingOrder = value; }
-		}
-
-		public ShadowCastingMode shadowCastingMode
-		{
-			get { return m_shadowCastingMode; }
-			set { m_shadowCastingMode = value; }
+			get { return gameObject != null && gameObject.activeInHierarchy; }
 		}
 
 		public Material sharedMaterial
@@ -61,16 +32,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Material[] sharedMaterials
-		{
-			get { return (Material[])m_sharedMaterials.Clone(); }
-			set
-			{
-				m_sharedMaterials = value == null ? new Material[0] : (Material[])value.Clone();
-				m_instancedFor = 0;
-			}
-		}
-
 		public Material material
 		{
 			get
@@ -81,20 +42,6 @@ namespace UnityEngine
 			set
 			{
 				sharedMaterial = value;
-				m_instancedFor = GetInstanceID();
-			}
-		}
-
-		public Material[] materials
-		{
-			get
-			{
-				InstantiateMaterials();
-				return (Material[])m_sharedMaterials.Clone();
-			}
-			set
-			{
-				sharedMaterials = value;
 				m_instancedFor = GetInstanceID();
 			}
 		}
@@ -119,30 +66,6 @@ namespace UnityEngine
 
 		public void SetPropertyBlock(MaterialPropertyBlock properties)
 		{
-			if (properties == null)
-			{
-				m_propertyBlock = null;
-				return;
-			}
-			MaterialPropertyBlock copy = new MaterialPropertyBlock();
-			properties.CopyTo(copy);
-			m_propertyBlock = copy;
-		}
-
-		public void GetPropertyBlock(MaterialPropertyBlock dest)
-		{
-			if (dest == null)
-			{
-				return;
-			}
-			if (m_propertyBlock == null)
-			{
-				dest.Clear();
-			}
-			else
-			{
-				m_propertyBlock.CopyTo(dest);
-			}
 		}
 
 		internal virtual Mesh BoundsMesh
@@ -186,32 +109,5 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer
 	{
-	}
-
-	public class SkinnedMeshRenderer : Renderer
-	{
-		private Mesh m_sharedMesh;
-
-		public Mesh sharedMesh
-		{
-			get { return m_sharedMesh; }
-			set { m_sharedMesh = value; }
-		}
-
-		internal override Mesh BoundsMesh
-		{
-			get { return m_sharedMesh; }
-		}
-	}
-}
-
-namespace UnityEngine.Rendering
-{
-	public enum ShadowCastingMode
-	{
-		Off = 0,
-		On = 1,
-		TwoSided = 2,
-		ShadowsOnly = 3
 	}
 }

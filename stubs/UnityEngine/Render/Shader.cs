@@ -63,16 +63,6 @@ namespace UnityEngine
 			return id;
 		}
 
-		internal static string PropertyName(int id)
-		{
-			return id >= 1 && id <= s_propertyNames.Count ? s_propertyNames[id - 1] : null;
-		}
-
-		public bool isSupported
-		{
-			get { return true; }
-		}
-
 		// Makes the shader declare a property, so that Material.HasProperty answers true.
 		internal void DeclareProperty(string propertyName)
 		{

@@ -1,9 +1,8 @@
 // Stand-in for UnityEngine.Social and UnityEngine.SocialPlatforms (Unity engine): the social platform API
 // (only the members the game uses). The plain platform (SocialPlatforms.Local) has no service behind it: its
 // user is not authenticated and Authenticate answers false, unless a test has set grantAuthentication;
-// ShowAchievementsUI and ReportProgress are recorded. Social.Active may be replaced (GooglePlayGames does).
+// ShowAchievementsUI is counted. Social.Active may be replaced (GooglePlayGames does).
 using System;
-using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine
@@ -46,9 +45,6 @@ namespace UnityEngine.SocialPlatforms
 {
 	public interface IUserProfile
 	{
-		string userName { get; }
-
-		string id { get; }
 	}
 
 	public interface ILocalUser : IUserProfile
@@ -81,16 +77,6 @@ namespace UnityEngine.SocialPlatforms
 				m_platform = platform;
 			}
 
-			public string userName
-			{
-				get { return m_authenticated ? "Local User" : ""; }
-			}
-
-			public string id
-			{
-				get { return m_authenticated ? "0" : ""; }
-			}
-
 			public bool authenticated
 			{
 				get { return m_authenticated; }
@@ -108,8 +94,6 @@ namespace UnityEngine.SocialPlatforms
 
 		private readonly LocalUser m_localUser;
 
-		private readonly Dictionary<string, double> m_progress = new Dictionary<string, double>();
-
 		public Local()
 		{
 			m_localUser = new LocalUser(this);
@@ -120,12 +104,6 @@ namespace UnityEngine.SocialPlatforms
 
 		/// <summary>Stand-in record: how many times the achievements UI was asked for.</summary>
 		public int achievementsUIShown { get; private set; }
-
-		/// <summary>Stand-in record: the last progress reported per achievement id (reports need an authenticated user).</summary>
-		public IDictionary<string, double> reportedProgress
-		{
-			get { return m_progress; }
-		}
 
 		public ILocalUser localUser
 		{
@@ -140,10 +118,6 @@ namespace UnityEngine.SocialPlatforms
 		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
 			bool ok = m_localUser.m_authenticated && !string.IsNullOrEmpty(achievementID);
-			if (ok)
-			{
-				m_progress[achievementID] = progress;
-			}
 			if (callback != null)
 			{
 				callback(ok);

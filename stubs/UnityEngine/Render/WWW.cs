@@ -1,10 +1,9 @@
 // Stand-in for UnityEngine.WWW (Unity engine, web/file download): there is no network in this port. A
-// "file://" URL reads the local file (error null when it exists, else an error string; the bytes are read when
-// first asked for); http(s) and any other URL answer at once with an error, without touching the network.
+// "file://" URL checks the local file (error null when it exists, else an error string); http(s) and any other
+// URL answer at once with an error, without touching the network.
 // It is done as soon as it is made, so `yield return www` resumes on the next frame.
 using System;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -12,35 +11,26 @@ namespace UnityEngine
 	{
 		private const string NoNetworkError = "no network in this port";
 
-		private readonly string m_url;
-
-		private readonly string m_path;
-
 		private readonly string m_error;
-
-		private byte[] m_bytes;
-
-		private bool m_disposed;
 
 		public WWW(string url)
 		{
-			m_url = url ?? "";
-			if (m_url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+			url = url ?? "";
+			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 			{
-				m_path = LocalPath(m_url);
-				if (!File.Exists(m_path))
+				string path = LocalPath(url);
+				if (!File.Exists(path))
 				{
-					m_error = "Couldn't open file " + m_path;
-					m_path = null;
+					m_error = "Couldn't open file " + path;
 				}
 			}
-			else if (m_url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || m_url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+			else if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
 			{
 				m_error = NoNetworkError;
 			}
 			else
 			{
-				m_error = "Unsupported URL: " + m_url;
+				m_error = "Unsupported URL: " + url;
 			}
 		}
 
@@ -72,19 +62,9 @@ namespace UnityEngine
 			get { return !isDone; }
 		}
 
-		public string url
-		{
-			get { return m_url; }
-		}
-
 		public bool isDone
 		{
 			get { return true; }
-		}
-
-		public float progress
-		{
-			get { return 1f; }
 		}
 
 		public string error
@@ -92,38 +72,8 @@ namespace UnityEngine
 			get { return m_error; }
 		}
 
-		public byte[] bytes
-		{
-			get
-			{
-				if (m_bytes == null)
-				{
-					m_bytes = new byte[0];
-					if (m_path != null && !m_disposed)
-					{
-						try
-						{
-							m_bytes = File.ReadAllBytes(m_path);
-						}
-						catch (Exception e)
-						{
-							Debug.LogWarning("WWW: could not read " + m_path + ": " + e.Message);
-						}
-					}
-				}
-				return m_bytes;
-			}
-		}
-
-		public string text
-		{
-			get { return Encoding.UTF8.GetString(bytes); }
-		}
-
 		public void Dispose()
 		{
-			m_disposed = true;
-			m_bytes = null;
 		}
 	}
 }

@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine.EventSystems event data and handler interfaces (Unity engine): BaseEventData,
 // PointerEventData, RaycastResult and the pointer/selection handler interfaces the stand-in EventSystem sends.
-using System;
-
 namespace UnityEngine.EventSystems
 {
 	public interface IEventSystemHandler
@@ -43,27 +41,7 @@ namespace UnityEngine.EventSystems
 		void OnDeselect(BaseEventData eventData);
 	}
 
-	public abstract class AbstractEventData
-	{
-		protected bool m_Used;
-
-		public virtual bool used
-		{
-			get { return m_Used; }
-		}
-
-		public virtual void Reset()
-		{
-			m_Used = false;
-		}
-
-		public virtual void Use()
-		{
-			m_Used = true;
-		}
-	}
-
-	public class BaseEventData : AbstractEventData
+	public class BaseEventData
 	{
 		private readonly EventSystem m_eventSystem;
 
@@ -89,17 +67,7 @@ namespace UnityEngine.EventSystems
 	{
 		public enum InputButton
 		{
-			Left = 0,
-			Right = 1,
-			Middle = 2
-		}
-
-		public enum FramePressState
-		{
-			Pressed,
-			Released,
-			PressedAndReleased,
-			NotChanged
+			Left = 0
 		}
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
@@ -122,8 +90,6 @@ namespace UnityEngine.EventSystems
 		public GameObject lastPress { get; private set; }
 
 		public GameObject rawPointerPress { get; set; }
-
-		public GameObject pointerDrag { get; set; }
 
 		public RaycastResult pointerCurrentRaycast { get; set; }
 
@@ -167,11 +133,6 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		public bool IsPointerMoving()
-		{
-			return delta.sqrMagnitude > 0f;
-		}
-
 		public override string ToString()
 		{
 			return "<b>Position</b>: " + position + "\n<b>pointerEnter</b>: " + pointerEnter
@@ -189,41 +150,13 @@ namespace UnityEngine.EventSystems
 			set { m_gameObject = value; }
 		}
 
-		public BaseRaycaster module;
-
-		public float distance;
-
-		public float index;
-
 		public int depth;
 
-		public int sortingLayer;
-
 		public int sortingOrder;
-
-		public Vector3 worldPosition;
-
-		public Vector3 worldNormal;
-
-		public Vector2 screenPosition;
 
 		public bool isValid
 		{
 			get { return m_gameObject != null; }
-		}
-
-		public void Clear()
-		{
-			m_gameObject = null;
-			module = null;
-			distance = 0f;
-			index = 0f;
-			depth = 0;
-			sortingLayer = 0;
-			sortingOrder = 0;
-			worldPosition = Vector3.zero;
-			worldNormal = Vector3.up;
-			screenPosition = Vector2.zero;
 		}
 
 		public override string ToString()

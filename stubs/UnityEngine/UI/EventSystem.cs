@@ -14,15 +14,9 @@ namespace UnityEngine.EventSystems
 
 		private static EventSystem s_current;
 
-		private GameObject m_firstSelected;
-
 		private GameObject m_currentSelected;
 
 		private bool m_selecting;
-
-		private bool m_sendNavigationEvents = true;
-
-		private int m_pixelDragThreshold = 10;
 
 		private PointerEventData m_pointer;
 
@@ -69,12 +63,6 @@ namespace UnityEngine.EventSystems
 			set { s_current = value; }
 		}
 
-		public GameObject firstSelectedGameObject
-		{
-			get { return m_firstSelected; }
-			set { m_firstSelected = value; }
-		}
-
 		public GameObject currentSelectedGameObject
 		{
 			get { return m_currentSelected; }
@@ -83,18 +71,6 @@ namespace UnityEngine.EventSystems
 		public bool alreadySelecting
 		{
 			get { return m_selecting; }
-		}
-
-		public bool sendNavigationEvents
-		{
-			get { return m_sendNavigationEvents; }
-			set { m_sendNavigationEvents = value; }
-		}
-
-		public int pixelDragThreshold
-		{
-			get { return m_pixelDragThreshold; }
-			set { m_pixelDragThreshold = value; }
 		}
 
 		protected override void OnEnable()
@@ -114,15 +90,6 @@ namespace UnityEngine.EventSystems
 				s_current = null;
 			}
 			base.OnDisable();
-		}
-
-		protected override void Start()
-		{
-			base.Start();
-			if (m_firstSelected != null && m_currentSelected == null)
-			{
-				SetSelectedGameObject(m_firstSelected);
-			}
 		}
 
 		public void SetSelectedGameObject(GameObject selected)
@@ -172,46 +139,7 @@ namespace UnityEngine.EventSystems
 			{
 				return;
 			}
-			UnityEngine.UI.UIRaycast.Raycast(eventData.position, null, null, raycastResults);
-		}
-
-		public bool IsPointerOverGameObject()
-		{
-			return IsPointerOverGameObject(-1);
-		}
-
-		// Whether the pointer (-1 = mouse, else a touch's fingerId) is over a UI object now.
-		public bool IsPointerOverGameObject(int pointerId)
-		{
-			Vector2 position;
-			if (pointerId < 0)
-			{
-				position = Input.mousePosition;
-			}
-			else
-			{
-				bool found = false;
-				position = Vector2.zero;
-				for (int i = 0; i < Input.touchCount; i++)
-				{
-					Touch t = Input.GetTouch(i);
-					if (t.fingerId == pointerId)
-					{
-						position = t.position;
-						found = true;
-						break;
-					}
-				}
-				if (!found)
-				{
-					return false;
-				}
-			}
-			PointerEventData data = new PointerEventData(this);
-			data.position = position;
-			List<RaycastResult> hits = new List<RaycastResult>();
-			RaycastAll(data, hits);
-			return hits.Count > 0;
+			UnityEngine.UI.UIRaycast.Raycast(eventData.position, raycastResults);
 		}
 
 		protected virtual void Update()
@@ -258,7 +186,6 @@ namespace UnityEngine.EventSystems
 				m_pointer = new PointerEventData(this);
 			}
 			PointerEventData data = m_pointer;
-			data.Reset();
 			data.delta = m_pointerWasDown || !isTouch ? position - data.position : Vector2.zero;
 			data.position = position;
 			data.pointerId = pointerId;

@@ -9,10 +9,6 @@ namespace UnityEngine.Events
 
 	public delegate void UnityAction<T0>(T0 arg0);
 
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-
 	[Serializable]
 	public abstract class UnityEventBase
 	{
@@ -31,15 +27,6 @@ namespace UnityEngine.Events
 			m_calls.Add(call);
 		}
 
-		protected void RemoveCall(Delegate call)
-		{
-			if (call == null || m_calls == null)
-			{
-				return;
-			}
-			m_calls.RemoveAll(c => c != null && c.Equals(call));
-		}
-
 		protected Delegate[] GetCalls()
 		{
 			return m_calls == null ? new Delegate[0] : m_calls.ToArray();
@@ -51,11 +38,6 @@ namespace UnityEngine.Events
 			{
 				m_calls.Clear();
 			}
-		}
-
-		public int GetPersistentEventCount()
-		{
-			return 0;
 		}
 
 		public override string ToString()
@@ -70,11 +52,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call)
 		{
 			AddCall(call);
-		}
-
-		public void RemoveListener(UnityAction call)
-		{
-			RemoveCall(call);
 		}
 
 		public void Invoke()
@@ -92,11 +69,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call)
 		{
 			AddCall(call);
-		}
-
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			RemoveCall(call);
 		}
 
 		public void Invoke(T0 arg0)

@@ -1,8 +1,8 @@
 // Stand-in helper for the Unity UI raycast (Unity engine, no rendering): a Graphic is hit when it is active and
-// enabled, a raycast target, not under a disabled Canvas or a CanvasGroup that blocks no raycasts, and the screen
-// point lies inside its RectTransform's world rect (corners from position, sizeDelta, pivot and scale; the
-// canvas is taken as screen space, 1 unit = 1 pixel). A zero-size rect is never hit. Topmost first: higher canvas
-// sorting order first, then later in hierarchy order first.
+// enabled, a raycast target, not under a disabled Canvas, and the screen point lies inside its RectTransform's
+// world rect (corners from position, sizeDelta, pivot and scale; the canvas is taken as screen space, 1 unit =
+// 1 pixel). A zero-size rect is never hit. Topmost first: higher canvas sorting order first, then later in
+// hierarchy order first.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -21,8 +21,8 @@ namespace UnityEngine.UI
 
 		private static readonly Vector3[] s_corners = new Vector3[4];
 
-		// Appends the Graphics under point (only those under root when root is not null), topmost first.
-		internal static void Raycast(Vector2 point, Transform root, BaseRaycaster module, List<RaycastResult> results)
+		// Appends the Graphics under point, topmost first.
+		internal static void Raycast(Vector2 point, List<RaycastResult> results)
 		{
 			List<Hit> hits = new List<Hit>();
 			int order = 0;
@@ -34,20 +34,12 @@ namespace UnityEngine.UI
 				{
 					continue;
 				}
-				if (root != null && !g.transform.IsChildOf(root))
-				{
-					continue;
-				}
 				if (!Contains(g.rectTransform, point))
 				{
 					continue;
 				}
 				Canvas canvas = NearestCanvas(g.transform);
 				if (canvas != null && !canvas.enabled)
-				{
-					continue;
-				}
-				if (!CanvasGroup.Allows(g.gameObject, true))
 				{
 					continue;
 				}
@@ -62,14 +54,8 @@ namespace UnityEngine.UI
 			{
 				RaycastResult r = new RaycastResult();
 				r.gameObject = hit.m_graphic.gameObject;
-				r.module = module;
-				r.distance = 0f;
-				r.index = results.Count;
 				r.depth = hit.m_order;
 				r.sortingOrder = hit.m_sortingOrder;
-				r.screenPosition = point;
-				r.worldPosition = new Vector3(point.x, point.y, hit.m_graphic.transform.position.z);
-				r.worldNormal = Vector3.back;
 				results.Add(r);
 			}
 		}
