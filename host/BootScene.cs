@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using static Host.MainMenuStore;
+using static Host.Wiring;
 
 namespace Host
 {

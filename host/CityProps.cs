@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Object = UnityEngine.Object;
-using static Host.MainMenuStore;
+using static Host.Wiring;
 
 namespace Host
 {

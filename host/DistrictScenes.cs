@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
-using static Host.MainMenuStore;
+using static Host.Wiring;
 
 namespace Host
 {

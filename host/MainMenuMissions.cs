@@ -4,6 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using static Host.MainMenuStore;
+using static Host.Wiring;
 
 namespace Host
 {

@@ -3,6 +3,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using static Host.MainMenuScene;
 using static Host.MainMenuStore;
+using static Host.Wiring;
 
 namespace Host
 {

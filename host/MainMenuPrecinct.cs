@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using static Host.MainMenuStore;
+using static Host.Wiring;
 
 namespace Host
 {

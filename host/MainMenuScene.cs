@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
-using static Host.MainMenuStore;
+using static Host.Wiring;
 
 namespace Host
 {

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.StandIn;
-using static Host.MainMenuStore;
+using static Host.Wiring;
 
 namespace Host
 {

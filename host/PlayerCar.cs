@@ -1,7 +1,7 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
+using static Host.Wiring;
 
 namespace Host
 {
@@ -61,7 +61,7 @@ namespace Host
 			{
 				Set(control, effect, Prefab(effect.Substring(2), typeof(ParticleSystem)));
 			}
-			Get<GameObject>(control, "m_speedyFX").SetActive(false);
+			((GameObject)Get(control, "m_speedyFX")).SetActive(false);
 			car.AddComponent<NearMiss>();
 			new GameObject("SkidmarksManager").AddComponent<SkidmarksManager>();
 		}
@@ -96,17 +96,17 @@ namespace Host
 				}
 				Set(hud, popup, prefab);
 			}
-			Get<Component>(hud, "m_respectPoints").gameObject.AddComponent<Animation>();
+			((Component)Get(hud, "m_respectPoints")).gameObject.AddComponent<Animation>();
 			Set(hud, "m_invinsibleFXPrefab", Prefab("InvincibleFX"));
 			Object.DestroyImmediate(hud.m_triggerSpikePrefab);
 			hud.m_triggerSpikePrefab = Resources.Load<GameObject>(TrafficCity.c_spikeStrip);
 
-			GameObject pauseMenu = Get<GameObject>(hud, "m_pauseMenu");
+			GameObject pauseMenu = ((GameObject)Get(hud, "m_pauseMenu"));
 			pauseMenu.name = "PauseMenu";
 			Button(pauseMenu, "ResumeButton").onClick.AddListener(hud.ResumeGame);
 			Button(pauseMenu, "QuitButton").onClick.AddListener(hud.OpenConfirmation);
 			pauseMenu.SetActive(false);
-			GameObject quitMenu = Get<GameObject>(hud, "m_quitConfirmationMenu");
+			GameObject quitMenu = ((GameObject)Get(hud, "m_quitConfirmationMenu"));
 			quitMenu.name = "QuitConfirmation";
 			DismissablePopupHandler quitHandler = quitMenu.AddComponent<DismissablePopupHandler>();
 			Button(quitMenu, "YesButton").onClick.AddListener(hud.QuitConfirmation);
@@ -122,15 +122,15 @@ namespace Host
 			SoftPauseManager softPause = powerUps.AddComponent<SoftPauseManager>();
 			Set(hud, "m_softPause", softPause);
 			Button(powerUps, "ButtonPAUSE").onClick.AddListener(hud.PauseGame);
-			Label(Get<Component>(softPause, "m_goldWatchButton"), "GoldWatchButton");
-			Label(Get<Component>(softPause, "m_spikesButton"), "SpikesButton");
-			Label(Get<Component>(softPause, "m_armorButton"), "HonorArmorButton");
-			Label(Get<Component>(softPause, "m_superPitButton"), "PitManeuverButton");
-			Label(Get<Component>(softPause, "m_spikesCanvasGroup"), "SpikesProgress");
-			Label(Get<Component>(softPause, "m_superPitManeuverCanvasGroup"), "PitManeuverProgress");
+			Label(((Component)Get(softPause, "m_goldWatchButton")), "GoldWatchButton");
+			Label(((Component)Get(softPause, "m_spikesButton")), "SpikesButton");
+			Label(((Component)Get(softPause, "m_armorButton")), "HonorArmorButton");
+			Label(((Component)Get(softPause, "m_superPitButton")), "PitManeuverButton");
+			Label(((Component)Get(softPause, "m_spikesCanvasGroup")), "SpikesProgress");
+			Label(((Component)Get(softPause, "m_superPitManeuverCanvasGroup")), "PitManeuverProgress");
 			foreach (string hidden in new[] { "m_goldWatchButton", "m_spikesButton", "m_armorButton", "m_superPitButton", "m_spikesCanvasGroup", "m_superPitManeuverCanvasGroup" })
 			{
-				Get<Component>(softPause, hidden).gameObject.SetActive(false);
+				((Component)Get(softPause, hidden)).gameObject.SetActive(false);
 			}
 		}
 
@@ -163,23 +163,6 @@ namespace Host
 		{
 			placeholder.gameObject.name = name;
 			Child(placeholder.gameObject, "Text").AddComponent<Text>();
-		}
-
-		// Wires a serialized field as the scene file would.
-		private static void Set(object target, string field, object value)
-		{
-			Field(target, field).SetValue(target, value);
-		}
-
-		// The blank placeholder the engine left in a serialized field.
-		private static T Get<T>(object target, string field)
-		{
-			return (T)Field(target, field).GetValue(target);
-		}
-
-		private static FieldInfo Field(object target, string field)
-		{
-			return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 		}
 	}
 }

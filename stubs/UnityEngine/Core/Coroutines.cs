@@ -1,5 +1,5 @@
 // Stand-in for Unity's coroutine and yield types (Unity engine): Coroutine, WaitForSeconds (scaled time),
-// WaitForSecondsRealtime, WaitForEndOfFrame, WaitForFixedUpdate, WaitUntil/WaitWhile, AsyncOperation.
+// WaitForSecondsRealtime, WaitForEndOfFrame, WaitUntil, AsyncOperation.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -43,10 +43,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -70,11 +66,8 @@ namespace UnityEngine
 	{
 		private readonly float m_until;
 
-		public float waitTime { get; set; }
-
 		public WaitForSecondsRealtime(float time)
 		{
-			waitTime = time;
 			m_until = Time.realtimeSinceStartup + time;
 		}
 
@@ -99,21 +92,6 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		private readonly Func<bool> m_predicate;
-
-		public WaitWhile(Func<bool> predicate)
-		{
-			m_predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return m_predicate(); }
-		}
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool m_isDone;
@@ -123,14 +101,7 @@ namespace UnityEngine
 			get { return m_isDone; }
 		}
 
-		public float progress
-		{
-			get { return m_isDone ? 1f : 0f; }
-		}
-
 		public bool allowSceneActivation { get; set; } = true;
-
-		public int priority { get; set; }
 
 		public event Action<AsyncOperation> completed;
 

@@ -12,16 +12,6 @@ namespace UnityEngine.StandIn
 {
 	internal sealed class SceneData
 	{
-		private static int s_nextHandle = 1;
-
-		public readonly int m_handle = s_nextHandle++;
-
-		public string m_name;
-
-		public int m_buildIndex;
-
-		public bool m_isLoaded = true;
-
 		public readonly List<GameObject> m_roots = new List<GameObject>();
 	}
 
@@ -75,6 +65,12 @@ namespace UnityEngine.StandIn
 
 		private const BindingFlags c_instanceAll = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
+		/// <summary>Real seconds one host frame lasts.</summary>
+		private const float c_frameDuration = 1f / 30f;
+
+		/// <summary>Real seconds an asynchronous scene load takes (a plain LoadScene happens on the next frame).</summary>
+		private const float c_asyncLoadDuration = 0.2f;
+
 		private static readonly object s_noArg = new object();
 
 		private static readonly List<GameObject> s_gameObjects = new List<GameObject>();
@@ -101,7 +97,7 @@ namespace UnityEngine.StandIn
 
 		internal static readonly List<SceneData> s_scenes = new List<SceneData>();
 
-		internal static SceneData s_activeScene;
+		private static SceneData s_activeScene;
 
 		internal static SceneData s_ddolScene;
 
@@ -115,27 +111,16 @@ namespace UnityEngine.StandIn
 
 		private static bool s_inFrame;
 
-		/// <summary>Real seconds one host frame lasts.</summary>
-		public static float FrameDuration = 1f / 30f;
-
 		/// <summary>Where the engine's log goes (the host echoes it); null writes to the console.</summary>
 		public static Action<LogType, string> LogSink;
-
-		/// <summary>Counts the errors and exceptions logged, for tests.</summary>
-		public static int ErrorCount;
 
 		/// <summary>Set by Application.Quit; the host ends.</summary>
 		public static bool QuitRequested;
 
 		/// <summary>Folder Resources.Load reads from (src/Resources copied beside the program).</summary>
-		public static string ResourcesPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
+		internal static readonly string ResourcesPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		internal static bool InFixedStep;
-
-		public static int SceneCountInBuildSettings
-		{
-			get { return s_sceneEntries.Count; }
-		}
 
 		// ---- scenes and prefabs the host registers -------------------------------------------------------
 
@@ -184,9 +169,6 @@ namespace UnityEngine.StandIn
 			return s_prefabBuilders.Keys;
 		}
 
-		/// <summary>Real seconds an asynchronous scene load takes (a plain LoadScene happens on the next frame).</summary>
-		public static float AsyncLoadDuration = 0.2f;
-
 		internal static AsyncOperation QueueLoad(string name, int buildIndex, LoadSceneMode mode, bool async = false)
 		{
 			SceneEntry entry = name != null
@@ -198,13 +180,8 @@ namespace UnityEngine.StandIn
 				return null;
 			}
 			AsyncOperation op = new AsyncOperation();
-			s_pendingLoads.Add(new PendingLoad { m_entry = entry, m_mode = mode, m_operation = op, m_readyAt = async ? Time.realtimeSinceStartup + AsyncLoadDuration : 0f });
+			s_pendingLoads.Add(new PendingLoad { m_entry = entry, m_mode = mode, m_operation = op, m_readyAt = async ? Time.realtimeSinceStartup + c_asyncLoadDuration : 0f });
 			return op;
-		}
-
-		internal static string SceneNameOf(int buildIndex)
-		{
-			return buildIndex >= 0 && buildIndex < s_sceneEntries.Count ? s_sceneEntries[buildIndex].m_name : null;
 		}
 
 		private static void ProcessLoads()
@@ -234,13 +211,12 @@ namespace UnityEngine.StandIn
 				DestroyGameObjects(roots);
 				foreach (SceneData scene in unloading)
 				{
-					scene.m_isLoaded = false;
 					s_scenes.Remove(scene);
 				}
 			}
-			SceneData data = new SceneData { m_name = load.m_entry.m_name, m_buildIndex = load.m_entry.m_buildIndex };
+			SceneData data = new SceneData();
 			s_scenes.Add(data);
-			if (load.m_mode == LoadSceneMode.Single || s_activeScene == null || !s_activeScene.m_isLoaded)
+			if (load.m_mode == LoadSceneMode.Single || s_activeScene == null)
 			{
 				s_activeScene = data;
 			}
@@ -262,28 +238,15 @@ namespace UnityEngine.StandIn
 			}
 			if (load.m_mode == LoadSceneMode.Single)
 			{
-				Time.s_timeSinceLevelLoadStart = Time.time;
 				foreach (Behaviour b in new List<Behaviour>(s_behaviours))
 				{
 					if (!b.m_destroyed && b.gameObject.activeInHierarchy)
 					{
-						Call(b, "OnLevelWasLoaded", data.m_buildIndex);
+						Call(b, "OnLevelWasLoaded", load.m_entry.m_buildIndex);
 					}
 				}
 			}
-			SceneManager.RaiseSceneLoaded(new Scene(data), load.m_mode);
 			load.m_operation.Complete();
-		}
-
-		internal static void UnloadScene(SceneData scene)
-		{
-			DestroyGameObjects(new List<GameObject>(scene.m_roots));
-			scene.m_isLoaded = false;
-			s_scenes.Remove(scene);
-			if (s_activeScene == scene)
-			{
-				s_activeScene = s_scenes.Find(s => s != s_ddolScene);
-			}
 		}
 
 		// ---- game objects and components --------------------------------------------------------------------
@@ -298,7 +261,7 @@ namespace UnityEngine.StandIn
 			SceneData scene = s_buildingScene ?? s_activeScene;
 			if (scene == null)
 			{
-				scene = new SceneData { m_name = "Untitled", m_buildIndex = -1 };
+				scene = new SceneData();
 				s_scenes.Add(scene);
 				s_activeScene = scene;
 			}
@@ -355,12 +318,9 @@ namespace UnityEngine.StandIn
 			}
 			foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+				if (require.m_Type0 != null && go.GetComponent(require.m_Type0) == null)
 				{
-					if (needed != null && go.GetComponent(needed) == null)
-					{
-						AddComponent(go, needed);
-					}
+					AddComponent(go, require.m_Type0);
 				}
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
@@ -528,7 +488,7 @@ namespace UnityEngine.StandIn
 			}
 			if (s_ddolScene == null)
 			{
-				s_ddolScene = new SceneData { m_name = "DontDestroyOnLoad", m_buildIndex = -1 };
+				s_ddolScene = new SceneData();
 				s_scenes.Add(s_ddolScene);
 			}
 			if (root.m_scene == s_ddolScene)
@@ -1009,18 +969,14 @@ namespace UnityEngine.StandIn
 			s_coroutines.Remove(co);
 		}
 
-		private static bool Ready(Coroutine co, bool endOfFrame, bool fixedStep)
+		private static bool Ready(Coroutine co, bool endOfFrame)
 		{
 			object wait = co.m_wait;
 			if (wait is WaitForEndOfFrame)
 			{
 				return endOfFrame;
 			}
-			if (wait is WaitForFixedUpdate)
-			{
-				return fixedStep;
-			}
-			if (endOfFrame || fixedStep)
+			if (endOfFrame)
 			{
 				return false;
 			}
@@ -1047,11 +1003,11 @@ namespace UnityEngine.StandIn
 			return true;
 		}
 
-		private static void RunCoroutines(bool endOfFrame, bool fixedStep)
+		private static void RunCoroutines(bool endOfFrame)
 		{
 			foreach (Coroutine co in s_coroutines.ToArray())
 			{
-				if (!co.m_done && Ready(co, endOfFrame, fixedStep))
+				if (!co.m_done && Ready(co, endOfFrame))
 				{
 					Step(co);
 				}
@@ -1090,11 +1046,6 @@ namespace UnityEngine.StandIn
 			s_invokes.RemoveAll(e => ReferenceEquals(e.m_owner, owner) && (method == null || e.m_method == method));
 		}
 
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return s_invokes.Exists(e => ReferenceEquals(e.m_owner, owner) && (method == null || e.m_method == method));
-		}
-
 		private static void RunInvokes()
 		{
 			foreach (InvokeEntry e in s_invokes.ToArray())
@@ -1125,7 +1076,7 @@ namespace UnityEngine.StandIn
 
 		// ---- the player loop ------------------------------------------------------------------------------
 
-		/// <summary>Runs one frame of FrameDuration real seconds: scene loads, Start, FixedUpdate and physics, Update, Invoke, coroutines, LateUpdate, end of frame, Destroy.</summary>
+		/// <summary>Runs one frame of c_frameDuration real seconds: scene loads, Start, FixedUpdate and physics, Update, Invoke, coroutines, LateUpdate, end of frame, Destroy.</summary>
 		public static void Frame()
 		{
 			if (s_inFrame)
@@ -1136,7 +1087,7 @@ namespace UnityEngine.StandIn
 			try
 			{
 				ProcessLoads();
-				Time.Advance(FrameDuration);
+				Time.Advance(c_frameDuration);
 				RunStarts();
 				s_fixedAccumulator += Time.deltaTime;
 				int steps = 0;
@@ -1150,7 +1101,6 @@ namespace UnityEngine.StandIn
 					{
 						Tick("FixedUpdate");
 						Physics.Simulate(Time.fixedDeltaTime);
-						RunCoroutines(false, true);
 					}
 					finally
 					{
@@ -1159,9 +1109,9 @@ namespace UnityEngine.StandIn
 				}
 				Tick("Update");
 				RunInvokes();
-				RunCoroutines(false, false);
+				RunCoroutines(false);
 				Tick("LateUpdate");
-				RunCoroutines(true, false);
+				RunCoroutines(true);
 				RunDestroys();
 			}
 			finally
@@ -1173,7 +1123,7 @@ namespace UnityEngine.StandIn
 		/// <summary>Runs frames until the given real seconds have passed.</summary>
 		public static void Run(float seconds)
 		{
-			int frames = (int)Math.Ceiling(seconds / FrameDuration - 1e-4);
+			int frames = (int)Math.Ceiling(seconds / c_frameDuration - 1e-4);
 			for (int i = 0; i < frames && !QuitRequested; i++)
 			{
 				Frame();
@@ -1225,10 +1175,6 @@ namespace UnityEngine.StandIn
 
 		internal static void Log(LogType type, string message)
 		{
-			if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert)
-			{
-				ErrorCount++;
-			}
 			Application.RaiseLog(message, type);
 			if (LogSink != null)
 			{
@@ -1268,7 +1214,6 @@ namespace UnityEngine.StandIn
 			s_deferDepth = 0;
 			s_prefabDepth = 0;
 			s_fixedAccumulator = 0f;
-			ErrorCount = 0;
 			QuitRequested = false;
 			Time.ResetClock();
 			Input.ResetState();

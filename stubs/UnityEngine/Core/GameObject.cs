@@ -66,12 +66,6 @@ namespace UnityEngine
 			get { return m_activeSelf; }
 		}
 
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
-		}
-
 		public bool activeInHierarchy
 		{
 			get
@@ -94,8 +88,6 @@ namespace UnityEngine
 		}
 
 		public int layer { get; set; }
-
-		public bool isStatic { get; set; }
 
 		public Scene scene
 		{
@@ -140,18 +132,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_components)
-			{
-				if (c.GetType().Name == type || c.GetType().FullName == type)
-				{
-					return c;
-				}
-			}
-			return null;
-		}
-
 		public T GetComponent<T>()
 		{
 			foreach (Component c in m_components)
@@ -162,11 +142,6 @@ namespace UnityEngine
 				}
 			}
 			return default(T);
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			return m_components.FindAll(type.IsInstanceOfType).ToArray();
 		}
 
 		public T[] GetComponents<T>()
@@ -226,23 +201,6 @@ namespace UnityEngine
 			return list;
 		}
 
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentInChildren(type, false);
-		}
-
-		public Component GetComponentInChildren(Type type, bool includeInactive)
-		{
-			foreach (Component c in InChildren<Component>(includeInactive, false))
-			{
-				if (type.IsInstanceOfType(c))
-				{
-					return c;
-				}
-			}
-			return null;
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return GetComponentInChildren<T>(false);
@@ -254,16 +212,6 @@ namespace UnityEngine
 			return list.Count > 0 ? list[0] : default(T);
 		}
 
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			return InChildren<Component>(includeInactive, false).FindAll(type.IsInstanceOfType).ToArray();
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return InChildren<T>(false, false).ToArray();
@@ -272,25 +220,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			return InChildren<T>(includeInactive, false).ToArray();
-		}
-
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			results.AddRange(InChildren<T>(includeInactive, false));
-		}
-
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = m_transform; t != null; t = t.m_parent)
-			{
-				Component c = t.m_gameObject.GetComponent(type);
-				if (c != null)
-				{
-					return c;
-				}
-			}
-			return null;
 		}
 
 		public T GetComponentInParent<T>()
@@ -306,34 +235,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public T[] GetComponentsInParent<T>()
-		{
-			return GetComponentsInParent<T>(false);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			List<T> list = new List<T>();
-			for (Transform t = m_transform; t != null; t = t.m_parent)
-			{
-				if (includeInactive || t.m_gameObject.activeInHierarchy)
-				{
-					list.AddRange(t.m_gameObject.GetComponents<T>());
-				}
-			}
-			return list.ToArray();
-		}
-
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
 		public void SendMessage(string methodName, SendMessageOptions options)
 		{
 			SendMessage(methodName, null, options);
@@ -345,47 +246,6 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
-			}
-		}
-
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool received = false;
-			for (Transform t = m_transform; t != null; t = t.m_parent)
-			{
-				received |= Engine.SendMessageTo(t.m_gameObject, methodName, value);
-			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver on " + name);
-			}
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			BroadcastMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool received = false;
-			foreach (Transform t in Engine.Subtree(m_transform))
-			{
-				received |= Engine.SendMessageTo(t.m_gameObject, methodName, parameter);
-			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver on " + name);
 			}
 		}
 
@@ -405,39 +265,5 @@ namespace UnityEngine
 			}
 			return null;
 		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return FindWithTag(tag);
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in Engine.ActiveGameObjects())
-			{
-				if (go.m_tag == tag)
-				{
-					list.Add(go);
-				}
-			}
-			return list.ToArray();
-		}
-
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			GameObject go = new GameObject(type.ToString());
-			return go;
-		}
-	}
-
-	public enum PrimitiveType
-	{
-		Sphere = 0,
-		Capsule = 1,
-		Cylinder = 2,
-		Cube = 3,
-		Plane = 4,
-		Quad = 5
 	}
 }

@@ -8,14 +8,7 @@ namespace UnityEngine
 {
 	public enum HideFlags
 	{
-		None = 0,
 		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
 		HideAndDontSave = 61
 	}
 
@@ -88,54 +81,19 @@ namespace UnityEngine
 			return !IsNull(o);
 		}
 
-		public static Object Instantiate(Object original)
-		{
-			return Serializer.Clone(original, null, null, null, false);
-		}
-
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Serializer.Clone(original, parent, null, null, false);
-		}
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-		{
-			return Serializer.Clone(original, parent, null, null, instantiateInWorldSpace);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return Serializer.Clone(original, null, position, rotation, true);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return Serializer.Clone(original, parent, position, rotation, true);
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
-			return (T)Serializer.Clone(original, null, null, null, false);
+			return (T)Serializer.Clone(original, null, null, null);
 		}
 
 		public static T Instantiate<T>(T original, Transform parent) where T : Object
 		{
-			return (T)Serializer.Clone(original, parent, null, null, false);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-		{
-			return (T)Serializer.Clone(original, parent, null, null, worldPositionStays);
+			return (T)Serializer.Clone(original, parent, null, null);
 		}
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
-			return (T)Serializer.Clone(original, null, position, rotation, true);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)Serializer.Clone(original, parent, position, rotation, true);
+			return (T)Serializer.Clone(original, null, position, rotation);
 		}
 
 		public static void Destroy(Object obj)
@@ -191,11 +149,6 @@ namespace UnityEngine
 		public static T FindObjectOfType<T>() where T : Object
 		{
 			return (T)FindObjectOfType(typeof(T));
-		}
-
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			return new List<Object>(Engine.FindObjects(type)).ToArray();
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object

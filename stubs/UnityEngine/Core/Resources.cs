@@ -17,8 +17,6 @@ namespace UnityEngine
 	{
 		private string m_text = "";
 
-		private byte[] m_bytes;
-
 		public TextAsset()
 		{
 		}
@@ -31,7 +29,6 @@ namespace UnityEngine
 		internal static TextAsset FromFile(string file)
 		{
 			TextAsset asset = new TextAsset(File.ReadAllText(file));
-			asset.m_bytes = File.ReadAllBytes(file);
 			asset.name = Path.GetFileNameWithoutExtension(file);
 			return asset;
 		}
@@ -39,11 +36,6 @@ namespace UnityEngine
 		public string text
 		{
 			get { return m_text; }
-		}
-
-		public byte[] bytes
-		{
-			get { return m_bytes ?? System.Text.Encoding.UTF8.GetBytes(m_text); }
 		}
 
 		public override string ToString()
@@ -67,19 +59,6 @@ namespace UnityEngine
 		public static T CreateInstance<T>() where T : ScriptableObject
 		{
 			return (T)CreateInstance(typeof(T));
-		}
-
-		public static ScriptableObject CreateInstance(string className)
-		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = a.GetType(className);
-				if (t != null)
-				{
-					return CreateInstance(t);
-				}
-			}
-			return null;
 		}
 	}
 
@@ -185,11 +164,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public static Object[] LoadAll(string path)
-		{
-			return LoadAll(path, typeof(Object));
-		}
-
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
 			List<Object> list = new List<Object>();
@@ -244,10 +218,6 @@ namespace UnityEngine
 			AsyncOperation op = new AsyncOperation();
 			op.Complete();
 			return op;
-		}
-
-		public static void UnloadAsset(Object assetToUnload)
-		{
 		}
 	}
 
@@ -304,26 +274,6 @@ namespace UnityEngine
 			MissingMemberHandling = MissingMemberHandling.Ignore,
 			ReferenceLoopHandling = ReferenceLoopHandling.Ignore
 		};
-
-		public static string ToJson(object obj)
-		{
-			return ToJson(obj, false);
-		}
-
-		public static string ToJson(object obj, bool prettyPrint)
-		{
-			return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_settings);
-		}
-
-		public static T FromJson<T>(string json)
-		{
-			return JsonConvert.DeserializeObject<T>(json, s_settings);
-		}
-
-		public static object FromJson(string json, Type type)
-		{
-			return JsonConvert.DeserializeObject(json, type, s_settings);
-		}
 
 		public static void FromJsonOverwrite(string json, object objectToOverwrite)
 		{

@@ -313,7 +313,7 @@ namespace UnityEngine.StandIn
 			}
 		}
 
-		internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation, bool worldSpace)
+		internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
 		{
 			if (original == null)
 			{
@@ -353,7 +353,7 @@ namespace UnityEngine.StandIn
 				}
 				if (parent != null)
 				{
-					cloneRoot.transform.SetParent(parent, worldSpace && position == null);
+					cloneRoot.transform.SetParent(parent, false);
 				}
 				if (position != null)
 				{
@@ -379,7 +379,6 @@ namespace UnityEngine.StandIn
 			clone.m_activeSelf = src.m_activeSelf;
 			clone.tag = src.tag;
 			clone.layer = src.layer;
-			clone.isStatic = src.isStatic;
 			clone.hideFlags = src.hideFlags;
 			context.m_map[src] = clone;
 			context.m_map[src.transform] = clone.transform;
@@ -389,9 +388,6 @@ namespace UnityEngine.StandIn
 			dstRect.localRotation = srcRect.localRotation;
 			dstRect.localScale = srcRect.localScale;
 			dstRect.sizeDelta = srcRect.sizeDelta;
-			dstRect.anchorMin = srcRect.anchorMin;
-			dstRect.anchorMax = srcRect.anchorMax;
-			dstRect.pivot = srcRect.pivot;
 			foreach (Component c in src.m_components)
 			{
 				if (c is Transform || c.m_destroyed)

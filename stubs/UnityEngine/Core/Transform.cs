@@ -7,12 +7,6 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-	public enum Space
-	{
-		World = 0,
-		Self = 1
-	}
-
 	public class Transform : Component, IEnumerable
 	{
 		internal Transform m_parent;
@@ -95,13 +89,11 @@ namespace UnityEngine
 		public Vector3 right
 		{
 			get { return rotation * Vector3.right; }
-			set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
 		}
 
 		public Vector3 up
 		{
 			get { return rotation * Vector3.up; }
-			set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
 		}
 
 		public Transform parent
@@ -127,8 +119,6 @@ namespace UnityEngine
 		{
 			get { return m_children.Count; }
 		}
-
-		public bool hasChanged { get; set; }
 
 		public void SetParent(Transform p)
 		{
@@ -157,12 +147,6 @@ namespace UnityEngine
 		private static float Div(float a, float b)
 		{
 			return b == 0f ? a : a / b;
-		}
-
-		public void SetPositionAndRotation(Vector3 p, Quaternion r)
-		{
-			position = p;
-			rotation = r;
 		}
 
 		public Transform GetChild(int index)
@@ -202,18 +186,6 @@ namespace UnityEngine
 			return Find(n);
 		}
 
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.m_parent)
-			{
-				if (t == p)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
 		public int GetSiblingIndex()
 		{
 			return m_parent == null ? Engine.RootIndex(this) : m_parent.m_children.IndexOf(this);
@@ -230,159 +202,14 @@ namespace UnityEngine
 			list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
 		}
 
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in new List<Transform>(m_children))
-			{
-				child.SetParent(null, true);
-			}
-		}
-
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			return localToWorldMatrix.MultiplyPoint3x4(p);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z)
-		{
-			return TransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			return worldToLocalMatrix.MultiplyPoint3x4(p);
-		}
-
-		public Vector3 InverseTransformPoint(float x, float y, float z)
-		{
-			return InverseTransformPoint(new Vector3(x, y, z));
-		}
-
-		public Vector3 TransformDirection(Vector3 d)
-		{
-			return rotation * d;
-		}
-
-		public Vector3 TransformDirection(float x, float y, float z)
-		{
-			return TransformDirection(new Vector3(x, y, z));
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 d)
-		{
-			return Quaternion.Inverse(rotation) * d;
-		}
-
-		public Vector3 InverseTransformDirection(float x, float y, float z)
-		{
-			return InverseTransformDirection(new Vector3(x, y, z));
-		}
-
-		public Vector3 TransformVector(Vector3 v)
-		{
-			return localToWorldMatrix.MultiplyVector(v);
-		}
-
-		public Vector3 InverseTransformVector(Vector3 v)
-		{
-			return worldToLocalMatrix.MultiplyVector(v);
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			Translate(translation, Space.Self);
-		}
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.World ? translation : TransformDirection(translation);
-		}
-
-		public void Translate(float x, float y, float z)
-		{
-			Translate(new Vector3(x, y, z), Space.Self);
-		}
-
-		public void Translate(float x, float y, float z, Space relativeTo)
-		{
-			Translate(new Vector3(x, y, z), relativeTo);
-		}
-
-		public void Translate(Vector3 translation, Transform relativeTo)
-		{
-			position += relativeTo == null ? translation : relativeTo.TransformDirection(translation);
-		}
-
-		public void Rotate(Vector3 eulers)
-		{
-			Rotate(eulers, Space.Self);
-		}
-
-		public void Rotate(Vector3 eulers, Space relativeTo)
-		{
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self)
-			{
-				m_localRotation = m_localRotation * q;
-			}
-			else
-			{
-				rotation = q * rotation;
-			}
-		}
-
-		public void Rotate(float x, float y, float z)
-		{
-			Rotate(new Vector3(x, y, z), Space.Self);
-		}
-
-		public void Rotate(float x, float y, float z, Space relativeTo)
-		{
-			Rotate(new Vector3(x, y, z), relativeTo);
-		}
-
-		public void Rotate(Vector3 axis, float angle)
-		{
-			Rotate(axis, angle, Space.Self);
-		}
-
-		public void Rotate(Vector3 axis, float angle, Space relativeTo)
-		{
-			if (relativeTo == Space.Self)
-			{
-				m_localRotation = m_localRotation * Quaternion.AngleAxis(angle, axis);
-			}
-			else
-			{
-				rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-			}
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position, Vector3.up);
-		}
-
-		public void LookAt(Transform target, Vector3 worldUp)
-		{
-			LookAt(target.position, worldUp);
 		}
 
 		public void LookAt(Vector3 worldPosition)
@@ -415,44 +242,9 @@ namespace UnityEngine
 			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		}
 
-		public Vector3 anchoredPosition3D
-		{
-			get { return localPosition; }
-			set { localPosition = value; }
-		}
-
-		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-
-		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-
-		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-
-		public Vector2 offsetMin
-		{
-			get { return anchoredPosition - Vector2.Scale(sizeDelta, pivot); }
-			set { }
-		}
-
-		public Vector2 offsetMax
-		{
-			get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); }
-			set { }
-		}
-
 		public Rect rect
 		{
-			get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); }
-		}
-
-		public enum Axis
-		{
-			Horizontal = 0,
-			Vertical = 1
-		}
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
+			get { return new Rect(-sizeDelta.x * 0.5f, -sizeDelta.y * 0.5f, sizeDelta.x, sizeDelta.y); }
 		}
 
 		public void GetWorldCorners(Vector3[] fourCornersArray)
@@ -467,10 +259,6 @@ namespace UnityEngine
 
 	public class UnityException : Exception
 	{
-		public UnityException()
-		{
-		}
-
 		public UnityException(string message) : base(message)
 		{
 		}

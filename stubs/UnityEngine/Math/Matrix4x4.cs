@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Matrix4x4 (Unity engine): 4x4 float matrix, column vectors (M * v), fields
-// mRowCol, indexer [row, column] and [row + column * 4], TRS, inverse and point/vector transforms.
+// mRowCol, indexer [row, column] and [row + column * 4], TRS, inverse and point transforms.
 using System;
 using System.Globalization;
 using System.Runtime.Serialization;
@@ -114,14 +114,6 @@ namespace UnityEngine
 				m00 * point.x + m01 * point.y + m02 * point.z + m03,
 				m10 * point.x + m11 * point.y + m12 * point.z + m13,
 				m20 * point.x + m21 * point.y + m22 * point.z + m23);
-		}
-
-		public Vector3 MultiplyVector(Vector3 vector)
-		{
-			return new Vector3(
-				m00 * vector.x + m01 * vector.y + m02 * vector.z,
-				m10 * vector.x + m11 * vector.y + m12 * vector.z,
-				m20 * vector.x + m21 * vector.y + m22 * vector.z);
 		}
 
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)

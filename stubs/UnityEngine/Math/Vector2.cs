@@ -23,8 +23,6 @@ namespace UnityEngine
 
 		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
 
-		public static Vector2 one { get { return new Vector2(1f, 1f); } }
-
 		[IgnoreDataMember]
 		public Vector2 normalized
 		{
@@ -53,16 +51,6 @@ namespace UnityEngine
 			{
 				this = zero;
 			}
-		}
-
-		public static Vector2 Scale(Vector2 a, Vector2 b)
-		{
-			return new Vector2(a.x * b.x, a.y * b.y);
-		}
-
-		public static Vector2 operator +(Vector2 a, Vector2 b)
-		{
-			return new Vector2(a.x + b.x, a.y + b.y);
 		}
 
 		public static Vector2 operator -(Vector2 a, Vector2 b)
