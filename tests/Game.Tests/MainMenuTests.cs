@@ -53,11 +53,12 @@ namespace Game.Tests
 		[Fact]
 		public void TenStarsShowThePrizeButtonWhichGrantsTheStarBoxAndTakesThem()
 		{
-			string output = new Play().Run(Play.Then(Menu.LaunchCall, Menu.BackToMenu, "call PlayerStatsManager.AddCurrencyAmount 2 10", "screen TopBar", "tap ClaimStars", "screen GatchaAnimationManager", "tap GatchaOK", "screen TopBar"));
+			string output = new Play().Run("wait 5", "tap YesButton", "call PlayerStatsManager.AddCurrencyAmount 2 10", "screen TopBar", "tap ClaimStars", "screen GatchaAnimationManager", "tap GatchaOK", "screen TopBar");
 			string full = Play.At(output, "screen TopBar");
 			Assert.Contains("Money \"500\"", full);
 			Assert.Contains("StarsText \"10/10\"", full);
 			Assert.Contains("ClaimStars [button]", full);
+			Assert.Contains("[Swrve] Achievement.success.CityStar", Play.At(output, "tap ClaimStars"));
 			Assert.Contains("Content \"eStarRewardBox", Play.At(output, "screen GatchaAnimationManager"));
 			string after = Play.At(output, "screen TopBar", 1);
 			Assert.Contains("StarsText \"0/10\"", after);
@@ -153,11 +154,12 @@ namespace Game.Tests
 		public void ALockedDistrictUnlocksEarlyOnlyWithItsPriceAndStaysUnlocked()
 		{
 			Play play = new Play();
-			string output = play.Run(Play.Then(Menu.LaunchCall, Menu.BackToMenu, "tap DistrictRight", "tap Unlock", "screen StorePopup", "tap OK", "screen Districts",
-				"call PlayerStatsManager.AddCurrencyAmount 0 600", "tap Unlock", "screen PurchaseConfirm", "tap PurchaseConfirm/Confirm", "screen Districts", "screen TopBar"));
+			string output = play.Run("wait 5", "tap YesButton", "tap DistrictRight", "tap Unlock", "screen StorePopup", "tap OK", "screen Districts",
+				"call PlayerStatsManager.AddCurrencyAmount 0 600", "tap Unlock", "screen PurchaseConfirm", "tap PurchaseConfirm/Confirm", "screen Districts", "screen TopBar");
 			Assert.Contains("Title \"NotEnoughMoneyTitleKey\"", Play.At(output, "screen StorePopup"));
 			Assert.Contains("LockScreen", Play.At(output, "screen Districts"));
 			Assert.Contains("Price \"1000\"", Play.At(output, "screen PurchaseConfirm"));
+			Assert.Contains("[Swrve] Achievement.success.CrazyNeighbourhood", Play.At(output, "tap PurchaseConfirm/Confirm"));
 			string unlocked = Play.At(output, "screen Districts", 1);
 			Assert.Contains("DistrictName \"keySuburbs\"", unlocked);
 			Assert.Contains("CrimeRate", unlocked);
@@ -171,7 +173,7 @@ namespace Game.Tests
 		[Fact]
 		public void ThePrizeNeedsTenStarsAndTakesExactlyTen()
 		{
-			string output = new Play().Run(Play.Then(Menu.LaunchCall, Menu.BackToMenu, "call PlayerStatsManager.AddCurrencyAmount 2 9", "screen Stars", "tap ClaimStars",
+			string output = new Play().Run(Play.Then(new[] { "wait 5", "tap YesButton" }, "call PlayerStatsManager.AddCurrencyAmount 2 9", "screen Stars", "tap ClaimStars",
 				"call PlayerStatsManager.AddCurrencyAmount 2 3", "tap ClaimStars", "screen Stars"));
 			string nine = Play.At(output, "screen Stars");
 			Assert.Contains("StarsProgress [fill 0.90]", nine);

@@ -133,6 +133,18 @@ namespace Game.Tests
 			Assert.DoesNotContain("Content", Play.At(restart, "screen GatchaAnimationManager"));
 			Assert.Contains("Money \"600\"", Play.At(restart, "screen TopBar"));
 		}
+
+		// A fresh player's tap on a boost with none in stock grants nothing: no timer, no banner, the boost stays off.
+		[Fact]
+		public void ABoostWithNoneInStockIsNotActivated()
+		{
+			string output = new Play().Run(Play.Then(Store, "tap BoostsButton", "wait 1", "tap XP/ActivateButton", "wait 1", "screen XP", "screen InUseBanner",
+				"call EnhancerItemStateManager.IsActive BstBadgeOfHonor"));
+			Assert.DoesNotContain("error:", output);
+			Assert.Contains("TimeLeft \"--:--:--\"\n  Stock \"0\"", Play.At(output, "screen XP"));
+			Assert.Equal("", Play.At(output, "screen InUseBanner"));
+			Assert.Contains("= False", Play.At(output, "call EnhancerItemStateManager.IsActive BstBadgeOfHonor"));
+		}
 	}
 
 	// Issue 6, the jobs and rules that need a precondition no typed path gives (premium currency, a boost in stock)

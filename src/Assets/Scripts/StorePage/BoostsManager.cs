@@ -2,7 +2,8 @@ using TimeManagement;
 
 /// <summary>
 /// Activates the boosts the player holds (XP, currency and repair boosts): one is taken from the stock and runs
-/// as a BoostTask for a fixed time.
+/// as a BoostTask for a fixed time. With none in stock the boost is not granted: its task ends as it starts, so the
+/// page shows it run out at once.
 /// </summary>
 public class BoostsManager : MonoSingleton<BoostsManager>
 {
@@ -11,14 +12,14 @@ public class BoostsManager : MonoSingleton<BoostsManager>
 	public BoostTask ActivateBoost(EEnhancerItemId boost)
 	{
 		EnhancerItemStock stock = MonoSingleton<EnhancerItemStock>.Instance;
-		if (stock.GetAmount(boost) < 1f)
-		{
-			return null;
-		}
-		stock.ConsumeOne(boost.ToString());
+		bool owned = stock.GetAmount(boost) >= 1f;
 		BoostTask task = new BoostTask(boost);
-		task.StartTask(new TimeUnit(c_boostDuration));
-		PersistentSingletonComponent<SaveDataManager>.InstanceDirect.Save();
+		task.StartTask(new TimeUnit(owned ? c_boostDuration : 0.0));
+		if (owned)
+		{
+			stock.ConsumeOne(boost.ToString());
+			PersistentSingletonComponent<SaveDataManager>.InstanceDirect.Save();
+		}
 		return task;
 	}
 }

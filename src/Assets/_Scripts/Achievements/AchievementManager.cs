@@ -43,6 +43,12 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 		Social.ReportProgress(type.ToString(), Math.Min(100.0, 100.0 * m_progress[idx] / s_goals[idx]), null);
 		if (!wasGranted && m_progress[idx] >= s_goals[idx])
 		{
+			// The analytics event names the last patrol taken out; before any mission that is the first of the roster.
+			RosterManager roster = PersistentSingletonComponent<RosterManager>.InstanceDirect;
+			if (roster.LastSelectedPatrol == null)
+			{
+				roster.LastSelectedPatrol = roster.GetAllPatrols()[0];
+			}
 			MonoSingleton<SwrveEventsManager>.Instance.AchievementGrantedEvent(type);
 		}
 	}
