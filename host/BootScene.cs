@@ -9,9 +9,12 @@ namespace Host
 	// and the "loading" scene.
 	public static class BootScene
 	{
-		// The project's user layers (Unity's tag manager), from layer 8 on.
+		// The project's user layers (Unity's tag manager), from layer 8 on. The last, which the code does not name, holds the
+		// pickups and goals whose triggers take whatever enters them: in the physics settings only the player's car meets it.
 		private static readonly string[] s_layers = { "Player", "NPC", "Ragdoll", "NPC AI", "Floor", "SurpriseEndingTrigger", "ParkedNPC",
-			"PlayerDead", "SuspectDead", "GripInfo", "GoalElement", "MoveToGoalElement", "NearMiss" };
+			"PlayerDead", "SuspectDead", "GripInfo", "GoalElement", "MoveToGoalElement", "NearMiss", c_playerTriggerLayer };
+
+		public const string c_playerTriggerLayer = "PlayerTrigger";
 
 		private static readonly string[] s_districts = { "Downtown", "Suburbs", "Industrial", "Port" };
 
@@ -20,6 +23,13 @@ namespace Host
 			for (int i = 0; i < s_layers.Length; i++)
 			{
 				LayerMask.SetLayerName(8 + i, s_layers[i]);
+			}
+			for (int layer = 0; layer < 32; layer++)
+			{
+				if (layer != LayerMask.NameToLayer(GameConstants.c_LayerNamePlayer))
+				{
+					Physics.IgnoreLayerCollision(LayerMask.NameToLayer(c_playerTriggerLayer), layer);
+				}
 			}
 			// Managers first: GameManager starts last, once the save's subscribers have started.
 			GameObject managers = new GameObject("Managers");

@@ -119,6 +119,7 @@ namespace Host
 			using (Engine.PrefabScope())
 			{
 				traffic.m_missionReward = Pickup("Star").AddComponent<MissionPrizeTrigger>().gameObject;
+				traffic.m_missionReward.layer = LayerMask.NameToLayer(BootScene.c_playerTriggerLayer);
 				PlayerBonus health = Pickup("HealthPickup").AddComponent<PlayerBonus>();
 				Set(health, "m_healthBonus", 25);
 				traffic.m_missionHealthObject = health.gameObject;

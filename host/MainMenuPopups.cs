@@ -36,12 +36,6 @@ namespace Host
 		// once the first tutorial call is won, the calls tutorial, which forces the next tutorial call.
 		public static void Build(MainMenuManager menu, DistrictsMenuPage home)
 		{
-			// The tutorial popup view belongs to the main menu: the one of a previous visit (and its buttons' listeners) goes.
-			Transform view = PopupDisplayManager.Instance.transform.Find("TutorialPopup(Clone)");
-			if (view != null)
-			{
-				Object.Destroy(view.gameObject);
-			}
 			MainMenuPopupManager popups = new GameObject("MainMenuPopupManager").AddComponent<MainMenuPopupManager>();
 			Set(popups, "m_mainMenuPopupList", new[]
 			{

@@ -73,7 +73,7 @@ namespace Host
 		{
 			using (Engine.PrefabScope())
 			{
-				return Box(null, name, Vector3.zero, new Vector3(8f, 4f, 4f)).AddComponent<CheckPoint>();
+				return Box(null, name, Vector3.zero, new Vector3(8f, 4f, 4f), BootScene.c_playerTriggerLayer).AddComponent<CheckPoint>();
 			}
 		}
 
@@ -209,7 +209,7 @@ namespace Host
 		{
 			using (Engine.PrefabScope())
 			{
-				TreasurePoint point = Box(null, name, Vector3.zero, new Vector3(4f, 4f, 4f)).AddComponent<TreasurePoint>();
+				TreasurePoint point = Box(null, name, Vector3.zero, new Vector3(4f, 4f, 4f), BootScene.c_playerTriggerLayer).AddComponent<TreasurePoint>();
 				Set(point, "m_treasureValue", value);
 				Set(point, "m_timeBonus", seconds);
 				((BonusConfig)Get(point, "m_respectBonus")).BonusPoints = respect;

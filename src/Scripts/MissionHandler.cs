@@ -275,6 +275,8 @@ public class MissionHandler : MonoSingleton<MissionHandler>
     /// </summary>
     public void UpdateVehicleInstanceHealth()
     {
+        m_vehicleIns.CancelHealing();
+        m_vehicleIns.SetMaxCurrentHealth(m_healthController.GetCurrentHealth(), m_vehicleIns.GetMaxHealth());
     }
 
     /// <summary>
@@ -823,7 +825,6 @@ public class MissionHandler : MonoSingleton<MissionHandler>
     /// </summary>
     private void FinishMission(bool isCompleted )
     {
-        m_vehicleIns.SetMaxCurrentHealth(m_healthController.GetCurrentHealth(), m_vehicleIns.GetMaxHealth());
         if (isCompleted)
         {
             OnMissionCompleted();

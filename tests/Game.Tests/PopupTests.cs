@@ -19,6 +19,20 @@ namespace Game.Tests
 			Assert.DoesNotContain("FTUE_WELCOME_001_TITLE", play.Run("wait 5", "screen"));
 		}
 
+		// Issue 20: back from the first won call, the calls tutorial shows in the kept popup view; its Yes launches the forced
+		// call, in which no tutorial popup is left.
+		[Fact]
+		public void TheCallsTutorialAfterAWonCallLaunchesTheForcedCallWithNoPopupLeftOver()
+		{
+			string output = new Play().Run("wait 5", "tap YesButton", "call DriveMissionManager.ForceDriveMission D1C25 true", "wait 8", "tap OK", "call MissionHandler.MissionCompleted",
+				"wait 6", "tap OK", "tap Continue", "wait 2", "tap GatchaOK", "wait 7", "tap YesButton", "wait 1", "screen TutorialPopup(Clone)", "tap YesButton", "wait 8",
+				"screen TutorialPopup(Clone)", "screen D1C26(Clone)");
+			Assert.Contains("TitleText \"FTUE_CALLS_002_TITLE\"", Play.At(output, "screen TutorialPopup(Clone)"));
+			Assert.Equal("TutorialPopup(Clone)\n", Play.At(output, "screen TutorialPopup(Clone)", 1));
+			Assert.Contains("<MissionHandler>", Play.At(output, "screen D1C26(Clone)"));
+			Assert.DoesNotContain("error", output);
+		}
+
 		[Fact]
 		public void APurchaseWithoutMoneyShowsNotEnoughMoneyAndBackOnHomeAsksToQuit()
 		{

@@ -78,6 +78,16 @@ namespace Game.Tests
 			string restart = play.Run(Play.Then(new[] { "wait 1", "call TimeMgr._SkipHour", "wait 6" }, Health));
 			Assert.Equal("m_healthBarBlue [fill 0.75]\n", Play.At(restart, "screen HUD/m_healthBarBlue"));
 		}
+
+		// Issue 20: a damaged patrol taken on a call and quit from the pause menu keeps its damage and goes on healing.
+		[Fact]
+		public void AfterAPauseQuitTheDamagedPatrolGoesOnHealing()
+		{
+			Play play = new Play();
+			play.Run(Play.Then(new[] { "wait 5", "tap YesButton" }, Damage, "call DriveMissionManager.ForceDriveMission D1C27 true", "wait 8", Menu.BackToMenu));
+			string restart = play.Run(Play.Then(new[] { "wait 1", "call TimeMgr._SkipHour", "wait 6" }, Health));
+			Assert.Equal("m_healthBarBlue [fill 0.75]\n", Play.At(restart, "screen HUD/m_healthBarBlue"));
+		}
 	}
 
 	// Issue 7, the jobs and rules that need patrols, cards, tickets or a boost no typed path gives at the start: the save

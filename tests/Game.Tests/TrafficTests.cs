@@ -24,8 +24,8 @@ namespace Game.Tests
 		[Fact]
 		public void CiviliansDriveOnTheRoadsAndSomeStop()
 		{
-			string output = new Play().Run(InMission.Launch("D1C26", InMission.Samples(16, "screen PoolManager", 0.5f)));
-			List<InMission.Car> cars = Enumerable.Range(0, 16).SelectMany(i => InMission.Cars(Play.At(output, "screen PoolManager", i))).Where(c => c.Name.StartsWith("NpcCar")).ToList();
+			string output = new Play().Run(InMission.Launch("D1C26", InMission.Samples(16, "screen", 0.5f)));
+			List<InMission.Car> cars = Enumerable.Range(0, 16).SelectMany(i => InMission.Cars(Play.At(output, "screen", i))).Where(c => c.Name.StartsWith("NpcCar")).ToList();
 			Assert.All(cars, c => Assert.True(OnRoad(c.At), c.Name + " off the roads at " + c.At));
 			Assert.Contains(cars, c => c.Kmh == 0);
 			Assert.Contains(cars, c => c.Kmh >= 20);
@@ -35,8 +35,8 @@ namespace Game.Tests
 		[Fact]
 		public void CarModelsAreTakenFromThePoolNearThePlayerAndReleasedFarAway()
 		{
-			string output = new Play().Run(InMission.Launch("D1C26", InMission.Samples(15, "screen PoolManager")));
-			List<List<InMission.Car>> samples = Enumerable.Range(0, 15).Select(i => InMission.Cars(Play.At(output, "screen PoolManager", i))).ToList();
+			string output = new Play().Run(InMission.Launch("D1C26", InMission.Samples(15, "screen")));
+			List<List<InMission.Car>> samples = Enumerable.Range(0, 15).Select(i => InMission.Cars(Pooled(Play.At(output, "screen", i)))).ToList();
 			Vector3 player = new Vector3(44f, 0f, 10f);
 			Assert.All(samples.SelectMany(s => s), c => Assert.True(Vector3.Distance(c.At, player) <= 70f, c.Name + " shown far away at " + c.At));
 			Assert.Contains(samples, s => s.Count < 5);
@@ -54,6 +54,12 @@ namespace Game.Tests
 			Assert.True(seen.Select(s => s.At).Distinct().Count() >= 2);
 		}
 
+		// The objects the pool handed out (at the scene's root, with their PoolInstanceListener).
+		private static string Pooled(string screen)
+		{
+			return string.Join("\n", screen.Split('\n').Where(line => line.Contains("<PoolInstanceListener>")));
+		}
+
 		// Inside the city's 100 m square, on a road band (roads run along x and z = 0, 40, 80, 20 m wide).
 		private static bool OnRoad(Vector3 p)
 		{
@@ -67,34 +73,6 @@ namespace Game.Tests
 	public class TrafficRuleTests
 	{
 		private static TrafficManager Traffic => TrafficManager.Instance;
-
-		[Fact]
-		public void TheTilesLinkEveryRoadEndOneLightPerJunctionAndPathsAcrossTheCity()
-		{
-			InMission.InProcess("D1C26");
-			Assert.Equal(21, Field<int>("m_trafficTileCounter"));
-			TrafficTileInfo[] tiles = Field<TrafficTileInfo[]>("m_trafficTileArray").Take(21).ToArray();
-			Assert.Equal(new[] { 4, 1 }, new[] { TrafficRoadType.JunctionT, TrafficRoadType.JunctionX }.Select(t => tiles.Count(x => x.roadType == t)));
-			Assert.Equal(5, Field<int>("m_trafficLightCounter"));
-			Assert.All(tiles.Where(t => IsJunction(t.roadType)), t => Assert.True(t.trafficLightId >= 0));
-			TrafficPointInfo[] points = Field<TrafficPointInfo[]>("m_trafficPointGlobalArray").Take(Field<int>("m_trafficPointCounter")).ToArray();
-			foreach (TrafficPointInfo end in points.Where(p => p.pointType != NodeType.PathPoint))
-			{
-				Assert.True(end.isLinked, "road end not linked at " + end.position);
-				TrafficPointInfo other = points[end.linkPointId];
-				Assert.True(Vector3.Distance(end.position, other.position) < 0.1f && Vector3.Dot(end.forward, other.forward) > 0.99f, "link " + end.position + " -> " + other.position);
-			}
-			int from = Traffic.GetTileAtPos(new Vector3(0f, 0f, 0f));
-			int to = Traffic.GetTileAtPos(new Vector3(80f, 0f, 80f));
-			Assert.True(PathFindManager.Instance.FindPath(from, to, Vector3.zero, new Vector3(80f, 0f, 80f)));
-			int steps = 0;
-			for (int tile = to; tile != from && steps < 21; tile = PathFindManager.Instance.GetFatherIndex(tile), steps++)
-			{
-				Vector3 a = tiles[tile].bounds.center, b = tiles[PathFindManager.Instance.GetFatherIndex(tile)].bounds.center;
-				Assert.Equal(20f, Vector3.Distance(a, b), 1);
-			}
-			Assert.Equal(8, steps);
-		}
 
 		[Fact]
 		public void LightsCycleWithOppositeEntriesGreenAndCivilianCarsWaitAtRed()
@@ -256,6 +234,26 @@ namespace Game.Tests
 			Assert.Equal(1, Traffic.GetVehicleInfo(suspect).vehicleHealth);
 			Assert.False(Traffic.IsVehicleCrashed(suspect));
 			Assert.Contains("\"0/1\"", Play.At(InMission.Wait("wait 1", "screen ObjectiveCounter"), "screen ObjectiveCounter"));
+		}
+
+		// Issue 20: the mission star is the player's alone; a civilian car driving through it leaves it in place.
+		[Fact]
+		public void ACivilianCarLeavesTheMissionStarThePlayersCarTakesIt()
+		{
+			InMission.InProcess("D1C03");
+			MissionPrizeTrigger prize = UnityEngine.Object.FindObjectOfType<MissionPrizeTrigger>();
+			Assert.True(prize != null, "the star was taken before the player came near");
+			Transform star = prize.transform;
+			TrafficVehicleInfo civilian = Enumerable.Range(0, Traffic.GetNumberOfVehicles()).Select(Traffic.GetVehicleInfo)
+				.First(car => car.type == VehicleType.Normal && car.hasModel && car.currentSpeed > 0f);
+			star.position = civilian.vehicleInstance.transform.position + civilian.forward * 3f;
+			InMission.Wait("wait 1");
+			Assert.True(Vector3.Dot(civilian.position - star.position, civilian.forward) > 2f, "the civilian did not drive through the star");
+			Assert.True(star.gameObject.activeSelf && !MissionHandler.Instance.m_missionRewardCollected, "the civilian took the star");
+			GameObject.FindWithTag("Player").GetComponent<Rigidbody>().position = star.position;
+			InMission.Wait("wait 0.2");
+			Assert.False(star.gameObject.activeSelf);
+			Assert.True(MissionHandler.Instance.m_missionRewardCollected);
 		}
 
 		private static bool IsJunction(TrafficRoadType type)

@@ -3,17 +3,15 @@ using UnityEngine;
 
 namespace PoolSystem
 {
-	// The instances of one prefab: a free (inactive) one is reused, else a new one is made.
+	// The instances of one prefab: a free (inactive) one is reused, else a new one is made at the scene's root.
 	public class PoolHandler
 	{
 		private GameObject m_prefab;
-		private Transform m_container;
 		private List<GameObject> m_instances = new List<GameObject>();
 
-		public PoolHandler(GameObject prefab, Transform container)
+		public PoolHandler(GameObject prefab)
 		{
 			m_prefab = prefab;
-			m_container = container;
 		}
 
 		public GameObject GetInstance()
@@ -33,7 +31,7 @@ namespace PoolSystem
 			}
 			if (instance == null)
 			{
-				instance = Object.Instantiate(m_prefab, m_container);
+				instance = Object.Instantiate(m_prefab);
 				instance.name = m_prefab.name;
 				if (instance.GetComponent<PoolInstanceListener>() == null)
 				{
@@ -41,7 +39,6 @@ namespace PoolSystem
 				}
 				m_instances.Add(instance);
 			}
-			instance.transform.SetParent(m_container, false);
 			instance.SetActive(true);
 			return instance;
 		}

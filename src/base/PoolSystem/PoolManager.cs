@@ -13,7 +13,7 @@ namespace PoolSystem
 			PoolHandler handler;
 			if (!m_pools.TryGetValue(prefab, out handler))
 			{
-				handler = new PoolHandler(prefab, transform);
+				handler = new PoolHandler(prefab);
 				m_pools[prefab] = handler;
 			}
 			return handler;

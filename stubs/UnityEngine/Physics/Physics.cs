@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Physics (Unity engine): gravity, Simulate (called by the stand-in's player loop once
-// per fixed step, see PhysicsWorld.cs) and a plain OverlapSphere query over the same box/sphere collider shapes.
+// Stand-in for UnityEngine.Physics (Unity engine): gravity, the layer collision matrix (the project's physics
+// settings), Simulate (called by the stand-in's player loop once per fixed step, see PhysicsWorld.cs) and a plain
+// OverlapSphere query over the same box/sphere collider shapes.
 // It filters by layer mask (1 << gameObject.layer) and trigger interaction (UseGlobal hits triggers, as Unity's
 // default queriesHitTriggers does); it finds colliders only, never the y = 0 ground of the simulation.
 using System.Collections.Generic;
@@ -16,6 +17,20 @@ namespace UnityEngine
 		{
 			get { return s_gravity; }
 			set { s_gravity = value; }
+		}
+
+		// Per layer, the layers its colliders neither touch nor send trigger messages to.
+		private static readonly int[] s_ignoredLayers = new int[32];
+
+		public static void IgnoreLayerCollision(int layer1, int layer2)
+		{
+			s_ignoredLayers[layer1] |= 1 << layer2;
+			s_ignoredLayers[layer2] |= 1 << layer1;
+		}
+
+		internal static bool GetIgnoreLayerCollision(int layer1, int layer2)
+		{
+			return (s_ignoredLayers[layer1] & (1 << layer2)) != 0;
 		}
 
 		/// <summary>Advances the stand-in simulation by step seconds and sends the trigger/collision messages.</summary>

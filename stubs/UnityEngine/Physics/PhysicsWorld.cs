@@ -7,7 +7,8 @@
 //   non-trigger collider point is below 0 is lifted to 0 and loses its downward velocity; the ground sends
 //   no messages and queries do not hit it;
 // - live colliders (enabled, on active objects) are tested pairwise (boxes, spheres) with a 0.01 contact
-//   margin, skipping pairs on the same Rigidbody and pairs with no Rigidbody;
+//   margin, skipping pairs on the same Rigidbody, pairs with no Rigidbody and pairs whose layers the layer
+//   collision matrix ignores (Physics.IgnoreLayerCollision);
 //   a pair with a trigger sends OnTriggerEnter/Stay/Exit(Collider), otherwise (at least one non-kinematic
 //   body) the bodies are pushed apart along the separation axis, the approaching velocity is removed (no
 //   bounce, no friction) and OnCollisionEnter/Stay/Exit(Collision) are sent. Messages go to the collider's
@@ -426,6 +427,10 @@ namespace UnityEngine
 						continue;
 					}
 					Collider cj = s_colliders[j];
+					if (Physics.GetIgnoreLayerCollision(ci.m_gameObject.layer, cj.m_gameObject.layer))
+					{
+						continue;
+					}
 					bool trigger = ci.isTrigger || cj.isTrigger;
 					if (!trigger && !IsDynamic(oi) && !IsDynamic(oj))
 					{

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Events (Unity engine): UnityAction delegates and UnityEvent with runtime listeners.
-// Listeners are plain delegates kept in a list (no persistent, inspector-wired calls), invoked in the order added.
+// Listeners are plain delegates kept in a list (no persistent, inspector-wired calls), invoked in the order added;
+// as in Unity, a listener whose target is a destroyed engine object (e.g. a component of an unloaded scene) is skipped.
 using System;
 using System.Collections.Generic;
 
@@ -29,7 +30,7 @@ namespace UnityEngine.Events
 
 		protected Delegate[] GetCalls()
 		{
-			return m_calls == null ? new Delegate[0] : m_calls.ToArray();
+			return m_calls == null ? new Delegate[0] : m_calls.FindAll(call => !(call.Target is Object target) || target != null).ToArray();
 		}
 
 		public void RemoveAllListeners()

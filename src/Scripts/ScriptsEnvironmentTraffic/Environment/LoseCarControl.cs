@@ -23,7 +23,7 @@ public class LoseCarControl : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
-		Transform parent = other.attachedRigidbody.transform;
+		Transform parent = other.transform.root;
 		GameObject vehicle = parent.gameObject;
 		if (other.gameObject.layer == GameConstants.s_LayerPlayer)
 		{

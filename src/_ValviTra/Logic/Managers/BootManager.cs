@@ -32,7 +32,6 @@ public class BootManager : MonoSingleton<BootManager>
 		economyDataMgr.Load();
 		CardSystem.DataJsonLoader.Init();
 		PersistentSingletonComponent<SaveDataManager>.InstanceLazy.SetupSaveSystem();
-		PersistentSingletonComponent<SaveDataManager>.InstanceDirect.Save();
 		PersistentSingletonComponent<FacebookManager>.InstanceLazy.FBInit();
 		foreach (SplashScreenSequenceItem item in m_splashScreenSequence)
 		{
