@@ -5,32 +5,32 @@ using static Host.Wiring;
 
 namespace Host
 {
-	// The mission handler prefabs ("Missions/<district>/<config name>"): MissionHandler with one objectives group, the
-	// objective on a child with its settings and positions (HandleCoordinates local to the root), in TrafficCity's
-	// grid (roads along x and z = 0, 40, 80; the player starts northbound at (44, 10)).
+	// The mission handler prefabs ("Missions/<district>/<config name>"): MissionHandler with one objectives group, its
+	// objectives (played in turn) on children with their settings and positions (HandleCoordinates local to the root),
+	// in TrafficCity's grid (roads along x and z = 0, 40, 80; the player starts northbound at (44, 10)).
 	public static class MissionPrefabs
 	{
 		public static void Register()
 		{
 			Mission("D1C25", 0, Training);
-			Mission("D1C26", 4, root => Pursuit(root, new Vector3(44f, 0f, 60f)));
-			Mission("D1C27", 0, Waypoint);
+			Mission("D1C26", 4, root => RiverBend(Pursuit(root, new Vector3(44f, 0f, 60f))));
+			Mission("D1C27", 0, root => Waypoint(root, 30f, 60f, 85f));
 			Mission("D1C28", 0, Collect);
 			Mission("D1C29", 4, Escort);
 			Mission("D1C01", 0, TreasureHunt);
-			Mission("D1C02", 0, MoveToGoal);
+			Mission("D1C02", 0, MoveToGoal, root => Waypoint(root, 60f, 85f));
 			Mission("D1C03", 4, root => Pursuit(root, new Vector3(84f, 0f, 60f)));
 		}
 
 		// District 1 (Downtown) missions; TRAFFIC is the number of traffic vehicles (0 leaves the streets to the mission).
-		private static void Mission(string name, int traffic, Func<GameObject, MissionObjective> objective)
+		private static void Mission(string name, int traffic, params Func<GameObject, MissionObjective>[] objectives)
 		{
 			Engine.RegisterPrefab("Missions/Downtown/" + name, root =>
 			{
 				MissionHandler handler = root.AddComponent<MissionHandler>();
 				handler.m_objectivesGroups = new[]
 				{
-					new MissionHandler.ObjectivesGroups { name = "Group0", m_objectivesList2 = new[] { objective(root) }, m_playerSpawnPos2 = new[] { At(44f, 10f, 0f) } }
+					new MissionHandler.ObjectivesGroups { name = "Group0", m_objectivesList2 = Array.ConvertAll(objectives, objective => objective(root)), m_playerSpawnPos2 = new[] { At(44f, 10f, 0f) } }
 				};
 				Set(handler, "m_useTrafficVehiclesHint", true);
 				Set(handler, "m_numberOfTrafficVehiclesHint", traffic);
@@ -126,6 +126,16 @@ namespace Host
 			return pursuit;
 		}
 
+		// The first pursuit's suspect is never wrecked (TrafficManager.CrashVehicle keeps it at 1) and the surprise endings
+		// want a Special patrol, which the tutorial's is not: its chase ends where it loses control (LoseCarControl defeats
+		// the suspect that enters), in the north-west bend by the river. The bend lies over 70 m from the start and
+		// TrafficManager gives a car its body only within 70 m of the player: the suspect reaches it chased.
+		private static MissionObjective RiverBend(MissionObjective pursuit)
+		{
+			Box(pursuit.transform, "RiverBend", new Vector3(0f, 0f, 82.5f), new Vector3(20f, 4f, 15f)).AddComponent<LoseCarControl>();
+			return pursuit;
+		}
+
 		private static GameObject Prop(string name, string tag)
 		{
 			using (Engine.PrefabScope())
@@ -137,12 +147,12 @@ namespace Host
 			}
 		}
 
-		// Three checkpoints along the avenue, in order.
-		private static MissionObjective Waypoint(GameObject root)
+		// Checkpoints along the avenue at Z, in order.
+		private static MissionObjective Waypoint(GameObject root, params float[] z)
 		{
 			CheckPointObjective waypoint = Objective<CheckPointObjective>(root, 60f);
 			Set(waypoint, "m_prefabCheckPoint", CheckPointPrefab("Checkpoint"));
-			waypoint.m_checkPointConfig = new[] { At(44f, 30f, 0f), At(44f, 60f, 0f), At(44f, 85f, 0f) };
+			waypoint.m_checkPointConfig = Array.ConvertAll(z, at => At(44f, at, 0f));
 			waypoint.m_suspectSpawnerList = new CheckPointObjective.SuspectSpawnerInfo[0];
 			return waypoint;
 		}

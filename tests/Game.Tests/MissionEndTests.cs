@@ -155,4 +155,31 @@ namespace Game.Tests
 			Assert.Contains("NewTitle \"TITLE_Patrolman\"", title);
 		}
 	}
+
+	// Issue 19: the star a call hides, taken on the way and paid by the win tally, is one more star on the menu's star bar.
+	[Collection("in-process")]
+	public class MissionEndStarTests : IDisposable
+	{
+		public void Dispose()
+		{
+			Drive.ResetStatics();
+		}
+
+		[Fact]
+		public void AStarTakenInAWonCallIsOneMoreStarOnTheMenusStarBar()
+		{
+			InProcessPlay play = Drive.FromPin("TreasureHunt");
+			UnityEngine.GameObject star = UnityEngine.Object.FindObjectOfType<MissionPrizeTrigger>().gameObject;
+			for (int step = 0; step < 100 && star.activeSelf; step++)
+			{
+				play.Run(Drive.Toward(star.transform.position), "wait 0.2");
+			}
+			Assert.True(Drive.Chase(play, 80f), "the chests were not found");
+			Drive.Dialogs(play, "wait 6");
+			Drive.BackFromWin(play);
+			string bar = play.Run("screen TopBar/Stars");
+			Assert.Contains("StarsText \"1/10\"", bar);
+			Assert.Contains("StarsProgress [fill 0.10]", bar);
+		}
+	}
 }

@@ -102,6 +102,7 @@ namespace Game.Tests
 	}
 
 	// The pin filter on the live map: tutorial calls until all five are beaten, then the district's calls the rank allows.
+	// Issue 19: the five tutorial calls won by driving open the district's calls.
 	[Collection("in-process")]
 	public class MissionMenuRuleTests : System.IDisposable
 	{
@@ -130,6 +131,43 @@ namespace Game.Tests
 			Assert.Equal("D1C01 D1C02", Pins(play));
 			play.Run("call PlayerStatsManager.SetRank 3");
 			Assert.Equal("D1C01 D1C02 D1C03", Pins(play));
+		}
+
+		// The tutorial's way: the training from its pin, the pursuit from the calls tutorial its win opens (its suspect
+		// chased into the river bend), the others from their pins; each won by driving, back through the tally. Then D1C01
+		// launches from its pin.
+		[Fact]
+		public void TheFiveTutorialCallsWonByDrivingOpenTheDistrictsCalls()
+		{
+			InProcessPlay play = Drive.Boot();
+			play.Run("wait 5", "tap YesButton", "wait 1");
+			for (int i = 0; i < 30 && UnityEngine.GameObject.Find("Training(Clone)") == null; i++)
+			{
+				play.Run("call DriveMissionManager.ShowDriveMissions");
+			}
+			string[][] launches = { new[] { "tap Training(Clone)", "tap Confirm" }, new[] { "tap YesButton", "wait 1", "tap YesButton" }, new[] { "tap Waypoint(Clone)", "tap Confirm" },
+				new[] { "tap Collect(Clone)", "tap Confirm" }, new[] { "tap Escort(Clone)", "tap Confirm" } };
+			for (int call = 0; call < 5; call++)
+			{
+				Drive.Dialogs(play, Play.Then(launches[call], "wait 8"));
+				Assert.Equal("D1C" + (25 + call), GameManager.Instance.GetCurrentMissionConfig().GetLocKeyBase());
+				// The pursuit and the escort move: the patrol follows them; the others lie ahead.
+				if (call % 3 == 1)
+				{
+					Assert.True(Drive.Chase(play, 110f, call == 4 ? 15f : 0f), "call " + call + " still running");
+				}
+				else
+				{
+					play.Run("touch 960 100", "wait 4", "release");
+				}
+				Drive.Dialogs(play, "wait 6");
+				Assert.Contains("WinTally", play.Run("screen MissionUI"));
+				Drive.BackFromWin(play);
+			}
+			Assert.Equal("D1C01 D1C02 D1C03", Pins(play));
+			play.Run("tap TreasureHunt(Clone)", "tap Confirm", "wait 8");
+			Assert.Equal("D1C01", GameManager.Instance.GetCurrentMissionConfig().GetLocKeyBase());
+			Assert.True(MissionHandler.Instance.IsMissionRunning());
 		}
 	}
 }

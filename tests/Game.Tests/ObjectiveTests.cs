@@ -58,13 +58,15 @@ namespace Game.Tests
 			Assert.Contains("WinTally <DriveMissionTallyPage>", Play.At(output, "screen MissionUI"));
 		}
 
-		// The crate lies ahead of the car, the dumpster beyond it: straight on pushes it in.
+		// Issue 19: a call of two objectives in turn. The crate lies ahead of the car, the dumpster beyond it: straight on
+		// pushes it in, which starts the second objective, two checkpoints further on; through them the call is won.
 		[Fact]
-		public void PushingTheCrateIntoTheDumpsterWinsTheDisposalCall()
+		public void PushingTheCrateIntoTheDumpsterThenDrivingThroughTheCheckpointsWinsTheDisposalCall()
 		{
-			string output = new Play().Run(Launch("D1C02", "touch 960 100", "wait 3", "release", "wait 6", "screen HUD/ObjectiveCounter", "screen MissionUI"));
-			Assert.Contains("m_objectivePopupTitleText \"OBJ7_Titl\"", Play.At(output, "screen HUD"));
-			Assert.Contains("\"1/1\"", Play.At(output, "screen HUD/ObjectiveCounter"));
+			string output = new Play().Run(Launch("D1C02", "touch 960 100", "wait 3", "screen HUD", "wait 3", "release", "wait 6", "screen HUD/ObjectiveCounter", "screen MissionUI"));
+			Assert.Matches("ObjectiveCounter \"0/1\"[\\s\\S]*m_objectivePopupTitleText \"OBJ7_Titl\"", Play.At(output, "screen HUD"));
+			Assert.Matches("ObjectiveCounter \"0/2\"[\\s\\S]*m_objectivePopupTitleText \"OBJ4_Titl\"", Play.At(output, "screen HUD", 1));
+			Assert.Contains("\"2/2\"", Play.At(output, "screen HUD/ObjectiveCounter"));
 			Assert.Contains("WinTally <DriveMissionTallyPage>", Play.At(output, "screen MissionUI"));
 		}
 
@@ -123,7 +125,7 @@ namespace Game.Tests
 		[Fact]
 		public void DrivingToTheChestsWinsTheTreasureHunt()
 		{
-			InProcessPlay play = Drive.Launch("D1C01");
+			InProcessPlay play = Drive.FromPin("TreasureHunt");
 			Assert.Contains("ObjectiveCounter \"0/3\"", play.Run("screen HUD"));
 			Assert.True(Drive.Chase(play, 80f), "the chests were not found");
 			Assert.Contains("\"3/3\"", play.Run("screen HUD/ObjectiveCounter"));
@@ -157,7 +159,7 @@ namespace Game.Tests
 		[Fact]
 		public void AChestCountsItsValueAndTimeAndAnEmptyOneOnlyTakesTime()
 		{
-			InProcessPlay play = Drive.Launch("D1C01");
+			InProcessPlay play = Drive.FromPin("TreasureHunt");
 			MissionObjective hunt = MissionHandler.Instance.GetCurrentObjective();
 			Assert.Equal(90f, hunt.GetMissionTime());
 			Drive.Teleport(play, GameObject.Find("EmptyChest(Clone)").transform.position);
@@ -209,6 +211,37 @@ namespace Game.Tests
 		{
 			InProcessPlay play = Boot();
 			play.Run(Play.Then(new[] { "wait 5", "tap YesButton", "call DriveMissionManager.ForceDriveMission " + mission + " true", "wait 4" }, then));
+			return play;
+		}
+
+		// Types COMMANDS, then closes the dialogs they leave open (a training's, the power-ups in stock, the first reward).
+		public static void Dialogs(InProcessPlay play, params string[] commands)
+		{
+			play.Run(commands);
+			for (int i = 0; i < 5 && DialogPopupManager.Instance.IsPopupShown(); i++)
+			{
+				play.Run("tap OK", "wait 1");
+			}
+		}
+
+		// From the win tally back to the menu: Continue, then the gatchas it opens.
+		public static void BackFromWin(InProcessPlay play)
+		{
+			play.Run("tap Continue", "wait 2");
+			for (int i = 0; i < 5 && UnityEngine.Object.FindObjectOfType<MainMenuManager>() == null; i++)
+			{
+				play.Run("tap GatchaOK", "wait 2");
+			}
+			play.Run("wait 3");
+		}
+
+		// A district call launched from its PIN on the map, the tutorial calls beaten.
+		public static InProcessPlay FromPin(string pin)
+		{
+			InProcessPlay play = Boot();
+			play.Run("wait 5", "tap YesButton");
+			DriveMissionManager.s_missionsBeaten.AddRange(GameConstants.s_FTUEMissionsIDs);
+			play.Run("call DriveMissionManager.ShowDriveMissions", "tap " + pin + "(Clone)", "tap Confirm", "wait 8");
 			return play;
 		}
 

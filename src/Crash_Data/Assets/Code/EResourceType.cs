@@ -1,5 +1,5 @@
-// The resources a mission pays out (indices of PlayerStatsManager's currency amounts).
+// The resources a mission pays out (indices of PlayerStatsManager's currency amounts): the mission's star is index 2.
 public enum EResourceType
 {
-	eSoftCurrency = 0
+	eSoftCurrency = 2
 }
