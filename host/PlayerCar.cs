@@ -74,7 +74,7 @@ namespace Host
 			camera.AddComponent<Camera>();
 			camera.AddComponent<SmoothFollowcam>();
 
-			GameObject hudObject = new GameObject("HUD");
+			GameObject hudObject = new GameObject("HUD", typeof(RectTransform));
 			((RectTransform)hudObject.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
 			HUDManager hud = hudObject.AddComponent<HUDManager>();
 			Set(hud, "m_timer", Child(hudObject, "Timer").AddComponent<HUDTimer>());
