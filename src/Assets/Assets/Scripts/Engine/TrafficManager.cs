@@ -575,7 +575,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 			int 		pathId = m_trafficPointGlobalArray[i].pathId;
 			int			tileId = m_trafficPathArray[pathId].trafficTileId;
 			TrafficRoadType 	roadType = m_trafficTileArray[tileId].roadType;
-			GameObject 	obj = m_trafficTileArray[tileId].transform.gameObject;
+			GameObject 	obj = m_trafficTileArray[tileId].transform != null ? m_trafficTileArray[tileId].transform.gameObject : null;
 			//.............
 			if ( IsJunctionType( roadType)) {
 				if ( pointType == NodeType.ExitJunction || pointType == NodeType.EnterJunction) {
@@ -603,7 +603,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 				continue;
 			}
 			Vector3 pos = m_trafficTileArray[i].bounds.center;
-			GameObject obj = m_trafficTileArray[i].transform.gameObject;
+			GameObject obj = m_trafficTileArray[i].transform != null ? m_trafficTileArray[i].transform.gameObject : null;
 		}
 	}
 
