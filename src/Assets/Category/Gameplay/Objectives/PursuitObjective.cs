@@ -149,6 +149,17 @@ public class PursuitObjective : TrackableMissionObjective
             {
                 m_suspectSpawnerRandom[suspectIndex].m_suspectPrefab[0] = m_suspectSpawnerList[suspectIndex].m_suspectPrefab[m_indexPrefabSpawn];
             }
+            else
+            {
+                foreach (var prefab in m_suspectSpawnerList[suspectIndex].m_suspectPrefab)
+                {
+                    if (prefab != null)
+                    {
+                        m_suspectSpawnerRandom[suspectIndex].m_suspectPrefab[0] = prefab;
+                        break;
+                    }
+                }
+            }
 
             m_suspectSpawnerRandom[suspectIndex].m_suspectConfig[0] = m_suspectSpawnerList[suspectIndex].m_suspectConfig[m_indexSuspectConfigSpawn];
         }
