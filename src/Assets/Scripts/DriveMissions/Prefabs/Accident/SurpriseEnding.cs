@@ -40,6 +40,7 @@ public class SurpriseEnding : MonoBehaviour
         if (m_VFX && m_soundFX)
         {
             GameObject effect = PoolManager.Instance.GetInstance(m_VFX);
+            effect.transform.position = transform.position;
             effect.SetActive(true);
             effect.GetComponent<PoolInstanceListener>().ReleaseAfterTime(m_destroyAfter, false);
             MasterAudio.PlaySound3DAndForget(m_soundFX.name);
@@ -133,6 +134,7 @@ public class SurpriseEnding : MonoBehaviour
             if (m_VFX && m_soundFX)
             {
                 GameObject effect = PoolManager.Instance.GetInstance(m_VFX);
+                effect.transform.position = transform.position;
                 effect.SetActive(true);
                 effect.GetComponent<PoolInstanceListener>().ReleaseAfterTime(m_destroyAfter, false);
                 MasterAudio.PlaySound3DAndForget(m_soundFX.name);
