@@ -30,7 +30,7 @@ public class PatrolBuyPageContributor : AbstractBuyPageContributor
 
     int CalculateOfferRemainingDays(DateTime currentDate, int storeOfferStartIdx)
     {
-        if (m_dailyStoreOffers.Count < storeOfferStartIdx + 1)
+        if (m_dailyStoreOffers == null || m_dailyStoreOffers.Count < storeOfferStartIdx + 1)
         {
             return 0;
         }
