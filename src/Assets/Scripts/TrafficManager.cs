@@ -384,7 +384,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 		// Set vehicle_2 front vehicle
 		if(m_trafficVehicleArray[j].isBlocked == false && m_trafficVehicleArray[j].wasCrashed == false && isVehicleNormal_2)
 		{
-			float deltaAngle = Mathf.Abs(Mathf.DeltaAngle(m_trafficVehicleArray[j].angleYDegrees, iToJYAngle+m_suspectTurnSpeedDegrees));
+			float deltaAngle = Mathf.Abs(Mathf.DeltaAngle(m_trafficVehicleArray[j].angleYDegrees, iToJYAngle+180.0f));
 			if(deltaAngle <= m_vehicleVisionAngle)
 			{
 				
