@@ -652,6 +652,7 @@ public class TrainingObjective : TrackableMissionObjective
                 trainingElementInfo.isActive = false;
 
                 ++m_touchedElements;
+                CheckObjectiveCompleted(false);
             }
             break;
             case TrainingElementType.destroyElement:
