@@ -61,6 +61,11 @@ public class CreditsPage : AbstractMenuPage
 
     public override void OnExit()
     {
+        if (m_movingPanels != null)
+        {
+            m_movingPanels.OnEnd -= OnCreditsFinished;
+        }
+
         // Setting specific data       
         if (m_scrollingAnimation != null)
         {
