@@ -16,7 +16,7 @@ public class CriminalConfig : MonoBehaviour
         GameObject criminalPrefab = (GameObject)Resources.Load(criminalPath);
         GameObject criminal = Instantiate(criminalPrefab);
         criminal.transform.SetParent(m_criminalPortrait.transform);
-        criminal.transform.position = Vector3.zero;
+        criminal.transform.localPosition = Vector3.zero;
         criminal.transform.localScale = Vector3.one;
     }
 	
