@@ -88,10 +88,17 @@ public class GatchaAnimationManager : MonoSingleton<GatchaAnimationManager>
 		m_background.SetActive(false);
 		m_contentList.Clear();
 		m_outTransitioner.SetMenuTransitionerContainer(GetComponent<MenuTransitionerContainer>());
-		m_outTransitioner.OnEnter();
-		if (m_caller != null)
+		GameObject caller = m_caller;
+		MenuTransitionerContainer.MenuTransitioner.OnExitHandler handler = null;
+		handler = delegate
 		{
-			m_caller.SendMessage("OnOutTransitionExit", m_outTransitioner, SendMessageOptions.DontRequireReceiver);
-		}
+			m_outTransitioner.OnExitEvent -= handler;
+			if (caller != null)
+			{
+				caller.SendMessage("OnOutTransitionExit", m_outTransitioner, SendMessageOptions.DontRequireReceiver);
+			}
+		};
+		m_outTransitioner.OnExitEvent += handler;
+		m_outTransitioner.OnEnter();
 	}
 }
