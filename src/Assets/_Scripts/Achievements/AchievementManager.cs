@@ -7,8 +7,8 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 {
 	public delegate void OnAuthenticationOutcome(bool isSuccessful);
 
-	// Progress needed per EAchievementType (ranks are counted from rank 1).
-	private static readonly float[] s_goals = { 1f, 19f, 49f, 100f, 10f, 15f, 20f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 20f, 30f, 30f, 30f, 30f };
+	// Progress needed per EAchievementType (ranks are counted from rank 1; the distance in metres, 100 miles).
+	private static readonly float[] s_goals = { 1f, 19f, 49f, 160934f, 10f, 15f, 20f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 20f, 30f, 30f, 30f, 30f };
 
 	[SaveData]
 	private float[] m_progress;

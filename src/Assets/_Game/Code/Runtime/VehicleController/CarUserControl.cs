@@ -451,11 +451,11 @@ public class CarUserControl : MonoBehaviour
         else
         {
             m_speedRespectTimer += deltaTime;
-            m_highSpeedDelta    += (transform.position - m_lastPos).sqrMagnitude;
+            m_highSpeedDelta    += (transform.position - m_lastPos).magnitude;
             if(m_speedRespectTimer >= highSpeedCheckTime)
             {
                 m_speedRespectTimer -= highSpeedCheckTime;
-                MonoSingleton<AchievementManager>.Instance.AddProgress(EAchievementType.eDrive100MilesToTopSpeed, Mathf.Sqrt(m_highSpeedDelta));
+                MonoSingleton<AchievementManager>.Instance.AddProgress(EAchievementType.eDrive100MilesToTopSpeed, m_highSpeedDelta);
                 m_highSpeedDelta           = 0f;
                 PlayerStatsManager.Instance.ReducePenaltyRespect(transform.position, RespectTypeEarn.HighSpeed);
             }
@@ -922,7 +922,7 @@ public class CarUserControl : MonoBehaviour
                 return false;
             }
 
-            if (Input.touchSupported)
+            if (Input.touchSupported && Input.touchCount > 0)
             {
                 Touch myTouch               = Input.GetTouch(0);
                 mouseX                      = myTouch.position.x;
