@@ -45,9 +45,6 @@ public class MenuPageCountTracker : PersistentSingletonComponent<MenuPageCountTr
 	
 	public void RegisterCallback(string menuPageTypeName, OnPageVisited onPageVisitedCallback)
 	{
-		if(GetMenuPageType2OnPageVisitedCallback().ContainsKey(menuPageTypeName))
-		{
-			menuPageTypeName2OnPageVisitedCallback[menuPageTypeName] = onPageVisitedCallback;
-		}
+		GetMenuPageType2OnPageVisitedCallback()[menuPageTypeName] = onPageVisitedCallback;
 	}
 }
