@@ -134,6 +134,23 @@ using UnityEngine.Events;
 			}
 		}
 		
+		private void RemoveFromPriorityQueue(PopupConfigData pcd)
+		{
+			List<PopupConfigData> remaining = new List<PopupConfigData>();
+			while(m_popupConfigDataPriorityQueue.Count > 0)
+			{
+				PopupConfigData item = m_popupConfigDataPriorityQueue.Dequeue();
+				if(item != pcd)
+				{
+					remaining.Add(item);
+				}
+			}
+			for(int i=0; i<remaining.Count; ++i)
+			{
+				m_popupConfigDataPriorityQueue.Enqueue(remaining[i], remaining[i].m_priority);
+			}
+		}
+		
 		private void CloseActivePopup()
 		{
 			Destroy(m_activePopup);
@@ -149,7 +166,12 @@ using UnityEngine.Events;
 				return;
 			}
 			PopupConfigData pcd = (PopupConfigData)m_id2PopupConfigData[popupId];
-			if(pcd == null || m_relegatedPopupConfigData2GO.ContainsKey(pcd) == false)
+			if(pcd == null)
+			{
+				return;
+			}
+			RemoveFromPriorityQueue(pcd);
+			if(m_relegatedPopupConfigData2GO.ContainsKey(pcd) == false)
 			{
 				return;
 			}
