@@ -95,7 +95,11 @@ public class EconomyDataMgr : PersistenceScriptableObjectMgr<EconomyDataMgr>
         m_serializedData.Clear();
         foreach(string key in sourceData.Keys)
         {
-            m_serializedData[GetKeyFromAlias(key)]=sourceData[key];
+            string mappedKey = GetKeyFromAlias(key);
+            if (mappedKey != null)
+            {
+                m_serializedData[mappedKey]=sourceData[key];
+            }
         }
         WriteSerializedDataToGame();
     }
@@ -111,7 +115,7 @@ public class EconomyDataMgr : PersistenceScriptableObjectMgr<EconomyDataMgr>
         ArrayList registeredStaticObjs = new ArrayList(staticDataHolderTypes);
         for (int i = 0; i < registeredObjs.Count; i++)
         {
-            registeredStaticObjs.Remove(registeredObjs[i]);
+            registeredStaticObjs.Remove(registeredObjs[i].GetType());
         }
         for (int i = 0; i < registeredStaticObjs.Count; i++)
         {
