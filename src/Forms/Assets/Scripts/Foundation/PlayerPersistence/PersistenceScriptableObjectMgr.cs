@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 
@@ -31,10 +32,10 @@ public abstract class PersistenceScriptableObjectMgr<T> : PersistenceDataMgr<T> 
 			result = Enum.Parse(type, text);
 		}
 		else if (type == typeof(float)) {
-			result = float.Parse(text.Replace(",", "."));
+			result = float.Parse(text.Replace(",", "."), CultureInfo.InvariantCulture);
 		}
 		else if (type == typeof(double)) {
-			result = double.Parse(text.Replace(",", "."));
+			result = double.Parse(text.Replace(",", "."), CultureInfo.InvariantCulture);
 		}
 		else if (type == typeof(int)) {
 			int separatorIdx = text.IndexOfAny(new char[]{
@@ -87,10 +88,10 @@ public abstract class PersistenceScriptableObjectMgr<T> : PersistenceDataMgr<T> 
 			result = Enum.Parse(fieldType, text);
 		}
 		else if (fieldType == typeof(float)) {
-			result = float.Parse(text.Replace(",", "."));
+			result = float.Parse(text.Replace(",", "."), CultureInfo.InvariantCulture);
 		}
 		else if (fieldType == typeof(double)) {
-			result = double.Parse(text.Replace(",", "."));
+			result = double.Parse(text.Replace(",", "."), CultureInfo.InvariantCulture);
 		}
 		else if (fieldType == typeof(int)) {
 			int separatorIdx = text.IndexOfAny(new char[]{
@@ -121,6 +122,11 @@ public abstract class PersistenceScriptableObjectMgr<T> : PersistenceDataMgr<T> 
 						break;
 					}
 					currentList = (IList)firstItem;
+				}
+				if (sourceList.Count == 0) {
+					while (dimensionLengthList.Count < fieldType.GetArrayRank()) {
+						dimensionLengthList.Add(0);
+					}
 				}
 				int[] dimensionLengths = new int[dimensionLengthList.Count];
 				Array.Copy(dimensionLengthList.ToArray(), dimensionLengths, dimensionLengthList.Count);
