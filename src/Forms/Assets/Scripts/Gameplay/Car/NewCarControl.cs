@@ -42,11 +42,13 @@ public class NewCarControl : MonoBehaviour {
         m_currentSpeed = Mathf.Clamp(m_currentSpeed, 0f, m_maxSpeed);
 
         Vector3 forward = transform.forward;
-        m_oldPosition = transform.position - m_oldPosition;
-        Vector3 finalDir = (m_oldPosition.normalized * m_handling) + (forward.normalized * (1f - m_handling));
+        Vector3 driftDir = transform.position - m_oldPosition;
+        m_oldPosition = transform.position;
+        Vector3 finalDir = (driftDir.normalized * m_handling) + (forward.normalized * (1f - m_handling));
 
         Vector3 moveAmount = finalDir.normalized * m_currentSpeed * Time.deltaTime;
         moveAmount.y = 0f;
+        m_speedDirection = moveAmount.normalized;
         transform.position += moveAmount;
     }
 
