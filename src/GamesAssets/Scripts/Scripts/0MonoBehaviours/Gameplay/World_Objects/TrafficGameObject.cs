@@ -262,7 +262,7 @@ public class TrafficGameObject : UpdateManagerBehaviour
 
         if(m_killedVehicleVFXInstance != null)
         {
-            Destroy(m_killedVehicleVFXInstance);
+            m_killedVehicleVFXInstance.GetComponent<PoolInstanceListener>().ReleaseAfterTime(0.0f);
             m_killedVehicleVFXInstance = null;
         }
     }
@@ -636,6 +636,7 @@ public class TrafficGameObject : UpdateManagerBehaviour
     public void ApplyKilledVisual()
     {
         GameObject instance = PoolManager.Instance.GetInstance(vfxKilledVehicle);
+        m_killedVehicleVFXInstance = instance;
         if (hoodTransform != null)
             instance.transform.SetParent(hoodTransform);
         else
