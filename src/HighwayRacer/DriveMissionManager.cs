@@ -279,7 +279,10 @@ public class DriveMissionManager : MonoSingleton<DriveMissionManager>
 
                 if (config.GetDistrict() == currentDistrict && whichSpecialMission(config))
                 {
-                    configList.RemoveAt(0); // removes the first element (it can be anyone since all of them are random)
+                    if (configList.Count > 0)
+                    {
+                        configList.RemoveAt(0); // removes the first element (it can be anyone since all of them are random)
+                    }
                     configList.Insert(0, config);
                     m_criminalMissionSelected = config;
                     break;
@@ -316,8 +319,14 @@ public class DriveMissionManager : MonoSingleton<DriveMissionManager>
 
             if (config.IsBossMission)
             {
-                configList.Remove(config);
-                configList.Add(validMissionsForTheDistrict[UnityEngine.Random.Range(0, validMissionsForTheDistrict.Count)]);
+                configList.RemoveAt(i);
+                i--;
+                if (validMissionsForTheDistrict.Count > 0)
+                {
+                    int replacementIndex = UnityEngine.Random.Range(0, validMissionsForTheDistrict.Count);
+                    configList.Add(validMissionsForTheDistrict[replacementIndex]);
+                    validMissionsForTheDistrict.RemoveAt(replacementIndex);
+                }
             }
         }
     }
