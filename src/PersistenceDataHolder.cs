@@ -74,6 +74,20 @@ public class PersistenceDataHolder : ScriptableObject
         m_keyValueDefs = new List<KeyValueDef>();
         foreach (KeyValuePair<string, object> pair in m_persistenceData)
         {
+            IList list = pair.Value as IList;
+            if (list != null)
+            {
+                for (int i = 0; i < list.Count; ++i)
+                {
+                    if (list[i] == null)
+                        continue;
+                    KeyValueDef item = new KeyValueDef();
+                    item.key = pair.Key + EconomyDataMgr.ALIAS_KEY_MULTIVALUE_INDEX + i;
+                    item.value = list[i].ToString();
+                    m_keyValueDefs.Add(item);
+                }
+                continue;
+            }
             KeyValueDef kvd = new KeyValueDef();
             kvd.key = pair.Key;
             kvd.value = pair.Value.ToString();
