@@ -28,6 +28,7 @@ public class DriveMissionFailTallyPage : AbstractMenuPage
     m_retryButton.onClick.RemoveAllListeners();
     if (MonoSingleton<PlayerStatsManager>.Instance.GetCurrencyAmount(EShopItemCost.eCurrency) >= m_retryPrice)
     {
+      m_retryButton.interactable = true;
       m_retryButton.onClick.AddListener(() => Retry());
     }
     else
