@@ -46,6 +46,8 @@ public class DriveMissionTallyPage : AbstractMenuPage
 
     m_statsManager = MonoSingleton<PlayerStatsManager>.Instance;
 
+    m_animList.Clear();
+
     DriveMissionConfig mission = MonoSingleton<GameManager>.Instance.GetCurrentMissionConfig();
 
     m_animList.Add(Ie_InAnim); 
