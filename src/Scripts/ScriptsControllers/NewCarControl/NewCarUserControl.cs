@@ -67,7 +67,7 @@ public class NewCarUserControl : UpdateManagerBehaviour
 		{
 			inputActive = true;
 
-			if (Input.touchSupported)
+			if (Input.touchSupported && Input.touchCount > 0)
 			{
 				Touch touch = Input.GetTouch(0);
 				m_inputX = touch.position.x;
