@@ -40,6 +40,7 @@ public class CrimeRateBlockPrefabConfig : ScriptableObject
 
     public BlockPrefabInfo[] GetBlockInfoPerCrimeRate()
     {
+        listOfBlockers.Clear();
         foreach (var blockInfo in m_blockPrefabs){
             if(!listOfBlockers.Contains(blockInfo)){
                 listOfBlockers.Add(blockInfo);
