@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 using DarkTonic.MasterAudio;
 
@@ -81,6 +82,7 @@ public class TransitionItem
 
 	private float m_animTransitionTriggerTime;
 	private float m_animTransitionFinishTime;
+	private float m_appliedTimeMultiplier = 1.0f;
 
 	#endregion Private Fields
 
@@ -208,23 +210,23 @@ public class TransitionItem
 		{
 			case 1:
 				{
-					parensResult = float.Parse((string) vectorStrList[0]);
+					parensResult = float.Parse((string) vectorStrList[0], CultureInfo.InvariantCulture);
 				}
 				break;
 			case 2:
 				{
-					parensResult = new Vector2(float.Parse((string) vectorStrList[0]), float.Parse((string) vectorStrList[1]));
+					parensResult = new Vector2(float.Parse((string) vectorStrList[0], CultureInfo.InvariantCulture), float.Parse((string) vectorStrList[1], CultureInfo.InvariantCulture));
 				}
 				break;
 			case 3:
 				{
 					if (valueType == "c")
 					{
-						parensResult = new Color(float.Parse((string) vectorStrList[0]), float.Parse((string) vectorStrList[1]), float.Parse((string) vectorStrList[2]));
+						parensResult = new Color(float.Parse((string) vectorStrList[0], CultureInfo.InvariantCulture), float.Parse((string) vectorStrList[1], CultureInfo.InvariantCulture), float.Parse((string) vectorStrList[2], CultureInfo.InvariantCulture));
 					}
 					else
 					{
-						parensResult = new Vector3(float.Parse((string) vectorStrList[0]), float.Parse((string) vectorStrList[1]), float.Parse((string) vectorStrList[2]));
+						parensResult = new Vector3(float.Parse((string) vectorStrList[0], CultureInfo.InvariantCulture), float.Parse((string) vectorStrList[1], CultureInfo.InvariantCulture), float.Parse((string) vectorStrList[2], CultureInfo.InvariantCulture));
 					}
 				}
 				break;
@@ -232,11 +234,11 @@ public class TransitionItem
 				{
 					if (valueType == "c")
 					{
-						parensResult = new Color(float.Parse((string) vectorStrList[0]), float.Parse((string) vectorStrList[1]), float.Parse((string) vectorStrList[2]), float.Parse((string) vectorStrList[3]));
+						parensResult = new Color(float.Parse((string) vectorStrList[0], CultureInfo.InvariantCulture), float.Parse((string) vectorStrList[1], CultureInfo.InvariantCulture), float.Parse((string) vectorStrList[2], CultureInfo.InvariantCulture), float.Parse((string) vectorStrList[3], CultureInfo.InvariantCulture));
 					}
 					else
 					{
-						parensResult = new Vector4(float.Parse((string) vectorStrList[0]), float.Parse((string) vectorStrList[1]), float.Parse((string) vectorStrList[2]), float.Parse((string) vectorStrList[3]));
+						parensResult = new Vector4(float.Parse((string) vectorStrList[0], CultureInfo.InvariantCulture), float.Parse((string) vectorStrList[1], CultureInfo.InvariantCulture), float.Parse((string) vectorStrList[2], CultureInfo.InvariantCulture), float.Parse((string) vectorStrList[3], CultureInfo.InvariantCulture));
 					}
 				}
 				break;
@@ -364,11 +366,12 @@ public class TransitionItem
 		if (m_transitionType != ETransitionType.animated)
 			return;
 		float previousTimeRemaining = m_animTransitionTriggerTime - RealTime.time;
-		float newTimeRemaining = previousTimeRemaining / newMultiplier;
+		float newTimeRemaining = previousTimeRemaining * m_appliedTimeMultiplier / newMultiplier;
 		m_animTransitionTriggerTime = RealTime.time + newTimeRemaining;
 		float previousFinishTimeRemaining = m_animTransitionFinishTime - RealTime.time;
-		float newFinishTimeRemaining = previousFinishTimeRemaining / newMultiplier;
+		float newFinishTimeRemaining = previousFinishTimeRemaining * m_appliedTimeMultiplier / newMultiplier;
 		m_animTransitionFinishTime = RealTime.time + newFinishTimeRemaining;
+		m_appliedTimeMultiplier = newMultiplier;
 	}
 
 	private void CalculateTransitionTimes()
@@ -377,6 +380,7 @@ public class TransitionItem
 		float triggerTime = GetTransitionTriggerDelayInSecs();
 		float finishTime = GetFinishIntervalInSecs();
 		float multiplier = GameManager.Instance.GetTimeMultiplier();
+		m_appliedTimeMultiplier = multiplier;
 
 		if (m_transitionType == ETransitionType.animated && multiplier != 1.0f)
 		{
