@@ -113,6 +113,10 @@ public class CheckPointObjective : TrackableMissionObjective {
         m_cPointTriggered = 0;
         foreach (SuspectSpawnerInfo suspect in m_suspectSpawnerRandom)
         {
+            if (suspect.m_suspectPrefab[0] == null)
+            {
+                continue;
+            }
             Vector3 toSpawnPosition = Vector3.zero;
             toSpawnPosition = suspect.m_suspectConfig[0].m_suspectCoordinates.GetWorldPosition(transform);
             SuspectBehaviourConfig m_suspectConfig = suspect.m_suspectPrefab[0].GetComponent<SuspectTrafficGameObject>().m_suspectBehavior;
