@@ -539,7 +539,10 @@ public class GameManager : MonoSingleton<GameManager>
 		{
 			this.onCriminalCapturedEvent();
 		}
-		MonoSingleton<MainMenuManager>.Instance.CheckForNewTitle();
+		if (MonoSingleton<MainMenuManager>.Instance != null)
+		{
+			MonoSingleton<MainMenuManager>.Instance.CheckForNewTitle();
+		}
 		PersistentSingletonComponent<SaveDataManager>.InstanceDirect.Save();
 	}
 
