@@ -168,6 +168,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             cornersSide[2] = Vector3.Dot(vehicleRightVector, otherCornersArray[2] - vehiclePos) >= 0f;
             cornersSide[3] = Vector3.Dot(vehicleRightVector, otherCornersArray[3] - vehiclePos) >= 0f;
 
+            closestSegment = -1;
+
             for (int j = 0; j < 4; ++j)
             {
                 dist = SqrDistanceToSegment(otherCornersArray[j], vehiclePos, vehicleSpeedVector, out validSegments[j], out segmentsDists[j]);
