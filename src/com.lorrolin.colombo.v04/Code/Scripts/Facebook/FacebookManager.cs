@@ -51,7 +51,7 @@ public class FacebookManager : PersistentSingletonComponent<FacebookManager>
 	{
 		if ( result.Error != null )
 		{
-			FB.API("/me?fields=id,name", HttpMethod.GET, RequestNameCallback );
+			// Leave the name unset; it is requested again on the next login or init
 			return;
 		}
 		if( m_userId == null && result.ResultDictionary.ContainsKey("id") )
@@ -95,7 +95,7 @@ public class FacebookManager : PersistentSingletonComponent<FacebookManager>
 		{
 			return;
 		}
-		if( m_userId == null )
+		if( m_userId == null || m_userName == null )
 		{
 			FB.API("/me?fields=id,name", HttpMethod.GET, RequestNameCallback );
 		}
