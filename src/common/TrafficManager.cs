@@ -145,6 +145,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 			if (m_trafficSpecialPointCounter+numberOfPoints >= m_trafficSpecialPointArray.Length)
 			{
 				// WARNING: A lot of special path points, please make sure you are not registering the custom paths more than once.
+				m_trafficSpecialPathCounter--;
 				return; 
 			}
 			m_trafficSpecialPointCounter += numberOfPoints;
@@ -331,6 +332,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 			 m_trafficPointGlobalArray[exitPointId2].isLinked == true)) 
 		{ return; }// The tile still has a usable exit
 
+		if (m_trafficPointGlobalArray[enterPointId].isLinked == false)
+		{ return; }
 		int enterLinkedPointId = m_trafficPointGlobalArray[enterPointId].linkPointId;
 		int enterLinkedPathId = m_trafficPointGlobalArray[enterLinkedPointId].pathId;
 		if (m_trafficPathArray[enterLinkedPathId].isBlocked == false)
@@ -351,6 +354,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 			 m_trafficPointGlobalArray[exitPointId3].isLinked    == true)) 
 		{ return; }// The tile still has a usable exit
 
+		if (m_trafficPointGlobalArray[enterPointId].isLinked == false)
+		{ return; }
 		int enterLinkedPointId = m_trafficPointGlobalArray[enterPointId].linkPointId;
 		int enterLinkedPathId = m_trafficPointGlobalArray[enterLinkedPointId].pathId;
 		if (m_trafficPathArray[enterLinkedPathId].isBlocked == false)
