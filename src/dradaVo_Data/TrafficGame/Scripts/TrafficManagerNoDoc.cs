@@ -539,8 +539,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
         }
         if (vehicle.hasModel) {
             vehicle.delayedEnding = true;
-            SpecialTrafficVehicleInfo specialInfo = (SpecialTrafficVehicleInfo)vehicle;
-            if (specialInfo.indicatorDecalInstance != null)
+            SpecialTrafficVehicleInfo specialInfo = vehicle as SpecialTrafficVehicleInfo;
+            if (specialInfo != null && specialInfo.indicatorDecalInstance != null)
             {
                 Destroy(specialInfo.indicatorDecalInstance);
                 specialInfo.indicatorDecalInstance = null;
