@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 15: the analytics events (SwrveEventsManager through the Swrve stand-in, echoed by the host) of a full session.
+	// The analytics events (SwrveEventsManager through the Swrve stand-in, echoed by the host) of a full session.
 	public class AnalyticsTests
 	{
 		[Fact]

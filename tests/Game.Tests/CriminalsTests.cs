@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 9: the criminals tab and its gang rewards, the captures, the Facebook leaderboard (logged out) from the host.
+	// The criminals tab and its gang rewards, the captures, the Facebook leaderboard (logged out) from the host.
 	public class CriminalsTests
 	{
 		[Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 8: the daily login reward. The first reward waits for the five FTUE drive missions; driving them all by
+	// The daily login reward. The first reward waits for the five FTUE drive missions; driving them all by
 	// typed commands is impractical, so the save is prepared in-process through the game's own save code.
 	[Collection("in-process")]
 	public class DailyRewardTests

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 12: driving the patrol car in a mission launched from the host. D1C01 is the treasure hunt (90 s, no traffic,
+	// Driving the patrol car in a mission launched from the host. D1C01 is the treasure hunt (90 s, no traffic,
 	// a star); the car starts at (44, 10) facing north, and the finger behind the car (low on the screen) drives it ahead.
 	public class DrivingTests
 	{

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 4: the main menu, from the host's start (the welcome popup's Yes first, as the player does).
+	// The main menu, from the host's start (the welcome popup's Yes first, as the player does).
 	public class MainMenuTests
 	{
 		[Fact]

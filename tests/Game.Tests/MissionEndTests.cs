@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 14: the end of a call in the host: the win tally and its rewards, the fail tally with its paid retry, the way
+	// The end of a call in the host: the win tally and its rewards, the fail tally with its paid retry, the way
 	// back to the main menu with the progress saved.
 	public class MissionEndTests
 	{
@@ -156,7 +156,7 @@ namespace Game.Tests
 		}
 	}
 
-	// Issue 19: the star a call hides, taken on the way and paid by the win tally, is one more star on the menu's star bar.
+	// The star a call hides, taken on the way and paid by the win tally, is one more star on the menu's star bar.
 	[Collection("in-process")]
 	public class MissionEndStarTests : IDisposable
 	{

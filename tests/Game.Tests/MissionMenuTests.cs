@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 10: drive missions from the menu (pins, briefing, patrol choice, pre-call power-ups, launch), from the host's start.
+	// Drive missions from the menu (pins, briefing, patrol choice, pre-call power-ups, launch), from the host's start.
 	public class MissionMenuTests
 	{
 		// The tutorial calls and the pin each one gets (D1C25..D1C29); the map shows three of them at random at rank 1.
@@ -102,7 +102,7 @@ namespace Game.Tests
 	}
 
 	// The pin filter on the live map: tutorial calls until all five are beaten, then the district's calls the rank allows.
-	// Issue 19: the five tutorial calls won by driving open the district's calls.
+	// The five tutorial calls won by driving open the district's calls.
 	[Collection("in-process")]
 	public class MissionMenuRuleTests : System.IDisposable
 	{

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 13: each objective kind, in its call launched the way the tutorial popup launches it (ForceDriveMission), reaches
+	// Each objective kind, in its call launched the way the tutorial popup launches it (ForceDriveMission), reaches
 	// success when its goal is met by driving and fails when its time runs out; the HUD shows the counter and the outcome.
 	public class ObjectiveTests
 	{
@@ -58,7 +58,7 @@ namespace Game.Tests
 			Assert.Contains("WinTally <DriveMissionTallyPage>", Play.At(output, "screen MissionUI"));
 		}
 
-		// Issue 19: a call of two objectives in turn. The crate lies ahead of the car, the dumpster beyond it: straight on
+		// A call of two objectives in turn. The crate lies ahead of the car, the dumpster beyond it: straight on
 		// pushes it in, which starts the second objective, two checkpoints further on; through them the call is won.
 		[Fact]
 		public void PushingTheCrateIntoTheDumpsterThenDrivingThroughTheCheckpointsWinsTheDisposalCall()

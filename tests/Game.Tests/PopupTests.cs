@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 5: the tutorial popups and the generic OK / cancel popups, from the host's start.
+	// The tutorial popups and the generic OK / cancel popups, from the host's start.
 	public class PopupTests
 	{
 		[Fact]
@@ -19,7 +19,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("FTUE_WELCOME_001_TITLE", play.Run("wait 5", "screen"));
 		}
 
-		// Issue 20: back from the first won call, the calls tutorial shows in the kept popup view; its Yes launches the forced
+		// Back from the first won call, the calls tutorial shows in the kept popup view; its Yes launches the forced
 		// call, in which no tutorial popup is left.
 		[Fact]
 		public void TheCallsTutorialAfterAWonCallLaunchesTheForcedCallWithNoPopupLeftOver()

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 7: the precinct tab (owned patrols, patrol details, upgrade, get more, repair) and car healing, from the host's
+	// The precinct tab (owned patrols, patrol details, upgrade, get more, repair) and car healing, from the host's
 	// start. A damaged patrol comes from a mission (30 damage, then failing it); its health shows on the next mission's HUD.
 	public class PrecinctTests
 	{
@@ -79,7 +79,7 @@ namespace Game.Tests
 			Assert.Equal("m_healthBarBlue [fill 0.75]\n", Play.At(restart, "screen HUD/m_healthBarBlue"));
 		}
 
-		// Issue 20: a damaged patrol taken on a call and quit from the pause menu keeps its damage and goes on healing.
+		// A damaged patrol taken on a call and quit from the pause menu keeps its damage and goes on healing.
 		[Fact]
 		public void AfterAPauseQuitTheDamagedPatrolGoesOnHealing()
 		{
@@ -90,7 +90,7 @@ namespace Game.Tests
 		}
 	}
 
-	// Issue 7, the jobs and rules that need patrols, cards, tickets or a boost no typed path gives at the start: the save
+	// The jobs and rules that need patrols, cards, tickets or a boost no typed path gives at the start: the save
 	// is prepared in-process through the game's own card grants (what packs hold), then typed into.
 	[Collection("in-process")]
 	public class PrecinctInProcessTests

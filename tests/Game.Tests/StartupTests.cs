@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 3: from scene 0 to the main menu, the save file loaded and written, the game data imported.
+	// From scene 0 to the main menu, the save file loaded and written, the game data imported.
 	public class StartupTests
 	{
 		[Fact]

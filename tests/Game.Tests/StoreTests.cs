@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 6: the store tab (daily deals, power-ups, packs, boosts, redeem codes, inventory), from the host's start.
+	// The store tab (daily deals, power-ups, packs, boosts, redeem codes, inventory), from the host's start.
 	public class StoreTests
 	{
 		private static readonly string[] Store = { "wait 5", "tap YesButton", "tap StoreTab", "wait 1" };
@@ -147,7 +147,7 @@ namespace Game.Tests
 		}
 	}
 
-	// Issue 6, the jobs and rules that need a precondition no typed path gives (premium currency, a boost in stock)
+	// The jobs and rules that need a precondition no typed path gives (premium currency, a boost in stock)
 	// or the billing stand-in answering paid: the game runs in-process for them.
 	[Collection("in-process")]
 	public class StoreInProcessTests

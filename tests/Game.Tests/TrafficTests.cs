@@ -10,7 +10,7 @@ using static TrafficManager;
 
 namespace Game.Tests
 {
-	// Issue 11: the city traffic of a mission launched from the host (the player parked at (44, 10) facing north).
+	// The city traffic of a mission launched from the host (the player parked at (44, 10) facing north).
 	public class TrafficTests
 	{
 		[Fact]
@@ -236,7 +236,7 @@ namespace Game.Tests
 			Assert.Contains("\"0/1\"", Play.At(InMission.Wait("wait 1", "screen ObjectiveCounter"), "screen ObjectiveCounter"));
 		}
 
-		// Issue 20: the mission star is the player's alone; a civilian car driving through it leaves it in place.
+		// The mission star is the player's alone; a civilian car driving through it leaves it in place.
 		[Fact]
 		public void ACivilianCarLeavesTheMissionStarThePlayersCarTakesIt()
 		{

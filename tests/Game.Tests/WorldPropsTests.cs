@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 12, jobs 3 and 7: the district's street props (src/Resources/Traffic/Props.json) the car drives into, in a mission
+	// The district's street props (src/Resources/Traffic/Props.json) the car drives into, in a mission
 	// launched from the host (D1C01: no traffic; the car starts at (44, 10) facing north).
 	[Collection("in-process")]
 	public class WorldPropsTests
