@@ -292,7 +292,7 @@ namespace Game.Tests
 		}
 	}
 
-	// Launching a mission from the main menu the way progress-F does it (random stream fixed, so that a run repeats),
+	// Launching a mission from the main menu (random stream fixed, so that a run repeats),
 	// and reading the host's screen.
 	internal static class InMission
 	{
