@@ -78,15 +78,15 @@ namespace Game.Tests
 		public void LightsCycleWithOppositeEntriesGreenAndCivilianCarsWaitAtRed()
 		{
 			InMission.InProcess("D1C26");
-			TrafficTileInfo x = Field<TrafficTileInfo[]>("m_trafficTileArray").First(t => t.roadType == TrafficRoadType.JunctionX);
-			int first = Field<TrafficPathInfo[]>("m_trafficPathArray")[x.pathId1].firstPointId;
+			TrafficTileInfo junction = Field<TrafficTileInfo[]>("m_trafficTileArray").First(t => t.roadType == TrafficRoadType.JunctionX);
+			int first = Field<TrafficPathInfo[]>("m_trafficPathArray")[junction.pathId1].firstPointId;
 			List<int> states = new List<int>();
 			bool waitedAtRed = false;
 			Dictionary<int, int> lastPoint = new Dictionary<int, int>();
 			for (int step = 0; step < 210; step++)
 			{
 				TrafficPointInfo[] points = Field<TrafficPointInfo[]>("m_trafficPointGlobalArray");
-				object light = Field<Array>("m_trafficLightArray").GetValue(x.trafficLightId);
+				object light = Field<Array>("m_trafficLightArray").GetValue(junction.trafficLightId);
 				int state = Convert.ToInt32(light.GetType().GetField("stateIndex").GetValue(light));
 				states.Add(state);
 				int[] green = new[] { 0, 2, 4, 6 }.Where(e => !points[first + e].blockedByTrafficLight).ToArray();
