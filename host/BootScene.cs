@@ -59,7 +59,7 @@ namespace Host
 			{
 				criminals[i].m_criminalsPrefabs = Resources.Load<TextAsset>("Boot/Criminals_" + s_districts[i]);
 			}
-			game.m_nearMissPrefab = Resources.Load<GameObject>("Prefabs/NearMiss");
+			game.m_nearMissPrefab = Resources.Load<GameObject>(PlayerCar.c_nearMissPrefab);
 			game.m_powerUpConfig = Resources.Load<PowerUpConfig>("Boot/PowerUpConfig");
 		}
 
