@@ -355,7 +355,7 @@ public class CarUserControl : MonoBehaviour
     {
         MaterialPropertyBlock materialPropertyBlock = new MaterialPropertyBlock();
         bool blPosChanged = m_lastinputStatus != m_inputIsActive;
-        float followCarTargetZ = m_inputIsActive ? 0f : 2f;
+        float backLightValue = m_inputIsActive ? 0f : 2f;
         m_lastinputStatus = m_inputIsActive;
 
         float healthRatio = m_healthController.GetHealthRatio();
@@ -364,7 +364,7 @@ public class CarUserControl : MonoBehaviour
         m_lastHealthRatio = healthRatio;
         if (blPosChanged || healtChanged)
         {
-            materialPropertyBlock.SetFloat(s_backLightName, followCarTargetZ);
+            materialPropertyBlock.SetFloat(s_backLightName, backLightValue);
             materialPropertyBlock.SetFloat(s_damagePropertyCutoff, healthRatio);
         }
 
@@ -1491,21 +1491,21 @@ public class CarUserControl : MonoBehaviour
 
         }
 
-        Vector3 frontLocalOffset = m_wheelBackRight.transform.localPosition;
-        frontLocalOffset.y = 0;
-        CheckGripEffectForWheel(2, frontLocalOffset);
+        Vector3 wheelLocalOffset = m_wheelBackRight.transform.localPosition;
+        wheelLocalOffset.y = 0;
+        CheckGripEffectForWheel(2, wheelLocalOffset);
 
-        frontLocalOffset = m_wheelBackLeft.transform.localPosition;
-        frontLocalOffset.y = 0;
-        CheckGripEffectForWheel(3, frontLocalOffset);
+        wheelLocalOffset = m_wheelBackLeft.transform.localPosition;
+        wheelLocalOffset.y = 0;
+        CheckGripEffectForWheel(3, wheelLocalOffset);
 
-        frontLocalOffset = m_wheelFrontRight.transform.localPosition;
-        frontLocalOffset.y = 0;
-        CheckGripEffectForWheel(0, frontLocalOffset);
+        wheelLocalOffset = m_wheelFrontRight.transform.localPosition;
+        wheelLocalOffset.y = 0;
+        CheckGripEffectForWheel(0, wheelLocalOffset);
 
-        frontLocalOffset = m_wheelFrontLeft.transform.localPosition;
-        frontLocalOffset.y = 0;
-        CheckGripEffectForWheel(1, frontLocalOffset);
+        wheelLocalOffset = m_wheelFrontLeft.transform.localPosition;
+        wheelLocalOffset.y = 0;
+        CheckGripEffectForWheel(1, wheelLocalOffset);
     }
 
     private void CheckGripEffectForWheel(int wheelIndex, Vector3 localOffset)
@@ -1541,8 +1541,8 @@ public class CarUserControl : MonoBehaviour
 
             if (angleX != 0f || angleY != 0f)
             {
-                bool isFront = wheelIndex == 0 || wheelIndex == 2;
-                if (!isFront)
+                bool isRightWheel = wheelIndex == 0 || wheelIndex == 2;
+                if (!isRightWheel)
                     angleY = -angleY;
 
                 Vector3 euler = new Vector3(angleX, angleY, 0f);
