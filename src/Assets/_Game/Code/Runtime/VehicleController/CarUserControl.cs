@@ -1202,8 +1202,7 @@ public class CarUserControl : MonoBehaviour
 
     private float GetInertiaFactor()
     {
-        float inerciaFactor = Mathf.Lerp(m_maxInertiaFactor, m_minInertiaFactor, GetHandlingFactor());
-        return inerciaFactor;
+        return Mathf.Lerp(m_maxInertiaFactor, m_minInertiaFactor, GetHandlingFactor());
     }
 
     private float GetSmoothTimeToReachAngle()
@@ -1228,8 +1227,7 @@ public class CarUserControl : MonoBehaviour
 
     private float GetHitSlowdownFactor()
     {
-        float slowdown = Mathf.Clamp01(m_forceSlowdownFactor + m_hitSlowdownOffset);
-        return slowdown;
+        return Mathf.Clamp01(m_forceSlowdownFactor + m_hitSlowdownOffset);
     }
 
     public void SetAccelerationUpgrade(float newSlowdownOffset)
@@ -1545,8 +1543,7 @@ public class CarUserControl : MonoBehaviour
                 if (!isRightWheel)
                     angleY = -angleY;
 
-                Vector3 euler = new Vector3(angleX, angleY, 0f);
-                m_gripEffectInstance[wheelIndex].transform.localEulerAngles = euler;
+                m_gripEffectInstance[wheelIndex].transform.localEulerAngles = new Vector3(angleX, angleY, 0f);
             }
         }
     }
