@@ -278,8 +278,8 @@ public class PursuitObjective : TrackableMissionObjective
                 suspectBehaviour.m_rankBombFactor
                 );
 
-            int arrowIndex = MonoSingleton<TrafficManager>.Instance.GetNumberOfVehicles() - 1;
-            m_objectiveSpecialVehicles.Add(arrowIndex);
+            int vehicleIndex = MonoSingleton<TrafficManager>.Instance.GetNumberOfVehicles() - 1;
+            m_objectiveSpecialVehicles.Add(vehicleIndex);
             m_suspectCount++;
         }
         if (m_showArrowsToSuspects)
@@ -362,9 +362,9 @@ public class PursuitObjective : TrackableMissionObjective
 
         if (m_defeatedSuspects >= m_capturesToSucceed)
         {
-            foreach (var unit in m_indexArrow.Values)
+            foreach (var arrow in m_indexArrow.Values)
             {
-                MonoSingleton<HUDManager>.Instance.DeleteArrow(unit);
+                MonoSingleton<HUDManager>.Instance.DeleteArrow(arrow);
             }
 
             m_indexArrow.Clear();
