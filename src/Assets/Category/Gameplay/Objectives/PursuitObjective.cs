@@ -106,8 +106,7 @@ public class PursuitObjective : TrackableMissionObjective
     {
         if (m_suspectSpawnerRandom == null)
             SelectConfig();
-        ArrayList ret = new ArrayList(m_suspectSpawnerRandom);
-        return ret;
+        return new ArrayList(m_suspectSpawnerRandom);
     }
 
     public override EMissionSubType GetObjectiveSubType()
