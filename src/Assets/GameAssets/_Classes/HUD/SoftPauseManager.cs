@@ -259,14 +259,14 @@ public class SoftPauseManager : MonoBehaviour {
 
     void UpdatePitManeuverButton()
     {
-        float piParcialProgressQuantity = EnhancerItemStock.Instance.GetAmount(EEnhancerItemId.PuInCallPITManeuver);
+        float pitManeuverQuantity = EnhancerItemStock.Instance.GetAmount(EEnhancerItemId.PuInCallPITManeuver);
         bool isSuperPitInteractable = EnhancerItemStateManager.Instance.CanBeActivated(EEnhancerItemId.PuInCallPITManeuver) && m_carUserControl.CanDoPitManeuver();
 
         //update super pit button
-        UpdateButton(m_superPitButton, m_superPitButtonText, piParcialProgressQuantity, isSuperPitInteractable);
+        UpdateButton(m_superPitButton, m_superPitButtonText, pitManeuverQuantity, isSuperPitInteractable);
 
         //update partial progress image for pit maneuver
-        m_superPitPartialProgressButtonText.text = piParcialProgressQuantity.ToString();
+        m_superPitPartialProgressButtonText.text = pitManeuverQuantity.ToString();
         float distanceCarPlayerPit = isSuperPitInteractable ? GameManager.Instance.m_powerUpConfig.GetPUPITManeuverSqrDistance() : TrafficManager.Instance.GetPitManeuverNearestVehicleSqrDistance();
 
         UpdateButtonPartialProgress(m_superPitManeuverCanvasGroup,
