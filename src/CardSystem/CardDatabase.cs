@@ -128,13 +128,13 @@ namespace CardSystem
             }
         }
 
-        private void CalculateNbObtainablePatrols(ArrayList m_patrolDefs)
+        private void CalculateNbObtainablePatrols(ArrayList patrolDefs)
         {
             m_nbObtainablePatrols = 0;
-            for (int i = 0; i < m_patrolDefs.Count; i++)
+            for (int i = 0; i < patrolDefs.Count; i++)
             {
                 //Add to nbObtainable only if patrol def doesn't have a upgrade result patrol.
-                if(((PatrolCardDef)m_patrolDefs[i]).FusionResult == null)
+                if(((PatrolCardDef)patrolDefs[i]).FusionResult == null)
                 (m_nbObtainablePatrols)++;
             }
         }
