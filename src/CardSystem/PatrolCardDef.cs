@@ -98,7 +98,7 @@ namespace CardSystem
 
         public override CardInstance Grant(List<CardDefinition> result, SwrveEventsManager.EPurchasePlace place, GatchaOffer gatcha = null)
         {
-            var id2PatrolMapping = ID.EndsWith("_FTUE") ? 
+            var patrolDef = ID.EndsWith("_FTUE") ? 
                 (PatrolCardDef)MonoSingleton<CardDatabase>.Instance.GetCardByID(ID.Substring(0, ID.IndexOf("_FTUE"))) : this;
                 
             //We have to check if we own the patrol already
@@ -106,7 +106,7 @@ namespace CardSystem
             //If not we will add him to the roster
 
             
-            var existingPatrol = RosterManager.InstanceDirect.GetPatrol(id2PatrolMapping);
+            var existingPatrol = RosterManager.InstanceDirect.GetPatrol(patrolDef);
             var amount = 0;
             var newAmount = 0;
 
@@ -115,16 +115,16 @@ namespace CardSystem
                 amount = 0;
                 //We don't own this patrol so we add it to our roster and create the card stock.
                 //any new vehicles will be the base level to start with
-                existingPatrol = new Patrol(id2PatrolMapping);
+                existingPatrol = new Patrol(patrolDef);
                 RosterManager.InstanceDirect.AddPatrol(existingPatrol);
-                PatrolCardStock.Instance.Add(id2PatrolMapping.ID, 1);
-                newAmount = (int)PatrolCardStock.Instance.GetAmount(id2PatrolMapping);
+                PatrolCardStock.Instance.Add(patrolDef.ID, 1);
+                newAmount = (int)PatrolCardStock.Instance.GetAmount(patrolDef);
 
                 MonoSingleton<GatchaAnimationManager>.Instance.AddToListContent(
-                    id2PatrolMapping, amount, newAmount);
+                    patrolDef, amount, newAmount);
 				
                 if (result != null)
-                    result.Add(id2PatrolMapping);
+                    result.Add(patrolDef);
 
                 return existingPatrol;
             }
@@ -132,17 +132,17 @@ namespace CardSystem
             // Send it to the stock...
             if (!((PatrolCardDef)existingPatrol.GetDefinition()).IsStockAtMax())
             {
-                amount = (int)PatrolCardStock.Instance.GetAmount(id2PatrolMapping);
-                PatrolCardStock.Instance.Add(id2PatrolMapping.ID, 1);
-                newAmount = (int)PatrolCardStock.Instance.GetAmount(id2PatrolMapping);
+                amount = (int)PatrolCardStock.Instance.GetAmount(patrolDef);
+                PatrolCardStock.Instance.Add(patrolDef.ID, 1);
+                newAmount = (int)PatrolCardStock.Instance.GetAmount(patrolDef);
                 MonoSingleton<GatchaAnimationManager>.Instance.AddToListContent(
-                    id2PatrolMapping, amount, newAmount);
+                    patrolDef, amount, newAmount);
 
                 // broadcast the purchased vehicle
-                MonoSingleton<SwrveEventsManager>.Instance.VehicleObtainedByGachaEvent(gatcha, id2PatrolMapping, place);
+                MonoSingleton<SwrveEventsManager>.Instance.VehicleObtainedByGachaEvent(gatcha, patrolDef, place);
 
 				if (result != null)
-                    result.Add(id2PatrolMapping);
+                    result.Add(patrolDef);
 
                 return existingPatrol;
             }
@@ -151,13 +151,13 @@ namespace CardSystem
                 //Grants the MaxedVehicle-bundle matching the vehicle tier.
                 //At last return all bundle items for the maxed vehicles.
                 CardDefinition[] maxedVehicleContent = null;
-                if (id2PatrolMapping.Rarity == 3)
+                if (patrolDef.Rarity == 3)
                 {
                     maxedVehicleContent = MonoSingleton<CardDatabase>.Instance.
                                     GetGatchaOfferByID("MaxedGoldVehicle").GrantContent(place, null);
                 }
-                else if (id2PatrolMapping.Rarity == 1 ||
-                         id2PatrolMapping.Rarity == 2)
+                else if (patrolDef.Rarity == 1 ||
+                         patrolDef.Rarity == 2)
                 {
                     maxedVehicleContent = MonoSingleton<CardDatabase>.Instance.
                                     GetGatchaOfferByID("MaxedBronzeSilverVehicle").GrantContent(place, null);
