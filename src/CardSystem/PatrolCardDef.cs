@@ -64,8 +64,7 @@ namespace CardSystem
                 fusionStockNeededMax += curPatrolDef.FusionAmountNeeded;
             }
 
-            var remainingAmount = fusionStockNeededMax - myAmount;
-            return remainingAmount;
+            return fusionStockNeededMax - myAmount;
         }
 
         public PatrolCardDef GetAchievablePatrolDefByUpgrading()
@@ -92,8 +91,7 @@ namespace CardSystem
 
         public bool IsStockAtMax()
         {
-            var key = GetAchievablePatrolDefByUpgrading();
-            return key.FusionMaterial == null;
+            return GetAchievablePatrolDefByUpgrading().FusionMaterial == null;
         }
 
         public override CardInstance Grant(List<CardDefinition> result, SwrveEventsManager.EPurchasePlace place, GatchaOffer gatcha = null)
