@@ -149,13 +149,13 @@ namespace CardSystem
                 //Grants the MaxedVehicle-bundle matching the vehicle tier.
                 //At last return all bundle items for the maxed vehicles.
                 CardDefinition[] maxedVehicleContent = null;
-                if (patrolDef.Rarity == 3)
+                if (patrolDef.Rarity == (int)ECardRarity.eGold)
                 {
                     maxedVehicleContent = MonoSingleton<CardDatabase>.Instance.
                                     GetGatchaOfferByID("MaxedGoldVehicle").GrantContent(place, null);
                 }
-                else if (patrolDef.Rarity == 1 ||
-                         patrolDef.Rarity == 2)
+                else if (patrolDef.Rarity == (int)ECardRarity.eBronze ||
+                         patrolDef.Rarity == (int)ECardRarity.eSilver)
                 {
                     maxedVehicleContent = MonoSingleton<CardDatabase>.Instance.
                                     GetGatchaOfferByID("MaxedBronzeSilverVehicle").GrantContent(place, null);

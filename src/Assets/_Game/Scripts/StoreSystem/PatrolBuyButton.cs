@@ -85,13 +85,13 @@ public class PatrolBuyButton : MonoBehaviour
 		m_portrait.sprite = Resources.Load<Sprite> (vd.GetSmallPortraitPath());
 		switch (pcd.Rarity)
 		{
-		case 1:
+		case (int)ECardRarity.eBronze:
 			m_framesContainerT.FindChild("Bronze").gameObject.SetActive(true);
 			break;
-		case 2:
+		case (int)ECardRarity.eSilver:
 			m_framesContainerT.FindChild("Silver").gameObject.SetActive(true);
 			break;
-		case 3:
+		case (int)ECardRarity.eGold:
 			m_framesContainerT.FindChild("Gold").gameObject.SetActive(true);
 			break;
 		}
