@@ -289,9 +289,9 @@ public class SwrveEventsManager: MonoSingleton<SwrveEventsManager>
 		payload.Add(c_rank, MonoSingleton<PlayerStatsManager>.Instance.GetPlayerRank().ToString());
 		payload.Add(c_vehicleName, patrolDef.ID);
 
-		payload.Add(c_powerupHelicopterUsed, m_powerupsConsumed[1].ToString());
-		payload.Add(c_powerupCleanupCrewUsed, m_powerupsConsumed[5].ToString());
-		payload.Add(c_powerupTrafficHackUsed, m_powerupsConsumed[3].ToString());
+		payload.Add(c_powerupHelicopterUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuInCallHelicopter].ToString());
+		payload.Add(c_powerupCleanupCrewUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuPreCleanUpCrew].ToString());
+		payload.Add(c_powerupTrafficHackUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuInCallTrafficLightHack].ToString());
 
 		string eventName = "Gameplay.Mission_start." + config.GetLocKeyBase();
 		MonoSingleton<SwrveIntegration>.Instance.SendCustomEvent(eventName, payload);
@@ -308,10 +308,10 @@ public class SwrveEventsManager: MonoSingleton<SwrveEventsManager>
 		payload.Add(c_finishStatus, MonoSingleton<MissionHandler>.Instance.FinishStatus.ToString());
 		payload.Add(c_vehicleName, patrolDef.ID);
 		payload.Add(c_shieldsBalance, GetShieldsBalance());
-		payload.Add(c_powerupGoldWatchUsed, m_powerupsConsumed[6].ToString());
-		payload.Add(c_powerupArmorUsed, m_powerupsConsumed[4].ToString());
-		payload.Add(c_powerupSpikeUsed, m_powerupsConsumed[0].ToString());
-		payload.Add(c_powerupSuperPitUsed, m_powerupsConsumed[2].ToString());
+		payload.Add(c_powerupGoldWatchUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuPreCallGoldWatch].ToString());
+		payload.Add(c_powerupArmorUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuPreHonorArmour].ToString());
+		payload.Add(c_powerupSpikeUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuInCallSpikeSticks].ToString());
+		payload.Add(c_powerupSuperPitUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuInCallPITManeuver].ToString());
 		payload.Add(c_missionTime, MonoSingleton<MissionHandler>.Instance.GameplayTime.ToString());
 
 		string eventName = "Gameplay.Mission_retry.Mission" + config.GetLocKeyBase();
@@ -330,10 +330,10 @@ public class SwrveEventsManager: MonoSingleton<SwrveEventsManager>
 		payload.Add(c_rank, MonoSingleton<PlayerStatsManager>.Instance.GetPlayerRank().ToString());
 		payload.Add(c_vehicleName, patrolDef.ID);
 		payload.Add(c_shieldsBalance, GetShieldsBalance());
-		payload.Add(c_powerupGoldWatchUsed, m_powerupsConsumed[6].ToString());
-		payload.Add(c_powerupArmorUsed, m_powerupsConsumed[4].ToString());
-		payload.Add(c_powerupSpikeUsed, m_powerupsConsumed[0].ToString());
-		payload.Add(c_powerupSuperPitUsed, m_powerupsConsumed[2].ToString());
+		payload.Add(c_powerupGoldWatchUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuPreCallGoldWatch].ToString());
+		payload.Add(c_powerupArmorUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuPreHonorArmour].ToString());
+		payload.Add(c_powerupSpikeUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuInCallSpikeSticks].ToString());
+		payload.Add(c_powerupSuperPitUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuInCallPITManeuver].ToString());
 		payload.Add(c_missionTime, MonoSingleton<MissionHandler>.Instance.GameplayTime.ToString());
 		payload.Add(c_missionReward, collectedReward);
 		payload.Add(c_missionBonus, MonoSingleton<PlayerStatsManager>.Instance.GetRespectPenalty().ToString());
@@ -356,10 +356,10 @@ public class SwrveEventsManager: MonoSingleton<SwrveEventsManager>
 		payload.Add(c_finishStatus, MonoSingleton<MissionHandler>.Instance.FinishStatus.ToString());
 		payload.Add(c_vehicleName, patrolDef.ID);
 		payload.Add(c_shieldsBalance, GetShieldsBalance());
-		payload.Add(c_powerupGoldWatchUsed, m_powerupsConsumed[6].ToString());
-		payload.Add(c_powerupArmorUsed, m_powerupsConsumed[4].ToString());
-		payload.Add(c_powerupSpikeUsed, m_powerupsConsumed[0].ToString());
-		payload.Add(c_powerupSuperPitUsed, m_powerupsConsumed[2].ToString());
+		payload.Add(c_powerupGoldWatchUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuPreCallGoldWatch].ToString());
+		payload.Add(c_powerupArmorUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuPreHonorArmour].ToString());
+		payload.Add(c_powerupSpikeUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuInCallSpikeSticks].ToString());
+		payload.Add(c_powerupSuperPitUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuInCallPITManeuver].ToString());
 		payload.Add(c_missionTime, MonoSingleton<MissionHandler>.Instance.GameplayTime.ToString());
 		payload.Add(c_retryTimes, retryCounter.ToString());
 
@@ -382,10 +382,10 @@ public class SwrveEventsManager: MonoSingleton<SwrveEventsManager>
 		payload.Add(c_vehicleName, patrolDef.ID);
 		payload.Add(c_criminalName, prefabCriminalName);
 		payload.Add(c_shieldsBalance, GetShieldsBalance());
-		payload.Add(c_powerupGoldWatchUsed, m_powerupsConsumed[6].ToString());
-		payload.Add(c_powerupArmorUsed, m_powerupsConsumed[4].ToString());
-		payload.Add(c_powerupSpikeUsed, m_powerupsConsumed[0].ToString());
-		payload.Add(c_powerupSuperPitUsed, m_powerupsConsumed[2].ToString());
+		payload.Add(c_powerupGoldWatchUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuPreCallGoldWatch].ToString());
+		payload.Add(c_powerupArmorUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuPreHonorArmour].ToString());
+		payload.Add(c_powerupSpikeUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuInCallSpikeSticks].ToString());
+		payload.Add(c_powerupSuperPitUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuInCallPITManeuver].ToString());
 		payload.Add(c_missionTime, MonoSingleton<MissionHandler>.Instance.GameplayTime.ToString());
 		payload.Add(c_retryTimes, retryCounter.ToString());
 
@@ -558,9 +558,9 @@ public class SwrveEventsManager: MonoSingleton<SwrveEventsManager>
 		FillMissionID(payload, config);
 		payload.Add(c_missionType, config.GetMissionType().ToString());
 		payload.Add(c_shieldsBalance, GetShieldsBalance());
-		payload.Add(c_powerupHelicopterUsed, m_powerupsConsumed[1].ToString());
-		payload.Add(c_powerupCleanupCrewUsed, m_powerupsConsumed[5].ToString());
-		payload.Add(c_powerupTrafficHackUsed, m_powerupsConsumed[3].ToString());
+		payload.Add(c_powerupHelicopterUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuInCallHelicopter].ToString());
+		payload.Add(c_powerupCleanupCrewUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuPreCleanUpCrew].ToString());
+		payload.Add(c_powerupTrafficHackUsed, m_powerupsConsumed[(int)EEnhancerItemId.PuInCallTrafficLightHack].ToString());
 
 		string eventName = "Gameplay.Vehicle_selected." + patrolDef.GetDefName();
 		MonoSingleton<SwrveIntegration>.Instance.SendCustomEvent(eventName, payload);
