@@ -101,8 +101,8 @@ public class LeaderboardPage : AbstractMenuPage {
 		//player is not in the leaderboard, so show the last two entries
 		if (playerPos < 0) {
 			//first, display last two in the leaderboard
-			for (int axisIndex = scoreList.Count - 2; axisIndex < scoreList.Count; ++axisIndex) {
-				Dictionary<string, object> row = (Dictionary<string, object>)(scoreList[axisIndex]);
+			for (int i = scoreList.Count - 2; i < scoreList.Count; ++i) {
+				Dictionary<string, object> row = (Dictionary<string, object>)(scoreList[i]);
 				Dictionary<string, object> userInfo = (Dictionary<string, object>)(row["user"]);
 				scoreDisplayList.Add (new LeaderboardEntry(
 					(string)userInfo["name"], 
@@ -123,8 +123,8 @@ public class LeaderboardPage : AbstractMenuPage {
 			int start = Mathf.Min(playerPos - 2, scoreList.Count);
 			int end = Mathf.Min(playerPos + 2, scoreList.Count);
 			//add scores to list, with userName and userId
-			for (int axisIndex = start - 1; axisIndex < end; ++axisIndex) {
-				Dictionary<string, object> row = (Dictionary<string, object>)(scoreList[axisIndex]);
+			for (int i = start - 1; i < end; ++i) {
+				Dictionary<string, object> row = (Dictionary<string, object>)(scoreList[i]);
 				Dictionary<string, object> userInfo = (Dictionary<string, object>)(row["user"]);
 				scoreDisplayList.Add (new LeaderboardEntry(
 					(string)userInfo["name"], 
