@@ -110,32 +110,32 @@ public class PathFindManager : MonoSingleton<PathFindManager>
 		int indexPos = 1;
 		while( true )
 		{
-			int newIndexPos = indexPos;
-			int indexPos2   = ( 2 * newIndexPos );
+			int parentPos    = indexPos;
+			int leftChildPos = ( 2 * parentPos );
 			
-			if( indexPos2+1 <= itemCount )
+			if( leftChildPos+1 <= itemCount )
 			{
-				if( m_grid[m_binaryHeap[newIndexPos-1]].costF >= m_grid[m_binaryHeap[indexPos2-1]].costF )
+				if( m_grid[m_binaryHeap[parentPos-1]].costF >= m_grid[m_binaryHeap[leftChildPos-1]].costF )
 				{
-					indexPos = indexPos2;
+					indexPos = leftChildPos;
 				}
 				
-				if( m_grid[m_binaryHeap[indexPos-1]].costF >= m_grid[m_binaryHeap[indexPos2]].costF )
+				if( m_grid[m_binaryHeap[indexPos-1]].costF >= m_grid[m_binaryHeap[leftChildPos]].costF )
 				{
-					indexPos = indexPos2+1;
+					indexPos = leftChildPos+1;
 				}
 			}
-			else if( indexPos2 <= itemCount )
+			else if( leftChildPos <= itemCount )
 			{
-				if( m_grid[m_binaryHeap[newIndexPos-1]].costF >= m_grid[m_binaryHeap[indexPos2-1]].costF )
+				if( m_grid[m_binaryHeap[parentPos-1]].costF >= m_grid[m_binaryHeap[leftChildPos-1]].costF )
 				{
-					indexPos = indexPos2;
+					indexPos = leftChildPos;
 				}
 			}
 			
-			if( indexPos != newIndexPos )
+			if( indexPos != parentPos )
 			{
-				SwapBinaryHeapItems( newIndexPos-1, indexPos-1 );
+				SwapBinaryHeapItems( parentPos-1, indexPos-1 );
 			}
 			else
 			{
