@@ -22,10 +22,10 @@ public class InGameConsole : MonoBehaviour
     public static void ForceAppCrash()
     {
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject jo_ = jc.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaObject currentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
 
         AndroidJavaObject jo = new AndroidJavaObject("net.hockeyapp.exampleunityplugin.ExampleClass");
-        jo.Call("forceAppCrash", new object[] { jo_ });
+        jo.Call("forceAppCrash", new object[] { currentActivity });
     }
 
     private static void ParseAndRun(string text)
@@ -172,7 +172,7 @@ public class InGameConsole : MonoBehaviour
 		}
 	}
 
-	private static void m_onvalueChanged(string value)
+	private static void OnValueChanged(string value)
 	{
 		ParseAndRun(value);
 		EnableVirtualKeyboard();
@@ -180,7 +180,7 @@ public class InGameConsole : MonoBehaviour
 
 	public static void EnableVirtualKeyboard()
 	{
-		KeyboardHandler.InstanceLazy.SetKeyboard(TouchScreenKeyboard.Open(string.Empty), m_onvalueChanged);
+		KeyboardHandler.InstanceLazy.SetKeyboard(TouchScreenKeyboard.Open(string.Empty), OnValueChanged);
 	}
 
 	public static void DisableVirtualKeyboard()
