@@ -491,13 +491,13 @@ public class MainMenuManager : MonoSingleton<MainMenuManager>
 	{
 		if (!m_districtInfo.activeInHierarchy) m_districtInfo.SetActive(true);
 
-		int nextDistrict 		= (CurrentDistrictID - 1 + m_districtCount) % m_districtCount;
-		int previousDistrict	= (CurrentDistrictID + 1) % m_districtCount;
+		int leftDistrict 		= (CurrentDistrictID - 1 + m_districtCount) % m_districtCount;
+		int rightDistrict		= (CurrentDistrictID + 1) % m_districtCount;
 
 		m_currentDistrictName.		text	= GetDistrictName();
 		m_currentDistrictSprite.	sprite	= MonoSingleton<PlayerStatsManager>.Instance.GetDistrcitSprite(CurrentDistrictID);
-		m_districtLeftButton.		text	= MonoSingleton<PlayerStatsManager>.Instance.GetDistrictName(nextDistrict);
-		m_districtRightButton.		text	= MonoSingleton<PlayerStatsManager>.Instance.GetDistrictName(previousDistrict);
+		m_districtLeftButton.		text	= MonoSingleton<PlayerStatsManager>.Instance.GetDistrictName(leftDistrict);
+		m_districtRightButton.		text	= MonoSingleton<PlayerStatsManager>.Instance.GetDistrictName(rightDistrict);
 
 		m_bgMap.sprite = m_distrcitsMaps[CurrentDistrictID];
         SetDistrictNotification(MonoSingleton<PlayerStatsManager>.Instance.IsAnyUnlockFlagSet(CurrentDistrictID));
