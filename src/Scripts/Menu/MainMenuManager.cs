@@ -410,7 +410,7 @@ public class MainMenuManager : MonoSingleton<MainMenuManager>
 	{
 		MonoSingleton<GatchaAnimationManager>.Instance.GrantGatchaOfferContent(s_reward.Grant(), GatchaAnimationManager.GatchaType.eStarRewardBox);
 
-		MonoSingleton<PlayerStatsManager>.Instance.AddCurrencyAmount(2, -m_amountStarsToPrize);
+		MonoSingleton<PlayerStatsManager>.Instance.AddCurrencyAmount(EShopItemCost.e3BitStar, -m_amountStarsToPrize);
 
 		int idx = s_reward.GetSelectedRewardCandidateIdx();
 		Reward.RewardCandidate rewardCandidate = s_reward.m_candidates[idx] as Reward.RewardCandidate;
