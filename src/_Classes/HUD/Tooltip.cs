@@ -48,7 +48,7 @@ public class Tooltip : MonoBehaviour
 		{
 				float yPos = 0f;
 				if (Input.touchSupported && Input.touchCount > 0) {
-						yPos = (float)Input.GetTouch (Input.touchCount - 1).position.y;
+						yPos = Input.GetTouch (Input.touchCount - 1).position.y;
 				} else {
 						yPos = Input.mousePosition.y;
 				}

@@ -31,7 +31,7 @@ public class NewCarUserControl : UpdateManagerBehaviour
 			radiusRefWidth = Screen.currentResolution.width;
 		else
 			radiusRefWidth = Screen.width;
-		m_circleMaxRadius = (float) radiusRefWidth * 0.5f;
+		m_circleMaxRadius = radiusRefWidth * 0.5f;
 		m_circleCenterX = m_circleMaxRadius;
 		m_circleCenterY = m_circleMaxRadius;
 		m_circleMinLimit = m_circleMaxRadius * m_circleDeadzoneFactor;
