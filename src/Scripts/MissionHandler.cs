@@ -602,8 +602,7 @@ public class MissionHandler : MonoSingleton<MissionHandler>
 
             if (m_objectivesAvailableList[m_currentObjectiveIndex].UsePreviousPosition && usePreviousCar)
             {
-                MissionObjective missionObjective = previousObjective;
-                missionObjective.DeactivateLastVehicle();
+                previousObjective.DeactivateLastVehicle();
             }
             // deactivate all used vehicles from the previous objective
             previousObjective.DeactivateObjectiveVehicles();

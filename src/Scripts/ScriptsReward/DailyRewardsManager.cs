@@ -96,8 +96,7 @@ public class DailyRewardsManager : MonoSingleton<DailyRewardsManager>
 
 		if (!m_dayIdx2DailyReward.ContainsKey(dayIdx))
 			return null;
-		DailyReward dailyReward = (DailyReward)m_dayIdx2DailyReward[dayIdx];
-		return dailyReward;
+		return (DailyReward)m_dayIdx2DailyReward[dayIdx];
 	}
 
 	public CardSystem.CardDefinition[] TryGrantReward()

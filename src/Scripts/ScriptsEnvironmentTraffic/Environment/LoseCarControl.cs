@@ -23,8 +23,7 @@ public class LoseCarControl : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
-		Transform parent = other.transform.root;
-		GameObject vehicle = parent.gameObject;
+		GameObject vehicle = other.transform.root.gameObject;
 		if (other.gameObject.layer == GameConstants.s_LayerPlayer)
 		{
 			MonoSingleton<TrafficManager>.Instance.PlayerLoseControl();
