@@ -135,9 +135,9 @@ public class MissionHandler : MonoSingleton<MissionHandler>
 
     #region Mission Stats
 
-    public void AddMissionRewardCollected( int i )
+    public void AddMissionRewardCollected( int amount )
 	{
-		MonoSingleton<PlayerStatsManager>.Instance.AddCurrencyAmount(EResourceType.eSoftCurrency, i);
+		MonoSingleton<PlayerStatsManager>.Instance.AddCurrencyAmount(EResourceType.eSoftCurrency, amount);
 	}
     #endregion
 
