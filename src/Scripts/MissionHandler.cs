@@ -135,9 +135,9 @@ public class MissionHandler : MonoSingleton<MissionHandler>
 
     #region Mission Stats
 
-    public void AddMissionRewardCollected( int i )
+    public void AddMissionRewardCollected( int amount )
 	{
-		MonoSingleton<PlayerStatsManager>.Instance.AddCurrencyAmount(EResourceType.eSoftCurrency, i);
+		MonoSingleton<PlayerStatsManager>.Instance.AddCurrencyAmount(EResourceType.eSoftCurrency, amount);
 	}
     #endregion
 
@@ -602,8 +602,7 @@ public class MissionHandler : MonoSingleton<MissionHandler>
 
             if (m_objectivesAvailableList[m_currentObjectiveIndex].UsePreviousPosition && usePreviousCar)
             {
-                MissionObjective missionObjective = previousObjective;
-                missionObjective.DeactivateLastVehicle();
+                previousObjective.DeactivateLastVehicle();
             }
             // deactivate all used vehicles from the previous objective
             previousObjective.DeactivateObjectiveVehicles();

@@ -410,7 +410,7 @@ public class MainMenuManager : MonoSingleton<MainMenuManager>
 	{
 		MonoSingleton<GatchaAnimationManager>.Instance.GrantGatchaOfferContent(s_reward.Grant(), GatchaAnimationManager.GatchaType.eStarRewardBox);
 
-		MonoSingleton<PlayerStatsManager>.Instance.AddCurrencyAmount(2, -m_amountStarsToPrize);
+		MonoSingleton<PlayerStatsManager>.Instance.AddCurrencyAmount(EShopItemCost.e3BitStar, -m_amountStarsToPrize);
 
 		int idx = s_reward.GetSelectedRewardCandidateIdx();
 		Reward.RewardCandidate rewardCandidate = s_reward.m_candidates[idx] as Reward.RewardCandidate;
@@ -491,13 +491,13 @@ public class MainMenuManager : MonoSingleton<MainMenuManager>
 	{
 		if (!m_districtInfo.activeInHierarchy) m_districtInfo.SetActive(true);
 
-		int nextDistrict 		= (CurrentDistrictID - 1 + m_districtCount) % m_districtCount;
-		int previousDistrict	= (CurrentDistrictID + 1) % m_districtCount;
+		int leftDistrict 		= (CurrentDistrictID - 1 + m_districtCount) % m_districtCount;
+		int rightDistrict		= (CurrentDistrictID + 1) % m_districtCount;
 
 		m_currentDistrictName.		text	= GetDistrictName();
 		m_currentDistrictSprite.	sprite	= MonoSingleton<PlayerStatsManager>.Instance.GetDistrcitSprite(CurrentDistrictID);
-		m_districtLeftButton.		text	= MonoSingleton<PlayerStatsManager>.Instance.GetDistrictName(nextDistrict);
-		m_districtRightButton.		text	= MonoSingleton<PlayerStatsManager>.Instance.GetDistrictName(previousDistrict);
+		m_districtLeftButton.		text	= MonoSingleton<PlayerStatsManager>.Instance.GetDistrictName(leftDistrict);
+		m_districtRightButton.		text	= MonoSingleton<PlayerStatsManager>.Instance.GetDistrictName(rightDistrict);
 
 		m_bgMap.sprite = m_distrcitsMaps[CurrentDistrictID];
         SetDistrictNotification(MonoSingleton<PlayerStatsManager>.Instance.IsAnyUnlockFlagSet(CurrentDistrictID));
