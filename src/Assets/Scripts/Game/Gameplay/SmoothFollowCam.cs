@@ -99,8 +99,8 @@ public class SmoothFollowcam : MonoBehaviour
     public void ResetCameraValues(Vector3 targetPosition, Vector3 targetForward)
     {
         Vector3 position = targetPosition;
-        float num = m_minSpeedHeight * m_gameAngleTan;
-        position -= targetForward * num;
+        float backDistance = m_minSpeedHeight * m_gameAngleTan;
+        position -= targetForward * backDistance;
         position.y = m_minSpeedHeight;
         base.transform.position = position;
         base.transform.LookAt(targetPosition);
@@ -143,9 +143,9 @@ public class SmoothFollowcam : MonoBehaviour
                 }
             case CameraState.FadeInToSecondary:
                 {
-                    float num = 1f - m_cameraStateTimer / m_stateTargetTime;
-                    float num2 = (float)Math.PI / 2f;
-                    num = Mathf.Sin(Mathf.Lerp(0f - num2, num2, num)) * 0.5f + 0.5f;
+                    float progress = 1f - m_cameraStateTimer / m_stateTargetTime;
+                    float halfPi = (float)Math.PI / 2f;
+                    progress = Mathf.Sin(Mathf.Lerp(0f - halfPi, halfPi, progress)) * 0.5f + 0.5f;
                     if (m_cameraStateTimer == 0f)
                     {
                         m_cameraState = CameraState.StayInSecondary;
@@ -153,12 +153,12 @@ public class SmoothFollowcam : MonoBehaviour
                         m_stateTargetTime = m_stateStayTime;
                     }
                     UpdateMainTargetInfo();
-                    Vector3 vector = Vector3.Lerp(m_stateStartCamPos, m_stateEndCamPos, num);
-                    Vector3 vector2 = Vector3.Lerp(m_stateStartTargetPos, m_stateEndTargetPos, num);
-                    float num3 = Mathf.Lerp(m_stateStartFov, m_stateEndFov, num);
-                    base.transform.position = vector;
-                    base.transform.LookAt(vector2);
-                    Camera.main.fieldOfView = num3;
+                    Vector3 cameraPos = Vector3.Lerp(m_stateStartCamPos, m_stateEndCamPos, progress);
+                    Vector3 lookAtPos = Vector3.Lerp(m_stateStartTargetPos, m_stateEndTargetPos, progress);
+                    float fov = Mathf.Lerp(m_stateStartFov, m_stateEndFov, progress);
+                    base.transform.position = cameraPos;
+                    base.transform.LookAt(lookAtPos);
+                    Camera.main.fieldOfView = fov;
                     break;
                 }
             case CameraState.StayInSecondary:
@@ -172,21 +172,21 @@ public class SmoothFollowcam : MonoBehaviour
                 break;
             case CameraState.FadeOutFromSecondary:
                 {
-                    float num = 1f - m_cameraStateTimer / m_stateTargetTime;
-                    float num2 = (float)Math.PI / 2f;
-                    num = Mathf.Sin(Mathf.Lerp(0f - num2, num2, num)) * 0.5f + 0.5f;
+                    float progress = 1f - m_cameraStateTimer / m_stateTargetTime;
+                    float halfPi = (float)Math.PI / 2f;
+                    progress = Mathf.Sin(Mathf.Lerp(0f - halfPi, halfPi, progress)) * 0.5f + 0.5f;
                     if (m_cameraStateTimer == 0f)
                     {
                         m_cameraState = CameraState.Normal;
                         m_stateTargetTime = 0f;
                     }
                     UpdateMainTargetInfo();
-                    Vector3 vector = Vector3.Lerp(m_stateEndCamPos, m_bufferCamPosition, num);
-                    Vector3 vector2 = Vector3.Lerp(m_stateEndTargetPos, m_bufferCamTargetPos, num);
-                    float num3 = Mathf.Lerp(m_stateEndFov, m_bufferCamFov, num);
-                    base.transform.position = vector;
-                    base.transform.LookAt(vector2);
-                    Camera.main.fieldOfView = num3;
+                    Vector3 cameraPos = Vector3.Lerp(m_stateEndCamPos, m_bufferCamPosition, progress);
+                    Vector3 lookAtPos = Vector3.Lerp(m_stateEndTargetPos, m_bufferCamTargetPos, progress);
+                    float fov = Mathf.Lerp(m_stateEndFov, m_bufferCamFov, progress);
+                    base.transform.position = cameraPos;
+                    base.transform.LookAt(lookAtPos);
+                    Camera.main.fieldOfView = fov;
                     break;
                 }
         }
@@ -203,38 +203,38 @@ public class SmoothFollowcam : MonoBehaviour
 
     private void FollowMainTarget(Vector3 cameraPosition, Quaternion cameraRotation, Vector3 targetPosition, Quaternion targetRotation, out Vector3 resultCameraPos, out Vector3 resultTargetPos, out float resultFov)
     {
-        float num = 0f;
+        float speedFactor = 0f;
         if (!object.ReferenceEquals(m_carController, null))
         {
-            num = Mathf.Clamp01(m_carController.CurrentVelocity.magnitude * 3.6f / m_carController.MaxSpeed);
+            speedFactor = Mathf.Clamp01(m_carController.CurrentVelocity.magnitude * 3.6f / m_carController.MaxSpeed);
         }
         targetPosition.y = 0f;
-        float y = targetRotation.eulerAngles.y;
-        float num2 = targetPosition.y + GetRealHeight(num);
-        float y2 = cameraRotation.eulerAngles.y;
-        float num3 = cameraPosition.y;
-        float num4 = Mathf.DeltaAngle(y2, y);
+        float targetYaw = targetRotation.eulerAngles.y;
+        float targetHeight = targetPosition.y + GetRealHeight(speedFactor);
+        float cameraYaw = cameraRotation.eulerAngles.y;
+        float cameraHeight = cameraPosition.y;
+        float yawDelta = Mathf.DeltaAngle(cameraYaw, targetYaw);
         float num5 = m_rotationSpeedFactor;
-        float num6 = Mathf.Abs(num4 * num5);
-        num6 = Mathf.Clamp(num6, m_minRotationSpeed, m_maxRotationSpeed);
-        float f = num6 * Time.deltaTime;
-        y2 = Mathf.MoveTowardsAngle(y2, y, f);
-        num3 = Mathf.SmoothDamp(num3, num2, ref m_currentHeightSpeed, m_timeToReachHeight);
-        float num7 = ((!(m_maxSpeedHeight > m_minSpeedHeight)) ? 0f : Mathf.Clamp01((num3 - m_minSpeedHeight) / (m_maxSpeedHeight - m_minSpeedHeight)));
-        Quaternion quaternion = Quaternion.Euler(0f, y2, 0f);
-        Vector3 vector = targetPosition;
-        float realOffset = GetRealOffset(num7);
-        Vector3 vector2 = cameraRotation * Vector3.forward;
-        vector2.y = targetPosition.y;
-        vector2.Normalize();
-        vector = targetPosition + vector2 * realOffset;
-        Vector3 vector3 = vector;
-        float num8 = num3 * m_gameAngleTan;
-        vector3 -= quaternion * Vector3.forward * num8;
-        vector3.y = num3;
-        resultCameraPos = vector3;
-        resultTargetPos = vector;
-        resultFov = GetRealFov(num7);
+        float rotationSpeed = Mathf.Abs(yawDelta * num5);
+        rotationSpeed = Mathf.Clamp(rotationSpeed, m_minRotationSpeed, m_maxRotationSpeed);
+        float yawStep = rotationSpeed * Time.deltaTime;
+        cameraYaw = Mathf.MoveTowardsAngle(cameraYaw, targetYaw, yawStep);
+        cameraHeight = Mathf.SmoothDamp(cameraHeight, targetHeight, ref m_currentHeightSpeed, m_timeToReachHeight);
+        float heightFactor = ((!(m_maxSpeedHeight > m_minSpeedHeight)) ? 0f : Mathf.Clamp01((cameraHeight - m_minSpeedHeight) / (m_maxSpeedHeight - m_minSpeedHeight)));
+        Quaternion cameraYawRotation = Quaternion.Euler(0f, cameraYaw, 0f);
+        Vector3 lookAtPos = targetPosition;
+        float realOffset = GetRealOffset(heightFactor);
+        Vector3 cameraForward = cameraRotation * Vector3.forward;
+        cameraForward.y = targetPosition.y;
+        cameraForward.Normalize();
+        lookAtPos = targetPosition + cameraForward * realOffset;
+        Vector3 cameraPos = lookAtPos;
+        float backDistance = cameraHeight * m_gameAngleTan;
+        cameraPos -= cameraYawRotation * Vector3.forward * backDistance;
+        cameraPos.y = cameraHeight;
+        resultCameraPos = cameraPos;
+        resultTargetPos = lookAtPos;
+        resultFov = GetRealFov(heightFactor);
     }
 
     public void ActivateSecondaryTarget(float fadeInTime, float stayTime, float fadeOutTime, Vector3 targetPos, float endFov = 0f)
