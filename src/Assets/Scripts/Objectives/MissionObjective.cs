@@ -42,10 +42,10 @@ public abstract class MissionObjective : MonoBehaviour
 
     private bool CheckTime()
     {
-        float num = Time.time - this.m_startTime;
-        if (num <= this.m_missionTime)
+        float elapsed = Time.time - this.m_startTime;
+        if (elapsed <= this.m_missionTime)
         {
-            this.TimeLeft = this.m_missionTime - num;
+            this.TimeLeft = this.m_missionTime - elapsed;
             return true;
         }
         this.TimeLeft = 0f;

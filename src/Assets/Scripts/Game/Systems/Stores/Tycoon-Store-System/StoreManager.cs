@@ -42,10 +42,10 @@ public class StoreManager : MonoSingleton<StoreManager>
 
     public static float GetPrice(string key, int currencyIdx = 0)
     {
-        int num = s_pricesKeys.IndexOf(key);
-        if (num >= 0)
+        int keyIndex = s_pricesKeys.IndexOf(key);
+        if (keyIndex >= 0)
         {
-            return (s_currencyIdx2PriceList[currencyIdx] as List<float>)[num];
+            return (s_currencyIdx2PriceList[currencyIdx] as List<float>)[keyIndex];
         }
         return -1f;
     }
@@ -89,13 +89,13 @@ public class StoreManager : MonoSingleton<StoreManager>
 
     public void TryToPurchase(StoreOffer storeOffer, int currencyIdx, string desc, PatrolCardDef pcd, Action onSucceeded)
     {
-        float num = GetTruePrice(pcd, storeOffer);
-        if (!IsEnoughMoney(currencyIdx, num))
+        float price = GetTruePrice(pcd, storeOffer);
+        if (!IsEnoughMoney(currencyIdx, price))
         {
             ShowNotEnoughMoneyPopup();
             return;
         }
-        float num2 = ((storeOffer == null) ? 1 : GetQuantity(storeOffer.PatrolAmount, pcd));
+        float quantity = ((storeOffer == null) ? 1 : GetQuantity(storeOffer.PatrolAmount, pcd));
         m_multiPurchaseConfirm.InitPatrol(desc, pcd, storeOffer, delegate
         {
             onSucceeded();
