@@ -66,8 +66,8 @@ public abstract class AbstractPopupManager<T> : MonoSingleton<T> where T: Abstra
 	
 	protected AbstractPopupInfo GetPopupInfo (int popupType)
 	{
-		int akiInfoIndex = m_popupDictionary [popupType].infoArrayIndex;
-		return (AbstractPopupInfo)GetPopupList () [akiInfoIndex];
+		int popupInfoIndex = m_popupDictionary [popupType].infoArrayIndex;
+		return (AbstractPopupInfo)GetPopupList () [popupInfoIndex];
 	}
 	
 	

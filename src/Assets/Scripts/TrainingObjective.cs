@@ -328,33 +328,33 @@ public class TrainingObjective : TrackableMissionObjective
     private void CreateVehicles()
     {
         int trainingObjectsCount = m_trainingElementList.Count;
-        TrainingElementInfo trainingElement;
+        TrainingElementInfo trainingElementInfo;
 
         bool pursuitIsAssigned = m_pursuitCarPrefab != null;
         bool intimidateIsAssigned = m_intimidateCarPrefab != null;
         for(int i = 0; i < trainingObjectsCount; i++)
         {
-            trainingElement = m_trainingElementList[i];
+            trainingElementInfo = m_trainingElementList[i];
 
             bool vehicleCreated = false;
 
-            if(pursuitIsAssigned && trainingElement.type == TrainingElementType.destroyElement)
+            if(pursuitIsAssigned && trainingElementInfo.type == TrainingElementType.destroyElement)
             {
-                Transform trainingElementTransform = trainingElement.trainingObject.transform;
-                vehicleCreated = CreateVehicle(m_pursuitCarPrefab, trainingElement.startPosition, trainingElement.startRotation, trainingElement.startingHitPoints, 0.0f, 0.0f, trainingElementTransform);
+                Transform trainingElementTransform = trainingElementInfo.trainingObject.transform;
+                vehicleCreated = CreateVehicle(m_pursuitCarPrefab, trainingElementInfo.startPosition, trainingElementInfo.startRotation, trainingElementInfo.startingHitPoints, 0.0f, 0.0f, trainingElementTransform);
             }
-            else if(intimidateIsAssigned && trainingElement.type == TrainingElementType.intimidateElement)
+            else if(intimidateIsAssigned && trainingElementInfo.type == TrainingElementType.intimidateElement)
             {
-                Transform trainingElementTransform = trainingElement.trainingObject.transform;
-                float actionRadius = Mathf.Sqrt(trainingElement.actionRadiusSquared);
-                vehicleCreated = CreateVehicle(m_intimidateCarPrefab, trainingElement.startPosition, trainingElement.startRotation, trainingElement.startingHitPoints, actionRadius, trainingElement.actionRadiusTargetTime, trainingElementTransform);
+                Transform trainingElementTransform = trainingElementInfo.trainingObject.transform;
+                float actionRadius = Mathf.Sqrt(trainingElementInfo.actionRadiusSquared);
+                vehicleCreated = CreateVehicle(m_intimidateCarPrefab, trainingElementInfo.startPosition, trainingElementInfo.startRotation, trainingElementInfo.startingHitPoints, actionRadius, trainingElementInfo.actionRadiusTargetTime, trainingElementTransform);
             }
 
             if(vehicleCreated)
             {
-                trainingElement.trafficId = MonoSingleton<TrafficManager>.Instance.GetNumberOfVehicles() - 1;
+                trainingElementInfo.trafficId = MonoSingleton<TrafficManager>.Instance.GetNumberOfVehicles() - 1;
 
-                m_trainingElementList[i] = trainingElement;
+                m_trainingElementList[i] = trainingElementInfo;
             }
         }
     }

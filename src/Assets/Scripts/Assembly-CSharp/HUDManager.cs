@@ -300,16 +300,16 @@ public class HUDManager : MonoSingleton<HUDManager> {
 		{
 			m_buses = MasterAudio.Instance.BusNames;
 		}
-		foreach (var li in m_buses)
+		foreach (var busName in m_buses)
 		{
-			if (li == "[Type In]" || li == "[None]")
+			if (busName == "[Type In]" || busName == "[None]")
 			{
 				continue;
 			}
 			
 			else
 			{
-				MasterAudio.ChangeBusPitch(li, pitch);
+				MasterAudio.ChangeBusPitch(busName, pitch);
 			}
 		}
 
@@ -789,9 +789,9 @@ public class HUDManager : MonoSingleton<HUDManager> {
 		{
 			completed = "?";
 		}
-		Text text1 = m_descriptionNotification.GetComponent<Text>();
+		Text descriptionText = m_descriptionNotification.GetComponent<Text>();
 		string text2 = completed + "/" + number;
-		text1.text = text2;
+		descriptionText.text = text2;
 	}
 
 	public void UpdateHealthBar(float partsPerUnit)

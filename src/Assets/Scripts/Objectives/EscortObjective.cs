@@ -146,8 +146,8 @@ public class EscortObjective : TrackableMissionObjective
             new Action(this.OnReachedTarget),
             100);
 
-        int numberOfVehicles = MonoSingleton<TrafficManager>.Instance.GetNumberOfVehicles() - 1;
-        this.m_objectiveSpecialVehicles.Add(numberOfVehicles);
+        int lastVehicleIndex = MonoSingleton<TrafficManager>.Instance.GetNumberOfVehicles() - 1;
+        this.m_objectiveSpecialVehicles.Add(lastVehicleIndex);
 
         for (int i = 0; i < this.m_AttackEscortRandom.Length; i++)
         {
@@ -167,8 +167,8 @@ public class EscortObjective : TrackableMissionObjective
                 this.m_AttackEscortRandom[i].m_attackerConfig[0].m_attackerConfig.m_nearPlayerRadius,
                 100);
 
-            numberOfVehicles = MonoSingleton<TrafficManager>.Instance.GetNumberOfVehicles() - 1;
-            this.m_objectiveSpecialVehicles.Add(numberOfVehicles);
+            lastVehicleIndex = MonoSingleton<TrafficManager>.Instance.GetNumberOfVehicles() - 1;
+            this.m_objectiveSpecialVehicles.Add(lastVehicleIndex);
         }
 
         TrafficManager.TrafficVehicleInfo vehicleInfo = MonoSingleton<TrafficManager>.Instance.GetVehicleInfo(

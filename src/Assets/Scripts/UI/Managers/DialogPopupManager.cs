@@ -103,25 +103,25 @@ public class DialogPopupManager : AbstractPopupManager<DialogPopupManager>, IDis
             popupImagePartGO.transform.SetParent(additionalPartsParentT, false);
             popupImagePartGO.transform.SetSiblingIndex(1); //Between title and text
 
-            AbstractPopupPartConfig apm = popupImagePartGO.GetComponent<AbstractPopupPartConfig>();
-            apm.Setup(popupConfigContext);
+            AbstractPopupPartConfig partConfig = popupImagePartGO.GetComponent<AbstractPopupPartConfig>();
+            partConfig.Setup(popupConfigContext);
 
-            popupConfigContext.additionalHeight += apm.GetHeightContribution();
+            popupConfigContext.additionalHeight += partConfig.GetHeightContribution();
         }
 
         // Animation 
         if(info.m_animationPopupPartPrefab != null)
         {
             popupConfigContext.animationClipName = info.m_animationClipName;
-            GameObject animationPopupPartPrefab = GameObject.Instantiate(info.m_animationPopupPartPrefab);
+            GameObject animationPopupPartGO = GameObject.Instantiate(info.m_animationPopupPartPrefab);
 
             Transform topAnimationPartsParentT = newFtuePopup.transform.GetChild(0);
             popupConfigContext.additionalPartsParentT = topAnimationPartsParentT;
 
-            animationPopupPartPrefab.transform.SetParent(topAnimationPartsParentT, false);
+            animationPopupPartGO.transform.SetParent(topAnimationPartsParentT, false);
 
-            AbstractPopupPartConfig apm = animationPopupPartPrefab.GetComponent<AbstractPopupPartConfig>();
-            apm.Setup(popupConfigContext);
+            AbstractPopupPartConfig partConfig = animationPopupPartGO.GetComponent<AbstractPopupPartConfig>();
+            partConfig.Setup(popupConfigContext);
         }
 
         newFtuePopup.Setup(
