@@ -657,7 +657,7 @@ public class HUDManager : MonoSingleton<HUDManager> {
 	{
 		if (type == VehicleType.EscortMe)
 		{
-			var go = GameObject.Instantiate(m_imgGreenArrow.gameObject) as GameObject;
+			var go = GameObject.Instantiate(m_imgGreenArrow.gameObject);
 			go.SetActive(true);
 			go.transform.SetParent(m_ArrowAnchor);
 			go.transform.localPosition = Vector3.zero;
@@ -666,7 +666,7 @@ public class HUDManager : MonoSingleton<HUDManager> {
 		}
 		else
 		{
-			var go = GameObject.Instantiate(m_imgSuspectArrow.gameObject) as GameObject;
+			var go = GameObject.Instantiate(m_imgSuspectArrow.gameObject);
 			go.transform.SetParent(m_ArrowAnchor);
 			go.transform.localPosition = Vector3.zero;
 			go.transform.localScale = Vector3.one;

@@ -170,7 +170,7 @@ public class DriveMissionConfig : OperationConfig
     public MissionHandler InstantiateMissionHandlerPrefab()
     {
         MissionHandler prefab = GetMissionHandlerPrefab();
-        return Instantiate(prefab) as MissionHandler;
+        return Instantiate(prefab);
     }
 
     public bool IsVehicleAllowed(Patrol p)
