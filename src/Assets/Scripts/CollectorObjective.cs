@@ -69,8 +69,7 @@ public class CollectorObjective : TrackableMissionObjective {
 
 	public override System.Collections.ArrayList GetAllVehicles()
 	{
-		ArrayList aux = new ArrayList{EMissionType.eWaypoint};
-		return aux;
+		return new ArrayList{EMissionType.eWaypoint};
 	}
 
 	public override Vector3 GetNearestTarget() {

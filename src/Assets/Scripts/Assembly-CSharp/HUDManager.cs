@@ -790,8 +790,7 @@ public class HUDManager : MonoSingleton<HUDManager> {
 			completed = "?";
 		}
 		Text descriptionText = m_descriptionNotification.GetComponent<Text>();
-		string text2 = completed + "/" + number;
-		descriptionText.text = text2;
+		descriptionText.text = completed + "/" + number;
 	}
 
 	public void UpdateHealthBar(float partsPerUnit)

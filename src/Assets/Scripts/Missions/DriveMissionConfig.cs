@@ -131,9 +131,7 @@ public class DriveMissionConfig : OperationConfig
 
     public int GetRequiredRank()
     {
-        int requiredRank = PlayerStatsManager.Instance.GetRequiredRank(m_districtIndex, m_missionIndex);
-
-        return requiredRank;
+        return PlayerStatsManager.Instance.GetRequiredRank(m_districtIndex, m_missionIndex);
     }
 
     public float GetCrimeRateBonus()

@@ -214,8 +214,7 @@ public class SmoothFollowcam : MonoBehaviour
         float cameraYaw = cameraRotation.eulerAngles.y;
         float cameraHeight = cameraPosition.y;
         float yawDelta = Mathf.DeltaAngle(cameraYaw, targetYaw);
-        float num5 = m_rotationSpeedFactor;
-        float rotationSpeed = Mathf.Abs(yawDelta * num5);
+        float rotationSpeed = Mathf.Abs(yawDelta * m_rotationSpeedFactor);
         rotationSpeed = Mathf.Clamp(rotationSpeed, m_minRotationSpeed, m_maxRotationSpeed);
         float yawStep = rotationSpeed * Time.deltaTime;
         cameraYaw = Mathf.MoveTowardsAngle(cameraYaw, targetYaw, yawStep);

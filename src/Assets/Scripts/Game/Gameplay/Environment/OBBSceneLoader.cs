@@ -23,8 +23,7 @@ public class OBBSceneLoader : MonoBehaviour
             if (OBBSceneLoader.s_currentListener == this)
             {
                 OBBSceneLoader.s_currentListener = null;
-                Result state = (Result)res;
-                OBBSceneLoader.permissionState = state;
+                OBBSceneLoader.permissionState = (Result)res;
                 OBBSceneLoader.permissionWaiting = false;
             }
         }
