@@ -562,7 +562,7 @@ public class HUDManager : MonoSingleton<HUDManager> {
 		m_timer.ResetTimer();
 		int[] powerUps = MonoSingleton<GameManager>.Instance.GetSelectedPatrol().PatrolVehicleInstance.GetDefinition().m_supportedPowerUps;
 
-		if (powerUps.Length > 0 && System.Array.IndexOf(powerUps, 6) > -1)
+		if (powerUps.Length > 0 && System.Array.IndexOf(powerUps, (int)EEnhancerItemId.PuPreCallGoldWatch) > -1)
 			m_softPause.UpdateGoldWatchButton(target.GetMissionTime() > 0f);
 	}
 

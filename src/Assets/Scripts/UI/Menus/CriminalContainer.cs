@@ -45,8 +45,8 @@ public class CriminalContainer : MonoBehaviour
         m_gachaOfferID = GameManager.Instance.GetGatchaOfferCapturedSuspects(currentDistrict, m_section);
         m_gangButton.SetTextButton(m_gachaOfferID);
 
-        float ratio = (float)nbCaptured / 5f;
-        m_gangButton.UpdateProgressBar(nbCaptured, 5, ratio);
+        float ratio = (float)nbCaptured / GameManager.c_criminalsPerGang;
+        m_gangButton.UpdateProgressBar(nbCaptured, GameManager.c_criminalsPerGang, ratio);
 
         if (GameManager.Instance.AllCriminalCapturedBySection(currentDistrict, m_section) && !GameManager.Instance.WasPrizeClaimed(currentDistrict, m_section))
         {

@@ -70,9 +70,9 @@ public class CriminalListPage : AbstractMenuPage
         int sectionCounter = 0;
         int minSection = GameManager.Instance.LastUncompleteSectionIndex(CurrentDistrictID);
 
-        for (int suspectCounter = 0; minSection >= suspectCounter && suspectCounter < suspects.Count; suspectCounter += 5)
+        for (int suspectCounter = 0; minSection >= suspectCounter && suspectCounter < suspects.Count; suspectCounter += GameManager.c_criminalsPerGang)
         {
-            List<string> portraits = new List<string>(suspects.GetRange(suspectCounter, 5));
+            List<string> portraits = new List<string>(suspects.GetRange(suspectCounter, GameManager.c_criminalsPerGang));
             CriminalContainer container = GameObject.Instantiate(m_criminalContainerPrefab);
             container.transform.SetParent(m_containerParent);
             container.transform.localScale = Vector3.one;

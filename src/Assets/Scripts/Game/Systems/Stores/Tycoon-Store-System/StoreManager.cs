@@ -164,7 +164,7 @@ public class StoreManager : MonoSingleton<StoreManager>
         if (MonoSingleton<CardDatabase>.Instance.GetStoreOffers().ContainsKey(key))
         {
             List<StoreOffer> list = MonoSingleton<CardDatabase>.Instance.GetStoreOffers()[key];
-            for (int i = 0; i < Mathf.Min(3, list.Count); i++)
+            for (int i = 0; i < Mathf.Min(PatrolBuyPageContributor.NB_STANDARD_OFFERS, list.Count); i++)
             {
                 if (pcd.FusionMaterial.ID == list[i].PatrolID)
                 {
