@@ -81,7 +81,7 @@ public class EscortObjective : TrackableMissionObjective
     public override void ShowObjectiveDescription()
     {
         MonoSingleton<HUDManager>.Instance.DescriptionNotification(1, 0, false);
-        MonoSingleton<MissionObjectiveStartPopUp>.Instance.ShowObjectivePopup("OBJ3_Titl", "OBJ3_Desc", EMissionType.eEscort, EMissionSubType.eNone);
+        MonoSingleton<MissionObjectiveStartPopUp>.Instance.ShowObjectivePopup(m_popupTitleText, m_popupDescriptionText, EMissionType.eEscort, EMissionSubType.eNone);
     }
 
     public override ArrayList GetAllVehicles()

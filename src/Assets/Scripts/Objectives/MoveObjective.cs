@@ -43,7 +43,7 @@ public class MoveObjective : TrackableMissionObjective
     public override void ShowObjectiveDescription()
     {
         MonoSingleton<HUDManager>.Instance.DescriptionNotification(this.m_elementsToWin, 0, false);
-        MonoSingleton<MissionObjectiveStartPopUp>.Instance.ShowObjectivePopup("OBJ7_Titl", "OBJ7_Desc", EMissionType.eMoveToGoal, EMissionSubType.eNone);
+        MonoSingleton<MissionObjectiveStartPopUp>.Instance.ShowObjectivePopup(m_popupTitleText, m_popupDescriptionText, EMissionType.eMoveToGoal, EMissionSubType.eNone);
     }
 
     public override ArrayList GetAllVehicles()

@@ -58,7 +58,7 @@ public class SurpriseEnding : MonoBehaviour
                 Renderer[] renderers = info.vehicleInstance.GetComponentsInChildren<Renderer>();
                 for (int i = 0; i < renderers.Length; i++)
                 {
-                    if (renderers[i].material.HasProperty("_DamageColor"))
+                    if (renderers[i].material.HasProperty(HealthController.s_damagePropertyColorName))
                     {
                         dirtController.ApplyDirt(0.35f, renderers[i].material);
                     }

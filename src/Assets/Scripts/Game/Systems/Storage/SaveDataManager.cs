@@ -16,7 +16,7 @@ public class SaveDataManager : PersistenceFileMgr<SaveDataManager>
     {
         if (m_saveFileNamePath == null)
         {
-            m_saveFileNamePath = Application.persistentDataPath + "/Save.dat";
+            m_saveFileNamePath = Application.persistentDataPath + c_saveFileName;
         }
         return m_saveFileNamePath;
     }
