@@ -300,16 +300,16 @@ public class HUDManager : MonoSingleton<HUDManager> {
 		{
 			m_buses = MasterAudio.Instance.BusNames;
 		}
-		foreach (var li in m_buses)
+		foreach (var busName in m_buses)
 		{
-			if (li == "[Type In]" || li == "[None]")
+			if (busName == "[Type In]" || busName == "[None]")
 			{
 				continue;
 			}
 			
 			else
 			{
-				MasterAudio.ChangeBusPitch(li, pitch);
+				MasterAudio.ChangeBusPitch(busName, pitch);
 			}
 		}
 
@@ -562,7 +562,7 @@ public class HUDManager : MonoSingleton<HUDManager> {
 		m_timer.ResetTimer();
 		int[] powerUps = MonoSingleton<GameManager>.Instance.GetSelectedPatrol().PatrolVehicleInstance.GetDefinition().m_supportedPowerUps;
 
-		if (powerUps.Length > 0 && System.Array.IndexOf(powerUps, 6) > -1)
+		if (powerUps.Length > 0 && System.Array.IndexOf(powerUps, (int)EEnhancerItemId.PuPreCallGoldWatch) > -1)
 			m_softPause.UpdateGoldWatchButton(target.GetMissionTime() > 0f);
 	}
 
@@ -657,7 +657,7 @@ public class HUDManager : MonoSingleton<HUDManager> {
 	{
 		if (type == VehicleType.EscortMe)
 		{
-			var go = GameObject.Instantiate(m_imgGreenArrow.gameObject) as GameObject;
+			var go = GameObject.Instantiate(m_imgGreenArrow.gameObject);
 			go.SetActive(true);
 			go.transform.SetParent(m_ArrowAnchor);
 			go.transform.localPosition = Vector3.zero;
@@ -666,7 +666,7 @@ public class HUDManager : MonoSingleton<HUDManager> {
 		}
 		else
 		{
-			var go = GameObject.Instantiate(m_imgSuspectArrow.gameObject) as GameObject;
+			var go = GameObject.Instantiate(m_imgSuspectArrow.gameObject);
 			go.transform.SetParent(m_ArrowAnchor);
 			go.transform.localPosition = Vector3.zero;
 			go.transform.localScale = Vector3.one;
@@ -789,9 +789,8 @@ public class HUDManager : MonoSingleton<HUDManager> {
 		{
 			completed = "?";
 		}
-		Text text1 = m_descriptionNotification.GetComponent<Text>();
-		string text2 = completed + "/" + number;
-		text1.text = text2;
+		Text descriptionText = m_descriptionNotification.GetComponent<Text>();
+		descriptionText.text = completed + "/" + number;
 	}
 
 	public void UpdateHealthBar(float partsPerUnit)

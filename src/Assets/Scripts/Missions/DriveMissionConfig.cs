@@ -131,9 +131,7 @@ public class DriveMissionConfig : OperationConfig
 
     public int GetRequiredRank()
     {
-        int requiredRank = PlayerStatsManager.Instance.GetRequiredRank(m_districtIndex, m_missionIndex);
-
-        return requiredRank;
+        return PlayerStatsManager.Instance.GetRequiredRank(m_districtIndex, m_missionIndex);
     }
 
     public float GetCrimeRateBonus()
@@ -170,7 +168,7 @@ public class DriveMissionConfig : OperationConfig
     public MissionHandler InstantiateMissionHandlerPrefab()
     {
         MissionHandler prefab = GetMissionHandlerPrefab();
-        return Instantiate(prefab) as MissionHandler;
+        return Instantiate(prefab);
     }
 
     public bool IsVehicleAllowed(Patrol p)
