@@ -62,33 +62,33 @@ public class SceneLayerLoadManager : MonoSingleton<SceneLayerLoadManager>
 
 	private void ReattachGameObject(SceneLayerLoadManager.LayerLoadInfo lli)
 	{
-		GameObject gameObject = null;
+		GameObject layerGameObject = null;
 		if (this.layerName2GameObject.ContainsKey(lli.m_layerName))
 		{
-			gameObject = (GameObject)this.layerName2GameObject[lli.m_layerName];
+			layerGameObject = (GameObject)this.layerName2GameObject[lli.m_layerName];
 		}
 		else
 		{
-			gameObject = GameObject.Find(lli.m_layerName);
-			if (gameObject != null)
+			layerGameObject = GameObject.Find(lli.m_layerName);
+			if (layerGameObject != null)
 			{
-				this.layerName2GameObject[lli.m_layerName] = gameObject;
+				this.layerName2GameObject[lli.m_layerName] = layerGameObject;
 			}
 		}
-		GameObject gameObject2 = null;
+		GameObject parentGameObject = null;
 		if (this.layerName2GameObject.ContainsKey(lli.m_parentGameObjectName))
 		{
-			gameObject2 = (GameObject)this.layerName2GameObject[lli.m_parentGameObjectName];
+			parentGameObject = (GameObject)this.layerName2GameObject[lli.m_parentGameObjectName];
 		}
 		else
 		{
-			gameObject2 = GameObject.Find(lli.m_parentGameObjectName);
-			if (gameObject2 != null)
+			parentGameObject = GameObject.Find(lli.m_parentGameObjectName);
+			if (parentGameObject != null)
 			{
-				this.layerName2GameObject[lli.m_parentGameObjectName] = gameObject2;
+				this.layerName2GameObject[lli.m_parentGameObjectName] = parentGameObject;
 			}
 		}
-		gameObject.transform.parent = gameObject2.transform;
+		layerGameObject.transform.parent = parentGameObject.transform;
 	}
 
 	private IEnumerator LoadSceneLayers()
