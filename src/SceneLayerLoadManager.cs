@@ -113,7 +113,7 @@ public class SceneLayerLoadManager : MonoSingleton<SceneLayerLoadManager>
 
 	private IEnumerator LoadPlayer()
 	{
-		string carPath = ((CardSystem.PatrolCardDef)((object)MonoSingleton<GameManager>.Instance.GetSelectedPatrol().GetDefinition())).PatrolVehicle.VehiclePrefabPath;
+		string carPath = ((CardSystem.PatrolCardDef)MonoSingleton<GameManager>.Instance.GetSelectedPatrol().GetDefinition()).PatrolVehicle.VehiclePrefabPath;
 		yield return MonoSingleton<LoadHelper>.Instance.LoadLevelAdditiveAsync(carPath);
 		yield break;
 	}
