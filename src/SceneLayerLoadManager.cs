@@ -47,7 +47,7 @@ public class SceneLayerLoadManager : MonoSingleton<SceneLayerLoadManager>
 
 	public static GameObject GetSceneLayerLoadInfoGameObject()
 	{
-		return GameObject.Find("_SceneLayerLoadInfo_");
+		return GameObject.Find(SCENE_LAYER_LOAD_INFO);
 	}
 
 	public SceneLayerLoadManager.LayerLoadInfo[] GetLayerLoadInfos()
