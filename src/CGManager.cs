@@ -72,13 +72,13 @@ public class CGManager : MonoSingleton<CGManager>
         {
             this.m_infoLineInit = true;
             this.InitRandomBagsList();
-            float num = 0f;
+            float labelsWidth = 0f;
             RectTransform rectTransform = this.m_infoLineLabel1.rectTransform;
             this.m_infoLineLeftLimit = -rectTransform.anchoredPosition.x;
-            num += rectTransform.sizeDelta.x;
+            labelsWidth += rectTransform.sizeDelta.x;
             rectTransform = this.m_infoLineLabel2.rectTransform;
-            num += rectTransform.sizeDelta.x;
-            this.m_infoLineResetDeltaX = num;
+            labelsWidth += rectTransform.sizeDelta.x;
+            this.m_infoLineResetDeltaX = labelsWidth;
             this.InitInfoTextForLabel(this.m_infoLineLabel1);
             this.InitInfoTextForLabel(this.m_infoLineLabel2);
         }
@@ -106,26 +106,26 @@ public class CGManager : MonoSingleton<CGManager>
 
     private void InitRandomBag(InfoTextType infoTextType)
     {
-        int num = (int)infoTextType;
-        int num2 = this.m_maxMessagesPerInfoType[num];
-        for (int i = 0; i < num2; i++)
+        int bagIndex = (int)infoTextType;
+        int messageCount = this.m_maxMessagesPerInfoType[bagIndex];
+        for (int i = 0; i < messageCount; i++)
         {
-            this.m_infoLineRandomBagsArray[num].Add(i);
+            this.m_infoLineRandomBagsArray[bagIndex].Add(i);
         }
     }
 
     private int GetMessageIndexFromRandomBag(InfoTextType infoTextType)
     {
-        int num = (int)infoTextType;
-        int count = this.m_infoLineRandomBagsArray[num].Count;
+        int bagIndex = (int)infoTextType;
+        int count = this.m_infoLineRandomBagsArray[bagIndex].Count;
         int index = UnityEngine.Random.Range(0, count);
-        int num2 = this.m_infoLineRandomBagsArray[num][index];
-        this.m_infoLineRandomBagsArray[num].Remove(num2);
-        if (this.m_infoLineRandomBagsArray[num].Count == 0)
+        int messageIndex = this.m_infoLineRandomBagsArray[bagIndex][index];
+        this.m_infoLineRandomBagsArray[bagIndex].Remove(messageIndex);
+        if (this.m_infoLineRandomBagsArray[bagIndex].Count == 0)
         {
             this.InitRandomBag(infoTextType);
         }
-        return num2;
+        return messageIndex;
     }
 
     private void UpdateInfoLineLabel(Text label, float dt)
@@ -144,13 +144,13 @@ public class CGManager : MonoSingleton<CGManager>
     private void InitInfoTextForLabel(Text label)
     {
         this.InitInfoTextType();
-        int num = this.GetMessageIndexFromRandomBag(this.m_lastInfoTextType) + 1;
+        int messageNumber = this.GetMessageIndexFromRandomBag(this.m_lastInfoTextType) + 1;
         switch (this.m_lastInfoTextType)
         {
         case InfoTextType.Generic:
         {
             string text = "TCKR_G";
-            text += num;
+            text += messageNumber;
             label.text = ScriptLocalization.Get(text, false);
             label.color = Color.white;
             break;
@@ -158,29 +158,29 @@ public class CGManager : MonoSingleton<CGManager>
         case InfoTextType.CrimeRate:
         {
             string str = "TCKR_C";
-            float num2 = 0f;
+            float averageCrimeRate = 0f;
             int districtCount = MonoSingleton<PlayerStatsManager>.Instance.GetDistrictCount();
             if (districtCount > 0)
             {
-                float num3 = 0f;
+                float unblockedDistrictCount = 0f;
                 for (int i = 0; i < districtCount; i++)
                 {
                     bool flag = MonoSingleton<PlayerStatsManager>.Instance.IsDistrictBlocked(i);
                     if (!flag)
                     {
-                        num2 += MonoSingleton<PlayerStatsManager>.Instance.GetCrimeRate(i);
-                        num3 += 1f;
+                        averageCrimeRate += MonoSingleton<PlayerStatsManager>.Instance.GetCrimeRate(i);
+                        unblockedDistrictCount += 1f;
                     }
                 }
-                num2 /= num3;
+                averageCrimeRate /= unblockedDistrictCount;
             }
-            float num4 = num2 / 100f;
-            if (num4 >= 0.66f)
+            float crimeRateRatio = averageCrimeRate / 100f;
+            if (crimeRateRatio >= 0.66f)
             {
                 str += "H";
                 label.color = Color.Lerp(Color.yellow, Color.red, 0.5f);
             }
-            else if (num4 >= 0.33f)
+            else if (crimeRateRatio >= 0.33f)
             {
                 str += "M";
                 label.color = Color.yellow;
@@ -190,7 +190,7 @@ public class CGManager : MonoSingleton<CGManager>
                 str += "L";
                 label.color = Color.white;
             }
-            str += num;
+            str += messageNumber;
             label.text = ScriptLocalization.Get(str, false);
             break;
         }
