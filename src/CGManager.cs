@@ -165,8 +165,7 @@ public class CGManager : MonoSingleton<CGManager>
                 float unblockedDistrictCount = 0f;
                 for (int i = 0; i < districtCount; i++)
                 {
-                    bool flag = MonoSingleton<PlayerStatsManager>.Instance.IsDistrictBlocked(i);
-                    if (!flag)
+                    if (!MonoSingleton<PlayerStatsManager>.Instance.IsDistrictBlocked(i))
                     {
                         averageCrimeRate += MonoSingleton<PlayerStatsManager>.Instance.GetCrimeRate(i);
                         unblockedDistrictCount += 1f;
