@@ -61,12 +61,12 @@ public class DriveMissionSetupPage : AbstractMenuPage
         string locKeyBase = this.m_config.GetLocKeyBase();
         this.m_titleLabel.text = I2.Loc.ScriptLocalization.Get(locKeyBase + "_Titl", false);
         this.m_missionDetail.text = I2.Loc.ScriptLocalization.Get(locKeyBase + "_Desc", false);
-        int stock = (int)MonoSingleton<EnhancerItemStock>.Instance.GetAmount(EEnhancerItemId.PuPreCleanUpCrew);
-        int stock2 = (int)MonoSingleton<EnhancerItemStock>.Instance.GetAmount(EEnhancerItemId.PuInCallHelicopter);
-        int stock3 = (int)MonoSingleton<EnhancerItemStock>.Instance.GetAmount(EEnhancerItemId.PuInCallTrafficLightHack);
-        this.UpdateButton(this.m_cleanupButton, this.m_puCounterCleanUp, this.m_isCleanupCallPUSelected, stock);
-        this.UpdateButton(this.m_helicopterButton, this.m_puCounterHelicopter, this.m_isHelicopterSelected, stock2);
-        this.UpdateButton(this.m_trafficHackButton, this.m_puCounterTrafficHack, this.m_isTrafficHackSelected, stock3);
+        int cleanUpStock = (int)MonoSingleton<EnhancerItemStock>.Instance.GetAmount(EEnhancerItemId.PuPreCleanUpCrew);
+        int helicopterStock = (int)MonoSingleton<EnhancerItemStock>.Instance.GetAmount(EEnhancerItemId.PuInCallHelicopter);
+        int trafficHackStock = (int)MonoSingleton<EnhancerItemStock>.Instance.GetAmount(EEnhancerItemId.PuInCallTrafficLightHack);
+        this.UpdateButton(this.m_cleanupButton, this.m_puCounterCleanUp, this.m_isCleanupCallPUSelected, cleanUpStock);
+        this.UpdateButton(this.m_helicopterButton, this.m_puCounterHelicopter, this.m_isHelicopterSelected, helicopterStock);
+        this.UpdateButton(this.m_trafficHackButton, this.m_puCounterTrafficHack, this.m_isTrafficHackSelected, trafficHackStock);
         this.m_crimeRateAtStakeText.text = this.m_config.GetCrimeRateBonus().ToString() + "%";
 
         if (this.m_config.IsVehicleTypeRecommended(CardSystem.EVehicleType.eNormal)) {
