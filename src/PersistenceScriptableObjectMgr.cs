@@ -136,8 +136,8 @@ public abstract class PersistenceScriptableObjectMgr<T> : PersistenceDataMgr<T> 
 				Array resultArray = Array.CreateInstance(elementType, dimensionLengths);
 				fi.SetValue(owner, resultArray);
 				
-				int arrayLength = dimensionLengths.Length;
-				int lastDimensionLength = dimensionLengths[arrayLength - 1];
+				int dimensionCount = dimensionLengths.Length;
+				int lastDimensionLength = dimensionLengths[dimensionCount - 1];
 				ArrayList listStack = new ArrayList();
 				listStack.Add(sourceList);
 				while (listStack.Count > 0) {
@@ -146,15 +146,15 @@ public abstract class PersistenceScriptableObjectMgr<T> : PersistenceDataMgr<T> 
 						listStack.RemoveAt(listStack.Count - 1);
 						continue;
 					}
-					if (listStack.Count < arrayLength) {
+					if (listStack.Count < dimensionCount) {
 						listStack.Add(topList[currentIdxs[listStack.Count - 1]]);
 						continue;
 					}
 					for (int i = 0; i < lastDimensionLength; i++) {
 						resultArray.SetValue(GetConvertedValue(topList[i], elementType), currentIdxs);
-						currentIdxs[arrayLength - 1]++;
+						currentIdxs[dimensionCount - 1]++;
 					}
-					int incrementedDimension = IncrementArrayDimensionIdxs(currentIdxs, dimensionLengths, arrayLength - 2);
+					int incrementedDimension = IncrementArrayDimensionIdxs(currentIdxs, dimensionLengths, dimensionCount - 2);
 					while (incrementedDimension < listStack.Count - 1) {
 						listStack.RemoveAt(listStack.Count - 1);
 					}
