@@ -87,25 +87,25 @@ public class DriveMissionTallyPage : AbstractMenuPage
   IEnumerator RankUpAnimations()
   {
     PlayerStatsManager statsManager = MonoSingleton<PlayerStatsManager>.Instance;
-    float m_lastExp = statsManager.GetPlayerLastExp();
-    float m_newExp = statsManager.GetPlayerExp();
-    float m_nextRankExp = statsManager.GetExpToNextRank(statsManager.GetPlayerRank());
+    float lastExp = statsManager.GetPlayerLastExp();
+    float newExp = statsManager.GetPlayerExp();
+    float nextRankExp = statsManager.GetExpToNextRank(statsManager.GetPlayerRank());
 
 
     float max = statsManager.GetExpToNextRank(statsManager.GetPlayerLastRank());
-    yield return StartCoroutine(AnimateExpBar(m_lastExp, max, max));
+    yield return StartCoroutine(AnimateExpBar(lastExp, max, max));
     yield return StartCoroutine(RankUpAndWait());
-    yield return StartCoroutine(AnimateExpBar(0, m_newExp, m_nextRankExp));
+    yield return StartCoroutine(AnimateExpBar(0, newExp, nextRankExp));
   }
 
   IEnumerator SkipToRewards()
   {
 
-    float m_lastExp = m_statsManager.GetPlayerLastExp();
-    float m_newExp = m_statsManager.GetPlayerExp();
-    float m_nextRankExp = m_statsManager.GetExpToNextRank(m_statsManager.GetPlayerRank());
+    float lastExp = m_statsManager.GetPlayerLastExp();
+    float newExp = m_statsManager.GetPlayerExp();
+    float nextRankExp = m_statsManager.GetExpToNextRank(m_statsManager.GetPlayerRank());
 
-    yield return StartCoroutine(AnimateExpBar(m_lastExp, m_newExp, m_nextRankExp));
+    yield return StartCoroutine(AnimateExpBar(lastExp, newExp, nextRankExp));
   }
 
   IEnumerator AnimateExpBar(float lastExp, float newExp, float rankUpExp)
