@@ -229,8 +229,8 @@ public class DriveMissionTallyPage : AbstractMenuPage
     GameObject criminalPortraitPrefab = Resources.Load<GameObject>(criminalPortraitPath);
     if (criminalPortraitPrefab != null)
     {
-      GameObject criminalPortraitT = Instantiate(criminalPortraitPrefab);
-      criminalPortraitT.transform.SetParent(m_criminalPortraitContainerT, false);
+      GameObject criminalPortrait = Instantiate(criminalPortraitPrefab);
+      criminalPortrait.transform.SetParent(m_criminalPortraitContainerT, false);
     }
 
     MonoSingleton<GameManager>.Instance.CaptureCriminal(mission.GetSelectedCriminalPortraitPath());
