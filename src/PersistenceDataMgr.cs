@@ -9,7 +9,7 @@ using Sellaria;
 public abstract class PersistenceDataMgr<T> : PersistentSingletonComponent<T> where T : PersistenceDataMgr<T>
 {
     public abstract Type GetAttributeType();
-    public abstract void Import(Dictionary<string, object> m_serializedData);
+    public abstract void Import(Dictionary<string, object> serializedData);
     public abstract Dictionary<string, object> Export();
 
     protected Dictionary<string,object> m_serializedData ;
