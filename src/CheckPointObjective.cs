@@ -119,29 +119,29 @@ public class CheckPointObjective : TrackableMissionObjective {
             }
             Vector3 toSpawnPosition = Vector3.zero;
             toSpawnPosition = suspect.m_suspectConfig[0].m_suspectCoordinates.GetWorldPosition(transform);
-            SuspectBehaviourConfig m_suspectConfig = suspect.m_suspectPrefab[0].GetComponent<SuspectTrafficGameObject>().m_suspectBehavior;
-            if (m_suspectConfig == null)
+            SuspectBehaviourConfig behaviourConfig = suspect.m_suspectPrefab[0].GetComponent<SuspectTrafficGameObject>().m_suspectBehavior;
+            if (behaviourConfig == null)
             {
-                m_suspectConfig = SuspectBehaviourConfig.DefaultValue();
+                behaviourConfig = SuspectBehaviourConfig.DefaultValue();
             }
             bool isPseudoScenario = true;
 
             MonoSingleton<TrafficManager>.Instance.CreateSuspectVehicle(toSpawnPosition, suspect.m_suspectConfig[0].m_suspectCoordinates.GetRotation(), suspect.m_suspectConfig[0].m_useHandleRotation, VehicleType.Suspect,
-            m_suspectConfig.m_maxSpeed, m_suspectConfig.m_startingHealth, m_suspectConfig.m_useUTurn, m_suspectConfig.m_cooldownUTurn, m_suspectConfig.m_useFakeTurn, m_suspectConfig.m_cooldownFakeTurn,
-                         m_suspectConfig.m_usePlayerRamming, m_suspectConfig.m_cooldownPlayerRamming, m_suspectConfig.m_useReverseMove, m_suspectConfig.m_cooldownReverseMove, m_suspectConfig.m_useTurboBoost,
-                         m_suspectConfig.m_cooldownTurboBoost, m_suspectConfig.m_turboBoostSpeed, m_suspectConfig.m_turboBoostTime, m_suspectConfig.m_useShotAtPlayer, m_suspectConfig.m_cooldownShotAtPlayer, m_suspectConfig.m_useBombAtPlayer,
-                         m_suspectConfig.m_cooldownBombAtPlayer, m_suspectConfig.m_bombDamage, m_suspectConfig.m_useShotInTheAir, m_suspectConfig.m_cooldownShotInTheAir, m_suspectConfig.m_useRunAfterHit, m_suspectConfig.m_runAfterHitSpeed,
-                         m_suspectConfig.m_useWeaving, false, false, 0f, suspect.m_suspectPrefab[0],
+            behaviourConfig.m_maxSpeed, behaviourConfig.m_startingHealth, behaviourConfig.m_useUTurn, behaviourConfig.m_cooldownUTurn, behaviourConfig.m_useFakeTurn, behaviourConfig.m_cooldownFakeTurn,
+                         behaviourConfig.m_usePlayerRamming, behaviourConfig.m_cooldownPlayerRamming, behaviourConfig.m_useReverseMove, behaviourConfig.m_cooldownReverseMove, behaviourConfig.m_useTurboBoost,
+                         behaviourConfig.m_cooldownTurboBoost, behaviourConfig.m_turboBoostSpeed, behaviourConfig.m_turboBoostTime, behaviourConfig.m_useShotAtPlayer, behaviourConfig.m_cooldownShotAtPlayer, behaviourConfig.m_useBombAtPlayer,
+                         behaviourConfig.m_cooldownBombAtPlayer, behaviourConfig.m_bombDamage, behaviourConfig.m_useShotInTheAir, behaviourConfig.m_cooldownShotInTheAir, behaviourConfig.m_useRunAfterHit, behaviourConfig.m_runAfterHitSpeed,
+                         behaviourConfig.m_useWeaving, false, false, 0f, suspect.m_suspectPrefab[0],
                          null,
-                         m_suspectConfig.m_escapeRadius,
+                         behaviourConfig.m_escapeRadius,
                          null,
-                         m_suspectConfig.m_intimidateRadius,
-                         m_suspectConfig.m_intimidateTime, m_suspectConfig.m_stopTime,
-                         m_suspectConfig.m_nearPlayerRadius, false, null, false,
-                         isPseudoScenario, m_suspectConfig.m_damageToPlayer, m_suspectConfig.m_startingHealthPercentage,
+                         behaviourConfig.m_intimidateRadius,
+                         behaviourConfig.m_intimidateTime, behaviourConfig.m_stopTime,
+                         behaviourConfig.m_nearPlayerRadius, false, null, false,
+                         isPseudoScenario, behaviourConfig.m_damageToPlayer, behaviourConfig.m_startingHealthPercentage,
 						 null,
-						 m_suspectConfig.m_rankHealthFactor, m_suspectConfig.m_rankSpeedFactor, m_suspectConfig.m_rankDamageFactor,
-						 m_suspectConfig.m_rankBombFactor);
+						 behaviourConfig.m_rankHealthFactor, behaviourConfig.m_rankSpeedFactor, behaviourConfig.m_rankDamageFactor,
+						 behaviourConfig.m_rankBombFactor);
             int id = MonoSingleton<TrafficManager>.Instance.GetNumberOfVehicles() - 1;
             m_objectiveSpecialVehicles.Add(id);
         }
