@@ -101,8 +101,7 @@ public class CheckPointObjective : TrackableMissionObjective {
         {
             SelectConfig();
         }
-        ArrayList aux = new ArrayList{EMissionType.eWaypoint};
-        return aux;
+        return new ArrayList{EMissionType.eWaypoint};
     }
 
     public override void OnActivateObjective() {
