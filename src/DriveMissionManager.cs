@@ -77,18 +77,18 @@ public class DriveMissionManager : MonoSingleton<DriveMissionManager>
 	{
 		ArrayList resultConfigs = new ArrayList();
 
-		bool showOnlyFTUEMissions = true;
+		bool showNonFTUEMissions = true;
         foreach (string FTUEMission in GameConstants.s_FTUEMissionsIDs)
         {
             if (!s_missionsBeaten.Contains(FTUEMission))
             {
-                showOnlyFTUEMissions = false;
+                showNonFTUEMissions = false;
                 break;
             }
         }
 
         // Used for debug
-        showOnlyFTUEMissions |= m_unlockCheat;
+        showNonFTUEMissions |= m_unlockCheat;
 
 		for (int i = 0; i < driveMissionConfigs.Count; ++i)
 		{
@@ -103,7 +103,7 @@ public class DriveMissionManager : MonoSingleton<DriveMissionManager>
                         resultConfigs.Add(currentDMC);
                     }
                 }
-                else if(showOnlyFTUEMissions)
+                else if(showNonFTUEMissions)
                 {
 				    resultConfigs.Add(currentDMC);
                 }
