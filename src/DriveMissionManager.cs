@@ -272,10 +272,10 @@ public class DriveMissionManager : MonoSingleton<DriveMissionManager>
         if (!specialCriminalAlreadyInList)
         {
             int randomIndex = UnityEngine.Random.Range(0, m_driveMissionConfigs.Count);
-            int counter = randomIndex;
+            int configIndex = randomIndex;
             do
             {
-                DriveMissionConfig config = m_driveMissionConfigs[counter] as DriveMissionConfig;
+                DriveMissionConfig config = m_driveMissionConfigs[configIndex] as DriveMissionConfig;
 
                 if (config.GetDistrict() == currentDistrict && whichSpecialMission(config))
                 {
@@ -287,8 +287,8 @@ public class DriveMissionManager : MonoSingleton<DriveMissionManager>
                     m_criminalMissionSelected = config;
                     break;
                 }
-                counter = (++counter) % m_driveMissionConfigs.Count;
-            } while (counter != randomIndex);
+                configIndex = (++configIndex) % m_driveMissionConfigs.Count;
+            } while (configIndex != randomIndex);
         }
         
         if (!showTheBossMission)
