@@ -363,7 +363,7 @@ public class DriveMissionManager : MonoSingleton<DriveMissionManager>
         }
 
         DriveMissionContext[EDriveMissionContextData.eDriveMissionConfig] = selectedMission;
-        int district = (int) selectedMission.GetDistrict();
+        int district = selectedMission.GetDistrict();
         DriveMissionContext[EDriveMissionContextData.eCurrentDistrict] = district;
         Patrol selectedPatrol = null;
         if (selectBest)
