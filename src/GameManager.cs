@@ -296,7 +296,7 @@ public class GameManager : MonoSingleton<GameManager>
 		{
 			return;
 		}
-		int gangsPerDistrict = this.m_criminalsListsPerDistrict[districtId].Length / 5;
+		int gangsPerDistrict = this.m_criminalsListsPerDistrict[districtId].Length / GameManager.c_criminalsPerGang;
 		int prizeIndex = districtId * gangsPerDistrict + section;
 		this.CriminalPrizeReclaimedBitMask |= 1 << (prizeIndex & 31);
 		int claimedCount = 0;
@@ -374,7 +374,7 @@ public class GameManager : MonoSingleton<GameManager>
 		{
 			return string.Empty;
 		}
-		List<string> gang = suspectsByDistrict.GetRange(sectionStart, 5);
+		List<string> gang = suspectsByDistrict.GetRange(sectionStart, GameManager.c_criminalsPerGang);
 		if (isBoss)
 		{
 			return gang[gang.Count - 1];
@@ -402,7 +402,7 @@ public class GameManager : MonoSingleton<GameManager>
 		{
 			return false;
 		}
-		List<string> gang = suspectsByDistrict.GetRange(sectionStart, 5);
+		List<string> gang = suspectsByDistrict.GetRange(sectionStart, GameManager.c_criminalsPerGang);
 		int capturedCount = 0;
 		foreach (string prefabName in gang)
 		{
@@ -422,14 +422,14 @@ public class GameManager : MonoSingleton<GameManager>
 		for (int i = 0; i < criminalsListsPerDistrict.Length; i++)
 		{
 			string[] suspects = criminalsListsPerDistrict[i];
-			total += suspects.Length / 5;
+			total += suspects.Length / GameManager.c_criminalsPerGang;
 			int capturedInGang = 0;
 			for (int j = 0; j < suspects.Length; j++)
 			{
 				capturedInGang += ((!this.IsCriminalCaptured(suspects[j])) ? 0 : 1);
-				if ((j + 1) % 5 == 0)
+				if ((j + 1) % GameManager.c_criminalsPerGang == 0)
 				{
-					if (capturedInGang == 5)
+					if (capturedInGang == GameManager.c_criminalsPerGang)
 					{
 						current++;
 					}
@@ -441,7 +441,7 @@ public class GameManager : MonoSingleton<GameManager>
 
 	public bool WasPrizeClaimed(int DistrictId, int section)
 	{
-		int gangsPerDistrict = this.m_criminalsListsPerDistrict[DistrictId].Length / 5;
+		int gangsPerDistrict = this.m_criminalsListsPerDistrict[DistrictId].Length / GameManager.c_criminalsPerGang;
 		int prizeIndex = DistrictId * gangsPerDistrict + section;
 		return (this.CriminalPrizeReclaimedBitMask & 1 << prizeIndex) != 0;
 	}
@@ -481,8 +481,8 @@ public class GameManager : MonoSingleton<GameManager>
 
 	public bool AllCriminalCapturedBySection(int idDistrict, int section)
 	{
-		int index = section * 5;
-		List<string> gang = this.GetSuspectsByDistrict(idDistrict).GetRange(index, 5);
+		int index = section * GameManager.c_criminalsPerGang;
+		List<string> gang = this.GetSuspectsByDistrict(idDistrict).GetRange(index, GameManager.c_criminalsPerGang);
 		foreach (string prefabName in gang)
 		{
 			if (!this.IsCriminalCaptured(prefabName))
@@ -497,7 +497,7 @@ public class GameManager : MonoSingleton<GameManager>
 	{
 		int section = 0;
 		int i;
-		for (i = 0; i < this.m_criminalsListsPerDistrict[districtIndex].Length; i += 5)
+		for (i = 0; i < this.m_criminalsListsPerDistrict[districtIndex].Length; i += GameManager.c_criminalsPerGang)
 		{
 			if (!this.AllCriminalCapturedBySection(districtIndex, section))
 			{
@@ -529,7 +529,7 @@ public class GameManager : MonoSingleton<GameManager>
 		int current;
 		int total;
 		this.GetGangsInfo(out current, out total);
-		this.m_capturedCriminalsCount = (long)(total * 5);
+		this.m_capturedCriminalsCount = (long)(total * GameManager.c_criminalsPerGang);
 		MonoSingleton<PlayerStatsManager>.Instance.JustCapturedFlagForCriminal = true;
 		if (MonoSingleton<MainMenuManager>.Instance != null)
 		{
