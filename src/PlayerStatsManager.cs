@@ -313,13 +313,13 @@ public class PlayerStatsManager : MonoSingleton<PlayerStatsManager>
 
     public int GetGlobalMissionIndex(int district, int missionIndex)
     {
-        int num = 0;
+        int missionNumber = 0;
         for (int i = 0; i < district; i++)
         {
-            num += this.m_districts[i].m_districtMissions;
+            missionNumber += this.m_districts[i].m_districtMissions;
         }
-        num += missionIndex;
-        return num - 1;
+        missionNumber += missionIndex;
+        return missionNumber - 1;
     }
 
     public int GetDistrictRankNeedesById(int districtId)
@@ -677,9 +677,9 @@ public class PlayerStatsManager : MonoSingleton<PlayerStatsManager>
 
     public void SetRank(string value)
     {
-        int num = int.Parse(value);
+        int newRank = int.Parse(value);
         int lastRank = this.m_rank;
-        this.m_rank = Mathf.Clamp(num, 1, int.MaxValue);
+        this.m_rank = Mathf.Clamp(newRank, 1, int.MaxValue);
         this.AddExperience(1f, lastRank);
     }
 
