@@ -378,18 +378,18 @@ public class TrafficGameObject : UpdateManagerBehaviour
 
                             velocity = rammingController.GetVelocity();
                             Vector3 velocityProjected = velocity - vehicleInfo.currentSpeed * transform.forward;
-                            float velocityProjectedSqrtMag = velocityProjected.sqrMagnitude;
+                            float velocityProjectedSqrMag = velocityProjected.sqrMagnitude;
 
                             float damageFactor;
                             if (vehicleInfo.type == VehicleType.RandomTraffic)
                             {
                                 float minSpeedRandomTraffic = MonoSingleton<TrafficManager>.Instance.m_minSpeedHitNormalTraffic;
-                                damageFactor = velocityProjectedSqrtMag >= minSpeedRandomTraffic * minSpeedRandomTraffic ? 1 : 0;
+                                damageFactor = velocityProjectedSqrMag >= minSpeedRandomTraffic * minSpeedRandomTraffic ? 1 : 0;
                             }
                             else
                             {
                                 float minSpeedSpecialTraffic = MonoSingleton<TrafficManager>.Instance.m_minSpeedHitSpecialTraffic;
-                                damageFactor = velocityProjectedSqrtMag >= minSpeedSpecialTraffic * minSpeedSpecialTraffic ? 1 : Mathf.Sqrt(velocityProjectedSqrtMag) / minSpeedSpecialTraffic;
+                                damageFactor = velocityProjectedSqrMag >= minSpeedSpecialTraffic * minSpeedSpecialTraffic ? 1 : Mathf.Sqrt(velocityProjectedSqrMag) / minSpeedSpecialTraffic;
                             }
 
                             if (damageFactor > 0)
