@@ -796,21 +796,21 @@ public class TrafficGameObject : UpdateManagerBehaviour
     public void EnableShotFX( SpecialBehaviour type)
     {
         SuspectTrafficGameObject SuspectObject = this as SuspectTrafficGameObject;
-        SuspectBehaviourConfig m_suspectBehavior = SuspectObject.m_suspectBehavior;
+        SuspectBehaviourConfig suspectBehavior = SuspectObject.m_suspectBehavior;
 
         switch (type)
         {
             case SpecialBehaviour.ShotAtPlayer:
                 MasterAudio.PlaySound3DFollowTransform("Suspect_Gunshots", transform);
-                SetShootVFX(m_suspectBehavior.m_shotAtPlayerFVX, SuspectObject.m_shotAtPlayerTime, SuspectObject.m_shotAtPlayerOffset, SuspectObject.m_shotAtPlayerAngles);
+                SetShootVFX(suspectBehavior.m_shotAtPlayerFVX, SuspectObject.m_shotAtPlayerTime, SuspectObject.m_shotAtPlayerOffset, SuspectObject.m_shotAtPlayerAngles);
                 break;
             case SpecialBehaviour.BombAtPlayer:
                 MasterAudio.PlaySound3DFollowTransform("Suspect_Granade", transform);
-                SetShootVFX(m_suspectBehavior.m_bombLaunchVFX, SuspectObject.m_bombLaunchTime, SuspectObject.m_bombLaunchOffset, SuspectObject.m_bombLaunchAngles);
+                SetShootVFX(suspectBehavior.m_bombLaunchVFX, SuspectObject.m_bombLaunchTime, SuspectObject.m_bombLaunchOffset, SuspectObject.m_bombLaunchAngles);
                 break;
             case SpecialBehaviour.ShotInTheAir:
                 MasterAudio.PlaySound3DFollowTransform("Suspect_Gunshots", transform);
-                SetShootVFX(m_suspectBehavior.m_shotInTheAirFVX, SuspectObject.m_shotInTheAirTime, SuspectObject.m_shotInTheAirOffset, SuspectObject.m_shotInTheAirAngles);
+                SetShootVFX(suspectBehavior.m_shotInTheAirFVX, SuspectObject.m_shotInTheAirTime, SuspectObject.m_shotInTheAirOffset, SuspectObject.m_shotInTheAirAngles);
                 break;
 
             // default case never managed
