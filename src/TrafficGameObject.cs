@@ -303,8 +303,7 @@ public class TrafficGameObject : UpdateManagerBehaviour
 	void OnCollisionEnter( Collision collision )
 	{
         // Sound
-        int playerLayer = GameConstants.s_LayerPlayer;
-        if(collision.gameObject.layer == playerLayer)
+        if(collision.gameObject.layer == GameConstants.s_LayerPlayer)
         {
             GameObject carImpactSFXInstance = PoolManager.Instance.GetInstance(m_carImpactFX);
             carImpactSFXInstance.transform.position = collision.contacts[0].point;
