@@ -58,7 +58,7 @@ using UnityEngine.UI;
 
 		private GameObject GetPopupButton(GameObject prefab)
 		{
-			GameObject button = Instantiate(prefab) as GameObject;
+			GameObject button = Instantiate(prefab);
 			return button;
 		}
 		

@@ -52,7 +52,7 @@ using UnityEngine.Events;
 		
 		private GameObject InstantiatePopupAndSetActive(PopupConfigData pcd)
 		{
-			m_activePopup = Instantiate(m_popupPrefab) as GameObject;
+			m_activePopup = Instantiate(m_popupPrefab);
 			pcd.Configure(m_pbldd, m_activePopup);
 			return m_activePopup;
 		}

@@ -35,7 +35,7 @@ public class SurpriseEndingContainer : MonoSingleton<SurpriseEndingContainer> {
     }
     private void InstanceSignal(GameObject goSignal)
     {
-        GameObject objectSignal = (GameObject)Instantiate(goSignal);
+        GameObject objectSignal = Instantiate(goSignal);
         objectSignal.transform.SetParent(this.transform);
         objectSignal.transform.localPosition = Vector3.zero;
         Destroy(objectSignal, m_iconScreenTime);

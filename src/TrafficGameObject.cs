@@ -656,7 +656,7 @@ public class TrafficGameObject : UpdateManagerBehaviour
     /// </summary>
     public static GameObject CreateButton(GameObject prefab, UnityEngine.Events.UnityAction onClick, float stock = -1.0f)
     {
-        GameObject respectButton = GameObject.Instantiate(prefab) as GameObject;
+        GameObject respectButton = GameObject.Instantiate(prefab);
         respectButton.transform.parent = HUDManager.Instance.m_respectPoolContainer;
 
         Button theButton = respectButton.GetComponent<Button>();
