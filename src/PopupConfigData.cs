@@ -58,8 +58,7 @@ using UnityEngine.UI;
 
 		private GameObject GetPopupButton(GameObject prefab)
 		{
-			GameObject button = Instantiate(prefab);
-			return button;
+			return Instantiate(prefab);
 		}
 		
 		private void ConfigureButtons(PopupButtonLayoutDefaultData pbldd, Transform parentT)
