@@ -96,8 +96,8 @@ public class MovingPanels : MonoBehaviour
 			m_txt = m_txt.Remove(0, line.Length);
 			sb.Append(line);
 		}
-		int removeLastLine = line.IndexOf("\n");
-		if (removeLastLine != -1 && removeLastLine == line.Length - 1)
+		int lastLineBreakIndex = line.IndexOf("\n");
+		if (lastLineBreakIndex != -1 && lastLineBreakIndex == line.Length - 1)
 		{
 			sb.Remove(sb.Length - 1, 1);
 		}
