@@ -77,18 +77,18 @@ public class DriveMissionManager : MonoSingleton<DriveMissionManager>
 	{
 		ArrayList resultConfigs = new ArrayList();
 
-		bool showOnlyFTUEMissions = true;
+		bool showNonFTUEMissions = true;
         foreach (string FTUEMission in GameConstants.s_FTUEMissionsIDs)
         {
             if (!s_missionsBeaten.Contains(FTUEMission))
             {
-                showOnlyFTUEMissions = false;
+                showNonFTUEMissions = false;
                 break;
             }
         }
 
         // Used for debug
-        showOnlyFTUEMissions |= m_unlockCheat;
+        showNonFTUEMissions |= m_unlockCheat;
 
 		for (int i = 0; i < driveMissionConfigs.Count; ++i)
 		{
@@ -103,7 +103,7 @@ public class DriveMissionManager : MonoSingleton<DriveMissionManager>
                         resultConfigs.Add(currentDMC);
                     }
                 }
-                else if(showOnlyFTUEMissions)
+                else if(showNonFTUEMissions)
                 {
 				    resultConfigs.Add(currentDMC);
                 }
@@ -272,10 +272,10 @@ public class DriveMissionManager : MonoSingleton<DriveMissionManager>
         if (!specialCriminalAlreadyInList)
         {
             int randomIndex = UnityEngine.Random.Range(0, m_driveMissionConfigs.Count);
-            int counter = randomIndex;
+            int configIndex = randomIndex;
             do
             {
-                DriveMissionConfig config = m_driveMissionConfigs[counter] as DriveMissionConfig;
+                DriveMissionConfig config = m_driveMissionConfigs[configIndex] as DriveMissionConfig;
 
                 if (config.GetDistrict() == currentDistrict && whichSpecialMission(config))
                 {
@@ -287,8 +287,8 @@ public class DriveMissionManager : MonoSingleton<DriveMissionManager>
                     m_criminalMissionSelected = config;
                     break;
                 }
-                counter = (++counter) % m_driveMissionConfigs.Count;
-            } while (counter != randomIndex);
+                configIndex = (++configIndex) % m_driveMissionConfigs.Count;
+            } while (configIndex != randomIndex);
         }
         
         if (!showTheBossMission)
@@ -363,7 +363,7 @@ public class DriveMissionManager : MonoSingleton<DriveMissionManager>
         }
 
         DriveMissionContext[EDriveMissionContextData.eDriveMissionConfig] = selectedMission;
-        int district = (int) selectedMission.GetDistrict();
+        int district = selectedMission.GetDistrict();
         DriveMissionContext[EDriveMissionContextData.eCurrentDistrict] = district;
         Patrol selectedPatrol = null;
         if (selectBest)

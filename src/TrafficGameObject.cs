@@ -303,8 +303,7 @@ public class TrafficGameObject : UpdateManagerBehaviour
 	void OnCollisionEnter( Collision collision )
 	{
         // Sound
-        int playerLayer = GameConstants.s_LayerPlayer;
-        if(collision.gameObject.layer == playerLayer)
+        if(collision.gameObject.layer == GameConstants.s_LayerPlayer)
         {
             GameObject carImpactSFXInstance = PoolManager.Instance.GetInstance(m_carImpactFX);
             carImpactSFXInstance.transform.position = collision.contacts[0].point;
@@ -378,18 +377,18 @@ public class TrafficGameObject : UpdateManagerBehaviour
 
                             velocity = rammingController.GetVelocity();
                             Vector3 velocityProjected = velocity - vehicleInfo.currentSpeed * transform.forward;
-                            float velocityProjectedSqrtMag = velocityProjected.sqrMagnitude;
+                            float velocityProjectedSqrMag = velocityProjected.sqrMagnitude;
 
                             float damageFactor;
                             if (vehicleInfo.type == VehicleType.RandomTraffic)
                             {
                                 float minSpeedRandomTraffic = MonoSingleton<TrafficManager>.Instance.m_minSpeedHitNormalTraffic;
-                                damageFactor = velocityProjectedSqrtMag >= minSpeedRandomTraffic * minSpeedRandomTraffic ? 1 : 0;
+                                damageFactor = velocityProjectedSqrMag >= minSpeedRandomTraffic * minSpeedRandomTraffic ? 1 : 0;
                             }
                             else
                             {
                                 float minSpeedSpecialTraffic = MonoSingleton<TrafficManager>.Instance.m_minSpeedHitSpecialTraffic;
-                                damageFactor = velocityProjectedSqrtMag >= minSpeedSpecialTraffic * minSpeedSpecialTraffic ? 1 : Mathf.Sqrt(velocityProjectedSqrtMag) / minSpeedSpecialTraffic;
+                                damageFactor = velocityProjectedSqrMag >= minSpeedSpecialTraffic * minSpeedSpecialTraffic ? 1 : Mathf.Sqrt(velocityProjectedSqrMag) / minSpeedSpecialTraffic;
                             }
 
                             if (damageFactor > 0)
@@ -657,7 +656,7 @@ public class TrafficGameObject : UpdateManagerBehaviour
     /// </summary>
     public static GameObject CreateButton(GameObject prefab, UnityEngine.Events.UnityAction onClick, float stock = -1.0f)
     {
-        GameObject respectButton = GameObject.Instantiate(prefab) as GameObject;
+        GameObject respectButton = GameObject.Instantiate(prefab);
         respectButton.transform.parent = HUDManager.Instance.m_respectPoolContainer;
 
         Button theButton = respectButton.GetComponent<Button>();
@@ -796,21 +795,21 @@ public class TrafficGameObject : UpdateManagerBehaviour
     public void EnableShotFX( SpecialBehaviour type)
     {
         SuspectTrafficGameObject SuspectObject = this as SuspectTrafficGameObject;
-        SuspectBehaviourConfig m_suspectBehavior = SuspectObject.m_suspectBehavior;
+        SuspectBehaviourConfig suspectBehavior = SuspectObject.m_suspectBehavior;
 
         switch (type)
         {
             case SpecialBehaviour.ShotAtPlayer:
                 MasterAudio.PlaySound3DFollowTransform("Suspect_Gunshots", transform);
-                SetShootVFX(m_suspectBehavior.m_shotAtPlayerFVX, SuspectObject.m_shotAtPlayerTime, SuspectObject.m_shotAtPlayerOffset, SuspectObject.m_shotAtPlayerAngles);
+                SetShootVFX(suspectBehavior.m_shotAtPlayerFVX, SuspectObject.m_shotAtPlayerTime, SuspectObject.m_shotAtPlayerOffset, SuspectObject.m_shotAtPlayerAngles);
                 break;
             case SpecialBehaviour.BombAtPlayer:
                 MasterAudio.PlaySound3DFollowTransform("Suspect_Granade", transform);
-                SetShootVFX(m_suspectBehavior.m_bombLaunchVFX, SuspectObject.m_bombLaunchTime, SuspectObject.m_bombLaunchOffset, SuspectObject.m_bombLaunchAngles);
+                SetShootVFX(suspectBehavior.m_bombLaunchVFX, SuspectObject.m_bombLaunchTime, SuspectObject.m_bombLaunchOffset, SuspectObject.m_bombLaunchAngles);
                 break;
             case SpecialBehaviour.ShotInTheAir:
                 MasterAudio.PlaySound3DFollowTransform("Suspect_Gunshots", transform);
-                SetShootVFX(m_suspectBehavior.m_shotInTheAirFVX, SuspectObject.m_shotInTheAirTime, SuspectObject.m_shotInTheAirOffset, SuspectObject.m_shotInTheAirAngles);
+                SetShootVFX(suspectBehavior.m_shotInTheAirFVX, SuspectObject.m_shotInTheAirTime, SuspectObject.m_shotInTheAirOffset, SuspectObject.m_shotInTheAirAngles);
                 break;
 
             // default case never managed
