@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class LoseCarControl : MonoBehaviour
 {
-	public static void ChangeTag(GameObject gameObject, int targetLayer)
+	public static void ChangeLayer(GameObject gameObject, int targetLayer)
 	{
 		Transform rootTransform = gameObject.transform;
 		var list = new Stack<Transform>();
@@ -31,13 +31,13 @@ public class LoseCarControl : MonoBehaviour
 		}
 		else if (other.gameObject.layer ==  GameConstants.s_LayerNPCAI)
 		{
-			ChangeTag(vehicle, GameConstants.s_LayerSuspectDead);
+			ChangeLayer(vehicle, GameConstants.s_LayerSuspectDead);
 			vehicle.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.None;
 			MonoSingleton<TrafficManager>.Instance.VehicleDefeated (vehicle.GetComponent<TrafficGameObject>().GetInfoId() , true);
 		}
 		else if (other.gameObject.layer == GameConstants.s_LayerNPC)
 		{
-			ChangeTag(vehicle, GameConstants.s_LayerSuspectDead);
+			ChangeLayer(vehicle, GameConstants.s_LayerSuspectDead);
 			vehicle.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.None;
 		}
 	}
