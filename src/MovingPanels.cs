@@ -15,7 +15,7 @@ public class MovingPanels : MonoBehaviour
 	int m_currentIndex;
 	string m_txt;
 	bool m_shouldStop;
-	int isNeedToClose;
+	int m_emptyPanelCount;
 
 	public Action OnEnd;
 
@@ -41,10 +41,10 @@ public class MovingPanels : MonoBehaviour
 				m_disposablePanels[i].text = GetTextForPanel(m_currentIndex++, m_disposablePanels[i]);
 				if (m_disposablePanels[i].text.Equals(string.Empty))
 				{
-					isNeedToClose++;
+					m_emptyPanelCount++;
 					if (m_shouldStop)
 					{
-						if (OnEnd != null && isNeedToClose == 2)
+						if (OnEnd != null && m_emptyPanelCount == 2)
 						{
 							m_shouldStop = false;
 							OnEnd();
@@ -78,7 +78,7 @@ public class MovingPanels : MonoBehaviour
 	void OnEnable()
 	{
 		Reset();
-		isNeedToClose = 0; 
+		m_emptyPanelCount = 0; 
 	}
 
 	string GetTextForPanel(int panelIndex, Text panel)
