@@ -701,9 +701,9 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 				if(exitPathLaneList[i] < 0)
 				{ continue; }
 			
-				int lane = exitPathLaneList[i]/m_maxNumberOfLanes;
+				int exitPointIndex = exitPathLaneList[i]/m_maxNumberOfLanes;
 				int nextPathId = m_trafficTileArray[tileId].pathId1;
-				int exitPointId = m_trafficPathArray[nextPathId].firstPointId+lane;
+				int exitPointId = m_trafficPathArray[nextPathId].firstPointId+exitPointIndex;
 				if (m_trafficPointGlobalArray[exitPointId].isLinked == false)
 				{ continue; }
 	
@@ -745,9 +745,9 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
 	private int GetJunctionUnblockedExit(int tileId, TrafficRoadType roadType, int entryPointIndex, bool useShortcut = false)
 	{
-		int firstTileId = m_trafficTileArray[tileId].pathId1;
-		int firstPointId = m_trafficPathArray[firstTileId].firstPointId;
-		int numberOfPoints = m_trafficPathArray[firstTileId].numberOfPoints;
+		int firstPathId = m_trafficTileArray[tileId].pathId1;
+		int firstPointId = m_trafficPathArray[firstPathId].firstPointId;
+		int numberOfPoints = m_trafficPathArray[firstPathId].numberOfPoints;
 		
 		for( int i = 0 ; i < numberOfPoints ; i += 2)
 		{

@@ -585,9 +585,9 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 				continue;
 			}
 
-			int invTileLane = GetNearestPathInTile (invTileId, invalidPositions [i]);
-			if (invTileLane >= 0) {
-				m_trafficPathArray [invTileLane].invalidForRandomBlock = true;
+			int invPathId = GetNearestPathInTile (invTileId, invalidPositions [i]);
+			if (invPathId >= 0) {
+				m_trafficPathArray [invPathId].invalidForRandomBlock = true;
 			}
 		}
 
@@ -747,15 +747,15 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 		}
 
 		// Get the closest escort attacker
-		foreach (int suspectId in m_attackersIndex) {
-			TrafficVehicleInfo v = m_trafficVehicleArray [suspectId];
+		foreach (int attackerId in m_attackersIndex) {
+			TrafficVehicleInfo v = m_trafficVehicleArray [attackerId];
 			if (v.wasCrashed || !v.isActive) {
 				continue;
 			}
 			float sqrDist = Vector3.SqrMagnitude (m_playerTransform.position - v.position);
 			if (sqrDist < maxDistanceSqr) {
 				maxDistanceSqr = sqrDist;
-				nearestSuspect = suspectId;
+				nearestSuspect = attackerId;
 				nearestPosition = v.position;
 			}
 		}
@@ -819,7 +819,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 		float visionAngle = m_visionAngleToSeePlayer;
 
 		float dist;
-		float maxDistance = float.PositiveInfinity;
+		float nearestDistanceSqr = float.PositiveInfinity;
 		Vector3 playerRight = new Vector3 (playerForward.z, 0.0f, -playerForward.x);
 		Vector3 pos1 = playerPos + playerForward * forwardToVehicleDistance + playerRight * -vehicleDistance;
 		Vector3 pos2 = playerPos + playerForward * forwardToVehicleDistance + playerRight * vehicleDistance;
@@ -843,8 +843,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
 			// POSITION 1
 			dist = Vector3.SqrMagnitude (pos1 - v.position);
-			if (dist < maxDistanceSqr && dist < maxDistance) {
-				maxDistance = dist;
+			if (dist < maxDistanceSqr && dist < nearestDistanceSqr) {
+				nearestDistanceSqr = dist;
 				if (v.specialBehaviour != SpecialBehaviour.TrainingMode && v.specialBehaviour != SpecialBehaviour.Cooldown) {
 					continue;
 				}
@@ -856,8 +856,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
 			// POSITION 2
 			dist = Vector3.SqrMagnitude (pos2 - v.position);
-			if (dist < maxDistanceSqr && dist < maxDistance) {
-				maxDistance = dist;
+			if (dist < maxDistanceSqr && dist < nearestDistanceSqr) {
+				nearestDistanceSqr = dist;
 				if (v.specialBehaviour == SpecialBehaviour.TrainingMode || (v.specialBehaviour == SpecialBehaviour.Cooldown && Vector3.Angle (playerForward, v.forward) <= visionAngle)) {
 					nearestVehicle = i;
 					useRightPosition = true;
@@ -866,10 +866,10 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 		}
 
 		// Save value
-		m_pitManeuverNearestVehicleSqrDistance = maxDistance;
+		m_pitManeuverNearestVehicleSqrDistance = nearestDistanceSqr;
 
 		// Check distance
-		return (maxDistance < MonoSingleton<GameManager>.Instance.m_powerUpConfig.GetPUPITManeuverSqrDistance ()) ? nearestVehicle : -1;
+		return (nearestDistanceSqr < MonoSingleton<GameManager>.Instance.m_powerUpConfig.GetPUPITManeuverSqrDistance ()) ? nearestVehicle : -1;
 	}
 
 	public float			GetPitManeuverNearestVehicleSqrDistance ()

@@ -268,7 +268,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
         float force = 2f;
 
-        float direction = 1f - normalizedSqrDist;
+        float proximityFactor = 1f - normalizedSqrDist;
         if (atTheRightSide)
         {
             retDir.x = -vehicleForward.z;
@@ -280,7 +280,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             retDir.z = -vehicleForward.x;
         }
 
-        return retDir * direction * force;
+        return retDir * proximityFactor * force;
     }
 
 
@@ -410,8 +410,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             if (m_useRubberBanding)
             {
                 float minSpeed = 5f;
-                float maxSpeed2 = 30f;
-                if (maxSpeed > minSpeed && maxSpeed < maxSpeed2 && m_useGoalTarget && m_playerWinsInGoalTarget && ((SuspectVehicleInfo)vehicle).useRacerBehaviour)
+                float maxSpeedLimit = 30f;
+                if (maxSpeed > minSpeed && maxSpeed < maxSpeedLimit && m_useGoalTarget && m_playerWinsInGoalTarget && ((SuspectVehicleInfo)vehicle).useRacerBehaviour)
                 {
                     float minExtraAccel = -4f;
                     if (minExtraAccel > 0f) minExtraAccel = 0f;
@@ -445,7 +445,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
                         float value = Mathf.Clamp(diff * OneSecondDistToLength, minExtraAccel, maxExtraAccel);
 
-                        maxSpeed = Mathf.Clamp(maxSpeed + value, minSpeed, maxSpeed2);
+                        maxSpeed = Mathf.Clamp(maxSpeed + value, minSpeed, maxSpeedLimit);
                     }
                     else if (diff < -minDistanceToConsider)
                     {
@@ -454,7 +454,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
                         // brake
                         float value = Mathf.Clamp(diff * distToLength, minExtraAccel, maxExtraAccel);
 
-                        maxSpeed = Mathf.Clamp(maxSpeed + value, minSpeed, maxSpeed2);
+                        maxSpeed = Mathf.Clamp(maxSpeed + value, minSpeed, maxSpeedLimit);
                     }
                 }
             }
@@ -493,8 +493,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             }
         }
 
-        float turnSpeedDegrees2 = vehicle.turnSpeedDegrees * Mathf.Deg2Rad;
-        float turnSpeed = turnSpeedDegrees2 * dt;
+        float turnSpeedRadians = vehicle.turnSpeedDegrees * Mathf.Deg2Rad;
+        float turnSpeed = turnSpeedRadians * dt;
 
         float normSpeed = Mathf.Clamp01(vehicle.currentSpeed / vehicle.defaultMaxSpeed);
         float turnFactor = Mathf.Sin(normSpeed * Mathf.PI * 0.5f);
@@ -636,9 +636,9 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
                 // compute
                 float radTime = (suspectVehicle.weavingTimer % cTime) * 1f * Mathf.PI;
-                float newPosition = newSign * Mathf.Sin(radTime) * suspectVehicle.weavingAmplitude;
+                float weavingOffset = newSign * Mathf.Sin(radTime) * suspectVehicle.weavingAmplitude;
 
-                posDiff += posDir * newPosition;
+                posDiff += posDir * weavingOffset;
                 checkOtherVehiclesResult = false;
             }
         }
@@ -960,20 +960,20 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
         bool overPoint = false;
         Vector3 vehicleFrontPos = vehicle.position + vehicle.forward * vehicle.modelSize.z * 0.5f;
 
-        int tilePos = GetTileAtPos(vehicleFrontPos); // Now, I am not using vehicle.trafficTileId because I really must control the tile where the vehicle really is at this moment
+        int frontTileId = GetTileAtPos(vehicleFrontPos); // Now, I am not using vehicle.trafficTileId because I really must control the tile where the vehicle really is at this moment
         int vehicleTarget = vehicle.targetPointId;
 
-        int vehicleTilePos = vehicle.trafficTileId;
+        int targetTileId = vehicle.trafficTileId;
 
         TrafficPointInfo targetInfo = m_trafficPointGlobalArray[vehicleTarget];
         if (targetInfo.isLinked)
         {
             int linkId = targetInfo.linkPointId;
             int pathIdLinked = m_trafficPointGlobalArray[linkId].pathId;
-            vehicleTilePos = m_trafficPathArray[pathIdLinked].trafficTileId;
+            targetTileId = m_trafficPathArray[pathIdLinked].trafficTileId;
         }
 
-        if (tilePos == vehicleTilePos)
+        if (frontTileId == targetTileId)
         {
             overPoint = Vector3.Dot(targetInfo.forward, vehicleFrontPos - targetInfo.position) >= 0f;
         }
@@ -982,9 +982,9 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
         {
             int oldPathTileId = vehicle.trafficTileId;
             int nextPointId, nextTargetPointId, nextLaneIndex;
-            bool includedInitVector;
+            bool pathfindReachedEnd;
 
-            int resultFind = GetNextPointAndTarget(vehicle.currentPointId, vehicle.targetPointId, vehicle.laneIndex, out nextPointId, out nextTargetPointId, out nextLaneIndex, false, vehicleId, out includedInitVector);
+            int resultFind = GetNextPointAndTarget(vehicle.currentPointId, vehicle.targetPointId, vehicle.laneIndex, out nextPointId, out nextTargetPointId, out nextLaneIndex, false, vehicleId, out pathfindReachedEnd);
             if (resultFind < 0)
             {
                 vehicle.isBlocked = true;
@@ -1035,7 +1035,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
                 // we are not in a junction and we change to another tile? then refresh to player
                 UpdatePathfindToPlayer(vehicleId);
             }
-            if (includedInitVector && vehicle.usePathfindTarget && vehicle.type == VehicleType.Suspect)
+            if (pathfindReachedEnd && vehicle.usePathfindTarget && vehicle.type == VehicleType.Suspect)
             {
                 UpdatePathfindTarget();
             }

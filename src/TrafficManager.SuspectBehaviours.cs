@@ -707,11 +707,11 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
     /// </summary>
     private void UpdateCrossCountryMovement(SuspectVehicleInfo suspectVehicle, int vehicleId, float movedDistance)
     {
-        Vector3 bckPosition = suspectVehicle.position + suspectVehicle.forward * suspectVehicle.modelSize.z * 0.5f;
+        Vector3 frontPosition = suspectVehicle.position + suspectVehicle.forward * suspectVehicle.modelSize.z * 0.5f;
 
         int targetIndex = suspectVehicle.targetPointId;
         TrafficSpecialPointInfo point = m_trafficSpecialPointArray[targetIndex];
-        bool hasPassedPoint = (Vector3.Dot(point.forward, bckPosition - point.position) >= 0.0f);
+        bool hasPassedPoint = (Vector3.Dot(point.forward, frontPosition - point.position) >= 0.0f);
         if (!hasPassedPoint)
         {
             return;

@@ -295,7 +295,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 	void CheckCollisionBetweenVehicles(int i, int j)
 	{
 		const float detectionRadSqrMag = 11.0f*11.0f;
-		float sqrMagnitude;
+		float frontSpeed;
 		
 		Vector3 posXZ_1 = m_trafficVehicleArray[i].position; posXZ_1.y = 0.0f;
 		Vector3 posXZ_2 = m_trafficVehicleArray[j].position; posXZ_2.y = 0.0f;
@@ -363,20 +363,20 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
 				if(isVehicleNormal_2)
 				{
-					sqrMagnitude = forwardsDataVel * m_trafficVehicleArray[j].currentSpeed;
-					if(sqrMagnitude < 0.0f)
+					frontSpeed = forwardsDataVel * m_trafficVehicleArray[j].currentSpeed;
+					if(frontSpeed < 0.0f)
 					{
-						sqrMagnitude= 0.0f;
+						frontSpeed= 0.0f;
 					}
 				}
 				else
 				{
-					sqrMagnitude = 0.0f;
+					frontSpeed = 0.0f;
 				}
-				if(m_trafficVehicleArray[i].frontVehicleId < 0 || sqrMagnitude < m_trafficVehicleArray[i].frontVehicleSpeed)
+				if(m_trafficVehicleArray[i].frontVehicleId < 0 || frontSpeed < m_trafficVehicleArray[i].frontVehicleSpeed)
 				{									
 					m_trafficVehicleArray[i].frontVehicleId = (short)j;
-					m_trafficVehicleArray[i].frontVehicleSpeed = sqrMagnitude;
+					m_trafficVehicleArray[i].frontVehicleSpeed = frontSpeed;
 				}
 			}
 		}
@@ -400,20 +400,20 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
 				if(isVehicleNormal_1)
 				{
-					sqrMagnitude = forwardsDataVel * m_trafficVehicleArray[i].currentSpeed;
-					if(sqrMagnitude < 0.0f)
+					frontSpeed = forwardsDataVel * m_trafficVehicleArray[i].currentSpeed;
+					if(frontSpeed < 0.0f)
 					{
-						sqrMagnitude= 0.0f;
+						frontSpeed= 0.0f;
 					}
 				}
 				else
 				{
-					sqrMagnitude = 0.0f;
+					frontSpeed = 0.0f;
 				}
-				if(m_trafficVehicleArray[j].frontVehicleId < 0 || sqrMagnitude < m_trafficVehicleArray[j].frontVehicleSpeed)
+				if(m_trafficVehicleArray[j].frontVehicleId < 0 || frontSpeed < m_trafficVehicleArray[j].frontVehicleSpeed)
 				{		
 					m_trafficVehicleArray[j].frontVehicleId = (short)i;
-					m_trafficVehicleArray[j].frontVehicleSpeed = sqrMagnitude;
+					m_trafficVehicleArray[j].frontVehicleSpeed = frontSpeed;
 				}
 			}
 		}

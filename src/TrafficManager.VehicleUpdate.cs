@@ -651,9 +651,9 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
                 if (hasPathfind) {
                     int localVehicleId = vehicleId;
                     int localIndex = m_trafficVehicleArray[localVehicleId].pathfindListIndex;
-                    int straightIndex = m_pathfindResultDictionary[pathfindResultId].tileIdList.Count;
-                    for (int i = localIndex; i < straightIndex; i++) {
-                        if (i == straightIndex - 1) {
+                    int pathfindListSize = m_pathfindResultDictionary[pathfindResultId].tileIdList.Count;
+                    for (int i = localIndex; i < pathfindListSize; i++) {
+                        if (i == pathfindListSize - 1) {
                             ReachPathfindEndEvent(localVehicleId);
                             pathfindPathEnd = true;
                             break;
