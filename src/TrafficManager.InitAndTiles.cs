@@ -688,8 +688,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 	{
 		
 		//////////////////////
-		m_levelTilesInX = Mathf.RoundToInt( m_levelBounds.size.x / 20.0f);
-		m_levelTilesInZ = Mathf.RoundToInt( m_levelBounds.size.z / 20.0f);
+		m_levelTilesInX = Mathf.RoundToInt( m_levelBounds.size.x / m_trafficTileSizeX);
+		m_levelTilesInZ = Mathf.RoundToInt( m_levelBounds.size.z / m_trafficTileSizeZ);
 		float originX = m_levelBounds.min.x;
 		float originZ = m_levelBounds.min.z;
 		
@@ -711,10 +711,10 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 			
 			//.....................
 			// calculo quins punts de la matriu corresponent al tile
-			m_trafficTileArray[tileId].mapX = (byte)Mathf.RoundToInt( ( m_trafficTileArray[tileId].bounds.min.x - originX) / 20.0f);
-			m_trafficTileArray[tileId].mapSizeX = (byte)Mathf.RoundToInt( m_trafficTileArray[tileId].bounds.size.x / 20.0f);
-			m_trafficTileArray[tileId].mapZ = (byte)Mathf.RoundToInt( ( m_trafficTileArray[tileId].bounds.min.z - originZ) / 20.0f);
-			m_trafficTileArray[tileId].mapSizeZ = (byte)Mathf.RoundToInt( m_trafficTileArray[tileId].bounds.size.z / 20.0f);
+			m_trafficTileArray[tileId].mapX = (byte)Mathf.RoundToInt( ( m_trafficTileArray[tileId].bounds.min.x - originX) / m_trafficTileSizeX);
+			m_trafficTileArray[tileId].mapSizeX = (byte)Mathf.RoundToInt( m_trafficTileArray[tileId].bounds.size.x / m_trafficTileSizeX);
+			m_trafficTileArray[tileId].mapZ = (byte)Mathf.RoundToInt( ( m_trafficTileArray[tileId].bounds.min.z - originZ) / m_trafficTileSizeZ);
+			m_trafficTileArray[tileId].mapSizeZ = (byte)Mathf.RoundToInt( m_trafficTileArray[tileId].bounds.size.z / m_trafficTileSizeZ);
 			
 			for ( int x = 0; x < m_trafficTileArray[tileId].mapSizeX; ++x) {
 				for ( int z = 0; z < m_trafficTileArray[tileId].mapSizeZ; ++z) {
@@ -740,10 +740,10 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 			
 			//.....................
 			// calculo quins punts de la matriu corresponent al tile
-			m_trafficTileArray[tileId].mapX = (byte)Mathf.RoundToInt( ( m_trafficTileArray[tileId].bounds.min.x - originX) / 20.0f);
-			m_trafficTileArray[tileId].mapSizeX = (byte)Mathf.RoundToInt( m_trafficTileArray[tileId].bounds.size.x / 20.0f);
-			m_trafficTileArray[tileId].mapZ = (byte)Mathf.RoundToInt( ( m_trafficTileArray[tileId].bounds.min.z - originZ) / 20.0f);
-			m_trafficTileArray[tileId].mapSizeZ = (byte)Mathf.RoundToInt( m_trafficTileArray[tileId].bounds.size.z / 20.0f);
+			m_trafficTileArray[tileId].mapX = (byte)Mathf.RoundToInt( ( m_trafficTileArray[tileId].bounds.min.x - originX) / m_trafficTileSizeX);
+			m_trafficTileArray[tileId].mapSizeX = (byte)Mathf.RoundToInt( m_trafficTileArray[tileId].bounds.size.x / m_trafficTileSizeX);
+			m_trafficTileArray[tileId].mapZ = (byte)Mathf.RoundToInt( ( m_trafficTileArray[tileId].bounds.min.z - originZ) / m_trafficTileSizeZ);
+			m_trafficTileArray[tileId].mapSizeZ = (byte)Mathf.RoundToInt( m_trafficTileArray[tileId].bounds.size.z / m_trafficTileSizeZ);
 			
 			for ( int x = 0; x < m_trafficTileArray[tileId].mapSizeX; ++x) {
 				for ( int z = 0; z < m_trafficTileArray[tileId].mapSizeZ; ++z) {

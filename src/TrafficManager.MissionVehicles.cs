@@ -88,8 +88,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 		s.maxSpeed = maxSpeed;
 		s.defaultMaxSpeed = maxSpeed;
 		s.spikeOriginalMaxSpeed = maxSpeed;
-		s.acceleration = maxSpeed / 2.0f;
-		s.brakeAcceleration = maxSpeed / 0.5f;
+		s.acceleration = maxSpeed / m_suspectAccelerateTime;
+		s.brakeAcceleration = maxSpeed / m_suspectBrakeTime;
 		s.startingAccelFactor = 1.0f;
 		s.turnSpeedDegrees = m_suspectTurnSpeedDegrees;
 		s.defaultTurnSpeedDegrees = m_suspectTurnSpeedDegrees;
@@ -128,8 +128,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 		s.cooldownUTurn = cooldownUTurn;
 		s.usePlayerRamming = usePlayerRamming;
 		s.cooldownPlayerRamming = cooldownPlayerRamming;
-		s.playerRammingForceRadius = 10.0f;
-		s.playerRammingForceFactor = 2.5f;
+		s.playerRammingForceRadius = m_defaultPlayerForceRadius;
+		s.playerRammingForceFactor = m_defaultPlayerForceFactor;
 		s.useFakeTurn = useFakeTurn;
 		s.cooldownFakeTurn = cooldownFakeTurn;
 		s.useBrakeStop = useBrakeStop;

@@ -549,7 +549,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             }
             else if (vehicle.type == VehicleType.AttackEscort)
             {
-                triggerForce = GetPlayerForce(vehicleId, 10f, 2.5f);
+                triggerForce = GetPlayerForce(vehicleId, m_defaultPlayerForceRadius, m_defaultPlayerForceFactor);
                 posDiff += triggerForce;
             }
 

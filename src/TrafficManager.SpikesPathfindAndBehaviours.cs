@@ -762,7 +762,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
                     break;
                 }
                 vehicle.maxSpeed = vehicle.defaultMaxSpeed;
-                vehicle.acceleration = vehicle.defaultMaxSpeed / 2f;
+                vehicle.acceleration = vehicle.defaultMaxSpeed / m_suspectAccelerateTime;
                 vehicle.specialBehaviour = SpecialBehaviour.Cooldown;
                 vehicle.specialActionTimer = 10;
                 break;
@@ -779,7 +779,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
                 {
                     SuspectVehicleInfo suspectVehicle = vehicle as SuspectVehicleInfo;
                     vehicle.maxSpeed = vehicle.defaultMaxSpeed;
-                    vehicle.acceleration = vehicle.defaultMaxSpeed / 2f;
+                    vehicle.acceleration = vehicle.defaultMaxSpeed / m_suspectAccelerateTime;
                     vehicle.specialBehaviour = SpecialBehaviour.Cooldown;
                     vehicle.specialActionTimer = suspectVehicle.cooldownTurboBoost;
                 }
@@ -831,9 +831,9 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
                 {
                     SuspectVehicleInfo suspectVehicle = vehicle as SuspectVehicleInfo;
                     vehicle.maxSpeed = vehicle.defaultMaxSpeed;
-                    vehicle.acceleration = vehicle.defaultMaxSpeed / 2f;
-                    suspectVehicle.playerRammingForceRadius = 10f;
-                    suspectVehicle.playerRammingForceFactor = 2.5f;
+                    vehicle.acceleration = vehicle.defaultMaxSpeed / m_suspectAccelerateTime;
+                    suspectVehicle.playerRammingForceRadius = m_defaultPlayerForceRadius;
+                    suspectVehicle.playerRammingForceFactor = m_defaultPlayerForceFactor;
                     vehicle.specialBehaviour = SpecialBehaviour.Cooldown;
                     vehicle.specialActionTimer = suspectVehicle.cooldownPlayerRamming;
                 }
@@ -851,10 +851,10 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
                 {
                     SuspectVehicleInfo suspectVehicle = vehicle as SuspectVehicleInfo;
                     vehicle.maxSpeed = vehicle.defaultMaxSpeed;
-                    vehicle.acceleration = vehicle.defaultMaxSpeed / 2f;
+                    vehicle.acceleration = vehicle.defaultMaxSpeed / m_suspectAccelerateTime;
                     vehicle.turnSpeedDegrees = vehicle.defaultTurnSpeedDegrees;
-                    suspectVehicle.playerRammingForceRadius = 10f;
-                    suspectVehicle.playerRammingForceFactor = 2.5f;
+                    suspectVehicle.playerRammingForceRadius = m_defaultPlayerForceRadius;
+                    suspectVehicle.playerRammingForceFactor = m_defaultPlayerForceFactor;
                     vehicle.specialBehaviour = SpecialBehaviour.Cooldown;
                     vehicle.specialActionTimer = suspectVehicle.cooldownPlayerAttack;
                 }
@@ -873,7 +873,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
                     SuspectVehicleInfo suspectVehicle = vehicle as SuspectVehicleInfo;
                     vehicle.maxSpeed = vehicle.defaultMaxSpeed;
                     vehicle.turnSpeedDegrees = vehicle.defaultTurnSpeedDegrees;
-                    vehicle.brakeAcceleration = vehicle.defaultMaxSpeed / 0.5f;
+                    vehicle.brakeAcceleration = vehicle.defaultMaxSpeed / m_suspectBrakeTime;
                     vehicle.specialBehaviour = SpecialBehaviour.Cooldown;
                     vehicle.specialActionTimer = suspectVehicle.cooldownBrakeStop;
                 }
@@ -905,7 +905,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
                     vehicle.maxSpeed = vehicle.defaultMaxSpeed;
                     vehicle.turnSpeedDegrees = vehicle.defaultTurnSpeedDegrees;
                     vehicle.controlState = VehicleControlState.Normal;
-                    vehicle.brakeAcceleration = vehicle.defaultMaxSpeed / 0.5f;
+                    vehicle.brakeAcceleration = vehicle.defaultMaxSpeed / m_suspectBrakeTime;
                     vehicle.specialBehaviour = SpecialBehaviour.Cooldown;
                     vehicle.specialActionTimer = 4;
                 }

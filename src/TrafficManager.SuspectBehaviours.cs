@@ -966,8 +966,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             }
 
             // Get the vehicle in the tile
-            int tileIndexX = (int)((m_trafficVehicleArray[i].position.x - m_levelBounds.min.x) / 20.0f);
-            int tileIndexZ = (int)((m_trafficVehicleArray[i].position.z - m_levelBounds.min.z) / 20.0f);
+            int tileIndexX = (int)((m_trafficVehicleArray[i].position.x - m_levelBounds.min.x) / m_trafficTileSizeX);
+            int tileIndexZ = (int)((m_trafficVehicleArray[i].position.z - m_levelBounds.min.z) / m_trafficTileSizeZ);
             tileIndexX = Mathf.Clamp(tileIndexX, 0, m_levelTilesInX - 1);
             tileIndexZ = Mathf.Clamp(tileIndexZ, 0, m_levelTilesInZ - 1);
             m_trafficCarsInTile[tileIndexX, tileIndexZ, m_trafficNumCarsInTile[tileIndexX, tileIndexZ]] = (short)i;

@@ -29,7 +29,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
         // If the current time is < 2 secs, check if the crossing will be blocked when the traffic light changes.
         // So the vehicle can slow down smoothly and stop before the crossing, not only when the traffic light state changes.
-        if (m_trafficLightArray[trafficLightId].stateTimer <= 2.0f)
+        if (m_trafficLightArray[trafficLightId].stateTimer <= m_trafficLightSoftBlockTime)
         {
             int tileId          = m_trafficLightArray[trafficLightId].trafficTileId;
             TrafficRoadType roadTypeX   = m_trafficTileArray[tileId].roadType;
@@ -203,8 +203,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             return -1;
         }
 
-        int x_coord = (int)((position.x - this.m_levelBounds.min.x) / 20.0f);
-        int z_coord = (int)((position.z - this.m_levelBounds.min.z) / 20.0f);
+        int x_coord = (int)((position.x - this.m_levelBounds.min.x) / m_trafficTileSizeX);
+        int z_coord = (int)((position.z - this.m_levelBounds.min.z) / m_trafficTileSizeZ);
         x_coord = Mathf.Clamp(x_coord, 0, this.m_levelTilesInX - 1);
         z_coord = Mathf.Clamp(z_coord, 0, this.m_levelTilesInZ - 1);
 
@@ -215,8 +215,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
     public int GetNearestTileToPos(Vector3 position)
     {
-        int x_coord = (int)((position.x - this.m_levelBounds.min.x) / 20.0f);
-        int z_coord = (int)((position.z - this.m_levelBounds.min.z) / 20.0f);
+        int x_coord = (int)((position.x - this.m_levelBounds.min.x) / m_trafficTileSizeX);
+        int z_coord = (int)((position.z - this.m_levelBounds.min.z) / m_trafficTileSizeZ);
         x_coord = Mathf.Clamp(x_coord, 0, this.m_levelTilesInX - 1);
         z_coord = Mathf.Clamp(z_coord, 0, this.m_levelTilesInZ - 1);
 
@@ -255,8 +255,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
     public void GetTileInfoAtPosition(Vector3 position, out int tileX, out int tileZ, out float fracX, out float fracZ)
     {
-        float val_x     = (position.x-this.m_levelBounds.min.x) / 20.0f;
-        float val_z     = (position.z-this.m_levelBounds.min.z) / 20.0f;
+        float val_x     = (position.x-this.m_levelBounds.min.x) / m_trafficTileSizeX;
+        float val_z     = (position.z-this.m_levelBounds.min.z) / m_trafficTileSizeZ;
         tileX           = (int)val_x;
         tileZ           = (int)val_z;
         fracX           = val_x - tileX;

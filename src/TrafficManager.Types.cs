@@ -294,7 +294,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 	// Collision between vehicles -------------------
 	void CheckCollisionBetweenVehicles(int i, int j)
 	{
-		const float detectionRadSqrMag = 11.0f*11.0f;
+		const float detectionRadSqrMag = m_vehicleBroadDistance*m_vehicleBroadDistance;
 		float frontSpeed;
 		
 		Vector3 posXZ_1 = m_trafficVehicleArray[i].position; posXZ_1.y = 0.0f;
@@ -508,7 +508,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 	
 	void CheckCollisionWithPlayer(int i, Vector3 playerPos, float playerSpeed, float playerAngleYDegrees)
 	{
-		const float iPlayerRadSqrMag = 12.0f * 12.0f;
+		const float iPlayerRadSqrMag = m_playerDetectionDistance * m_playerDetectionDistance;
 		
 		Vector3 iPos = m_trafficVehicleArray[i].position;
 		iPos.y = 0.0f;

@@ -103,10 +103,10 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
         trafficVehicleInfo.squaredDistanceToTarget = Vector3.SqrMagnitude(targetPos - position);
 
         trafficVehicleInfo.currentSpeed = 0f;
-        float maxSpeed = UnityEngine.Random.Range(10f, m_maxTopSpeed);
+        float maxSpeed = UnityEngine.Random.Range(m_minTopSpeed, m_maxTopSpeed);
         trafficVehicleInfo.maxSpeed = maxSpeed;
         trafficVehicleInfo.defaultMaxSpeed = maxSpeed;
-        trafficVehicleInfo.acceleration = maxSpeed / 2f;
+        trafficVehicleInfo.acceleration = maxSpeed / m_trafficTimeToAccelerate;
         trafficVehicleInfo.brakeAcceleration = maxSpeed / m_trafficTimeToBrake;
         trafficVehicleInfo.turnSpeedDegrees = m_turnSpeedDegrees;
         trafficVehicleInfo.inAJunction = false;
@@ -368,19 +368,19 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
                     if (targetForward.x != 0f && targetForward.z == 0f) {
                         // Move through X-Axis
                         if (targetForward.x > 0f) {
-                            targetPointXZReached = vehicle.position.x >= m_trafficPointGlobalArray[vehicle.targetPointId].position.x - 2.5f;
+                            targetPointXZReached = vehicle.position.x >= m_trafficPointGlobalArray[vehicle.targetPointId].position.x - m_reachTargetDistance;
                         } else {
-                            targetPointXZReached = vehicle.position.x <= m_trafficPointGlobalArray[vehicle.targetPointId].position.x + 2.5f;
+                            targetPointXZReached = vehicle.position.x <= m_trafficPointGlobalArray[vehicle.targetPointId].position.x + m_reachTargetDistance;
                         }
                     } else if (targetForward.x == 0f && targetForward.z != 0f) {
                         // Move through Z-Axis
                         if (targetForward.z > 0f) {
-                            targetPointXZReached = vehicle.position.z >= m_trafficPointGlobalArray[vehicle.targetPointId].position.z - 2.5f;
+                            targetPointXZReached = vehicle.position.z >= m_trafficPointGlobalArray[vehicle.targetPointId].position.z - m_reachTargetDistance;
                         } else {
-                            targetPointXZReached = vehicle.position.z <= m_trafficPointGlobalArray[vehicle.targetPointId].position.z + 2.5f;
+                            targetPointXZReached = vehicle.position.z <= m_trafficPointGlobalArray[vehicle.targetPointId].position.z + m_reachTargetDistance;
                         }
                     } else {
-                        float epsilonDistance = displacement + 2.5f;
+                        float epsilonDistance = displacement + m_reachTargetDistance;
                         targetPointXZReached = epsilonDistance * epsilonDistance >= oldSquaredDistanceToTarget;
                     }
 
