@@ -186,7 +186,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 		{
 			bool validPath = false;				
 			int firstPoint = m_trafficSpecialPathArray[i].firstPointId;
-			int lastPoint = (int)(firstPoint + m_trafficSpecialPathArray[i].numberOfPoints-1);
+			int lastPoint = firstPoint + m_trafficSpecialPathArray[i].numberOfPoints-1;
 
 			if(firstPoint >= 0 && lastPoint > firstPoint)
 			{							

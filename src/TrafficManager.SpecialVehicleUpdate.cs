@@ -1026,8 +1026,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             vehicle.targetPos = m_trafficPointGlobalArray[nextTargetPointId].position;
 
             Vector3 targetForward = m_trafficPointGlobalArray[nextTargetPointId].forward;
-            float laneOffset = vehicle.laneOffset;
-            vehicle.targetPos = GetTargetPosWithLaneOffset(vehicle.targetPos, targetForward, laneOffset - m_trafficTimeToBrake);
+            vehicle.targetPos = GetTargetPosWithLaneOffset(vehicle.targetPos, targetForward, vehicle.laneOffset - m_trafficTimeToBrake);
             vehicle.squaredDistanceToTarget = Vector3.SqrMagnitude(vehicle.targetPos - vehicle.position);
 
             if (vehicle.targetPlayer && !vehicle.inAJunction && oldPathTileId != vehicle.trafficTileId && vehicle.type == VehicleType.Suspect)

@@ -127,7 +127,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
         m_spikedCars.Add(vehicleID, origMaxSpeed);
 
         //instanciar efecto sobre el auto! 
-        GameObject newVfx = (GameObject)Instantiate(Vfx);
+        GameObject newVfx = Instantiate(Vfx);
 
         newVfx.transform.position = m_trafficVehicleArray[vehicleID].vehicleInstance.transform.position;
         newVfx.transform.rotation = m_trafficVehicleArray[vehicleID].vehicleInstance.transform.rotation;

@@ -652,8 +652,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             trafficVehicle.forward              = forward_dir;
             trafficVehicle.angleYDegrees        = Mathf.Atan2(forward_dir.x, forward_dir.z) * Mathf.Rad2Deg;
 
-            Vector3 tgtPosition                 = position;
-            trafficVehicle.targetPos            = tgtPosition;
+            trafficVehicle.targetPos            = position;
             trafficVehicle.targetForward        = forward_dir;
             trafficVehicle.currentSpeed         = 0.0f;
             trafficVehicle.frontVehicleId       = -1;
@@ -758,8 +757,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
         trafficVehicle.forward                      = foward_dir;
         trafficVehicle.angleYDegrees                = Mathf.Atan2(foward_dir.x, foward_dir.z) * Mathf.Rad2Deg;
         Vector3 tgtPosition                         = this.m_trafficPointGlobalArray[pointId + 1].position;
-        float finalSideOffset                       = laneSideOffset;
-        tgtPosition                                 = GetTargetPosWithLaneOffset(tgtPosition, foward_dir, finalSideOffset - m_trafficTimeToBrake);
+        tgtPosition                                 = GetTargetPosWithLaneOffset(tgtPosition, foward_dir, laneSideOffset - m_trafficTimeToBrake);
         trafficVehicle.targetPos                    = tgtPosition;
         trafficVehicle.targetForward                = foward_dir;
         trafficVehicle.squaredDistanceToTarget      = Vector3.SqrMagnitude(tgtPosition - position);
@@ -821,8 +819,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
         trafficVehicle.oldPosition                  = position;
         trafficVehicle.forward                      = foward_dir;
         trafficVehicle.angleYDegrees                = Mathf.Atan2(foward_dir.x, foward_dir.z) * Mathf.Rad2Deg;
-        Vector3 tgtPosition                         = position;
-        trafficVehicle.targetPos                    = tgtPosition;
+        trafficVehicle.targetPos                    = position;
         trafficVehicle.targetForward                = foward_dir;
         trafficVehicle.squaredDistanceToTarget      = 0.0f;
         trafficVehicle.currentSpeed                 = 0.0f;

@@ -96,8 +96,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
         trafficVehicleInfo.angleYDegrees = Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg;
 
         Vector3 targetPos = m_trafficPointGlobalArray[targetPointId].position;
-        float targetOffset = laneOffset;
-        targetPos = GetTargetPosWithLaneOffset(targetPos, forward, targetOffset);
+        targetPos = GetTargetPosWithLaneOffset(targetPos, forward, laneOffset);
         trafficVehicleInfo.targetPos = targetPos;
         trafficVehicleInfo.targetForward = forward;
         trafficVehicleInfo.squaredDistanceToTarget = Vector3.SqrMagnitude(targetPos - position);
@@ -423,8 +422,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
 
                             vehicle.targetPos = m_trafficPointGlobalArray[nextTargetPointId].position;
                             Vector3 nextTargetForward = m_trafficPointGlobalArray[nextTargetPointId].forward;
-                            float nextOffset = vehicle.laneOffset;
-                            vehicle.targetPos = GetTargetPosWithLaneOffset(vehicle.targetPos, nextTargetForward, nextOffset);
+                            vehicle.targetPos = GetTargetPosWithLaneOffset(vehicle.targetPos, nextTargetForward, vehicle.laneOffset);
                             vehicle.targetForward = vehicle.targetPos - vehicle.position;
                             vehicle.targetForward.Normalize();
 
@@ -720,8 +718,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
                     int pathfindListSize = m_pathfindResultDictionary[pathfindResultId].tileIdList.Count;
                     int pathfindListTarget = m_pathfindResultDictionary[pathfindResultId].tileIdList[pathfindListSize - 1];
                     if (linkedTileId == pathfindListTarget) {
-                        int localVehicleId = vehicleId;
-                        ReachPathfindEndEvent(localVehicleId);
+                        ReachPathfindEndEvent(vehicleId);
                         pathfindPathEnd = true;
                     }
                 }
