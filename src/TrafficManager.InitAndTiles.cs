@@ -10,7 +10,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 	//----------------------------------------------------------------------------
 	private void OnDrawGizmosSelected()
 	{
-		Vector3 traffPos = new Vector3( 0.0f, m_trafficTimeToBrake, 0.0f);
+		Vector3 traffPos = new Vector3( 0.0f, 0.2f, 0.0f);
 		
 		//........................................................................
 		TrafficVehicleInfo vehicleInfo;
@@ -142,17 +142,17 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 				if ( numberOfTiles < 2) {
 					continue;
 				}
-				Gizmos.color = new Color( 1.0f, m_trafficTimeToBrake, m_trafficTimeToBrake, 1.0f);
+				Gizmos.color = new Color( 1.0f, 0.2f, 0.2f, 1.0f);
 				Vector3	origin = Vector3.zero;
 				
 				for ( int j = 0; j < numberOfTiles; ++j) {
 					int tileId = result.tileIdList[j];
 					if ( j == 0) {
 						origin = m_trafficTileArray[tileId].bounds.center;
-						origin.y = m_trafficTimeToBrake;
+						origin.y = 0.2f;
 					} else {
 						Vector3	destiny = m_trafficTileArray[tileId].bounds.center;
-						destiny.y = m_trafficTimeToBrake;
+						destiny.y = 0.2f;
 						Gizmos.DrawLine( origin, destiny);
 						//.................................
 						if ( j == numberOfTiles - 1) {
@@ -191,9 +191,9 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 						Gizmos.color = new Color( 1.0f, 1.0f, 1.0f, 0.5f);
 						Gizmos.DrawWireSphere( prevPos, m_trafficSpecialPathArray[i].detectionDistance);
 						
-						prevPos.y = m_trafficTimeToBrake;
+						prevPos.y = 0.2f;
 					} else {
-						pos.y = m_trafficTimeToBrake;
+						pos.y = 0.2f;
 						Gizmos.color = pathColor;
 						Gizmos.DrawLine( prevPos, pos);
 						Gizmos.color = Color.white;

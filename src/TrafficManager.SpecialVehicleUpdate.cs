@@ -110,7 +110,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
         Vector3 vehicleRightVector = new Vector3(vehicle.forward.z, 0, -vehicle.forward.x);
 
-        maxDist = vehicle.modelSize.x * 0.5f + m_trafficTimeToBrake;
+        maxDist = vehicle.modelSize.x * 0.5f + 0.2f;
         float sqrClosestDist = maxDist * maxDist;
 
         bool[] validSegments = new bool[4];
@@ -420,7 +420,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
                     if (maxExtraAccel < 0f) maxExtraAccel = 0f;
 
                     float distToLength = 0.025f;
-                    float OneSecondDistToLength = m_trafficTimeToBrake;
+                    float OneSecondDistToLength = 0.2f;
 
                     float maxDistanceToConsider = 60f;
                     float minDistanceToConsider = 20f;
@@ -1026,7 +1026,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             vehicle.targetPos = m_trafficPointGlobalArray[nextTargetPointId].position;
 
             Vector3 targetForward = m_trafficPointGlobalArray[nextTargetPointId].forward;
-            vehicle.targetPos = GetTargetPosWithLaneOffset(vehicle.targetPos, targetForward, vehicle.laneOffset - m_trafficTimeToBrake);
+            vehicle.targetPos = GetTargetPosWithLaneOffset(vehicle.targetPos, targetForward, vehicle.laneOffset - 0.2f);
             vehicle.squaredDistanceToTarget = Vector3.SqrMagnitude(vehicle.targetPos - vehicle.position);
 
             if (vehicle.targetPlayer && !vehicle.inAJunction && oldPathTileId != vehicle.trafficTileId && vehicle.type == VehicleType.Suspect)

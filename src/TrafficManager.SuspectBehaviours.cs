@@ -136,7 +136,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
         }
 
         // Check the vision distance
-        float visionDistance = m_visionAngleToSeePlayer;
+        float visionDistance = 25.0f;
         if ((vehicle.position - m_playerTransform.position).sqrMagnitude > visionDistance * visionDistance)
         {
             return false;

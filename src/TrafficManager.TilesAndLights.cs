@@ -757,7 +757,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
         trafficVehicle.forward                      = foward_dir;
         trafficVehicle.angleYDegrees                = Mathf.Atan2(foward_dir.x, foward_dir.z) * Mathf.Rad2Deg;
         Vector3 tgtPosition                         = this.m_trafficPointGlobalArray[pointId + 1].position;
-        tgtPosition                                 = GetTargetPosWithLaneOffset(tgtPosition, foward_dir, laneSideOffset - m_trafficTimeToBrake);
+        tgtPosition                                 = GetTargetPosWithLaneOffset(tgtPosition, foward_dir, laneSideOffset - 0.2f);
         trafficVehicle.targetPos                    = tgtPosition;
         trafficVehicle.targetForward                = foward_dir;
         trafficVehicle.squaredDistanceToTarget      = Vector3.SqrMagnitude(tgtPosition - position);

@@ -211,7 +211,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
         CheckVehiclesCollision();
 
         // Vehicle
-        float stopUmbral = m_visionAngleToSeePlayer;
+        float stopUmbral = 25f;
         TrafficVehicleInfo vehicle;
         for (int vehicleId = 0; vehicleId < m_trafficVehicleCounter; vehicleId++) {
             vehicle = m_trafficVehicleArray[vehicleId];
@@ -292,7 +292,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
                                     maxSpeed = vehicle.frontVehicleSpeed;
                                 } else {
                                     float squaredDistanceToFrontVehicle = Vector3.SqrMagnitude(vehicle.position - m_trafficVehicleArray[vehicle.frontVehicleId].position);
-                                    if (squaredDistanceToFrontVehicle < m_visionAngleToSeePlayer) {
+                                    if (squaredDistanceToFrontVehicle < 25f) {
                                         maxSpeed = vehicle.frontVehicleSpeed * 0.5f;
                                     } else {
                                         maxSpeed = vehicle.frontVehicleSpeed;
@@ -883,12 +883,12 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
             float forwardAngle = Vector3.Angle(vehicle.forward, -closestPlayerPoint);
             float newFactor = 1f;
             float onlyBreakUmbral = 90f;
-            float suspectTurnSpeedDegrees = m_suspectTurnSpeedDegrees;
-            if (forwardAngle > suspectTurnSpeedDegrees) {
+            float cutoffAngle = 180f;
+            if (forwardAngle > cutoffAngle) {
                 return Vector3.zero;
             }
             if (forwardAngle > onlyBreakUmbral) {
-                newFactor = 1f - ((forwardAngle - onlyBreakUmbral) / (suspectTurnSpeedDegrees - onlyBreakUmbral));
+                newFactor = 1f - ((forwardAngle - onlyBreakUmbral) / (cutoffAngle - onlyBreakUmbral));
             }
             closestPlayerPoint.Normalize();
             closestPlayerPoint = closestPlayerPoint * playerForceFactor;

@@ -64,13 +64,13 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
     private TrafficSpecialPathInfo[] m_trafficSpecialPathArray = new TrafficSpecialPathInfo[100];
     private int m_trafficSpecialPathCounter;
 
-    private TrafficSpecialPointInfo[] m_trafficSpecialPointArray = new TrafficSpecialPointInfo[m_maxNumberOfVehicles];
+    private TrafficSpecialPointInfo[] m_trafficSpecialPointArray = new TrafficSpecialPointInfo[300];
     private int m_trafficSpecialPointCounter;
 
     private TrafficVehicleInfo[] m_trafficVehicleArray = new TrafficVehicleInfo[500];
     private int m_trafficVehicleCounter;
 
-    private SpecialBehaviour[] m_dynamicBehaviourList = new SpecialBehaviour[m_maxNumberOfLanes];
+    private SpecialBehaviour[] m_dynamicBehaviourList = new SpecialBehaviour[10];
 
     private Transform m_targetTriggerInstaKill;
 
@@ -230,7 +230,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
     {
         {new[] {-1}, new[] {-1}},
         {new[] {-1}, new[] {-1}},
-        {new[] {m_maxNumberOfLanes}, new[] {11, 51}},
+        {new[] {10}, new[] {11, 51}},
         {new[] {-1}, new[] {-1}},
         {new[] {50}, new[] {51}},
         {new[] {-1}, new[] {-1}},
@@ -238,7 +238,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
     int[,][] m_junctionTRulePoint4 =
     {
-        {new[] {m_maxNumberOfLanes}, new[] {11}},
+        {new[] {10}, new[] {11}},
         {new[] {-1}, new[] {-1}},
         {new[] {-1}, new[] {-1}},
         {new[] {-1}, new[] {-1}},
@@ -258,7 +258,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
     int[,][] m_junctionTShortRulePoint4 =
     {
-        {new[] {m_maxNumberOfLanes}, new[] {11}},
+        {new[] {10}, new[] {11}},
     };
 
     int[,][] m_junctionXRulePoint0 =
@@ -279,7 +279,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
     int[,][] m_junctionXRulePoint4 =
     {
-        {new[] {m_maxNumberOfLanes}, new[] {11, 71}},
+        {new[] {10}, new[] {11, 71}},
         {new[] {-1}, new[] {-1}},
         {new[] {-1}, new[] {-1}},
         {new[] {-1}, new[] {-1}},
@@ -306,21 +306,21 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
     int[,][] m_junctionTRuleUnsafeP2 =
     {
         {new[] {50, 51}, new[] {50, 51}},
-        {new[] {m_maxNumberOfLanes, 11, 50, 51}, new[] {m_maxNumberOfLanes, 11, 50, 51}},
+        {new[] {10, 11, 50, 51}, new[] {10, 11, 50, 51}},
         {new[] {50, 51}, new[] {50, 51}},
-        {new[] {m_maxNumberOfLanes, 11, 50, 51}, new[] {m_maxNumberOfLanes, 11, 50, 51}},
+        {new[] {10, 11, 50, 51}, new[] {10, 11, 50, 51}},
         {new[] {50, 51}, new[] {50, 51}},
-        {new[] {m_maxNumberOfLanes, 11, 50, 51}, new[] {m_maxNumberOfLanes, 11, 50, 51}},
+        {new[] {10, 11, 50, 51}, new[] {10, 11, 50, 51}},
     };
 
     int[,][] m_junctionTRuleUnsafeP4 =
     {
-        {new[] {m_maxNumberOfLanes, 11}, new[] {m_maxNumberOfLanes, 11}},
-        {new[] {m_maxNumberOfLanes, 11, 30, 31}, new[] {m_maxNumberOfLanes, 11, 30, 31}},
-        {new[] {m_maxNumberOfLanes, 11}, new[] {m_maxNumberOfLanes, 11}},
-        {new[] {m_maxNumberOfLanes, 11, 30, 31}, new[] {m_maxNumberOfLanes, 11, 30, 31}},
+        {new[] {10, 11}, new[] {10, 11}},
+        {new[] {10, 11, 30, 31}, new[] {10, 11, 30, 31}},
+        {new[] {10, 11}, new[] {10, 11}},
+        {new[] {10, 11, 30, 31}, new[] {10, 11, 30, 31}},
         {new[] {30, 31}, new[] {30, 31}},
-        {new[] {m_maxNumberOfLanes, 11, 30, 31}, new[] {m_maxNumberOfLanes, 11, 30, 31}},
+        {new[] {10, 11, 30, 31}, new[] {10, 11, 30, 31}},
     };
 
     int[,][] m_junctionTShortRuleUnsafeP0 =
@@ -335,7 +335,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
     int[,][] m_junctionTShortRuleUnsafeP4 =
     {
-        {new[] {m_maxNumberOfLanes, 11}, new[] {m_maxNumberOfLanes, 11}},
+        {new[] {10, 11}, new[] {10, 11}},
     };
 
     int[,][] m_junctionXRuleUnsafeP0 =
@@ -350,30 +350,30 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
     {
         {new[] {50, 51}, new[] {50, 51}},
         {
-            new[] {m_maxNumberOfLanes, 11, 50, 51, 70, 71},
-            new[] {m_maxNumberOfLanes, 11, 50, 51, 70, 71}
+            new[] {10, 11, 50, 51, 70, 71},
+            new[] {10, 11, 50, 51, 70, 71}
         },
         {new[] {70, 71}, new[] {70, 71}},
         {
-            new[] {m_maxNumberOfLanes, 11, 50, 51, 70, 71},
-            new[] {m_maxNumberOfLanes, 11, 50, 51, 70, 71}
+            new[] {10, 11, 50, 51, 70, 71},
+            new[] {10, 11, 50, 51, 70, 71}
         },
     };
 
     int[,][] m_junctionXRuleUnsafeP4 =
     {
-        {new[] {m_maxNumberOfLanes, 11}, new[] {m_maxNumberOfLanes, 11}},
-        {new[] {m_maxNumberOfLanes, 11, 30, 31, 70, 71}, new[] {m_maxNumberOfLanes, 11, 30, 31, 70, 71}},
+        {new[] {10, 11}, new[] {10, 11}},
+        {new[] {10, 11, 30, 31, 70, 71}, new[] {10, 11, 30, 31, 70, 71}},
         {new[] {70, 71}, new[] {70, 71}},
-        {new[] {m_maxNumberOfLanes, 11, 30, 31, 70, 71}, new[] {m_maxNumberOfLanes, 11, 30, 31, 70, 71}},
+        {new[] {10, 11, 30, 31, 70, 71}, new[] {10, 11, 30, 31, 70, 71}},
     };
 
     int[,][] m_junctionXRuleUnsafeP6 =
     {
-        {new[] {m_maxNumberOfLanes, 11}, new[] {m_maxNumberOfLanes, 11}},
-        {new[] {m_maxNumberOfLanes, 11, 30, 31, 50, 51}, new[] {m_maxNumberOfLanes, 11, 30, 31, 50, 51}},
+        {new[] {10, 11}, new[] {10, 11}},
+        {new[] {10, 11, 30, 31, 50, 51}, new[] {10, 11, 30, 31, 50, 51}},
         {new[] {30, 31}, new[] {30, 31}},
-        {new[] {m_maxNumberOfLanes, 11, 30, 31, 50, 51}, new[] {m_maxNumberOfLanes, 11, 30, 31, 50, 51}},
+        {new[] {10, 11, 30, 31, 50, 51}, new[] {10, 11, 30, 31, 50, 51}},
     };
 
     protected override void OnAwake()
