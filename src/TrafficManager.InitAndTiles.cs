@@ -10,7 +10,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 	//----------------------------------------------------------------------------
 	private void OnDrawGizmosSelected()
 	{
-		Vector3 traffPos = new Vector3( 0.0f, m_trafficTimeToBrake, 0.0f);
+		Vector3 traffPos = new Vector3( 0.0f, 0.2f, 0.0f);
 		
 		//........................................................................
 		TrafficVehicleInfo vehicleInfo;
@@ -142,17 +142,17 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 				if ( numberOfTiles < 2) {
 					continue;
 				}
-				Gizmos.color = new Color( 1.0f, m_trafficTimeToBrake, m_trafficTimeToBrake, 1.0f);
+				Gizmos.color = new Color( 1.0f, 0.2f, 0.2f, 1.0f);
 				Vector3	origin = Vector3.zero;
 				
 				for ( int j = 0; j < numberOfTiles; ++j) {
 					int tileId = result.tileIdList[j];
 					if ( j == 0) {
 						origin = m_trafficTileArray[tileId].bounds.center;
-						origin.y = m_trafficTimeToBrake;
+						origin.y = 0.2f;
 					} else {
 						Vector3	destiny = m_trafficTileArray[tileId].bounds.center;
-						destiny.y = m_trafficTimeToBrake;
+						destiny.y = 0.2f;
 						Gizmos.DrawLine( origin, destiny);
 						//.................................
 						if ( j == numberOfTiles - 1) {
@@ -191,9 +191,9 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 						Gizmos.color = new Color( 1.0f, 1.0f, 1.0f, 0.5f);
 						Gizmos.DrawWireSphere( prevPos, m_trafficSpecialPathArray[i].detectionDistance);
 						
-						prevPos.y = m_trafficTimeToBrake;
+						prevPos.y = 0.2f;
 					} else {
-						pos.y = m_trafficTimeToBrake;
+						pos.y = 0.2f;
 						Gizmos.color = pathColor;
 						Gizmos.DrawLine( prevPos, pos);
 						Gizmos.color = Color.white;
@@ -688,8 +688,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 	{
 		
 		//////////////////////
-		m_levelTilesInX = Mathf.RoundToInt( m_levelBounds.size.x / 20.0f);
-		m_levelTilesInZ = Mathf.RoundToInt( m_levelBounds.size.z / 20.0f);
+		m_levelTilesInX = Mathf.RoundToInt( m_levelBounds.size.x / m_trafficTileSizeX);
+		m_levelTilesInZ = Mathf.RoundToInt( m_levelBounds.size.z / m_trafficTileSizeZ);
 		float originX = m_levelBounds.min.x;
 		float originZ = m_levelBounds.min.z;
 		
@@ -711,10 +711,10 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 			
 			//.....................
 			// calculo quins punts de la matriu corresponent al tile
-			m_trafficTileArray[tileId].mapX = (byte)Mathf.RoundToInt( ( m_trafficTileArray[tileId].bounds.min.x - originX) / 20.0f);
-			m_trafficTileArray[tileId].mapSizeX = (byte)Mathf.RoundToInt( m_trafficTileArray[tileId].bounds.size.x / 20.0f);
-			m_trafficTileArray[tileId].mapZ = (byte)Mathf.RoundToInt( ( m_trafficTileArray[tileId].bounds.min.z - originZ) / 20.0f);
-			m_trafficTileArray[tileId].mapSizeZ = (byte)Mathf.RoundToInt( m_trafficTileArray[tileId].bounds.size.z / 20.0f);
+			m_trafficTileArray[tileId].mapX = (byte)Mathf.RoundToInt( ( m_trafficTileArray[tileId].bounds.min.x - originX) / m_trafficTileSizeX);
+			m_trafficTileArray[tileId].mapSizeX = (byte)Mathf.RoundToInt( m_trafficTileArray[tileId].bounds.size.x / m_trafficTileSizeX);
+			m_trafficTileArray[tileId].mapZ = (byte)Mathf.RoundToInt( ( m_trafficTileArray[tileId].bounds.min.z - originZ) / m_trafficTileSizeZ);
+			m_trafficTileArray[tileId].mapSizeZ = (byte)Mathf.RoundToInt( m_trafficTileArray[tileId].bounds.size.z / m_trafficTileSizeZ);
 			
 			for ( int x = 0; x < m_trafficTileArray[tileId].mapSizeX; ++x) {
 				for ( int z = 0; z < m_trafficTileArray[tileId].mapSizeZ; ++z) {
@@ -740,10 +740,10 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 			
 			//.....................
 			// calculo quins punts de la matriu corresponent al tile
-			m_trafficTileArray[tileId].mapX = (byte)Mathf.RoundToInt( ( m_trafficTileArray[tileId].bounds.min.x - originX) / 20.0f);
-			m_trafficTileArray[tileId].mapSizeX = (byte)Mathf.RoundToInt( m_trafficTileArray[tileId].bounds.size.x / 20.0f);
-			m_trafficTileArray[tileId].mapZ = (byte)Mathf.RoundToInt( ( m_trafficTileArray[tileId].bounds.min.z - originZ) / 20.0f);
-			m_trafficTileArray[tileId].mapSizeZ = (byte)Mathf.RoundToInt( m_trafficTileArray[tileId].bounds.size.z / 20.0f);
+			m_trafficTileArray[tileId].mapX = (byte)Mathf.RoundToInt( ( m_trafficTileArray[tileId].bounds.min.x - originX) / m_trafficTileSizeX);
+			m_trafficTileArray[tileId].mapSizeX = (byte)Mathf.RoundToInt( m_trafficTileArray[tileId].bounds.size.x / m_trafficTileSizeX);
+			m_trafficTileArray[tileId].mapZ = (byte)Mathf.RoundToInt( ( m_trafficTileArray[tileId].bounds.min.z - originZ) / m_trafficTileSizeZ);
+			m_trafficTileArray[tileId].mapSizeZ = (byte)Mathf.RoundToInt( m_trafficTileArray[tileId].bounds.size.z / m_trafficTileSizeZ);
 			
 			for ( int x = 0; x < m_trafficTileArray[tileId].mapSizeX; ++x) {
 				for ( int z = 0; z < m_trafficTileArray[tileId].mapSizeZ; ++z) {

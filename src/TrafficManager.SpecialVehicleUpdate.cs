@@ -110,7 +110,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
         Vector3 vehicleRightVector = new Vector3(vehicle.forward.z, 0, -vehicle.forward.x);
 
-        maxDist = vehicle.modelSize.x * 0.5f + m_trafficTimeToBrake;
+        maxDist = vehicle.modelSize.x * 0.5f + 0.2f;
         float sqrClosestDist = maxDist * maxDist;
 
         bool[] validSegments = new bool[4];
@@ -268,7 +268,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
         float force = 2f;
 
-        float direction = 1f - normalizedSqrDist;
+        float proximityFactor = 1f - normalizedSqrDist;
         if (atTheRightSide)
         {
             retDir.x = -vehicleForward.z;
@@ -280,7 +280,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             retDir.z = -vehicleForward.x;
         }
 
-        return retDir * direction * force;
+        return retDir * proximityFactor * force;
     }
 
 
@@ -410,8 +410,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             if (m_useRubberBanding)
             {
                 float minSpeed = 5f;
-                float maxSpeed2 = 30f;
-                if (maxSpeed > minSpeed && maxSpeed < maxSpeed2 && m_useGoalTarget && m_playerWinsInGoalTarget && ((SuspectVehicleInfo)vehicle).useRacerBehaviour)
+                float maxSpeedLimit = 30f;
+                if (maxSpeed > minSpeed && maxSpeed < maxSpeedLimit && m_useGoalTarget && m_playerWinsInGoalTarget && ((SuspectVehicleInfo)vehicle).useRacerBehaviour)
                 {
                     float minExtraAccel = -4f;
                     if (minExtraAccel > 0f) minExtraAccel = 0f;
@@ -420,7 +420,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
                     if (maxExtraAccel < 0f) maxExtraAccel = 0f;
 
                     float distToLength = 0.025f;
-                    float OneSecondDistToLength = m_trafficTimeToBrake;
+                    float OneSecondDistToLength = 0.2f;
 
                     float maxDistanceToConsider = 60f;
                     float minDistanceToConsider = 20f;
@@ -445,7 +445,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
                         float value = Mathf.Clamp(diff * OneSecondDistToLength, minExtraAccel, maxExtraAccel);
 
-                        maxSpeed = Mathf.Clamp(maxSpeed + value, minSpeed, maxSpeed2);
+                        maxSpeed = Mathf.Clamp(maxSpeed + value, minSpeed, maxSpeedLimit);
                     }
                     else if (diff < -minDistanceToConsider)
                     {
@@ -454,7 +454,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
                         // brake
                         float value = Mathf.Clamp(diff * distToLength, minExtraAccel, maxExtraAccel);
 
-                        maxSpeed = Mathf.Clamp(maxSpeed + value, minSpeed, maxSpeed2);
+                        maxSpeed = Mathf.Clamp(maxSpeed + value, minSpeed, maxSpeedLimit);
                     }
                 }
             }
@@ -493,8 +493,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             }
         }
 
-        float turnSpeedDegrees2 = vehicle.turnSpeedDegrees * Mathf.Deg2Rad;
-        float turnSpeed = turnSpeedDegrees2 * dt;
+        float turnSpeedRadians = vehicle.turnSpeedDegrees * Mathf.Deg2Rad;
+        float turnSpeed = turnSpeedRadians * dt;
 
         float normSpeed = Mathf.Clamp01(vehicle.currentSpeed / vehicle.defaultMaxSpeed);
         float turnFactor = Mathf.Sin(normSpeed * Mathf.PI * 0.5f);
@@ -549,7 +549,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             }
             else if (vehicle.type == VehicleType.AttackEscort)
             {
-                triggerForce = GetPlayerForce(vehicleId, 10f, 2.5f);
+                triggerForce = GetPlayerForce(vehicleId, m_defaultPlayerForceRadius, m_defaultPlayerForceFactor);
                 posDiff += triggerForce;
             }
 
@@ -636,9 +636,9 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
                 // compute
                 float radTime = (suspectVehicle.weavingTimer % cTime) * 1f * Mathf.PI;
-                float newPosition = newSign * Mathf.Sin(radTime) * suspectVehicle.weavingAmplitude;
+                float weavingOffset = newSign * Mathf.Sin(radTime) * suspectVehicle.weavingAmplitude;
 
-                posDiff += posDir * newPosition;
+                posDiff += posDir * weavingOffset;
                 checkOtherVehiclesResult = false;
             }
         }
@@ -960,20 +960,20 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
         bool overPoint = false;
         Vector3 vehicleFrontPos = vehicle.position + vehicle.forward * vehicle.modelSize.z * 0.5f;
 
-        int tilePos = GetTileAtPos(vehicleFrontPos); // Now, I am not using vehicle.trafficTileId because I really must control the tile where the vehicle really is at this moment
+        int frontTileId = GetTileAtPos(vehicleFrontPos); // Now, I am not using vehicle.trafficTileId because I really must control the tile where the vehicle really is at this moment
         int vehicleTarget = vehicle.targetPointId;
 
-        int vehicleTilePos = vehicle.trafficTileId;
+        int targetTileId = vehicle.trafficTileId;
 
         TrafficPointInfo targetInfo = m_trafficPointGlobalArray[vehicleTarget];
         if (targetInfo.isLinked)
         {
             int linkId = targetInfo.linkPointId;
             int pathIdLinked = m_trafficPointGlobalArray[linkId].pathId;
-            vehicleTilePos = m_trafficPathArray[pathIdLinked].trafficTileId;
+            targetTileId = m_trafficPathArray[pathIdLinked].trafficTileId;
         }
 
-        if (tilePos == vehicleTilePos)
+        if (frontTileId == targetTileId)
         {
             overPoint = Vector3.Dot(targetInfo.forward, vehicleFrontPos - targetInfo.position) >= 0f;
         }
@@ -982,9 +982,9 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
         {
             int oldPathTileId = vehicle.trafficTileId;
             int nextPointId, nextTargetPointId, nextLaneIndex;
-            bool includedInitVector;
+            bool pathfindReachedEnd;
 
-            int resultFind = GetNextPointAndTarget(vehicle.currentPointId, vehicle.targetPointId, vehicle.laneIndex, out nextPointId, out nextTargetPointId, out nextLaneIndex, false, vehicleId, out includedInitVector);
+            int resultFind = GetNextPointAndTarget(vehicle.currentPointId, vehicle.targetPointId, vehicle.laneIndex, out nextPointId, out nextTargetPointId, out nextLaneIndex, false, vehicleId, out pathfindReachedEnd);
             if (resultFind < 0)
             {
                 vehicle.isBlocked = true;
@@ -1026,8 +1026,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             vehicle.targetPos = m_trafficPointGlobalArray[nextTargetPointId].position;
 
             Vector3 targetForward = m_trafficPointGlobalArray[nextTargetPointId].forward;
-            float laneOffset = vehicle.laneOffset;
-            vehicle.targetPos = GetTargetPosWithLaneOffset(vehicle.targetPos, targetForward, laneOffset - m_trafficTimeToBrake);
+            vehicle.targetPos = GetTargetPosWithLaneOffset(vehicle.targetPos, targetForward, vehicle.laneOffset - 0.2f);
             vehicle.squaredDistanceToTarget = Vector3.SqrMagnitude(vehicle.targetPos - vehicle.position);
 
             if (vehicle.targetPlayer && !vehicle.inAJunction && oldPathTileId != vehicle.trafficTileId && vehicle.type == VehicleType.Suspect)
@@ -1035,7 +1034,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
                 // we are not in a junction and we change to another tile? then refresh to player
                 UpdatePathfindToPlayer(vehicleId);
             }
-            if (includedInitVector && vehicle.usePathfindTarget && vehicle.type == VehicleType.Suspect)
+            if (pathfindReachedEnd && vehicle.usePathfindTarget && vehicle.type == VehicleType.Suspect)
             {
                 UpdatePathfindTarget();
             }

@@ -136,7 +136,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
         }
 
         // Check the vision distance
-        float visionDistance = m_visionAngleToSeePlayer;
+        float visionDistance = 25.0f;
         if ((vehicle.position - m_playerTransform.position).sqrMagnitude > visionDistance * visionDistance)
         {
             return false;
@@ -707,11 +707,11 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
     /// </summary>
     private void UpdateCrossCountryMovement(SuspectVehicleInfo suspectVehicle, int vehicleId, float movedDistance)
     {
-        Vector3 bckPosition = suspectVehicle.position + suspectVehicle.forward * suspectVehicle.modelSize.z * 0.5f;
+        Vector3 frontPosition = suspectVehicle.position + suspectVehicle.forward * suspectVehicle.modelSize.z * 0.5f;
 
         int targetIndex = suspectVehicle.targetPointId;
         TrafficSpecialPointInfo point = m_trafficSpecialPointArray[targetIndex];
-        bool hasPassedPoint = (Vector3.Dot(point.forward, bckPosition - point.position) >= 0.0f);
+        bool hasPassedPoint = (Vector3.Dot(point.forward, frontPosition - point.position) >= 0.0f);
         if (!hasPassedPoint)
         {
             return;
@@ -966,8 +966,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             }
 
             // Get the vehicle in the tile
-            int tileIndexX = (int)((m_trafficVehicleArray[i].position.x - m_levelBounds.min.x) / 20.0f);
-            int tileIndexZ = (int)((m_trafficVehicleArray[i].position.z - m_levelBounds.min.z) / 20.0f);
+            int tileIndexX = (int)((m_trafficVehicleArray[i].position.x - m_levelBounds.min.x) / m_trafficTileSizeX);
+            int tileIndexZ = (int)((m_trafficVehicleArray[i].position.z - m_levelBounds.min.z) / m_trafficTileSizeZ);
             tileIndexX = Mathf.Clamp(tileIndexX, 0, m_levelTilesInX - 1);
             tileIndexZ = Mathf.Clamp(tileIndexZ, 0, m_levelTilesInZ - 1);
             m_trafficCarsInTile[tileIndexX, tileIndexZ, m_trafficNumCarsInTile[tileIndexX, tileIndexZ]] = (short)i;

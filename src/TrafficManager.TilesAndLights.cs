@@ -29,7 +29,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
         // If the current time is < 2 secs, check if the crossing will be blocked when the traffic light changes.
         // So the vehicle can slow down smoothly and stop before the crossing, not only when the traffic light state changes.
-        if (m_trafficLightArray[trafficLightId].stateTimer <= 2.0f)
+        if (m_trafficLightArray[trafficLightId].stateTimer <= m_trafficLightSoftBlockTime)
         {
             int tileId          = m_trafficLightArray[trafficLightId].trafficTileId;
             TrafficRoadType roadTypeX   = m_trafficTileArray[tileId].roadType;
@@ -203,8 +203,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             return -1;
         }
 
-        int x_coord = (int)((position.x - this.m_levelBounds.min.x) / 20.0f);
-        int z_coord = (int)((position.z - this.m_levelBounds.min.z) / 20.0f);
+        int x_coord = (int)((position.x - this.m_levelBounds.min.x) / m_trafficTileSizeX);
+        int z_coord = (int)((position.z - this.m_levelBounds.min.z) / m_trafficTileSizeZ);
         x_coord = Mathf.Clamp(x_coord, 0, this.m_levelTilesInX - 1);
         z_coord = Mathf.Clamp(z_coord, 0, this.m_levelTilesInZ - 1);
 
@@ -215,8 +215,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
     public int GetNearestTileToPos(Vector3 position)
     {
-        int x_coord = (int)((position.x - this.m_levelBounds.min.x) / 20.0f);
-        int z_coord = (int)((position.z - this.m_levelBounds.min.z) / 20.0f);
+        int x_coord = (int)((position.x - this.m_levelBounds.min.x) / m_trafficTileSizeX);
+        int z_coord = (int)((position.z - this.m_levelBounds.min.z) / m_trafficTileSizeZ);
         x_coord = Mathf.Clamp(x_coord, 0, this.m_levelTilesInX - 1);
         z_coord = Mathf.Clamp(z_coord, 0, this.m_levelTilesInZ - 1);
 
@@ -255,8 +255,8 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
 
     public void GetTileInfoAtPosition(Vector3 position, out int tileX, out int tileZ, out float fracX, out float fracZ)
     {
-        float val_x     = (position.x-this.m_levelBounds.min.x) / 20.0f;
-        float val_z     = (position.z-this.m_levelBounds.min.z) / 20.0f;
+        float val_x     = (position.x-this.m_levelBounds.min.x) / m_trafficTileSizeX;
+        float val_z     = (position.z-this.m_levelBounds.min.z) / m_trafficTileSizeZ;
         tileX           = (int)val_x;
         tileZ           = (int)val_z;
         fracX           = val_x - tileX;
@@ -652,8 +652,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
             trafficVehicle.forward              = forward_dir;
             trafficVehicle.angleYDegrees        = Mathf.Atan2(forward_dir.x, forward_dir.z) * Mathf.Rad2Deg;
 
-            Vector3 tgtPosition                 = position;
-            trafficVehicle.targetPos            = tgtPosition;
+            trafficVehicle.targetPos            = position;
             trafficVehicle.targetForward        = forward_dir;
             trafficVehicle.currentSpeed         = 0.0f;
             trafficVehicle.frontVehicleId       = -1;
@@ -758,8 +757,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
         trafficVehicle.forward                      = foward_dir;
         trafficVehicle.angleYDegrees                = Mathf.Atan2(foward_dir.x, foward_dir.z) * Mathf.Rad2Deg;
         Vector3 tgtPosition                         = this.m_trafficPointGlobalArray[pointId + 1].position;
-        float finalSideOffset                       = laneSideOffset;
-        tgtPosition                                 = GetTargetPosWithLaneOffset(tgtPosition, foward_dir, finalSideOffset - m_trafficTimeToBrake);
+        tgtPosition                                 = GetTargetPosWithLaneOffset(tgtPosition, foward_dir, laneSideOffset - 0.2f);
         trafficVehicle.targetPos                    = tgtPosition;
         trafficVehicle.targetForward                = foward_dir;
         trafficVehicle.squaredDistanceToTarget      = Vector3.SqrMagnitude(tgtPosition - position);
@@ -821,8 +819,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager>
         trafficVehicle.oldPosition                  = position;
         trafficVehicle.forward                      = foward_dir;
         trafficVehicle.angleYDegrees                = Mathf.Atan2(foward_dir.x, foward_dir.z) * Mathf.Rad2Deg;
-        Vector3 tgtPosition                         = position;
-        trafficVehicle.targetPos                    = tgtPosition;
+        trafficVehicle.targetPos                    = position;
         trafficVehicle.targetForward                = foward_dir;
         trafficVehicle.squaredDistanceToTarget      = 0.0f;
         trafficVehicle.currentSpeed                 = 0.0f;

@@ -96,17 +96,16 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
         trafficVehicleInfo.angleYDegrees = Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg;
 
         Vector3 targetPos = m_trafficPointGlobalArray[targetPointId].position;
-        float targetOffset = laneOffset;
-        targetPos = GetTargetPosWithLaneOffset(targetPos, forward, targetOffset);
+        targetPos = GetTargetPosWithLaneOffset(targetPos, forward, laneOffset);
         trafficVehicleInfo.targetPos = targetPos;
         trafficVehicleInfo.targetForward = forward;
         trafficVehicleInfo.squaredDistanceToTarget = Vector3.SqrMagnitude(targetPos - position);
 
         trafficVehicleInfo.currentSpeed = 0f;
-        float maxSpeed = UnityEngine.Random.Range(10f, m_maxTopSpeed);
+        float maxSpeed = UnityEngine.Random.Range(m_minTopSpeed, m_maxTopSpeed);
         trafficVehicleInfo.maxSpeed = maxSpeed;
         trafficVehicleInfo.defaultMaxSpeed = maxSpeed;
-        trafficVehicleInfo.acceleration = maxSpeed / 2f;
+        trafficVehicleInfo.acceleration = maxSpeed / m_trafficTimeToAccelerate;
         trafficVehicleInfo.brakeAcceleration = maxSpeed / m_trafficTimeToBrake;
         trafficVehicleInfo.turnSpeedDegrees = m_turnSpeedDegrees;
         trafficVehicleInfo.inAJunction = false;
@@ -212,7 +211,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
         CheckVehiclesCollision();
 
         // Vehicle
-        float stopUmbral = m_visionAngleToSeePlayer;
+        float stopUmbral = 25f;
         TrafficVehicleInfo vehicle;
         for (int vehicleId = 0; vehicleId < m_trafficVehicleCounter; vehicleId++) {
             vehicle = m_trafficVehicleArray[vehicleId];
@@ -293,7 +292,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
                                     maxSpeed = vehicle.frontVehicleSpeed;
                                 } else {
                                     float squaredDistanceToFrontVehicle = Vector3.SqrMagnitude(vehicle.position - m_trafficVehicleArray[vehicle.frontVehicleId].position);
-                                    if (squaredDistanceToFrontVehicle < m_visionAngleToSeePlayer) {
+                                    if (squaredDistanceToFrontVehicle < 25f) {
                                         maxSpeed = vehicle.frontVehicleSpeed * 0.5f;
                                     } else {
                                         maxSpeed = vehicle.frontVehicleSpeed;
@@ -368,19 +367,19 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
                     if (targetForward.x != 0f && targetForward.z == 0f) {
                         // Move through X-Axis
                         if (targetForward.x > 0f) {
-                            targetPointXZReached = vehicle.position.x >= m_trafficPointGlobalArray[vehicle.targetPointId].position.x - 2.5f;
+                            targetPointXZReached = vehicle.position.x >= m_trafficPointGlobalArray[vehicle.targetPointId].position.x - m_reachTargetDistance;
                         } else {
-                            targetPointXZReached = vehicle.position.x <= m_trafficPointGlobalArray[vehicle.targetPointId].position.x + 2.5f;
+                            targetPointXZReached = vehicle.position.x <= m_trafficPointGlobalArray[vehicle.targetPointId].position.x + m_reachTargetDistance;
                         }
                     } else if (targetForward.x == 0f && targetForward.z != 0f) {
                         // Move through Z-Axis
                         if (targetForward.z > 0f) {
-                            targetPointXZReached = vehicle.position.z >= m_trafficPointGlobalArray[vehicle.targetPointId].position.z - 2.5f;
+                            targetPointXZReached = vehicle.position.z >= m_trafficPointGlobalArray[vehicle.targetPointId].position.z - m_reachTargetDistance;
                         } else {
-                            targetPointXZReached = vehicle.position.z <= m_trafficPointGlobalArray[vehicle.targetPointId].position.z + 2.5f;
+                            targetPointXZReached = vehicle.position.z <= m_trafficPointGlobalArray[vehicle.targetPointId].position.z + m_reachTargetDistance;
                         }
                     } else {
-                        float epsilonDistance = displacement + 2.5f;
+                        float epsilonDistance = displacement + m_reachTargetDistance;
                         targetPointXZReached = epsilonDistance * epsilonDistance >= oldSquaredDistanceToTarget;
                     }
 
@@ -423,8 +422,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
 
                             vehicle.targetPos = m_trafficPointGlobalArray[nextTargetPointId].position;
                             Vector3 nextTargetForward = m_trafficPointGlobalArray[nextTargetPointId].forward;
-                            float nextOffset = vehicle.laneOffset;
-                            vehicle.targetPos = GetTargetPosWithLaneOffset(vehicle.targetPos, nextTargetForward, nextOffset);
+                            vehicle.targetPos = GetTargetPosWithLaneOffset(vehicle.targetPos, nextTargetForward, vehicle.laneOffset);
                             vehicle.targetForward = vehicle.targetPos - vehicle.position;
                             vehicle.targetForward.Normalize();
 
@@ -651,9 +649,9 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
                 if (hasPathfind) {
                     int localVehicleId = vehicleId;
                     int localIndex = m_trafficVehicleArray[localVehicleId].pathfindListIndex;
-                    int straightIndex = m_pathfindResultDictionary[pathfindResultId].tileIdList.Count;
-                    for (int i = localIndex; i < straightIndex; i++) {
-                        if (i == straightIndex - 1) {
+                    int pathfindListSize = m_pathfindResultDictionary[pathfindResultId].tileIdList.Count;
+                    for (int i = localIndex; i < pathfindListSize; i++) {
+                        if (i == pathfindListSize - 1) {
                             ReachPathfindEndEvent(localVehicleId);
                             pathfindPathEnd = true;
                             break;
@@ -720,8 +718,7 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
                     int pathfindListSize = m_pathfindResultDictionary[pathfindResultId].tileIdList.Count;
                     int pathfindListTarget = m_pathfindResultDictionary[pathfindResultId].tileIdList[pathfindListSize - 1];
                     if (linkedTileId == pathfindListTarget) {
-                        int localVehicleId = vehicleId;
-                        ReachPathfindEndEvent(localVehicleId);
+                        ReachPathfindEndEvent(vehicleId);
                         pathfindPathEnd = true;
                     }
                 }
@@ -886,12 +883,12 @@ public partial class TrafficManager : MonoSingleton<TrafficManager> {
             float forwardAngle = Vector3.Angle(vehicle.forward, -closestPlayerPoint);
             float newFactor = 1f;
             float onlyBreakUmbral = 90f;
-            float suspectTurnSpeedDegrees = m_suspectTurnSpeedDegrees;
-            if (forwardAngle > suspectTurnSpeedDegrees) {
+            float cutoffAngle = 180f;
+            if (forwardAngle > cutoffAngle) {
                 return Vector3.zero;
             }
             if (forwardAngle > onlyBreakUmbral) {
-                newFactor = 1f - ((forwardAngle - onlyBreakUmbral) / (suspectTurnSpeedDegrees - onlyBreakUmbral));
+                newFactor = 1f - ((forwardAngle - onlyBreakUmbral) / (cutoffAngle - onlyBreakUmbral));
             }
             closestPlayerPoint.Normalize();
             closestPlayerPoint = closestPlayerPoint * playerForceFactor;
